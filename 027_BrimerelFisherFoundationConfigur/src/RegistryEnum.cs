@@ -1,0 +1,64 @@
+namespace BrimerelFisher.Foundation.Configuration
+{
+    /// <summary>
+    /// Auditing Local Machine hive Registry keys
+    /// </summary>
+    public enum AuditingLocalMachineRegistryKey
+    {
+        ApplicationRoot,
+        Foundation,
+        Auditing,
+        CFR_Database,
+        DataSetList,
+        DataSetListDlg,
+        DataSetVals,
+        MultiUser,
+        Global
+    }
+
+    /// <summary>
+    /// Auditing Current User hive Registry keys
+    /// </summary>
+    public enum AuditingCurrentUserRegistryKey
+    {
+        ApplicationRoot,
+        Foundation,
+        Auditing,
+        Audit_Viewer,
+        CRCValidation,
+        DefaultFolders,
+        XConvert,
+        LibraryManager
+    }
+
+    public enum DeviceType
+    {
+        /// <summary>
+        /// The member names and their implicit order from 0 are what a stored or compared value
+        /// depends on, so new members belong at the end.
+        /// </summary>
+        MS,
+        LC,
+        GC,
+        AS,
+        Detector,
+        Other
+    }
+
+    /// <summary>
+    /// IntelligentShutDownMode
+    /// 
+    /// The general interface to use when querying the configuration of the device used now to configure Intelligent Shutdown mode
+    /// executed when the ShutDown Manager engages the devices
+    /// </summary>
+    public enum IntelligentShutDownMode
+    {
+        /// <summary>
+        /// NoAction is pinned to 0, which is also the default value of an unset field of this type;
+        /// the other members follow as 1 and 2.
+        /// </summary>
+        NoAction = 0,
+        StopDevicesPauseSequence,
+        TurnOffDevicesPauseSequence
+    }
+}

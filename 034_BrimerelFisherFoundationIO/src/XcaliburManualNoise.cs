@@ -1,0 +1,91 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace BrimerelFisher.Foundation.IO
+{
+	/// <summary>
+	/// Manual noise settings for a component, copied out of the native component when the object is
+	/// built.
+	/// </summary>
+	public class XcaliburManualNoise : ICloneable
+	{
+		internal bool m_ManualRegionDetection;
+
+		internal double m_NoiseLoRange;
+
+		internal double m_NoiseHiRange;
+
+		internal bool m_RMSDetection;
+
+		/// <summary>
+		/// The flags are true only when the native value is exactly 1. Any other value, including
+		/// values other than 0, reads as false.
+		/// </summary>
+		private unsafe XcaliburManualNoise(CComponentIO* component)
+		{
+			int num = 0;
+			if (Module1.dno(component) == 1)
+			{
+				num = 1;
+			}
+
+			m_ManualRegionDetection = (byte)num != 0;
+			m_NoiseLoRange = Module1.dnp(component);
+			m_NoiseHiRange = Module1.dnq(component);
+			int num2 = 0;
+			if (Module1.dnr(component) == 1)
+			{
+				num2 = 1;
+			}
+
+			m_RMSDetection = (byte)num2 != 0;
+		}
+
+		public bool ManualRegionDetection
+		{
+			[return: MarshalAs(UnmanagedType.U1)]
+			get
+			{
+				return m_ManualRegionDetection;
+			}
+		}
+
+		public double NoiseLowRange
+		{
+			get
+			{
+				return m_NoiseLoRange;
+			}
+		}
+
+		public double NoiseHighRange
+		{
+			get
+			{
+				return m_NoiseHiRange;
+			}
+		}
+
+		public bool RmsDetection
+		{
+			[return: MarshalAs(UnmanagedType.U1)]
+			get
+			{
+				return m_RMSDetection;
+			}
+		}
+
+		/// <summary>
+		/// A shallow copy is independent because all fields are bools and doubles.
+		/// </summary>
+		public virtual Object Clone()
+		{
+			return (XcaliburManualNoise)(XcaliburManualNoise)MemberwiseClone();
+		}
+
+		internal static unsafe XcaliburManualNoise FromXcaliburManualNoise(CComponentIO* component)
+		{
+			return new XcaliburManualNoise(component);
+		}
+	}
+}

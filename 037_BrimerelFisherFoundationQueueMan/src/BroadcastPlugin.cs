@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using BrimerelFisher.Foundation.ClientMessage;
+using BrimerelFisher.Foundation.ListenerSupport;
+
+namespace BrimerelFisher.Foundation.QueueManager
+{
+    /// <summary>
+    /// 
+    /// </summary>
+    public class BroadcastPlugin : QueueRedirectPlugin
+    {
+        /// <summary>
+        /// 
+        /// </summary>
+        /// <param name="ioType"></param>
+        /// <param name="ioName"></param>
+        /// <param name="configPath"></param>
+        /// <param name="clientMessageInfo"></param>
+        /// <returns></returns>
+        public override bool ProcessMessage(string ioType, string ioName, string configPath, ClientMessageInfo clientMessageInfo)
+        {
+            // Starts true so that AND-ing each queue result leaves true only when every queue send
+            // succeeds.
+            Boolean returnValue = true; // always true for broadcast
+
+            #region Error Checking
+            try
+            {
+                if (string.IsNullOrEmpty(ioType) || string.IsNullOrEmpty(ioName) || string.IsNullOrEmpty(configPath) || clientMessageInfo == null)
+                {
+                    // Bad arguments or a wrong IOType invert the initial true to report false.
+                    return !returnValue;
+                }
+
+                //
+                // Confirm we have the correct IOType
+                //
+                if (ioType.CompareTo(Definitions.IOType.Broadcast.ToString()) != 0)
+                {
+                    return !returnValue;
+                }
+
+                //
+                // Check the existance of config file.
+                //
+                if (!File.Exists(configPath))
+                {
+                    // Unlike the other guards, a missing config file returns true here, so the
+                    // broadcast counts as successful.
+                    return returnValue;
+                }
+
+                //
+                // Parsing config file and client message parsing.
+                //
+                ConfigParser configParser = new ConfigParser(configPath);
+                ClientMessageParser clientMessageParser = new ClientMessageParser(clientMessageInfo);
+
+                #endregion
+
+                //
+                // Get Queue path.
+                //
+                List<string> queuePaths = null;
+
+                // A null queue list sends nothing and returns true; an empty list does the same.
+                if ((queuePaths = configParser.GetQueues(ioName)) != null)
+                {
+                    foreach (string queuePath in queuePaths)
+                    {
+                        // Sending continues after a failed queue, so one bad path does not stop
+                        // delivery to the rest.
+                        returnValue &= Push(queuePath, clientMessageParser);
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                if (!string.IsNullOrEmpty(e.Message.Trim()))
+                {
+                    ClientMessage.Trace(TraceLevel.Error, 9267542, string.Format(null, "BroadcastPlugin.ProcessMessage: {0}", e.Message), true);
+                }
+            }
+
+            // An exception part way through the list returns the result so far, which may still be
+            // true if the earlier sends all succeeded.
+            return returnValue;
+        }
+    }    
+}

@@ -1,0 +1,404 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace BrimerelFisher.Foundation.NetCDF
+{
+    public class NetCDF
+    {
+        /// <summary>
+        /// Put the netcdf back into define mode.
+        /// </summary>
+        /// <param name="netCDFIdentifier"></param>
+        /// <returns>netCDF error code. NC_NOERR if success.</returns>
+        public static int NcRedef(int netCDFIdentifier)
+        {
+            return Module1.nc_redef(netCDFIdentifier);
+        }
+
+        /// <summary>
+        /// Retrieve the version string of the netCDF library.
+        /// </summary>
+        /// <returns>The library version string.</returns>
+        public static unsafe string NcInqLibvers()
+        {
+            return new string(Module1.nc_inq_libvers());
+        }
+
+        /// <summary>
+        /// Retieve an attribute's value by variable id.
+        /// </summary>
+        /// <param name="netCDFIdentifier"></param>
+        /// <param name="variableIdentifier"></param>
+        /// <param name="name"></param>
+        /// <param name="ip"></param>
+        /// <returns>netCDF error code. NC_NOERR if success.</returns>
+        public static unsafe int NcGetAttText(int netCDFIdentifier, int variableIdentifier, string name, ref string ip)
+        {
+            sbyte* _name;
+            IntPtr name_prt = Marshal.StringToHGlobalAnsi((string)name);
+            _name = (sbyte*)name_prt.ToPointer();
+
+            sbyte* __ip;
+            IntPtr __ip_ptr = Marshal.StringToHGlobalAnsi((string)ip);
+            __ip = (sbyte *)__ip_ptr.ToPointer();
+
+            int _ret = Module1.nc_get_att_text(netCDFIdentifier, variableIdentifier, _name, __ip);
+            ip = new string(__ip);
+            IntPtr ptr1 = new IntPtr(_name);
+            Marshal.FreeHGlobal(ptr1);
+            Marshal.FreeHGlobal(__ip_ptr);
+            return _ret;
+        }
+
+        /// <summary>
+        /// Write an attribute.
+        /// </summary>
+        /// <param name="netCDFIdentifier"></param>
+        /// <param name="variableIdentifier"></param>
+        /// <param name="name"></param>
+        /// <param name="length"></param>
+        /// <param name="op"></param>
+        /// <returns>netCDF error code. NC_NOERR if success.</returns>
+        public static int NcPutAttText(int netCDFIdentifier, int variableIdentifier, string name, int length, string op)
+        {
+            return Module1.nc_put_att_text(netCDFIdentifier, variableIdentifier, name, length, op);
+        }
+
+        /// <summary>
+        /// Retieve information about a variable by id.
+        /// </summary>
+        /// <param name="netCDFIdentifier"></param>
+        /// <param name="variableIdentifier"></param>
+        /// <param name="name"></param>
+        /// <param name="typeValue"></param>
+        /// <param name="dimensionPointerValue"></param>
+        /// <param name="dimensionValue"></param>
+        /// <param name="netValue"></param>
+        /// <returns>netCDF error code. NC_NOERR if success.</returns>
+        public static int NcInqVar(int netCDFIdentifier, int variableIdentifier, ref string name, ref NcType typeValue, ref int dimensionPointerValue, ref int[] dimensionValue, ref int netValue)
+        {
+            return Module1.nc_inq_var(netCDFIdentifier, variableIdentifier, ref name, ref typeValue, ref dimensionPointerValue, ref dimensionValue, ref netValue);
+        }
+
+        /// <summary>
+        /// Defines a new variable.
+        /// </summary>
+        /// <param name="netCDFIdentifier"></param>
+        /// <param name="name"></param>
+        /// <param name="type"></param>
+        /// <param name="dimensionNumber"></param>
+        /// <param name="dimensionValue"></param>
+        /// <param name="variableValue"></param>
+        /// <returns>netCDF error code. NC_NOERR if success.</returns>
+        public static int NcDefVar(int netCDFIdentifier, string name, NcType type, int dimensionNumber, int[] dimensionValue, ref int variableValue)
+        {
+            return Module1.nc_def_var(netCDFIdentifier, name, type, dimensionNumber, dimensionValue, ref variableValue);
+        }
+
+        /// <summary>
+        /// Write a single integer value.
+        /// </summary>
+        /// <param name="netCDFIdentifier"></param>
+        /// <param name="variableIdentifier"></param>
+        /// <param name="indexPointer"></param>
+        /// <param name="op"></param>
+        /// <returns>netCDF error code. NC_NOERR if success.</returns>
+        public static int NcPutVar1Int(int netCDFIdentifier, int variableIdentifier, int indexPointer, int[] op)
+        {
+            return Module1.nc_put_var1_int(netCDFIdentifier, variableIdentifier, indexPointer, op);
+        }
+
+        /// <summary>
+        /// Read a single integer value.
+        /// </summary>
+        /// <param name="netCDFIdentifier"></param>
+        /// <param name="variableIdentifier"></param>
+        /// <param name="indexPointer"></param>
+        /// <param name="ip"></param>
+        /// <returns>netCDF error code. NC_NOERR if success.</returns>
+        public static int NcGetVar1Int(int netCDFIdentifier, int variableIdentifier, int indexPointer, int[] ip)
+        {
+            return Module1.nc_get_var1_int(netCDFIdentifier, variableIdentifier, indexPointer, ip);
+        }
+
+        /// <summary>
+        /// Read a single text value.
+        /// </summary>
+        /// <param name="netCDFIdentifier"></param>
+        /// <param name="variableIdentifier"></param>
+        /// <param name="indexPointer"></param>
+        /// <param name="ip"></param>
+        /// <returns>netCDF error code. NC_NOERR if success.</returns>
+        public static int NcGetVar1Text(int netCDFIdentifier, int variableIdentifier, int[] indexPointer, ref string ip)
+        {
+            return Module1.nc_get_var1_text(netCDFIdentifier, variableIdentifier, indexPointer, ref ip);
+        }
+
+        /// <summary>
+        /// Write a single short value.
+        /// </summary>
+        /// <param name="netCDFIdentifier"></param>
+        /// <param name="variableIdentifier"></param>
+        /// <param name="indexPointer"></param>
+        /// <param name="op"></param>
+        /// <returns>netCDF error code. NC_NOERR if success.</returns>
+        public static int NcPutVar1Short(int netCDFIdentifier, int variableIdentifier, int indexPointer, short[] op)
+        {
+            return Module1.nc_put_var1_short(netCDFIdentifier, variableIdentifier, indexPointer, op);
+        }
+
+        /// <summary>
+        /// Read a single short value.
+        /// </summary>
+        /// <param name="netCDFIdentifier"></param>
+        /// <param name="variableIdentifier"></param>
+        /// <param name="indexPointer"></param>
+        /// <param name="ip"></param>
+        /// <returns>netCDF error code. NC_NOERR if success.</returns>
+        public static int NcGetVar1Short(int netCDFIdentifier, int variableIdentifier, int indexPointer, ref short[] ip)
+        {
+            return Module1.nc_get_var1_short(netCDFIdentifier, variableIdentifier, indexPointer, ref ip);
+        }
+
+        /// <summary>
+        /// Write an array of doubles.
+        /// </summary>
+        /// <param name="netCDFIdentifier"></param>
+        /// <param name="variableIdentifier"></param>
+        /// <param name="startingPlace"></param>
+        /// <param name="countValue"></param>
+        /// <param name="op"></param>
+        /// <returns>netCDF error code. NC_NOERR if success.</returns>
+        public static int NcPutVaraDouble(int netCDFIdentifier, int variableIdentifier, int startingPlace, int[] countValue, double op)
+        {
+            return Module1.nc_put_vara_double(netCDFIdentifier, variableIdentifier, startingPlace, countValue, op);
+        }
+
+        /// <summary>
+        /// Read an array of doubles.
+        /// </summary>
+        /// <param name="netCDFIdentifier"></param>
+        /// <param name="variableIdentifier"></param>
+        /// <param name="startingPlace"></param>
+        /// <param name="countValue"></param>
+        /// <param name="ip"></param>
+        /// <returns>netCDF error code. NC_NOERR if success.</returns>
+        public static int NcGetVaraDouble(int netCDFIdentifier, int variableIdentifier, int startingPlace, int countValue, ref double[] ip)
+        {
+            return Module1.nc_get_vara_double(netCDFIdentifier, variableIdentifier, startingPlace, countValue, ref ip);
+        }
+
+        /// <summary>
+        /// Write an array of floats.
+        /// </summary>
+        /// <param name="netCDFIdentifier"></param>
+        /// <param name="variableIdentifier"></param>
+        /// <param name="startingPlace"></param>
+        /// <param name="countValue"></param>
+        /// <param name="op"></param>
+        /// <returns>netCDF error code. NC_NOERR if success.</returns>
+        public static int NcPutVaraFloat(int netCDFIdentifier, int variableIdentifier, int startingPlace, int[] countValue, float op)
+        {
+            return Module1.nc_put_vara_float(netCDFIdentifier, variableIdentifier, startingPlace, countValue, op);
+        }
+
+        /// <summary>
+        /// Read an array of floats.
+        /// </summary>
+        /// <param name="netCDFIdentifier"></param>
+        /// <param name="variableIdentifier"></param>
+        /// <param name="startingPlace"></param>
+        /// <param name="countValue"></param>
+        /// <param name="ip"></param>
+        /// <returns>netCDF error code. NC_NOERR if success.</returns>
+        public static int NcGetVaraFloat(int netCDFIdentifier, int variableIdentifier, int startingPlace, int countValue, ref float[] ip)
+        {
+            return Module1.nc_get_vara_float(netCDFIdentifier, variableIdentifier, startingPlace, countValue, ref ip);
+        }
+
+        /// <summary>
+        /// Write an array of ints.
+        /// </summary>
+        /// <param name="netCDFIdentifier"></param>
+        /// <param name="variableIdentifier"></param>
+        /// <param name="startingPlace"></param>
+        /// <param name="countValue"></param>
+        /// <param name="op"></param>
+        /// <returns>netCDF error code. NC_NOERR if success.</returns>
+        public static int NcPutVaraInt(int netCDFIdentifier, int variableIdentifier, int startingPlace, int[] countValue, int op)
+        {
+            return Module1.nc_put_vara_int(netCDFIdentifier, variableIdentifier, startingPlace, countValue, op);
+        }
+
+        /// <summary>
+        /// Write an array of ints.
+        /// </summary>
+        /// <param name="netCDFIdentifier"></param>
+        /// <param name="variableIdentifier"></param>
+        /// <param name="startingPlace"></param>
+        /// <param name="countValue"></param>
+        /// <param name="op"></param>
+        /// <returns>netCDF error code. NC_NOERR if success.</returns>
+        public static int NcPutVaraInt(int netCDFIdentifier, int variableIdentifier, int startingPlace, int countValue, int[] op)
+        {
+            return Module1.nc_put_vara_int(netCDFIdentifier, variableIdentifier, startingPlace, countValue, op);
+        }
+
+        /// <summary>
+        /// Read an array of ints.
+        /// </summary>
+        /// <param name="netCDFIdentifier"></param>
+        /// <param name="variableIdentifier"></param>
+        /// <param name="startingPlace"></param>
+        /// <param name="countValue"></param>
+        /// <param name="ip"></param>
+        /// <returns>netCDF error code. NC_NOERR if success.</returns>
+        public static int NcGetVaraInt(int netCDFIdentifier, int variableIdentifier, int startingPlace, int countValue, ref int[] ip)
+        {
+            return Module1.nc_get_vara_int(netCDFIdentifier, variableIdentifier, startingPlace, countValue, ref ip);
+        }
+
+        /// <summary>
+        /// Write an array of longs.
+        /// </summary>
+        /// <param name="netCDFIdentifier"></param>
+        /// <param name="variableIdentifier"></param>
+        /// <param name="startingPlace"></param>
+        /// <param name="countValue"></param>
+        /// <param name="op"></param>
+        /// <returns>netCDF error code. NC_NOERR if success.</returns>
+        public static int NcPutVaraLong(int netCDFIdentifier, int variableIdentifier, int startingPlace, int[] countValue, int op)
+        {
+            return Module1.nc_put_vara_long(netCDFIdentifier, variableIdentifier, startingPlace, countValue, op);
+        }
+
+        /// <summary>
+        /// Read an array of longs.
+        /// </summary>
+        /// <param name="netCDFIdentifier"></param>
+        /// <param name="variableIdentifier"></param>
+        /// <param name="startingPlace"></param>
+        /// <param name="countValue"></param>
+        /// <param name="ip"></param>
+        /// <returns>netCDF error code. NC_NOERR if success.</returns>
+        public static int NcGetVaraLong(int netCDFIdentifier, int variableIdentifier, int startingPlace, int countValue, ref int[] ip)
+        {
+            return Module1.nc_get_vara_long(netCDFIdentifier, variableIdentifier, startingPlace, countValue, ref ip);
+        }
+
+        /// <summary>
+        /// Write an array of shorts.
+        /// </summary>
+        /// <param name="netCDFIdentifier"></param>
+        /// <param name="variableIdentifier"></param>
+        /// <param name="startingPlace"></param>
+        /// <param name="countValue"></param>
+        /// <param name="op"></param>
+        /// <returns>netCDF error code. NC_NOERR if success.</returns>
+        public static int NcPutVaraShort(int netCDFIdentifier, int variableIdentifier, int startingPlace, int[] countValue, short op)
+        {
+            return Module1.nc_put_vara_short(netCDFIdentifier, variableIdentifier, startingPlace, countValue, op);
+        }
+
+        /// <summary>
+        /// Write an array of shorts.
+        /// </summary>
+        /// <param name="netCDFIdentifier"></param>
+        /// <param name="variableIdentifier"></param>
+        /// <param name="startingPlace"></param>
+        /// <param name="countValue"></param>
+        /// <param name="op"></param>
+        /// <returns>netCDF error code. NC_NOERR if success.</returns>
+        public static int NcPutVaraShort(int netCDFIdentifier, int variableIdentifier, int startingPlace, int countValue, short[] op)
+        {
+            return Module1.nc_put_vara_short(netCDFIdentifier, variableIdentifier, startingPlace, countValue, op);
+        }
+
+        /// <summary>
+        /// Read an array of shorts.
+        /// </summary>
+        /// <param name="netCDFIdentifier"></param>
+        /// <param name="variableIdentifier"></param>
+        /// <param name="startingPlace"></param>
+        /// <param name="countValue"></param>
+        /// <param name="ip"></param>
+        /// <returns>netCDF error code. NC_NOERR if success.</returns>
+        public static int NcGetVaraShort(int netCDFIdentifier, int variableIdentifier, int startingPlace, int countValue, ref short[] ip)
+        {
+            return Module1.nc_get_vara_short(netCDFIdentifier, variableIdentifier, startingPlace, countValue, ref ip);
+        }
+
+        /// <summary>
+        /// Write an array of characters.
+        /// </summary>
+        /// <param name="netCDFIdentifier"></param>
+        /// <param name="variableIdentifier"></param>
+        /// <param name="origin"></param>
+        /// <param name="countValue"></param>
+        /// <param name="op"></param>
+        /// <returns>netCDF error code. NC_NOERR if success.</returns>
+        public static int NcPutVaraText(int netCDFIdentifier, int variableIdentifier, int[] origin, int[] countValue, string op)
+        {
+            return Module1.nc_put_vara_text(netCDFIdentifier, variableIdentifier, origin, countValue, op);
+        }
+
+        /// <summary>
+        /// Write an array of characters.
+        /// </summary>
+        /// <param name="netCDFIdentifier"></param>
+        /// <param name="variableIdentifier"></param>
+        /// <param name="startingPlace"></param>
+        /// <param name="countValue"></param>
+        /// <param name="op"></param>
+        /// <returns>netCDF error code. NC_NOERR if success.</returns>
+        public static int NcPutVaraText(int netCDFIdentifier, int variableIdentifier, int startingPlace, int[] countValue, string op)
+        {
+            return Module1.nc_put_vara_text(netCDFIdentifier, variableIdentifier, startingPlace, countValue, op);
+        }
+
+        /// <summary>
+        /// Read an array of characters.
+        /// </summary>
+        /// <param name="netCDFIdentifier"></param>
+        /// <param name="variableIdentifier"></param>
+        /// <param name="startingPlace"></param>
+        /// <param name="countValue"></param>
+        /// <param name="ip"></param>
+        /// <returns>netCDF error code. NC_NOERR if success.</returns>
+        public static int NcGetVaraText(int netCDFIdentifier, int variableIdentifier, int[] startingPlace, int[] countValue, ref string ip)
+        {
+            return Module1.nc_get_vara_text(netCDFIdentifier, variableIdentifier, startingPlace, countValue, ref ip);
+        }
+
+        /// <summary>
+        /// End define mode. This function leaves define mode and enables write and read operations.
+        /// </summary>
+        /// <param name="ncId"></param>
+        /// <returns>netCDF error code. NC_NOERR if success.</returns>
+        public static int NcEnddef(int ncId)
+        {
+            return Module1.nc_enddef(ncId);
+        }
+
+        /// <summary>
+        /// Set fill mode for the netcdf.
+        /// </summary>
+        /// <param name="ncId"></param>
+        /// <param name="fillMode"></param>
+        /// <returns>netCDF error code. NC_NOERR if success.</returns>
+        public static int NcSetFill(int ncId, int fillMode)
+        {
+            return Module1.ncsetfill(ncId, fillMode);
+        }
+
+        /// <summary>
+        /// Close netCDF dataset, ncclose() should be called when netCDF access is complete.
+        /// </summary>
+        /// <param name="ncId"></param>
+        /// <returns>netCDF error code. NC_NOERR if success.</returns>
+        public static int NcClose(int ncId)
+        {
+            return Module1.ncclose(ncId);
+        }
+    }
+}

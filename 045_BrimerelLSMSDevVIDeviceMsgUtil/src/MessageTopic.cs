@@ -1,0 +1,23 @@
+using System;
+using System.Xml.Serialization;
+
+namespace Brimerel.LSMS.DevVI.DeviceMsgUtil
+{
+    /// <summary>
+    /// Message topic.
+    /// </summary>
+    public class MessageTopic
+    {
+        [XmlAttribute("VER")]
+        public string Version { get; set; }
+
+        [XmlText]
+        public string Text { get; set; }
+
+        public MessageTopic()
+        {
+            Version = "1.0";
+            Text = "";
+        }
+    }
+}
