@@ -872,7 +872,7 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBResources
                 if (filterList != null)
                     {
                     int arraySize = pvFilters.Length;
-                    int filterObjectParameterCount = DatabaseFilter.GetObjectParameterCount;
+                    int filterObjectParameterCount = DatabaseFilter.GetNumberOfNonDateTimeVariantsPerFilter;
 
                     for (int i = 0; i < arraySize; i++)
                         {
@@ -908,7 +908,7 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBResources
             if (pvFilter != null)
                 {
                 int arraySize = pvFilter.Length;
-                int filterObjectParameterCount = DatabaseFilter.GetObjectParameterCount;
+                int filterObjectParameterCount = DatabaseFilter.GetNumberOfNonDateTimeVariantsPerFilter;
 
                 for (int i = 0; i < arraySize; i++)
                     {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using Microsoft.Win32;
-using BrimerelFisher.Foundation.Utilities;
 
 #endregion
 

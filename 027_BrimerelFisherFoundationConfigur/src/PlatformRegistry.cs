@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Win32;
 using System.Security.AccessControl;
-using BrimerelFisher.Foundation.Utilities;
 
 namespace BrimerelFisher.Foundation.Configuration
 {

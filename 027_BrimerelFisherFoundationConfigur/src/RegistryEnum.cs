@@ -42,7 +42,9 @@ namespace BrimerelFisher.Foundation.Configuration
         GC,
         AS,
         Detector,
-        Other
+        Other,
+        Autosampler = AS,
+        All
     }
 
     /// <summary>

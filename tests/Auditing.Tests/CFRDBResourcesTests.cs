@@ -1,0 +1,46 @@
+using System;
+using System.Linq;
+using BrimerelFisher.Foundation.Auditing.CFRDBResources;
+using Xunit;
+
+namespace Auditing.Tests
+{
+    public class CFRDBResourcesTests
+    {
+        [Fact]
+        public void FilterValuesAreQuotedSoTheyCannotEndTheLiteral()
+        {
+            Assert.Equal(" AND user_name ='O''Brien'", CFRDBDeclarations.AndEquals("user_name", "O'Brien"));
+            Assert.Equal(" a,b,c ", CFRDBDeclarations.Csv("a", "b", "c"));
+            Assert.Equal(string.Empty, CFRDBDeclarations.Csv("a", "b", "c", "d", "e", "f"));
+        }
+
+        [Fact]
+        public void FiltersAndSortKeysCrossTheClientServerBoundaryAsArrays()
+        {
+            var sent = new object[] { new DatabaseFilter(" AND ", "user_name", "analyst", " = "), new DatabaseFilter(" OR ", "computer_name", "lab1", " = ") };
+            var received = new DBFilterCollection { new DatabaseFilter(), new DatabaseFilter() };
+            CFRDBServiceResources.CopyToFilterArrayFreeSafeArray(sent, ref received);
+            Assert.Equal(new[] { "user_name", "computer_name" }, received.Select(f => f.DBColumn));
+            string text = null;
+            Assert.Equal(" OR  computer_name EQUALS \"lab1\"", received[1].ComposeFilterString(ref text));
+
+            var sort = new SortCriteriaCollection { new SortCriteria("Date", false), new SortCriteria("User", true) };
+            sort[0].SetDBSortField("date_time");
+            sort[1].SetDBSortField("user_name");
+            object[] keys = null;
+            CFRDBServiceResources.CopySortCriteriaToSafeArray(sort, ref keys);
+            Assert.Equal(new object[] { "date_time", " DESC ", "user_name", " ASC " }, keys);
+        }
+
+        [Fact]
+        public void ValidFileCodesAreTheStatusesOfFilesThatStillExistUnderTheirName()
+        {
+            var valid = CFRDBDeclarations.ValidFileCodes.Trim('(', ')').Split(',').Select(long.Parse)
+                .Select(DBFileTrackingRecord.LookupFileStatusAction);
+            Assert.Equal(new[] { "File Is Created", "File Is Locked", "File Was Copied", "File Was Modified", "Result of Rename", "New Folder Name", "Result of File Move" }, valid);
+            Assert.Equal((long)XcaliburFileStatus.FlagFileDeleted, DBFileTrackingRecord.LookupFileStatus(" file was deleted "));
+            Assert.Equal(-1, DBFileTrackingRecord.LookupFileStatus("File Was Eaten"));
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using System.IO;
+using Xunit;
+
+namespace InstallConfig.Tests
+{
+    public class InstallScriptExecutorTests
+    {
+        private static int Install(string responseText)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            string response = Path.Combine(dir, "setup.iss");
+            File.WriteAllText(response, responseText);
+            string setup = Path.Combine(TestRegistry.RepoRoot, "stubs", "SilentSetup", "setup.sh");
+            return InstallScriptExecutor.Program.Main(new[]
+            {
+                "30", setup, "-s", "-f1" + response, "-f2" + Path.Combine(dir, "setup.log"), "-SMS", "/debuglog"
+            });
+        }
+
+        [Fact]
+        public void ExitCodeIsTheResultCodeOfTheSetupLog()
+        {
+            // The stand-in setup itself always exits 0; -3 can only come from its log.
+            Assert.Equal(-3, Install("[Application]\r\nName=Suite\r\n"));
+        }
+
+        [Fact]
+        public void TooFewArgumentsGiveMinus100WithoutStartingAnything()
+        {
+            Assert.Equal(-100, InstallScriptExecutor.Program.Main(new[] { "30", "setup", "-s" }));
+        }
+    }
+}
