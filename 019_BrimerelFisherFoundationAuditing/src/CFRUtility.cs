@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
-using System.ServiceProcess;
+using ServiceProcessStandIn;
 using System.Threading;
 using BrimerelFisher.Foundation.Auditing.CommonUtil;
 using BrimerelFisher.Foundation.Auditing.CFRDBResources;

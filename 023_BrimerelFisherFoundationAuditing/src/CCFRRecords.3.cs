@@ -3,7 +3,7 @@ using System.Collections;
 using System.Text;
 using System.Threading;
 using System.Data;
-using System.Data.OleDb;
+using OleDbStandIn;
 using System.Runtime.Remoting;
 using BrimerelFisher.Foundation.Auditing.IPCRemotableObjects;
 using BrimerelFisher.Foundation.Auditing.IPCRemotableObjects.Enums;
@@ -310,7 +310,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                      conn.Open();
                      isOpen = true;
                  }
-                  dataTableTemp =  conn.GetOleDbSchemaTable(System.Data.OleDb.OleDbSchemaGuid.Tables, new object[] {null, null, null, "TABLE"});
+                  dataTableTemp =  conn.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, new object[] {null, null, null, "TABLE"});
               
               }
              foreach (DataRow row in dataTableTemp.Rows)

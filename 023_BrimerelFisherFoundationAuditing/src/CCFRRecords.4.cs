@@ -4,7 +4,7 @@ using System.Data;
 using System.Globalization;
 using System.Text;
 using System.Security.Permissions;
-using System.Data.OleDb;
+using OleDbStandIn;
 using System.IO;
 using System.Threading;
 using BrimerelFisher.Foundation.Auditing.IPCRemotableObjects.Enums;

@@ -83,7 +83,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 					int shutdownMethodCount = 0;
 					long recordCount = 0;
 	
-					string returnMsg = this.GetServiceManager().GetExistingQuanRecords(filePath, ref dataSet, DBServiceTableType.HistoryTable);
+					string returnMsg = GetServiceManager().GetExistingQuanRecords(filePath, ref dataSet, DBServiceTableType.HistoryTable);
 					DataTableReader dataReader = dataSet.CreateDataReader();
 
 					// A non-empty message from the read leaves no task id recorded for this call.
@@ -206,7 +206,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 									CFRRecordTask taskRecord = currentTask.GetLcquanFileTask;
 									taskRecord.TaskId = parameterTaskId;
 									taskRecord.HasCommitted = true;
-									this.GetServiceManager().AddToTaskQueue(taskRecord);
+									GetServiceManager().AddToTaskQueue(taskRecord);
 									
 									CommitChange lcQuanCommitChange = new CommitChange(true, DBServiceTableType.HistoryTable, ref m_sInstanceName, taskRecord.GetHistoryRecordFileName, taskRecord.GetHistoryRecordFilePathName, _localDataSource);
 									lcQuanCommitChange.SetDBSource(ref _localDataSource);
@@ -214,7 +214,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 									// The commit is executed immediately and also queued, so the
 									// service processes it on its next work event.
 									lcQuanCommitChange.ExecuteCommittedNow();
-									this.GetServiceManager().AddToCommitChangeQueue(lcQuanCommitChange);
+									GetServiceManager().AddToCommitChangeQueue(lcQuanCommitChange);
 								}
 
 								if (currentTask.HasMethodFileTask())
@@ -227,13 +227,13 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 									CFRRecordTask taskRecord = currentTask.GetMethodFileTask;
 									taskRecord.TaskId = parameterTaskId;
 									taskRecord.HasCommitted = true;
-									this.GetServiceManager().AddToTaskQueue(taskRecord);
+									GetServiceManager().AddToTaskQueue(taskRecord);
 
 									CommitChange commitAcquire = new CommitChange(true, DBServiceTableType.HistoryTable, ref m_sInstanceName, taskRecord.GetHistoryRecordFileName, taskRecord.GetHistoryRecordFilePathName, _localDataSource); 
 									commitAcquire.SetDBSource(ref _localDataSource);
 									commitAcquire.TimestampCommitChange();
 									commitAcquire.ExecuteCommittedNow();
-									this.GetServiceManager().AddToCommitChangeQueue(commitAcquire);
+									GetServiceManager().AddToCommitChangeQueue(commitAcquire);
 								}
 
 								if (currentTask.HasStartupMethodFileTask())
@@ -246,13 +246,13 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 									CFRRecordTask taskRecord = currentTask.GetStartupMethodFileTask;
 									taskRecord.TaskId = parameterTaskId;
 									taskRecord.HasCommitted = true;
-									this.GetServiceManager().AddToTaskQueue(taskRecord);
+									GetServiceManager().AddToTaskQueue(taskRecord);
 
 									CommitChange commitAcquire = new CommitChange(true, DBServiceTableType.HistoryTable, ref m_sInstanceName, taskRecord.GetHistoryRecordFileName, taskRecord.GetHistoryRecordFilePathName, _localDataSource); 
 									commitAcquire.SetDBSource(ref _localDataSource);
 									commitAcquire.TimestampCommitChange();
 									commitAcquire.ExecuteCommittedNow();
-									this.GetServiceManager().AddToCommitChangeQueue(commitAcquire);
+									GetServiceManager().AddToCommitChangeQueue(commitAcquire);
 								}
 
 								if (currentTask.HasShutdownMethodFileTask())
@@ -265,13 +265,13 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 									CFRRecordTask taskRecord = currentTask.GetShutdownMethodFileTask;
 									taskRecord.TaskId = parameterTaskId;
 									taskRecord.HasCommitted = true;
-									this.GetServiceManager().AddToTaskQueue(taskRecord);
+									GetServiceManager().AddToTaskQueue(taskRecord);
 
 									CommitChange commitAcquire = new CommitChange(true, DBServiceTableType.HistoryTable, ref m_sInstanceName, taskRecord.GetHistoryRecordFileName, taskRecord.GetHistoryRecordFilePathName, _localDataSource); 
 									commitAcquire.SetDBSource(ref _localDataSource);
 									commitAcquire.TimestampCommitChange();
 									commitAcquire.ExecuteCommittedNow();
-									this.GetServiceManager().AddToCommitChangeQueue(commitAcquire);
+									GetServiceManager().AddToCommitChangeQueue(commitAcquire);
 								}
 							}
 							else
@@ -293,7 +293,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 					// nothing was queued.
 					if (recordCount != 0)
 					{
-						this.GetServiceManager().SetServiceWorkEvent(0);
+						GetServiceManager().SetServiceWorkEvent(0);
 					}
 
 					if (!dataReader.IsClosed)
@@ -356,7 +356,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 
 					DataSet dataset = null; 
 					CommonClass.CreateRecordSet(ref dataset, 0);
-					string returnMsg = this.GetServiceManager().GetExistingQuanRecords(filePath, ref dataset, DBServiceTableType.EventTable);
+					string returnMsg = GetServiceManager().GetExistingQuanRecords(filePath, ref dataset, DBServiceTableType.EventTable);
 					DataTableReader dataReader = dataset.CreateDataReader();
 					long recordCount = 0;
 			
@@ -407,13 +407,13 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 								//Update Qurom Audit Trail database
 								currentTask.HasCommitted = true;
 								currentTask.TaskId = parameterTaskId;
-								this.GetServiceManager().AddToTaskQueue(currentTask);
+								GetServiceManager().AddToTaskQueue(currentTask);
 
 								CommitChange commitAcquire = new CommitChange(true, DBServiceTableType.EventTable, ref m_sInstanceName, string.Empty, string.Empty, _localDataSource);
 								commitAcquire.SetDBSource(ref _localDataSource);
 								commitAcquire.TimestampCommitChange();
 								commitAcquire.ExecuteCommittedNow();
-								this.GetServiceManager().AddToCommitChangeQueue(commitAcquire);
+								GetServiceManager().AddToCommitChangeQueue(commitAcquire);
 							}
 							else
 							{
@@ -433,7 +433,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 					
 					if (recordCount != 0)
 					{
-						this.GetServiceManager().SetServiceWorkEvent(0);
+						GetServiceManager().SetServiceWorkEvent(0);
 					}
 
 					if (!dataReader.IsClosed)
@@ -490,7 +490,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 
 					DataSet dataSet = null; 
 					CommonClass.CreateRecordSet(ref dataSet, 0);
-					string callStatus = this.GetServiceManager().GetExistingQuanRecords(filePath, ref dataSet, DBServiceTableType.FileTrackingTable);
+					string callStatus = GetServiceManager().GetExistingQuanRecords(filePath, ref dataSet, DBServiceTableType.FileTrackingTable);
 					DataTableReader dataReader = dataSet.CreateDataReader();
 					long recordCount = 0;
 
@@ -561,7 +561,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 								// dropped before the task is queued.
 								currentTask.RemoveLcquanOriginalAccessDatabaseFileRecords();
 								currentTask.TaskId = parameterTaskId;
-								this.GetServiceManager().AddToTaskQueue(currentTask);
+								GetServiceManager().AddToTaskQueue(currentTask);
 								CommitChange commitAcquire = new CommitChange(true, 
 								DBServiceTableType.FileTrackingTable, ref m_sInstanceName, string.Empty,string.Empty,
 								_localDataSource);
@@ -570,7 +570,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 
 								commitAcquire.TimestampCommitChange();
 								commitAcquire.ExecuteCommittedNow();
-								this.GetServiceManager().AddToCommitChangeQueue(commitAcquire);
+								GetServiceManager().AddToCommitChangeQueue(commitAcquire);
 							}
 							else
 							{
@@ -588,7 +588,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 
 					if (recordCount != 0)
 					{
-						this.GetServiceManager().SetServiceWorkEvent(0);
+						GetServiceManager().SetServiceWorkEvent(0);
 					}
 
 					if (!dataReader.IsClosed)
@@ -641,7 +641,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 			m_dwClientProcessID = processId;
 			if (!string.IsNullOrEmpty(m_sInstanceName))
 			{
-				this.GetServiceManager().AddClientProcessToken(m_sInstanceName, m_dwClientProcessID);
+				GetServiceManager().AddClientProcessToken(m_sInstanceName, m_dwClientProcessID);
 			}
 			return 0;
 		}
@@ -653,7 +653,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 		public int DuplicateUncommittedRecordsForNewWorkbook(string oldDatabaseSource)
 		{
 			string parameterOldDatabaseSource = oldDatabaseSource;
-			this.GetServiceManager().DuplicateUncommittedTasksForNewWorkbook(ref m_sInstanceName, ref parameterOldDatabaseSource, ref _localDataSource);
+			GetServiceManager().DuplicateUncommittedTasksForNewWorkbook(ref m_sInstanceName, ref parameterOldDatabaseSource, ref _localDataSource);
 
 			return 0;
 		}
@@ -710,7 +710,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 					objImp.StartImpersonate( System.Convert.ToInt32(m_dwClientProcessID) );
 				}
 
-				this.GetServiceManager().ExecuteQuerySQL(ref sql, ref dataSet, ref source);
+				GetServiceManager().ExecuteQuerySQL(ref sql, ref dataSet, ref source);
 
 				
 				dataReader = dataSet.CreateDataReader();
@@ -732,7 +732,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 				}
 
 				currentTask.HasCommitted = true;
-				this.GetServiceManager().AddToTaskQueue(currentTask);
+				GetServiceManager().AddToTaskQueue(currentTask);
 			}
 			catch(Exception excptn)
 			{
@@ -754,12 +754,12 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 
 			commitAcquire.TimestampCommitChange();
 			commitAcquire.ExecuteCommittedNow();
-			this.GetServiceManager().AddToCommitChangeQueue(commitAcquire);
+			GetServiceManager().AddToCommitChangeQueue(commitAcquire);
 			
 			// A short pause between queuing the commit and signalling the service.
 			System.Threading.Thread.Sleep(2);
 
-			this.GetServiceManager().SetServiceWorkEvent(0);
+			GetServiceManager().SetServiceWorkEvent(0);
 
 			if (dataReader != null)
 			{
@@ -786,7 +786,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 			CFRDBSource source = ServiceManagerClass.CreateAccessDBSource(ref parameterOldDatabaseSource);
 
 			sql = "Select " + CFRDBDeclarations.GeneralPartialEventSql;
-			this.GetServiceManager().WriteToFile(sql, null);
+			GetServiceManager().WriteToFile(sql, null);
 
 			ImpersonateObject objImp = new ImpersonateObject();
 
@@ -797,7 +797,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 					objImp.StartImpersonate( System.Convert.ToInt32(m_dwClientProcessID) );
 				}
 
-				this.GetServiceManager().ExecuteQuerySQL(ref sql, ref dataSet, ref source);
+				GetServiceManager().ExecuteQuerySQL(ref sql, ref dataSet, ref source);
 				dataReader = dataSet.CreateDataReader();
 				int recordCount = GetRecordCount(dataReader);
 				
@@ -812,11 +812,11 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 				}
 
 				currentTask.HasCommitted = true;
-				this.GetServiceManager().AddToTaskQueue(currentTask);
+				GetServiceManager().AddToTaskQueue(currentTask);
 			}
 			catch(Exception excptn)
 			{
-				this.GetServiceManager().WriteToFile(excptn.Message, this);
+				GetServiceManager().WriteToFile(excptn.Message, this);
 				throw ;
 			}
 			finally
@@ -833,10 +833,10 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 
 			commitAcquire.TimestampCommitChange();
 			commitAcquire.ExecuteCommittedNow();
-			this.GetServiceManager().AddToCommitChangeQueue(commitAcquire);
+			GetServiceManager().AddToCommitChangeQueue(commitAcquire);
 			System.Threading.Thread.Sleep(2);
 
-			this.GetServiceManager().SetServiceWorkEvent(0);
+			GetServiceManager().SetServiceWorkEvent(0);
 
 			// If the query threw, this line is never reached, because the exception is rethrown.
 			if (!dataReader.IsClosed)

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Data;
-using System.Data.OleDb;
+using OleDbStandIn;
 using System.Threading;
 using System.Diagnostics;
 using System.Runtime.Remoting.Messaging;

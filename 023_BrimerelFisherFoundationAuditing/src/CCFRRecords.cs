@@ -11,7 +11,7 @@ using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Ipc;
 using System.Runtime.InteropServices;
 
-using System.Data.OleDb;
+using OleDbStandIn;
 
 using BrimerelFisher.Foundation.Auditing.IPCRemotableObjects;
 using BrimerelFisher.Foundation.Auditing.IPCRemotableObjects.Enums;
@@ -108,7 +108,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 
                     // Set up client IPC Channel
                     IpcClientChannel IPCchannelClient = new IpcClientChannel(
-                        channelName, null);
+                        channelName, new BinaryClientFormatterSinkProvider());
 
                     // The channel must be registered before GetObject, or the proxy has no
                     // transport to reach the service.
@@ -1034,17 +1034,17 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                             verifyFieldSizeErrorMsg = record.VerifyTextFieldLengthLimits();
                             dbTaskInfo.FileTrackingCollection.Add(record);
                         }
+                    }
 
-                        if (string.IsNullOrEmpty(verifyFieldSizeErrorMsg))
-                        {
-                            GetServiceManager().AddToTaskQueue(dbTaskInfo);
-                            dbServiceError = 0;
-                        }
-                        else
-                        {
-                            failedMsg += verifyFieldSizeErrorMsg;
-                            dbServiceError = (int)CFRDBDeclarations.DatabaseServiceOverLengthRecord;
-                        }
+                    if (string.IsNullOrEmpty(verifyFieldSizeErrorMsg))
+                    {
+                        GetServiceManager().AddToTaskQueue(dbTaskInfo);
+                        dbServiceError = 0;
+                    }
+                    else
+                    {
+                        failedMsg += verifyFieldSizeErrorMsg;
+                        dbServiceError = (int)CFRDBDeclarations.DatabaseServiceOverLengthRecord;
                     }
                 }
 

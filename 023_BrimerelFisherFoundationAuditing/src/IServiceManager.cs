@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.OleDb;
+using OleDbStandIn;
 using System.Runtime.InteropServices;
 using BrimerelFisher.Foundation.Auditing.ThreadMessageLoop;
 using BrimerelFisher.Foundation.Auditing.IPCRemotableObjects;

@@ -1,7 +1,7 @@
 using Microsoft.Win32;
 using System;
 using System.Data;
-using System.Data.OleDb;
+using OleDbStandIn;
 using System.Data.OracleClient;
 using System.Data.SqlClient;
 using System.Runtime.InteropServices;

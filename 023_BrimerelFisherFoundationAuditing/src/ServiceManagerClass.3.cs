@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Data;
-using System.Data.OleDb;
+using OleDbStandIn;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;

@@ -7,7 +7,7 @@ using System.Threading;
 using System.Data;
 using System.Security.Principal;
 using System.Data.SqlClient;
-using System.Data.OleDb;
+using OleDbStandIn;
 using System.Data.OracleClient;
 using BrimerelFisher.Foundation.Auditing.IPCRemotableObjects;
 using BrimerelFisher.Foundation.Auditing.Configuration;

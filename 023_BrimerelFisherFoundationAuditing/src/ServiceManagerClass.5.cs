@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Data;
-using System.Data.OleDb;
+using OleDbStandIn;
 using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -201,7 +201,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
             catch (COMException e)
             {
                 m_sMessage = "cServiceManager.PerformingLifeConnectionTest().Life connection failed ";
-                m_sMessage += this.ExtractErrorMsg(ref m_pConnection, ref e);
+                m_sMessage += ExtractErrorMsg(ref m_pConnection, ref e);
 
                 WriteToFile(m_sMessage);
                 ConnectionOk(false);

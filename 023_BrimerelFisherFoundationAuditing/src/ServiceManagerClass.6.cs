@@ -5,7 +5,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
     using System.Collections.Generic;
     using System.Data;
     using System.Data.Common;
-    using System.Data.OleDb;
+    using OleDbStandIn;
     using System.Data.OracleClient;
     using System.Globalization;
     using System.IO;

@@ -2,7 +2,7 @@ using System;
 
 using System.Data;
 
-using System.Data.OleDb;
+using OleDbStandIn;
 
 using System.Diagnostics;
 using System.Collections;

@@ -1,0 +1,17 @@
+-- The Xcalibur audit database (the configured central database and each workbook's Xcalibur.mdb),
+-- as a SQLite script: the OLE DB stand-in builds "Xcalibur Database Template.mdb" from it.
+-- Text compares without regard to case, as Jet's does.
+CREATE TABLE Xcalibur_DB_Version (Major_Version INTEGER, Minor_Version INTEGER);
+INSERT INTO Xcalibur_DB_Version VALUES (3, 1);
+CREATE TABLE Computer_info (computer_info_id INTEGER PRIMARY KEY AUTOINCREMENT, computer_name TEXT COLLATE NOCASE);
+CREATE TABLE User_info (user_info_id INTEGER PRIMARY KEY AUTOINCREMENT, user_name TEXT COLLATE NOCASE, full_name TEXT COLLATE NOCASE);
+CREATE TABLE Application_type (application_type_id INTEGER PRIMARY KEY AUTOINCREMENT, application_name TEXT COLLATE NOCASE, user_label_1 TEXT COLLATE NOCASE, user_label_2 TEXT COLLATE NOCASE, user_label_3 TEXT COLLATE NOCASE, user_label_4 TEXT COLLATE NOCASE, user_label_5 TEXT COLLATE NOCASE);
+CREATE TABLE Dataset_identifier (dataset_identifier_id INTEGER PRIMARY KEY AUTOINCREMENT, dataset_name TEXT COLLATE NOCASE);
+CREATE TABLE Xcalibur_files (file_id INTEGER PRIMARY KEY AUTOINCREMENT, file_date_time DATETIME, file_name TEXT COLLATE NOCASE, path TEXT COLLATE NOCASE, computer_info_id INTEGER, user_info_id INTEGER, application_type_id INTEGER, dataset_identifier_id INTEGER, file_ref_number TEXT COLLATE NOCASE);
+CREATE INDEX idx_file_ref_num ON Xcalibur_files (file_ref_number);
+CREATE TABLE History_log (history_log_id INTEGER PRIMARY KEY AUTOINCREMENT, computer_info_id INTEGER, user_info_id INTEGER, application_type_id INTEGER, dataset_identifier_id INTEGER, file_id INTEGER, date_time DATETIME, instance_name TEXT COLLATE NOCASE, old_row TEXT COLLATE NOCASE, new_row TEXT COLLATE NOCASE, change_type TEXT COLLATE NOCASE, item_changed TEXT COLLATE NOCASE, old_value TEXT COLLATE NOCASE, new_value TEXT COLLATE NOCASE, user_data_1 TEXT COLLATE NOCASE, user_data_2 TEXT COLLATE NOCASE, user_data_3 TEXT COLLATE NOCASE, user_data_4 TEXT COLLATE NOCASE, user_data_5 TEXT COLLATE NOCASE, over_flow TEXT COLLATE NOCASE);
+CREATE TABLE Event_log (event_log_id INTEGER PRIMARY KEY AUTOINCREMENT, computer_info_id INTEGER, user_info_id INTEGER, application_type_id INTEGER, dataset_identifier_id INTEGER, date_time DATETIME, instance_name TEXT COLLATE NOCASE, event TEXT COLLATE NOCASE, response TEXT COLLATE NOCASE, comments TEXT COLLATE NOCASE, over_flow TEXT COLLATE NOCASE);
+CREATE TABLE File_tracking_log (file_tracking_log_id INTEGER PRIMARY KEY AUTOINCREMENT, computer_info_id INTEGER, user_info_id INTEGER, application_type_id INTEGER, dataset_identifier_id INTEGER, file_id INTEGER, date_time DATETIME, crc INTEGER, file_status INTEGER, instance_name TEXT COLLATE NOCASE, comments TEXT COLLATE NOCASE);
+CREATE TABLE Inst_Info (inst_info_id INTEGER PRIMARY KEY AUTOINCREMENT, inst_name TEXT COLLATE NOCASE);
+CREATE TABLE Inst_error_log (inst_error_log_id INTEGER PRIMARY KEY AUTOINCREMENT, computer_info_id INTEGER, user_info_id INTEGER, application_type_id INTEGER, dataset_identifier_id INTEGER, date_time DATETIME, instance_name TEXT COLLATE NOCASE, inst_error_code INTEGER, inst_error_severity INTEGER, inst_error_string TEXT COLLATE NOCASE, acquire_mode INTEGER, file_id INTEGER, time_offset DOUBLE, inst_info_id INTEGER, response TEXT COLLATE NOCASE, comments TEXT COLLATE NOCASE);
+CREATE TABLE Service_Event (date_time DATETIME, service_event TEXT COLLATE NOCASE, num_task_queued INTEGER, instance_name TEXT COLLATE NOCASE, num_record_written INTEGER, record_type TEXT COLLATE NOCASE);
