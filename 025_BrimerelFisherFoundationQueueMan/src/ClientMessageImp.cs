@@ -20,7 +20,8 @@ namespace BrimerelFisher.Foundation.QueueManager
         /// <summary>	
         /// The message has Urgent priority.	
         /// </summary>	
-        Urgent = 2
+        Urgent = 2,
+        Highest = Urgent
     }
 
     /// <summary>
@@ -66,7 +67,13 @@ namespace BrimerelFisher.Foundation.QueueManager
         /// <summary>	
         /// System.Byte[] object.	
         /// </summary>	
-        Binary = 1
+        Binary = 1,
+        Text = Ascii,
+        String = Ascii,
+        Normal = Ascii,
+        Serialization = Binary,
+        Advanced = Binary,
+        Request = Binary
     }
 
     /// <summary>

@@ -54,8 +54,24 @@ namespace BrimerelFisher.Foundation.QueueManager
             Email = 2,
             Database = 3,
             Broadcast = 4,
-            Custom = 5
+            Custom = 5,
+            Queue = 6,
+            FILE = 7,
+            MSMQ = 8,
+            EMAIL = 9,
+            QUEUE_RELAY = 10
         }
+    }
+
+    /// <summary>
+    /// The listener's queues: indexes into Definitions.ListenerWellKnownQueues.
+    /// </summary>
+    public enum PPQ
+    {
+        ADVANCEDDATA = 0,
+        NORMALDATA = 1,
+        CONFIGURATION = 2,
+        TEMPORARYDATA = 3
     }
 
     /// <summary>
