@@ -9,10 +9,12 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBResources
   [Serializable]
   public enum DBProvider
   {
+    /// <summary>No alternate source set (the value -1 that CCFRRecords tests for).</summary>
+    invalid = -1,
+
     /// <summary>No provider configured.</summary>
     DatabaseNone = 0,
     eProviderNoConfigSet = DatabaseNone,
-    invalid = DatabaseNone,
 
     /// <summary>Microsoft Access (Jet OLE DB, an .mdb file).</summary>
     MicrosoftJetOleDbProvider = 1,
