@@ -6,6 +6,43 @@ namespace BrimerelFisher.Foundation.NetCDF
     public class NetCDF
     {
         /// <summary>
+        /// Create a new netCDF dataset; it is left in define mode.
+        /// </summary>
+        /// <param name="path"></param>
+        /// <param name="createMode">netCDF creation mode flags, e.g. 0 (NC_CLOBBER).</param>
+        /// <param name="ncId"></param>
+        /// <returns>netCDF error code. NC_NOERR if success.</returns>
+        public static int NcCreate(string path, int createMode, ref int ncId)
+        {
+            return Module1.nc_create(path, createMode, ref ncId);
+        }
+
+        /// <summary>
+        /// Open an existing netCDF dataset.
+        /// </summary>
+        /// <param name="path"></param>
+        /// <param name="mode">0 (NC_NOWRITE) or 1 (NC_WRITE).</param>
+        /// <param name="ncId"></param>
+        /// <returns>netCDF error code. NC_NOERR if success.</returns>
+        public static int NcOpen(string path, int mode, ref int ncId)
+        {
+            return Module1.nc_open(path, mode, ref ncId);
+        }
+
+        /// <summary>
+        /// Define a new dimension.
+        /// </summary>
+        /// <param name="ncId"></param>
+        /// <param name="name"></param>
+        /// <param name="length"></param>
+        /// <param name="dimensionIdentifier"></param>
+        /// <returns>netCDF error code. NC_NOERR if success.</returns>
+        public static int NcDefDim(int ncId, string name, int length, ref int dimensionIdentifier)
+        {
+            return Module1.nc_def_dim(ncId, name, length, ref dimensionIdentifier);
+        }
+
+        /// <summary>
         /// Put the netcdf back into define mode.
         /// </summary>
         /// <param name="netCDFIdentifier"></param>

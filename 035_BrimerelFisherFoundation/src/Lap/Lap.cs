@@ -1007,7 +1007,7 @@ namespace BrimerelFisher.Foundation.Lap
                 {
                     IntPtr val = Marshal.StringToHGlobalAnsi(value);
                     sbyte* iPtr = (sbyte*)val.ToPointer();
-                    Module1.strncpy_s((sbyte*)this.entry + 1036, ((uint)(value.Length)), iPtr, 0xFFFFFFFF);
+                    Module1.strncpy_s((sbyte*)this.entry + 1036, ((uint)(value.Length + 1)), iPtr, 0xFFFFFFFF);
                     IntPtr ptr1 = new IntPtr(iPtr);
                     Marshal.FreeHGlobal(ptr1);
                 }
@@ -1046,11 +1046,11 @@ namespace BrimerelFisher.Foundation.Lap
                     IntPtr val = Marshal.StringToHGlobalAnsi(value);
                     sbyte* iPtr = (sbyte*)val.ToPointer();
                     Int32 index = value.Length;
-                    // Names of 255 characters or more are passed with a length of 253, the same
-                    // value NameLength stores for oversize lengths.
+                    // Names of 255 characters or more keep 253 of them, the same value NameLength
+                    // stores for oversize lengths.
                     if (value.Length >= 255)
                         index = 253;
-                    Module1.strncpy_s((sbyte*)this.entry + 1291, ((uint)index), iPtr, 0xFFFFFFFF);
+                    Module1.strncpy_s((sbyte*)this.entry + 1291, ((uint)(index + 1)), iPtr, 0xFFFFFFFF);
                     IntPtr ptr1 = new IntPtr(iPtr);
                     Marshal.FreeHGlobal(ptr1);
                 }
