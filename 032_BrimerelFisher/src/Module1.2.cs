@@ -69,7 +69,7 @@ internal partial class Module1
         }
         else
         {
-            result = SysAllocStringByteLen(*(int*)src, SysStringByteLen(length));
+            result = SysAllocStringByteLen(*(sbyte**)src, SysStringByteLen(*(char**)src));
         }
         *(char**)a = result;
         // A null source gives a null copy without error. Only a failed allocation for a non-null
@@ -88,7 +88,7 @@ internal partial class Module1
         {
             return null;
         }
-        return SysAllocStringByteLen(*(int*)a, SysStringByteLen(length));
+        return SysAllocStringByteLen(*(sbyte**)a, SysStringByteLen(*(char**)a));
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
