@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 namespace BrimerelFisher.Foundation.IO
 {
-	internal class Resources : IDisposable
+	internal partial class Resources : IDisposable
 	{
 		private static bool ResourcesLoaded;
 

@@ -1230,7 +1230,8 @@ namespace BrimerelFisher.Foundation.IO
 		{
 			Off = 0,
 			On = 1,
-			Any = 2
+			Any = 2,
+			NotValid = 3
 		}
 
 		public enum SourceFragmentationOption
