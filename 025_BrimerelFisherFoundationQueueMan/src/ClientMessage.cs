@@ -317,7 +317,7 @@ namespace BrimerelFisher.Foundation.QueueManager
                         Dictionary<Guid, string> rawMessages = MsmqWrapper.Peek(out msmqLookupIds, messageType, queuePath, messageIdentifiers) as Dictionary<Guid, string>;
 
                         if (rawMessages != null)
-                            foreach (KeyValuePair<Guid, string> rawMessageEntry in rawMessages)
+                            foreach (KeyValuePair<Guid, string> rawMessageEntry in new Dictionary<Guid, string>(rawMessages))
                             {
                                 rawMessages[rawMessageEntry.Key] = ExtractMessageBody(rawMessageEntry.Value);
                             }
@@ -402,7 +402,7 @@ namespace BrimerelFisher.Foundation.QueueManager
                         Dictionary<string, string> rawMessages = MsmqWrapper.Peek(out msmqLookupIds, messageType, queuePath, messageLabels) as Dictionary<string, string>;
 
                         if (rawMessages != null)
-                            foreach (KeyValuePair<string, string> rawMessageEntry in rawMessages)
+                            foreach (KeyValuePair<string, string> rawMessageEntry in new Dictionary<string, string>(rawMessages))
                             {
                                 rawMessages[rawMessageEntry.Key] = ExtractMessageBody(rawMessageEntry.Value);
                             }
@@ -481,7 +481,7 @@ namespace BrimerelFisher.Foundation.QueueManager
                         Dictionary<Guid, string> rawMessages = MsmqWrapper.Receive(messageType, queuePath, messageIdentifiers) as Dictionary<Guid, string>;
 
                         if (rawMessages != null)
-                            foreach (KeyValuePair<Guid, string> rawMessageEntry in rawMessages)
+                            foreach (KeyValuePair<Guid, string> rawMessageEntry in new Dictionary<Guid, string>(rawMessages))
                             {
                                 rawMessages[rawMessageEntry.Key] = ExtractMessageBody(rawMessageEntry.Value);
                             }
@@ -562,7 +562,7 @@ namespace BrimerelFisher.Foundation.QueueManager
                         Dictionary<string, string> rawMessages = MsmqWrapper.Receive(messageType, queuePath, messageLabels) as Dictionary<string, string>;
 
                         if (rawMessages != null)
-                            foreach (KeyValuePair<string, string> rawMessageEntry in rawMessages)
+                            foreach (KeyValuePair<string, string> rawMessageEntry in new Dictionary<string, string>(rawMessages))
                             {
                                 rawMessages[rawMessageEntry.Key] = ExtractMessageBody(rawMessageEntry.Value);
                             }
@@ -640,7 +640,7 @@ namespace BrimerelFisher.Foundation.QueueManager
                         Dictionary<long, string> rawMessages = MsmqWrapper.Receive(messageType, queuePath, msmqLookupIds) as Dictionary<long, string>;
 
                         if (rawMessages != null)
-                            foreach (KeyValuePair<long, string> rawMessageEntry in rawMessages)
+                            foreach (KeyValuePair<long, string> rawMessageEntry in new Dictionary<long, string>(rawMessages))
                             {
                                 rawMessages[rawMessageEntry.Key] = ExtractMessageBody(rawMessageEntry.Value);
                             }
@@ -718,7 +718,7 @@ namespace BrimerelFisher.Foundation.QueueManager
                         Dictionary<long, string> rawMessages = MsmqWrapper.Peek(messageType, queuePath, msmqLookupIds) as Dictionary<long, string>;
 
                         if (rawMessages != null)
-                            foreach (KeyValuePair<long, string> rawMessageEntry in rawMessages)
+                            foreach (KeyValuePair<long, string> rawMessageEntry in new Dictionary<long, string>(rawMessages))
                             {
                                 rawMessages[rawMessageEntry.Key] = ExtractMessageBody(rawMessageEntry.Value);
                             }

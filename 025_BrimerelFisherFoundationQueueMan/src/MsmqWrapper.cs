@@ -10,7 +10,7 @@ namespace BrimerelFisher.Foundation.QueueManager
     /// The queue operations behind ClientMessage and the listener: private queues on this machine or
     /// another, text bodies (XML-formatted strings, encrypted when secured and decrypted when read) and
     /// Serialization bodies (binary-formatted), read from the head or selected by label, by the message
-    /// identifier that ends a label, or by lookup id. A read returns null at once when the queue is empty,
+    /// identifier in their envelope, or by lookup id. A read returns null at once when the queue is empty,
     /// missing or holds no such message; a send returns false when it fails.
     /// </summary>
     public static class MsmqWrapper
@@ -188,12 +188,18 @@ namespace BrimerelFisher.Foundation.QueueManager
         }
 
         /// <summary>
-        /// A message's identifier ends its label: ClientMessage labels a message "time_module_identifier"
-        /// unless the sender names the label itself.
+        /// A message's identifier is the IDENTIFIER of its ClientMessage envelope (what ClientMessage's sends
+        /// return), whatever label the sender gave it.
         /// </summary>
         private static Predicate<Message> ByIdentifier(Guid messageIdentifier)
         {
-            return message => message.Label != null && message.Label.EndsWith(messageIdentifier.ToString(), StringComparison.OrdinalIgnoreCase);
+            string element = "<IDENTIFIER>" + messageIdentifier + "</IDENTIFIER>";
+            return message =>
+            {
+                object body = Body(MsgType.Ascii, message) ?? Body(MsgType.Binary, message);
+                string envelope = body is Serialization ? ((Serialization)body).MessageHeader : body as string;
+                return envelope != null && envelope.Contains(element);
+            };
         }
 
         private static Predicate<Message> ByLabel(string messageLabel)

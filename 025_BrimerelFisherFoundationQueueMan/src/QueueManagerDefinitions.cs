@@ -55,7 +55,6 @@ namespace BrimerelFisher.Foundation.QueueManager
             Database = 3,
             Broadcast = 4,
             Custom = 5,
-            Queue = 6,
             FILE = 7,
             MSMQ = 8,
             EMAIL = 9,

@@ -59,7 +59,9 @@ namespace BrimerelFisher.Foundation.QueueManager
             }
 
             Name = name;
-            _appDomain = AppDomain.CreateDomain(Guid.NewGuid().ToString());
+            // The new domain takes this domain's folder and settings, also where a service host (mono-service)
+            // runs the service in a domain of its own.
+            _appDomain = AppDomain.CreateDomain(Guid.NewGuid().ToString(), null, AppDomain.CurrentDomain.SetupInformation);
             // Creating the loader inside the new domain makes the plug-in assembly load there, so
             // unloading that domain removes it again.
             _pluginLoader = (PluginLoader)_appDomain.CreateInstanceAndUnwrap(typeof(PluginLoader).Assembly.FullName, typeof(PluginLoader).FullName);

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using BrimerelFisher.Foundation.ClientMessage;
-using BrimerelFisher.Foundation.ListenerSupport;
 
 namespace BrimerelFisher.Foundation.QueueManager
 {
@@ -37,7 +35,7 @@ namespace BrimerelFisher.Foundation.QueueManager
                 //
                 // Confirm we have the correct IOType
                 //
-                if (ioType.CompareTo(Definitions.IOType.Broadcast.ToString()) != 0)
+                if (ioType.CompareTo(Definitions.IOType.QUEUE_RELAY.ToString()) != 0)
                 {
                     return !returnValue;
                 }

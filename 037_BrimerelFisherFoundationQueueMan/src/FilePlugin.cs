@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Reflection;
-using BrimerelFisher.Foundation.ClientMessage;
-using BrimerelFisher.Foundation.ListenerSupport;
 
 namespace BrimerelFisher.Foundation.QueueManager
 {
@@ -34,7 +32,7 @@ namespace BrimerelFisher.Foundation.QueueManager
                 //
                 // Confirm we have the correct IOType
                 //
-                if (ioType.CompareTo(Definitions.IOType.File.ToString()) != 0)
+                if (ioType.CompareTo(Definitions.IOType.FILE.ToString()) != 0)
                 {
                     return returnValue;
                 }

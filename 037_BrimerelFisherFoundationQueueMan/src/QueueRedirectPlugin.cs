@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using BrimerelFisher.Foundation.ClientMessage;
-using BrimerelFisher.Foundation.ListenerSupport;
 
 namespace BrimerelFisher.Foundation.QueueManager
 {
@@ -35,7 +33,7 @@ namespace BrimerelFisher.Foundation.QueueManager
                 //
                 // Confirm we have the correct IOType
                 //
-                if (ioType.CompareTo(Definitions.IOType.Queue.ToString()) != 0)
+                if (ioType.CompareTo(Definitions.IOType.MSMQ.ToString()) != 0)
                 {
                     return returnValue;
                 }

@@ -10,7 +10,6 @@ using System.IO;
 using System.Security;
 using System.Runtime.Serialization;
 using Microsoft.Win32.SafeHandles;
-using BrimerelFisher.Foundation.ClientMessage;
 using BrimerelFisher.Foundation.QueueManager;
 using System.Security.Principal;
 using System.Security.AccessControl;
@@ -176,7 +175,7 @@ namespace BrimerelFisher.Foundation.QueueManager
 			{
 				if (!string.IsNullOrEmpty(ex.Message.Trim()))
 				{
-					ClientMessage.ClientMessage.Trace(TraceLevel.Error, 9267542, string.Format(null, "MessageListenerService.OnStart: {0}", new object[] { ex.Message }), true);
+					ClientMessage.Trace(TraceLevel.Error, 9267542, string.Format(null, "MessageListenerService.OnStart: {0}", new object[] { ex.Message }), true);
 				}
 				return;
 			}
@@ -215,7 +214,7 @@ namespace BrimerelFisher.Foundation.QueueManager
 			_timerPopTempMsg.Enabled = true;
 			#endregion
 
-			ClientMessage.ClientMessage.Trace(TraceLevel.Info, 9267542, "MessageListenerService: started", true);
+			ClientMessage.Trace(TraceLevel.Info, 9267542, "MessageListenerService: started", true);
 		}
 
 		private void TransferClientTempMessages(object source, EventArgs e)
@@ -259,7 +258,7 @@ namespace BrimerelFisher.Foundation.QueueManager
 			{
 				if (!String.IsNullOrEmpty(ex.Message.Trim()))
 				{
-						ClientMessage.ClientMessage.Trace(ClientMessage.TraceLevel.Error, 9267542, string.Format(null, "MessageListenerService.NotifyClients: {0}", new object[] { ex.Message }), true);
+						ClientMessage.Trace(TraceLevel.Error, 9267542, string.Format(null, "MessageListenerService.NotifyClients: {0}", new object[] { ex.Message }), true);
 				}
 			}
 		}
@@ -273,7 +272,7 @@ namespace BrimerelFisher.Foundation.QueueManager
 				_fileSystemWatcher.EnableRaisingEvents = false;
 			}
 
-			ClientMessage.ClientMessage.Trace(TraceLevel.Info, 9267542, "MessageListenerService: stopped", true);
+			ClientMessage.Trace(TraceLevel.Info, 9267542, "MessageListenerService: stopped", true);
 		}
 
 		protected override void OnShutdown()
@@ -287,7 +286,7 @@ namespace BrimerelFisher.Foundation.QueueManager
 				_fileSystemWatcher.EnableRaisingEvents = false;
 			}
 
-			ClientMessage.ClientMessage.Trace(TraceLevel.Info, 9267542, "MessageListenerService: shut down", true);
+			ClientMessage.Trace(TraceLevel.Info, 9267542, "MessageListenerService: shut down", true);
 		}
 
 		protected override void OnContinue()
@@ -308,7 +307,7 @@ namespace BrimerelFisher.Foundation.QueueManager
 			{
 				_fileSystemWatcher.EnableRaisingEvents = true;
 			}
-			ClientMessage.ClientMessage.Trace(TraceLevel.Info, 9267542, "MessageListenerService: resumed", true);
+			ClientMessage.Trace(TraceLevel.Info, 9267542, "MessageListenerService: resumed", true);
 		}
 
 		protected override void OnPause()
@@ -319,7 +318,7 @@ namespace BrimerelFisher.Foundation.QueueManager
 				_fileSystemWatcher.EnableRaisingEvents = false;
 			}
 
-			ClientMessage.ClientMessage.Trace(TraceLevel.Info, 9267542, "MessageListenerService: paused", true);
+			ClientMessage.Trace(TraceLevel.Info, 9267542, "MessageListenerService: paused", true);
 		}
 		#endregion
 
@@ -394,7 +393,7 @@ namespace BrimerelFisher.Foundation.QueueManager
 						//          <ASSEMBLY MODULE="FoundationIOLib" CHANNEL="Motor">
 						//				<THRESHOLD_SEVERITY>Info</THRESHOLD_SEVERITY> 
 						//          </ASSEMBLY>
-							XmlNode clientChannelNode = xmlDocument.CreateElement( listenerInfo[7]);
+							XmlElement clientChannelNode = xmlDocument.CreateElement( listenerInfo[7]);
 							XmlAttribute attrClientModule = xmlDocument.CreateAttribute( listenerInfo[8]);
 							attrClientModule.Value = specifiedModuleEntry;
 							clientChannelNode.SetAttributeNode( attrClientModule);
@@ -511,7 +510,7 @@ namespace BrimerelFisher.Foundation.QueueManager
 
 				if ((message.Body is string))
 				{
-					string messageContent = ClientMessage.ClientMessage.IsDecrypted((string)message.Body) ? (string)message.Body : RijndaelCipher.GetString(RijndaelCipher.Action.Decrypt, (string)message.Body);
+					string messageContent = ClientMessage.IsDecrypted((string)message.Body) ? (string)message.Body : RijndaelCipher.GetString(RijndaelCipher.Action.Decrypt, (string)message.Body);
 
 					if (!string.IsNullOrEmpty(messageContent) && _configParser.IsValid())
 					{
@@ -571,7 +570,7 @@ namespace BrimerelFisher.Foundation.QueueManager
 			{
 				if (!string.IsNullOrEmpty(ex.Message.Trim()))
 				{
-					ClientMessage.ClientMessage.Trace(TraceLevel.Error, 9267542, string.Format(null, "MessageListenerService.OnMsgArrived: {0}", new object[] { ex.Message }), true);
+					ClientMessage.Trace(TraceLevel.Error, 9267542, string.Format(null, "MessageListenerService.OnMsgArrived: {0}", new object[] { ex.Message }), true);
 				}
 			}
 			finally
@@ -652,7 +651,7 @@ namespace BrimerelFisher.Foundation.QueueManager
 			{
 				if (!string.IsNullOrEmpty(ex.Message.Trim()))
 				{
-					ClientMessage.ClientMessage.Trace(TraceLevel.Error, 9267542, string.Format(null, "MessageListenerService.OnSerializationArrived: {0}", new object[] { ex.Message }), true);
+					ClientMessage.Trace(TraceLevel.Error, 9267542, string.Format(null, "MessageListenerService.OnSerializationArrived: {0}", new object[] { ex.Message }), true);
 				}
 			}
 			finally

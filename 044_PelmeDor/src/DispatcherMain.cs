@@ -61,6 +61,7 @@ namespace PelmeDor
             //  Mark this service as shutting down in the registry so other software can find out
             RegistryKey baseKey = Registry.LocalMachine.CreateSubKey(RootKey);
             baseKey.SetValue(StateLabel, StateStopped, RegistryValueKind.String);
+            baseKey.Close();
 
             //  Set boolean to stop processes
             m_ShuttingDown = true;

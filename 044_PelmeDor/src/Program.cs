@@ -7,7 +7,8 @@ namespace PelmeDor
     {
         static void Main()
         {
-            if (Environment.UserInteractive == false)
+            //  Mono reports every process as not interactive: a service is one that mono-service hosts
+            if (Environment.UserInteractive == false && Environment.CommandLine.Contains("mono-service"))
             {
                 //  running as a service
                 ServiceBase[] ServicesToRun;
