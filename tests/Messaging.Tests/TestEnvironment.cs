@@ -1,6 +1,10 @@
 using System;
 using System.IO;
 using System.Threading;
+using Xunit;
+
+// The tests share the process's environment (queue root, registry) and the programs' static state.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace System.Runtime.CompilerServices
 {
@@ -26,6 +30,23 @@ namespace Messaging.Tests
         }
 
         /// <summary>
+        /// Points the queues at a new empty root until disposed, then deletes it: what a test's programs leave
+        /// waiting on its queues ends with them.
+        /// </summary>
+        internal static IDisposable FreshQueues()
+        {
+            string previous = Environment.GetEnvironmentVariable("MSMQ_ROOT");
+            string root = Path.Combine(Path.GetTempPath(), "bf-queues-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("MSMQ_ROOT", root);
+            return new Cleanup(() =>
+            {
+                Thread.Sleep(500);
+                Environment.SetEnvironmentVariable("MSMQ_ROOT", previous);
+                try { Directory.Delete(root, true); } catch (IOException) { }
+            });
+        }
+
+        /// <summary>
         /// ClientMessage sends on a thread of its own: waits up to ten seconds for a read to find the message.
         /// </summary>
         internal static object Poll(Func<object> read)
@@ -38,6 +59,15 @@ namespace Messaging.Tests
                 Thread.Sleep(50);
             }
             return null;
+        }
+
+        private sealed class Cleanup : IDisposable
+        {
+            private readonly Action _action;
+
+            internal Cleanup(Action action) { _action = action; }
+
+            public void Dispose() { _action(); }
         }
     }
 }

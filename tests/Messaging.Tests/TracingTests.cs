@@ -12,17 +12,20 @@ namespace Messaging.Tests
         [Fact]
         public void TraceIsSentOnlyWhileTheRegistryTracingFlagIsSet()
         {
-            // With no listener configuration queued, traces go to the local temporary queue.
-            string queue = MsmqWrapper.GetPrivatePath(Definitions.ListenerWellKnownQueues[3]);
+            using (TestEnvironment.FreshQueues())
+            {
+                // With no listener configuration queued, traces go to the local temporary queue.
+                string queue = MsmqWrapper.GetPrivatePath(Definitions.ListenerWellKnownQueues[3]);
 
-            Tracing.WriteLine(Tracing.Severity.Error, "TracingTests.Off", "not sent");
-            Registry.LocalMachine.CreateSubKey(EnableTracing).Close();
-            Tracing.WriteLine(Tracing.Severity.Verbose, System.Guid.NewGuid(), "TracingTests.On", "sent");
-            Registry.LocalMachine.DeleteSubKey(EnableTracing);
+                Tracing.WriteLine(Tracing.Severity.Error, "TracingTests.Off", "not sent");
+                Registry.LocalMachine.CreateSubKey(EnableTracing).Close();
+                Tracing.WriteLine(Tracing.Severity.Verbose, System.Guid.NewGuid(), "TracingTests.On", "sent");
+                Registry.LocalMachine.DeleteSubKey(EnableTracing);
 
-            Assert.Equal("sent", TestEnvironment.Poll(() => ClientMessage.Receive(MsgType.Ascii, queue)));
-            long lookupId;
-            Assert.Null(ClientMessage.Peek(out lookupId, MsgType.Ascii, queue));
+                Assert.Equal("sent", TestEnvironment.Poll(() => ClientMessage.Receive(MsgType.Ascii, queue)));
+                long lookupId;
+                Assert.Null(ClientMessage.Peek(out lookupId, MsgType.Ascii, queue));
+            }
         }
     }
 }
