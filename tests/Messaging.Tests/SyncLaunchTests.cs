@@ -18,7 +18,8 @@ namespace Messaging.Tests
                     first = LaunchRequest.Start("sleep", "30");
                     second = LaunchRequest.Start("sleep", "31");
 
-                    Assert.Equal("sleep", first.ProcessName);
+                    // The process found by the id that came back (its name changes once it has left the fork).
+                    Assert.Equal("sleep", TestEnvironment.Poll(() => { first.Refresh(); return first.ProcessName == "sleep" ? "sleep" : null; }));
                     Assert.False(first.HasExited);
                     Assert.NotEqual(first.Id, second.Id);
                     // No file to start: refused at once.
