@@ -169,6 +169,8 @@ namespace Messaging.Tests
                 if (disposing)
                     OnStop();
                 base.Dispose(disposing);
+                if (disposing)
+                    System.IO.Directory.Delete(Folder, true);
             }
         }
     }
