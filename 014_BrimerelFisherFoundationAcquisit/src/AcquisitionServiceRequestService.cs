@@ -9,8 +9,6 @@ using System.Threading;
 using System.ServiceModel;
 using System.Reflection;
 
-using BrimerelFisher.Foundation.ClientMessage;
-
 
 namespace BrimerelFisher.Foundation.Acquisition
 {

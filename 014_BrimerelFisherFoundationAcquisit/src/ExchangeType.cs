@@ -23,6 +23,16 @@ namespace BrimerelFisher.Foundation.Acquisition
         /// <summary>
         /// Other message exchange
         /// </summary>
-        Other
+        Other,
+
+        BroadCast,
+
+        Notification,
+
+        OneWay,
+
+        RequestResponse,
+
+        Done
     }
 }

@@ -62,6 +62,20 @@ namespace BrimerelFisher.Foundation.Acquisition
 
         /// <summary>Device is in direct control (not run-oriented).</summary>
         DirectControl = 16,
+
+        Ready = 17,
+        Unknown = 18,
+        Detached = 19,
+        Detaching = 20,
+        PhysicallyDetached = 21,
+        Acquiring = 22,
+        ReadyForContactClosure = 23,
+        ReadyForNewFile = 24,
+        WaitingForRunChange = 25,
+        RecoverReady = 26,
+        RecoverOn = 27,
+        Corona = 28,
+        External = 29,
     }
 
     /// <summary>
@@ -87,7 +101,14 @@ namespace BrimerelFisher.Foundation.Acquisition
         /// <summary>
         /// sample is completed.
         /// </summary>
-        Complete = 3
+        Complete = 3,
+
+        Waiting = 4,
+        Arm = 5,
+        Downloading = 6,
+        Running = 7,
+        Acquired = 8,
+        NotAcquired = 9
     }
 
     /// <summary>
@@ -113,7 +134,13 @@ namespace BrimerelFisher.Foundation.Acquisition
         /// <summary>
         /// Sequence is completed.
         /// </summary>
-        Complete = 3
+        Complete = 3,
+
+        Waiting = 4,
+        Running = 5,
+        Completed = 6,
+        Error = 7,
+        NotFound = 8
     }
 
     /// <summary>
@@ -186,6 +213,15 @@ namespace BrimerelFisher.Foundation.Acquisition
         /// Service is paused.
         /// </summary>
         Paused = 5,
+
+        Undefined = 6,
+        AcqSvcStarted = 7,
+        Running = 8,
+        Queued = 9,
+        Open = 10,
+        Closed = 11,
+        Failed = 12,
+        Terminating = 13,
     }
 
     /// <summary>
@@ -209,6 +245,11 @@ namespace BrimerelFisher.Foundation.Acquisition
         /// Request the service to restart if previously stopped or paused.
         /// </summary>
         Start = 1,
+
+        /// <summary>
+        /// No request pending.
+        /// </summary>
+        Invalid = 2,
     }
 
 
@@ -251,7 +292,8 @@ namespace BrimerelFisher.Foundation.Acquisition
     {
         Continue,
         Skip,
-        Pause
+        Pause,
+        BadChange
 
     }
 
@@ -309,7 +351,11 @@ namespace BrimerelFisher.Foundation.Acquisition
 
         Off,
 
-        Standby
+        Standby,
+
+        Ready,
+
+        SilentNotReady
     }
 
     /// <summary>
@@ -348,7 +394,16 @@ namespace BrimerelFisher.Foundation.Acquisition
 
         Error = 2,
 
-        Fatal = 3
+        Fatal = 3,
+
+        /// <summary>
+        /// No severity given; the same value as NotSpecified.
+        /// </summary>
+        Undefined = NotSpecified,
+
+        None = NotSpecified,
+
+        Default = NotSpecified
 
     }
 
@@ -435,7 +490,24 @@ namespace BrimerelFisher.Foundation.Acquisition
         /// Autosampler processing service still alive
         /// </summary>
         [CustomizedDescription("Exception upon mux performing service life detection")]
-        AutosamplerAccessorServiceIsStillAlive = 12
+        AutosamplerAccessorServiceIsStillAlive = 12,
+
+        /// <summary>
+        /// An exception outside the listed operations.
+        /// </summary>
+        [CustomizedDescription("Unexpected exception in the autosampler accessor service")]
+        Uknown = 13,
+
+        // The categories under the names of the operations the accessor service reports them for.
+        Construct = AutosamplerAccessorService,
+        HasTrayDialog = AutosamplerAccessorServiceHasTrayDialog,
+        DefaultTrayInformation = AutosamplerAccessorServiceGetAutoSamplerDefaultTrayName,
+        GetInjectionVolumeDefault = AutosamplerAccessorServiceGetInjectionVolumeDefault,
+        GetNextVial = AutosamplerAccessorServiceGetNextAutoSamplerVial,
+        GetInjectionVolumeLimits = AutosamplerAccessorServiceGetInjectionVolumeLimits,
+        ValidateVial = AutosamplerAccessorServiceValidateVial,
+        TrayNames = AutosamplerAccessorServiceGetAutoSamplerTrayNames,
+        ValidateInjectionVolume = AutosamplerAccessorServiceValidateInjectionVolume
     }
 
 

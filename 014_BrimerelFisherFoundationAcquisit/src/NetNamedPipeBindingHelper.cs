@@ -1,22 +1,26 @@
 using System;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
 using System.Xml;
+using WcfLoopback;
 
 namespace BrimerelFisher.Foundation.Acquisition
 {
     /// <summary>
     /// This class defines common binding configuration used by the AM application.
-    /// The behaviors are within what is defined as Named Pipe Binding.
+    /// The behaviors are within what is defined as Named Pipe Binding. Mono has no duplex named
+    /// pipes: the binding carries the net.pipe addresses over net.tcp on this machine
+    /// (stubs/WcfLoopback).
     /// </summary>
     public class NetNamedPipeBindingHelper
     {
-        public static NetNamedPipeBinding DefaultBinding
+        public static Binding DefaultBinding
         {
             get
             {
                 // A new binding is created on each call, so callers can change it without
                 // affecting others.
-                var binding = new NetNamedPipeBinding
+                var binding = new LoopbackBinding("net.pipe")
                 {
                     // changed from int.MaxValue to 30 because int.MaxValue does not work on SecureVersion OS 
                     // was also tried to set this to really large values like 2147483647 but it failed

@@ -17,6 +17,9 @@ namespace BrimerelFisher.Foundation.Acquisition
          InvalidTray,
 
       [EnumMember]
-         InvalidInjectionVolume
+         InvalidInjectionVolume,
+
+      [EnumMember]
+         UnknownError
    }
 }

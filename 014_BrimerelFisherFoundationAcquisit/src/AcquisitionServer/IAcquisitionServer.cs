@@ -17,7 +17,9 @@ namespace BrimerelFisher.Foundation.Acquisition.AcquisitionServer
       Start    = 1,
       Stop     = 2,
       Pause    = 3,
-      Resume   = 4
+      Resume   = 4,
+      StartRun = Start,
+      StopRun  = Stop
    }
 
    public enum MessageType
@@ -25,7 +27,8 @@ namespace BrimerelFisher.Foundation.Acquisition.AcquisitionServer
       Warning        = 0x00,
       Information    = 0x01,
       Error          = 0x02,
-      ProgramError   = 0x03
+      ProgramError   = 0x03,
+      DeviceError    = 0x04
    }
 
    /// <summary>
@@ -56,7 +59,31 @@ namespace BrimerelFisher.Foundation.Acquisition.AcquisitionServer
       UpdateQueueOfCSetups        = 0x13,
       FilesMovedToDestinationFolder    = 0x14,
       SequencePausedFilesMoved         = 0x15,
-      SequenceCompletedSomeFilesNotMoved = 0x16
+      SequenceCompletedSomeFilesNotMoved = 0x16,
+      SequenceListChanged              = 0x17,
+      SequenceChanged                  = 0x18,
+      SequenceQueueChange              = 0x19,
+      SequenceQueueStart               = 0x1a,
+      SequenceCompletedAdded           = 0x1b,
+      DeviceStatusChanged              = 0x1c,
+      DevicesStatusChanged             = 0x1d,
+      DevicesChanged                   = 0x1e,
+      RunSequenceStarting              = 0x1f,
+      RunSequenceAborted               = 0x20,
+      RunSampleStarted                 = 0x21,
+      RunSampleFinished                = 0x22,
+      RunSampleFailed                  = 0x23,
+      RunPrepared                      = 0x24,
+      RunPaused                        = 0x25,
+      RunResumed                       = 0x26,
+      SampleRunDelayStart              = 0x27,
+      SampleReRunStarted               = 0x28,
+      ControlDevicesStarted            = 0x29,
+      DevicesRunStart                  = 0x2a,
+      DevicesRunFinished               = 0x2b,
+      InstrumentError                  = 0x2c,
+      RealManagerControlled            = 0x2d,
+      RealManagerControlFinished       = 0x2e
    }
 
    /// <summary>
@@ -350,6 +377,26 @@ namespace BrimerelFisher.Foundation.Acquisition.AcquisitionServer
        /// Finished states carry NotEligible (0x2000) so they are not picked up to run again.
        /// </summary>
        ProcessingDone              =   0x0000200C,
-       Done                        =   0x0000200D
+       Done                        =   0x0000200D,
+
+       /// <summary>
+       /// Row states of the emulated legacy server: low byte the state, with the attribute bits
+       /// as above.
+       /// </summary>
+       OkayNotToRun                =   0x0000000E,
+       Waiting                     =   0x0000000F,
+       RePrepared                  =   0x00008010,
+       Running                     =   0x00008011,
+       ReRunning                   =   0x00008012,
+       DonePrepIncomplete          =   0x00002013,
+       RemovedByUI                 =   0x00002014,
+       Skipped                     =   Skip,
+
+       /// <summary>
+       /// A row's role, in the method-type bits: a startup method, a shutdown method or a sample.
+       /// </summary>
+       StartUpMethodRun            =   StartupMethod,
+       ShutDownMethodRun           =   ShutdownMethod,
+       SetToRun                    =   SequenceRow
    }
 }

@@ -1,0 +1,199 @@
+// Stand-in for the WCF NetMsmqBinding and NetNamedPipeBinding transports, which Mono does not
+// implement: a binding that keeps the address scheme the code uses (net.msmq, net.pipe) and
+// carries the messages over net.tcp on the loopback host. Every such address, whatever host it
+// names, maps to net.tcp://localhost:<port>/<path>, the port made from the address's path, so a
+// service and its callers meet at the same port. There are no queues: a one-way message reaches
+// a service that is listening at the time it is sent.
+using System;
+using System.Security.Cryptography;
+using System.ServiceModel;
+using System.ServiceModel.Channels;
+using System.Text;
+using System.Xml;
+
+namespace WcfLoopback
+{
+    public class LoopbackBinding : Binding
+    {
+        /// <summary>
+        /// The ports that addresses map to: FirstPort to FirstPort + PortCount - 1, below the
+        /// system's ephemeral ports.
+        /// </summary>
+        public const int FirstPort = 20000;
+
+        public const int PortCount = 10000;
+
+        private readonly string _scheme;
+
+        private readonly TcpTransportBindingElement _transport = new TcpTransportBindingElement();
+
+        private readonly BinaryMessageEncodingBindingElement _encoding = new BinaryMessageEncodingBindingElement();
+
+        /// <summary>
+        /// A binding for the addresses of this scheme, such as net.msmq or net.pipe.
+        /// </summary>
+        public LoopbackBinding(string scheme)
+        {
+            _scheme = scheme;
+        }
+
+        public override string Scheme
+        {
+            get { return _scheme; }
+        }
+
+        public int MaxConnections
+        {
+            get { return _transport.MaxPendingConnections; }
+            set { _transport.MaxPendingConnections = value; }
+        }
+
+        public long MaxReceivedMessageSize
+        {
+            get { return _transport.MaxReceivedMessageSize; }
+            set { _transport.MaxReceivedMessageSize = value; }
+        }
+
+        public int MaxBufferSize
+        {
+            get { return _transport.MaxBufferSize; }
+            set { _transport.MaxBufferSize = value; }
+        }
+
+        public long MaxBufferPoolSize
+        {
+            get { return _transport.MaxBufferPoolSize; }
+            set { _transport.MaxBufferPoolSize = value; }
+        }
+
+        public XmlDictionaryReaderQuotas ReaderQuotas
+        {
+            get { return _encoding.ReaderQuotas; }
+            set { value.CopyTo(_encoding.ReaderQuotas); }
+        }
+
+        public override BindingElementCollection CreateBindingElements()
+        {
+            return new BindingElementCollection { _encoding.Clone(), new LoopbackTransportBindingElement(_scheme, _transport) };
+        }
+
+        /// <summary>
+        /// The net.tcp address on this machine that an address of the binding's scheme maps to.
+        /// </summary>
+        public static Uri ToLoopback(Uri address)
+        {
+            string path = address.AbsolutePath.Trim('/').ToLowerInvariant();
+            int port;
+            using (MD5 md5 = MD5.Create())
+            {
+                port = FirstPort + (int)(BitConverter.ToUInt32(md5.ComputeHash(Encoding.UTF8.GetBytes(path)), 0) % PortCount);
+            }
+            return new UriBuilder(Uri.UriSchemeNetTcp, "localhost", port, address.AbsolutePath).Uri;
+        }
+    }
+
+    /// <summary>
+    /// The transport: net.tcp's, with the address mapped when a channel is made or a listener
+    /// opened.
+    /// </summary>
+    internal sealed class LoopbackTransportBindingElement : TransportBindingElement
+    {
+        private readonly string _scheme;
+
+        private readonly TcpTransportBindingElement _tcp;
+
+        public LoopbackTransportBindingElement(string scheme, TcpTransportBindingElement tcp)
+        {
+            _scheme = scheme;
+            _tcp = (TcpTransportBindingElement)tcp.Clone();
+            MaxReceivedMessageSize = tcp.MaxReceivedMessageSize;
+            MaxBufferPoolSize = tcp.MaxBufferPoolSize;
+        }
+
+        public override string Scheme
+        {
+            get { return _scheme; }
+        }
+
+        public override BindingElement Clone()
+        {
+            return new LoopbackTransportBindingElement(_scheme, _tcp);
+        }
+
+        public override T GetProperty<T>(BindingContext context)
+        {
+            return _tcp.GetProperty<T>(context);
+        }
+
+        public override bool CanBuildChannelFactory<TChannel>(BindingContext context)
+        {
+            return _tcp.CanBuildChannelFactory<TChannel>(context);
+        }
+
+        public override bool CanBuildChannelListener<TChannel>(BindingContext context)
+        {
+            return _tcp.CanBuildChannelListener<TChannel>(context);
+        }
+
+        public override IChannelFactory<TChannel> BuildChannelFactory<TChannel>(BindingContext context)
+        {
+            return new LoopbackChannelFactory<TChannel>(_tcp.BuildChannelFactory<TChannel>(context));
+        }
+
+        public override IChannelListener<TChannel> BuildChannelListener<TChannel>(BindingContext context)
+        {
+            Uri address = context.ListenUriBaseAddress;
+            if (!string.IsNullOrEmpty(context.ListenUriRelativeAddress))
+            {
+                address = new Uri(address.ToString().TrimEnd('/') + "/" + context.ListenUriRelativeAddress);
+            }
+            context.ListenUriBaseAddress = LoopbackBinding.ToLoopback(address);
+            context.ListenUriRelativeAddress = string.Empty;
+            return _tcp.BuildChannelListener<TChannel>(context);
+        }
+    }
+
+    /// <summary>
+    /// net.tcp's channel factory, sending to the mapped address.
+    /// </summary>
+    internal sealed class LoopbackChannelFactory<TChannel> : ChannelFactoryBase<TChannel>
+    {
+        private readonly IChannelFactory<TChannel> _tcp;
+
+        public LoopbackChannelFactory(IChannelFactory<TChannel> tcp)
+        {
+            _tcp = tcp;
+        }
+
+        public override T GetProperty<T>()
+        {
+            return _tcp.GetProperty<T>() ?? base.GetProperty<T>();
+        }
+
+        protected override TChannel OnCreateChannel(EndpointAddress address, Uri via)
+        {
+            return _tcp.CreateChannel(address, LoopbackBinding.ToLoopback(via ?? address.Uri));
+        }
+
+        protected override void OnOpen(TimeSpan timeout)
+        {
+            _tcp.Open(timeout);
+        }
+
+        protected override IAsyncResult OnBeginOpen(TimeSpan timeout, AsyncCallback callback, object state)
+        {
+            return _tcp.BeginOpen(timeout, callback, state);
+        }
+
+        protected override void OnEndOpen(IAsyncResult result)
+        {
+            _tcp.EndOpen(result);
+        }
+
+        protected override void OnClose(TimeSpan timeout)
+        {
+            _tcp.Close(timeout);
+            base.OnClose(timeout);
+        }
+    }
+}
