@@ -141,7 +141,7 @@ namespace BrimerelFisher.Foundation.Acquisition.AcquisitionServer.Adapter
                     ChannelServices.RegisterChannel(_clientChannel, !ConfigInfo.TurnoffImpersonation);
                 }
 
-                string serverAddress = string.Format(CultureInfo.InvariantCulture, "tcp://localhost:{0}/{1}/{2}", 9920,
+                string serverAddress = string.Format(CultureInfo.InvariantCulture, "tcp://localhost:{0}/{1}/{2}", AcquisitionService.Port,
                                                  "BrimerelFisher.Foundation.AcquisitionService", "AcqServer");
                 _server = Activator.GetObject(typeof(IAcquisitionServer), serverAddress) as IAcquisitionServer;
                 if (_server != null)

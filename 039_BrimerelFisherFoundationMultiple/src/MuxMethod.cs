@@ -21,5 +21,9 @@ namespace BrimerelFisher.Foundation.Multiplexing
         Pause,
 
         Resume,
+
+        PauseRun = Pause,
+
+        ResumeRun = Resume,
     }
 }
