@@ -25,6 +25,16 @@ namespace BrimerelFisher.Foundation.Multiplexing
         {
         }
 
+        /// <summary>
+        /// Ends the session. Mono's duplex client channel never finishes a graceful close (it waits
+        /// out the close timeout, 30 minutes with this binding, and then throws), so the channel is
+        /// aborted, which ends the session at once.
+        /// </summary>
+        public new void Close()
+        {
+            Abort();
+        }
+
         public void SubmitSample(Guid sequenceId, Guid sampleId)
         {
             Channel.SubmitSample(sequenceId, sampleId);

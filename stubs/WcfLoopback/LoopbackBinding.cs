@@ -27,7 +27,7 @@ namespace WcfLoopback
 
         private readonly TcpTransportBindingElement _transport = new TcpTransportBindingElement();
 
-        private readonly BinaryMessageEncodingBindingElement _encoding = new BinaryMessageEncodingBindingElement();
+        private readonly XmlDictionaryReaderQuotas _readerQuotas = new XmlDictionaryReaderQuotas();
 
         /// <summary>
         /// A binding for the addresses of this scheme, such as net.msmq or net.pipe.
@@ -68,13 +68,16 @@ namespace WcfLoopback
 
         public XmlDictionaryReaderQuotas ReaderQuotas
         {
-            get { return _encoding.ReaderQuotas; }
-            set { value.CopyTo(_encoding.ReaderQuotas); }
+            get { return _readerQuotas; }
+            set { value.CopyTo(_readerQuotas); }
         }
 
         public override BindingElementCollection CreateBindingElements()
         {
-            return new BindingElementCollection { _encoding.Clone(), new LoopbackTransportBindingElement(_scheme, _transport) };
+            // A new encoder each time: Mono cannot clone one.
+            var encoding = new BinaryMessageEncodingBindingElement();
+            _readerQuotas.CopyTo(encoding.ReaderQuotas);
+            return new BindingElementCollection { encoding, new LoopbackTransportBindingElement(_scheme, _transport) };
         }
 
         /// <summary>
