@@ -76,7 +76,7 @@ namespace BrimerelFisher.Foundation.Acquisition
         }
 
         /// <summary>
-        /// Ends the connection GetServer opened to the host's service; proxies from it then fail.
+        /// Unregisters the client channel GetServer registered for the host's service.
         /// </summary>
         public static void Disconnect(string host)
         {
