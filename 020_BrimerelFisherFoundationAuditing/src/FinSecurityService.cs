@@ -42,7 +42,7 @@ namespace BrimerelFisher.Foundation.Auditing.FinSecurityService
                 Dictionary<string, string> channelProperties = new Dictionary<string, string>();
                 channelProperties["portName"] = "Daltelix";
                 channelProperties["exclusiveAddressUse"] = "false";
-                m_channel = new IpcServerChannel(channelProperties, serverProvider, CommonUtils.GetSecurityDescriptor(WellKnownSidType.WorldSid));
+                m_channel = new IpcServerChannel(channelProperties, serverProvider);
                 ChannelServices.RegisterChannel(m_channel, CommonUtils.IsChannelSecure);
                 RemotingConfiguration.RegisterWellKnownServiceType(typeof(FinssImplementationClass), "SecurityService.rem", WellKnownObjectMode.SingleCall);
                 CommonUtils.WriteToLogFile("OnStart", "RemoteServer Hosted Sucessfully.");

@@ -32,8 +32,8 @@ namespace BrimerelFisher.Foundation.Auditing.TrayAutoLogoffDaemon
         props.Add("portName", "TrayAutologoff");
         props.Add("exclusiveAddressUse", "false");
         
-        _channel = new IpcServerChannel(props, provider, GetSecurityDescriptor());
-        ChannelServices.RegisterChannel(_channel, true);
+        _channel = new IpcServerChannel(props, provider);
+        ChannelServices.RegisterChannel(_channel, false);
 
         RemotingConfiguration.RegisterWellKnownServiceType(typeof(AutoLogoffImplementation), "Idletime.rem", WellKnownObjectMode.Singleton);
 

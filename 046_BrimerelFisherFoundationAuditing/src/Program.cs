@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.Diagnostics;
+using MonoProcessStandIn;
 
 namespace BrimerelFisher.Foundation.Auditing.TrayAutoLogoffDaemon
 {
@@ -10,7 +11,7 @@ namespace BrimerelFisher.Foundation.Auditing.TrayAutoLogoffDaemon
     static void Main()
     {
 
-      Process[] procList = Process.GetProcessesByName("TrayAutoLogoffDaemon");
+      Process[] procList = MonoProcess.GetProcessesByName("TrayAutoLogoffDaemon");
       if (procList!=null && !(procList.Length >= 2))
       {
         Application.EnableVisualStyles();

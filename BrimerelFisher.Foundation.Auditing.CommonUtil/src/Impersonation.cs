@@ -53,7 +53,7 @@ namespace BrimerelFisher.Foundation.Auditing.CommonUtil
         }
     }
 
-    public static class SafeNativeMethods
+    public static partial class SafeNativeMethods
     {
         /// <summary>
         /// A handle to a running process (its id here), or zero when there is no such process.
