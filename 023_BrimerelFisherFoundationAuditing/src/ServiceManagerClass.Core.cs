@@ -49,6 +49,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
         private ArrayList m_ProcessTokenQueue = new ArrayList();
         private readonly ArrayList m_ChgJournals = new ArrayList();
         private Queue m_CommitChangeQueue = new Queue();
+        private readonly Dictionary<CommitChange, List<CFRRecordTask>> m_ChangeTasks = new Dictionary<CommitChange, List<CFRRecordTask>>();
         private readonly List<string> lstMsg = new List<string>();
         private readonly AutoResetEvent m_WorkEvent = new AutoResetEvent(false);
         private string m_cstrJournaledDriveLetters = string.Empty;
@@ -398,15 +399,32 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
         }
 
         /// <summary>
-        /// Queues a commit or discard request and wakes the database thread.
+        /// Queues a commit or discard request and wakes the database thread. The request covers
+        /// the tasks queued before it: they leave the task queue now, so records that the session
+        /// adds while the request waits are left for its next commit or discard.
         /// </summary>
         public void AddToCommitChangeQueue(CommitChange changes)
         {
+            List<CFRRecordTask> tasks = changes.IsExecuteRemoveTokenOnly() ? new List<CFRRecordTask>() : TakeTasks(changes);
             lock (m_CommitChangeQueue.SyncRoot)
             {
+                m_ChangeTasks[changes] = tasks;
                 m_CommitChangeQueue.Enqueue(changes);
             }
             m_WorkEvent.Set();
+        }
+
+        private List<CFRRecordTask> TasksOf(CommitChange change)
+        {
+            lock (m_CommitChangeQueue.SyncRoot)
+            {
+                List<CFRRecordTask> tasks;
+                if (m_ChangeTasks.TryGetValue(change, out tasks) && m_ChangeTasks.Remove(change))
+                {
+                    return tasks;
+                }
+            }
+            return TakeTasks(change);
         }
 
         public bool CommitChangeQueuePopFront(ref CommitChange commitChange)
@@ -455,7 +473,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
         public void ProcessCommitTask(ref CommitChange parameterCommitChange)
         {
             string instanceName = parameterCommitChange.InstanceName;
-            foreach (CFRRecordTask task in TakeTasks(parameterCommitChange))
+            foreach (CFRRecordTask task in TasksOf(parameterCommitChange))
             {
                 CFRRecordTask current = task;
                 if (!string.IsNullOrEmpty(parameterCommitChange.FileName))
@@ -475,7 +493,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
         public void AbortUncommittedTask(ref CommitChange parameterCommitChange)
         {
             string instanceName = parameterCommitChange.InstanceName;
-            foreach (CFRRecordTask task in TakeTasks(parameterCommitChange))
+            foreach (CFRRecordTask task in TasksOf(parameterCommitChange))
             {
                 WriteServiceLog(ServiceEvent.RecordsAbort, ref instanceName, task.RecordType,
                     task.GetHistoryRecordsSize + task.GetNumberOfEventRecords + task.GetFileTrackingRecordsSize + task.GetNumberOfInstErrorRecords);

@@ -1,10 +1,11 @@
+using NetMQ;
 using NetMQ.Sockets;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
-using System.ServiceProcess;
+using ServiceProcessStandIn;
 using System.Threading;
 using BrimerelFisher.Foundation.Auditing.CFRDBResources;
 using BrimerelFisher.Foundation.Auditing.CFRUtil;
@@ -27,7 +28,7 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBService
             _incomingMessages = new ObservableCollection<string>();
             _incomingMessages.CollectionChanged += ReceivedFrameStringCollectionChanged;
 
-            Thread listenThread = new Thread(Listen);
+            Thread listenThread = new Thread(Listen) { IsBackground = true };
             listenThread.Start();
         }
 
@@ -35,7 +36,7 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBService
         {
             try
             {
-                ClientMessage.Trace(MsgPriority.Normal, severity, 0, Guid.Empty, PlatformProductName,
+                ClientMessage.Trace(MsgPriority.Normal, (TraceLevel)severity, 0, Guid.Empty, PlatformProductName,
                                     methodName, message, true);
             }
             catch (Exception)

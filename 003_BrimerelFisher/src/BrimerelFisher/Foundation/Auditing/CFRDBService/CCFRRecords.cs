@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using System.ServiceProcess;
+using ServiceProcessStandIn;
 using System.Data;
 
 namespace BrimerelFisher.Foundation.Auditing.CFRDBService

@@ -21,7 +21,7 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBService
     /// </summary>
 	public class CFRDBServiceClass : ServiceBase
 	{
-        private IServerChannel m_channel;
+        private IChannelReceiver m_channel;
         private IServiceManager manager;
         private string m_szServiceName = "Daltelix Database Service";
         private AuditingCFRSink _auditingCFRSink;
@@ -43,13 +43,14 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBService
             try
             {
 
-                Thread.CurrentThread.SetApartmentState(ApartmentState.MTA);
+                if (Thread.CurrentThread.GetApartmentState() != ApartmentState.MTA)
+                    Thread.CurrentThread.SetApartmentState(ApartmentState.MTA);
 
                 //Register any information pertaining to the service
                 Register();
                 HostServiceManager();
 
-                manager = CCFRRecords.GetServiceManager();
+                manager = RemoteObjectLayer.CCFRRecords.GetServiceManager();
                 manager.ExecuteMessageLoop();
 
                 manager.Owner = m_szServiceName;
@@ -80,7 +81,7 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBService
                 ipcProperties.Add("portName", "ServiceManager");
                 ipcProperties.Add("exclusiveAddressUse", "false");
 
-                m_channel = new IpcServerChannel(ipcProperties, provider, CommonUtils.GetSecurityDescriptor(WellKnownSidType.WorldSid));
+                m_channel = new IpcServerChannel(ipcProperties, provider);
 
                 ChannelServices.RegisterChannel(m_channel, CommonUtils.IsChannelSecure);
 
@@ -109,6 +110,7 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBService
             RegistryKey localServer;
 
             appID = Registry.ClassesRoot.OpenSubKey("AppID", true);
+            if (appID == null) return; // no COM class registry on this host
             appID.CreateSubKey("{CDE271DF-06DA-451b-81CD-35EC876502E2}");
 
             // Have write access to add key entries
