@@ -362,7 +362,7 @@ namespace BrimerelFisher.Foundation.NativeMethods.Win32
             }
             finally
             {
-                // This runs after the per-page Dispose as well. Disposing a CriticalHandle again
+                // This runs after the per-page Dispose as well. Disposing a SafeHandle again
                 // has no further effect.
                 entryBuffer.Dispose();
             }
@@ -767,14 +767,14 @@ namespace BrimerelFisher.Foundation.NativeMethods.Win32
 	// Use Windows Security API to obtain User Info
 
 	// Class to hold native data returned from Win32 API using PInvoke calls
-	internal abstract class MemoryBuf : System.Runtime.InteropServices.CriticalHandle
+	internal abstract class MemoryBuf : System.Runtime.InteropServices.SafeHandle
 	{
 		/// <summary>
 		/// The handle starts at zero, so a buffer that no API call ever filled reports itself as
 		/// invalid.
 		/// </summary>
 		public MemoryBuf()
-			: base(System.IntPtr.Zero)
+			: base(System.IntPtr.Zero, true)
 		{
 
 		}
@@ -817,7 +817,7 @@ namespace BrimerelFisher.Foundation.NativeMethods.Win32
 		{
 			get
 			{
-				// A zero handle means no buffer was ever returned. CriticalHandle then skips
+				// A zero handle means no buffer was ever returned. SafeHandle then skips
 				// ReleaseHandle for it.
 				return handle == IntPtr.Zero;
 			}
