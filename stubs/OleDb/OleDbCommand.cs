@@ -166,10 +166,14 @@ namespace OleDbStandIn
             get { return owner.Parameters; }
         }
 
+        /// <summary>
+        /// OLE DB binds parameters by position, so the name given is not kept: SQLite would let a
+        /// second "?" replace the first.
+        /// </summary>
         public DbParameter AddWithValue(string parameterName, object value)
         {
             DbParameter parameter = owner.CreateParameter();
-            parameter.ParameterName = parameterName;
+            parameter.ParameterName = JetSql.ParameterPrefix + Items.Count.ToString(System.Globalization.CultureInfo.InvariantCulture);
             parameter.Value = value;
             Items.Add(parameter);
             return parameter;
