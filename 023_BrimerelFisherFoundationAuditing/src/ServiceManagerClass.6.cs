@@ -1275,13 +1275,13 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                 // Test the set of letters off all unique paths, startJournal if appropriate
                 foreach (string path in savedPaths)
                 {
-                    if (!string.IsNullOrEmpty(path) && path.Contains(":"))
+                    if (!string.IsNullOrEmpty(path) && System.IO.Path.IsPathRooted(path))
                     {
                         // get path root
                         string thisPathRoot = System.IO.Path.GetPathRoot(path);
 
                         // grab the drive only
-                        if (thisPathRoot.Contains(":"))
+                        if (thisPathRoot.Split(':')[0].Length == 1)
                         {
                             char volume = Convert.ToChar(thisPathRoot.Split(':')[0]);
                             CheckIfNewJournalNeeded(volume);

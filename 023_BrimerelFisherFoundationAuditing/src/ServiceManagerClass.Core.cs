@@ -278,11 +278,24 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                         // Opening the template makes the stand-in build it from its script.
                         string template = m_PlatformPath + "\\Xcalibur Database Template.mdb";
                         IsXcalLocalDatabase(ref template);
-                        CreateWorkBook(m_DBSource.DataSource);
+                        try
+                        {
+                            CreateWorkBook(m_DBSource.DataSource);
+                        }
+                        catch (IOException e)
+                        {
+                            // The database's folder is out of reach: records go to the backup until it is back.
+                            WriteToFile(e.Message, this);
+                        }
                     }
                     if (ConnectToDatabase() && BackupConnectionOk())
                     {
                         RecallBackupTask();
+                    }
+                    if (ConnectionOk() && MsgLoop != null)
+                    {
+                        // Journal the drives of the tracked files.
+                        MsgLoop.PostMessage(new MessagePacket(16896u.ToString(CultureInfo.CurrentCulture), 0, 0));
                     }
                     else if (!ConnectionOk())
                     {
