@@ -269,15 +269,16 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
             WriteServiceLog(ServiceEvent.ServiceStart, ref owner, DBServiceTableType.NoType, 0);
             CreateRecordSet();
             ConnectToBackupDatabase();
+            // Opening the template makes the stand-in build it from its script: databases and
+            // workbooks are copies of it.
+            string template = m_PlatformPath + "\\Xcalibur Database Template.mdb";
+            IsXcalLocalDatabase(ref template);
             while (!m_bStopped)
             {
                 if (!ConnectionOk() && IsConfigured())
                 {
                     if (IsAccessDB() && !File.Exists(m_DBSource.DataSource))
                     {
-                        // Opening the template makes the stand-in build it from its script.
-                        string template = m_PlatformPath + "\\Xcalibur Database Template.mdb";
-                        IsXcalLocalDatabase(ref template);
                         try
                         {
                             CreateWorkBook(m_DBSource.DataSource);

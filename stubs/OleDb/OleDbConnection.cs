@@ -79,15 +79,28 @@ namespace OleDbStandIn
             inner.ConnectionString = "Data Source=" + file + ";Version=3;Default Timeout=30";
             try
             {
-                inner.Open();
                 if (create)
                 {
-                    using (DbCommand command = inner.CreateCommand())
+                    // Built aside and moved in, so a connection opened meanwhile never sees it half made.
+                    string building = file + "." + Guid.NewGuid().ToString("N");
+                    using (DbConnection builder = sqlite.CreateConnection())
+                    using (DbCommand command = builder.CreateCommand())
                     {
+                        builder.ConnectionString = "Data Source=" + building + ";Version=3";
+                        builder.Open();
                         command.CommandText = File.ReadAllText(script);
                         command.ExecuteNonQuery();
                     }
+                    try
+                    {
+                        File.Move(building, file);
+                    }
+                    catch (IOException)
+                    {
+                        File.Delete(building);
+                    }
                 }
+                inner.Open();
             }
             catch (DbException e)
             {
