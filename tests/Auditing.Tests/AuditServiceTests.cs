@@ -67,7 +67,9 @@ namespace Auditing.Tests
                     {
                         Thread.Sleep(100);
                     }
-                    File.WriteAllText(Path.Combine(Path.GetTempPath(), "DaltelixDatabaseService.lock"), System.Diagnostics.Process.GetCurrentProcess().Id.ToString());
+                    string lockFile = Path.Combine(Path.GetTempPath(), "DaltelixDatabaseService.lock");
+                    File.WriteAllText(lockFile, System.Diagnostics.Process.GetCurrentProcess().Id.ToString());
+                    AppDomain.CurrentDomain.ProcessExit += (sender, e) => File.Delete(lockFile);
                     utility = new CFRUtility();
                     Assert.Equal(0, utility.RegisterAppSession(Environment.MachineName, "analyst", "Ann Analyst", "Tests"));
                 }
