@@ -226,7 +226,7 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
         {
             bool allowIt = false;
 
-            if (ePermission == PermissionAuthorizationManager.DisAllowed && perm.CheckOptionAgainst(OptionBits.DisableDisallowed))
+            if (ePermission == PermissionAuthorizationManager.Disallow && perm.CheckOptionAgainst(OptionBits.DisableDisallowed))
                 allowIt = true;
             else if (ePermission == PermissionAuthorizationManager.SignatureList && perm.CheckOptionAgainst(OptionBits.DisableSignature))
                 allowIt = true;
@@ -403,10 +403,10 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
                             dummy.Add(sigList.Key, sign);
                     }
                     signatureCollection.Clear();
-                    foreach (var sign in dummy)
+                    foreach (var entry in dummy)
                     {
-                        if (!signatureCollection.ContainsKey(sign.Key))
-                            signatureCollection.Add(sign.Key, sign.Value);
+                        if (!signatureCollection.ContainsKey(entry.Key))
+                            signatureCollection.Add(entry.Key, entry.Value);
                     }
                     dummy.Clear();
                 }

@@ -663,7 +663,7 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
                     {
                         // Applies only to data nodes whose flags permit the chosen permission. The
                         // others keep their current setting.
-                        if (this.FlagsAllowIt(ePerm, (INIPermission)data.Tag))
+                        if (FlagsAllowIt(ePerm, (INIPermission)data.Tag))
                         {
                             INIPermission permData = (INIPermission)data.Tag;
                             PermissionInfo perm = new PermissionInfo();
@@ -687,7 +687,7 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
             }
 
             {
-                string strPermChanged = this.GetPermissions(Convert.ToInt32(ePerm, System.Threading.Thread.CurrentThread.CurrentCulture));
+                string strPermChanged = GetPermissions(Convert.ToInt32(ePerm, System.Threading.Thread.CurrentThread.CurrentCulture));
 
                 // Image index 5 marks an application node. Its own text is the application name,
                 // and the option group does not apply to it.
@@ -852,7 +852,7 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
                 // The numbers 0 to 4 passed to GetPermissions match Disallow, SignatureList,
                 // SuperPass, Password and Allow in these handlers, and match the image indexes
                 // below.
-                String strOperation = Resources.GloballySetto + this.GetPermissions(0);
+                String strOperation = Resources.GloballySetto + GetPermissions(0);
                 DataBaseEventLog.ShowMessage(Resources.TreeNodePermission, strOperation);
                 CommonUtils.WriteToLogFile(strOperation, ex.StackTrace);
             }
@@ -871,7 +871,7 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
             }
             catch (Exception ex)
             {
-                String strOperation = Resources.GloballySetto + this.GetPermissions(1);
+                String strOperation = Resources.GloballySetto + GetPermissions(1);
                 DataBaseEventLog.ShowMessage(Resources.TreeNodePermission, strOperation);
                 CommonUtils.WriteToLogFile(strOperation, ex.StackTrace);
             }
@@ -890,7 +890,7 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
             }
             catch (Exception ex)
             {
-                String strOperation = Resources.GloballySetto + this.GetPermissions(2);
+                String strOperation = Resources.GloballySetto + GetPermissions(2);
                 DataBaseEventLog.ShowMessage(Resources.TreeNodePermission, strOperation);
                 CommonUtils.WriteToLogFile(strOperation, ex.StackTrace);
             }
@@ -909,7 +909,7 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
             }
             catch (Exception ex)
             {
-                String strOperation = Resources.GloballySetto + this.GetPermissions(3);
+                String strOperation = Resources.GloballySetto + GetPermissions(3);
                 DataBaseEventLog.ShowMessage(Resources.TreeNodePermission, strOperation);
                 CommonUtils.WriteToLogFile(strOperation, ex.StackTrace);
             }
@@ -923,7 +923,7 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
             }
             catch (Exception ex)
             {
-                String strOperation = Resources.GloballySetto + this.GetPermissions(4);
+                String strOperation = Resources.GloballySetto + GetPermissions(4);
                 DataBaseEventLog.ShowMessage(Resources.TreeNodePermission, strOperation);
                 CommonUtils.WriteToLogFile(strOperation, ex.StackTrace);
             }

@@ -4,6 +4,7 @@ using System.Threading;
 using System.Diagnostics.CodeAnalysis;
 using BrimerelFisher.Foundation.Auditing.CommonUtil;
 using BrimerelFisher.Foundation.Auditing.XcalUserManager.Properties;
+using Mutex = NamedMutexStandIn.Mutex;
 
 namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
 {
@@ -15,7 +16,7 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
 		[STAThread]
 		static void Main()
 		{
-			Mutex mutex = new System.Threading.Mutex(false, "AuthorizationManager");
+			Mutex mutex = new Mutex(false, "AuthorizationManager");
 			// A zero timeout makes this a non-blocking test, so a second instance fails at once
 			// and is refused instead of waiting for the first to exit.
 			if (mutex.WaitOne(0, false))

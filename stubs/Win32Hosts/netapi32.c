@@ -213,3 +213,26 @@ int NetLocalGroupGetMembers(const wchar16 *server, const wchar16 *groupName, uin
     *buffer = b.block;
     return NERR_Success;
 }
+
+/* LOCALGROUP_INFO_0: the names of this machine's groups. All in one call. */
+int NetLocalGroupEnum(const wchar16 *server, uint32_t level, void **buffer, uint32_t maxLength, uint32_t *read,
+                      uint32_t *total, void **resume)
+{
+    struct group *gr;
+    size_t n = 0;
+    Block b;
+    setgrent();
+    while (getgrent() != NULL)
+        n++;
+    block_new(&b, n * sizeof(void *));
+    *read = 0;
+    setgrent();
+    while (*read < n && (gr = getgrent()) != NULL)
+        put(&b, (*read)++ * sizeof(void *), gr->gr_name);
+    endgrent();
+    for (uint32_t i = 0; i < *read; i++)
+        fix(&b, i * sizeof(void *));
+    *total = *read;
+    *buffer = b.block;
+    return NERR_Success;
+}
