@@ -696,6 +696,7 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
 				{
 					rdbHidden.Checked = true;
 				}
+				m_nRadioVisibility = rdbGrayed.Checked ? 1 : 0;
 				//Start: Fix for Bug 239
 				if (m_currentUserSign.Contains(commet))
 				{
