@@ -119,7 +119,7 @@ namespace BrimerelFisher.Foundation.Auditing.CommonUtil
                         Font font = i == 0 ? titleFont : printFont;
                         SizeF size = g.MeasureString(headingLines[i].Trim(), font, (int)width);
                         float x = centerOnPage ? left + (width - size.Width) / 2 : left;
-                        g.DrawString(headingLines[i].Trim(), font, brush, new RectangleF(x, y, size.Width + 1, size.Height));
+                        g.DrawString(headingLines[i].Trim(), font, brush, x, y);
                         y += size.Height + 2;
                     }
                 }
@@ -263,19 +263,23 @@ namespace BrimerelFisher.Foundation.Auditing.CommonUtil
 
         private void DrawRow(Graphics g, string[] texts, Font font, float x, float y, float height, Brush background)
         {
-            using (StringFormat format = new StringFormat(StringFormatFlags.NoWrap) { Trimming = StringTrimming.EllipsisCharacter, LineAlignment = StringAlignment.Center })
+            for (int c = 0; c < texts.Length; c++)
             {
-                for (int c = 0; c < texts.Length; c++)
+                RectangleF cell = new RectangleF(x, y, columnWidths[c], height);
+                if (background != null)
                 {
-                    RectangleF cell = new RectangleF(x, y, columnWidths[c], height);
-                    if (background != null)
-                    {
-                        g.FillRectangle(background, cell);
-                    }
-                    g.DrawRectangle(Pens.Black, cell.X, cell.Y, cell.Width, cell.Height);
-                    g.DrawString(texts[c], font, Brushes.Black, new RectangleF(cell.X + 2, cell.Y, cell.Width - 4, cell.Height), format);
-                    x += columnWidths[c];
+                    g.FillRectangle(background, cell);
                 }
+                g.DrawRectangle(Pens.Black, cell.X, cell.Y, cell.Width, cell.Height);
+                // Text is drawn at a point (Mono's printing drops text laid out in a rectangle),
+                // cut to the cell's width.
+                string text = texts[c] ?? string.Empty;
+                while (text.Length > 0 && g.MeasureString(text, font).Width > cell.Width - 2)
+                {
+                    text = text.Substring(0, text.Length - 1);
+                }
+                g.DrawString(text, font, Brushes.Black, cell.X + 1, cell.Y + 2);
+                x += columnWidths[c];
             }
         }
     }
