@@ -735,6 +735,7 @@ namespace BrimerelFisher.Foundation.Auditing.CRCValidation
 					xFile.FilePath = filePath;
 
                     WindowsImpersonationContext wc = WindowsIdentity.Impersonate(System.IntPtr.Zero);
+					crcNumber = 0;
 					if(File.Exists(filePath))  
 					{
 						remoteObject.CalculateFileCRC(filePath,ref crcNumber);

@@ -264,6 +264,10 @@ namespace BrimerelFisher.Foundation.Auditing.CRCValidation
             Graphics gfx = e.Graphics;
 
             RectangleF rcVisClip = gfx.VisibleClipBounds;
+            // Mono's printer graphics reports no visible area (and so clips text laid out in a
+            // rectangle away, hence NoClip below): the whole page is printable.
+            if( rcVisClip.IsEmpty )
+                rcVisClip = e.PageBounds;
             // A negative clip X means margins are converted from pixels to hundredths of an inch.
             // Otherwise margins are shifted by half the unprintable border, e.g. page width 850
             // with clip width 800 shifts left by 25.5.
@@ -416,7 +420,7 @@ namespace BrimerelFisher.Foundation.Auditing.CRCValidation
                             stringFormat1.Alignment = StringAlignment.Far;
 
                         stringFormat1.LineAlignment = StringAlignment.Center;
-                        stringFormat1.FormatFlags = StringFormatFlags.NoWrap;
+                        stringFormat1.FormatFlags = StringFormatFlags.NoWrap | StringFormatFlags.NoClip;
                         stringFormat1.Trimming = StringTrimming.EllipsisCharacter;
 
                         float locRowY = 0;
@@ -493,7 +497,7 @@ namespace BrimerelFisher.Foundation.Auditing.CRCValidation
                                 stringFormat2.Alignment = StringAlignment.Far;
 
                             stringFormat2.LineAlignment = StringAlignment.Far;
-                            stringFormat2.FormatFlags = StringFormatFlags.NoWrap;
+                            stringFormat2.FormatFlags = StringFormatFlags.NoWrap | StringFormatFlags.NoClip;
                             stringFormat2.Trimming = StringTrimming.EllipsisCharacter;
 
                             String drawStr = String.Empty;

@@ -16,7 +16,7 @@ namespace BrimerelFisher.Foundation.Auditing.CRCValidation
         static void Main()
         {
             // The named mutex keeps this application to one running instance.
-            using (System.Threading.Mutex single_process = new System.Threading.Mutex(false, "CRCValidation"))
+            using (NamedMutexStandIn.Mutex single_process = new NamedMutexStandIn.Mutex(false, "CRCValidation"))
             {
                 // Zero timeout: a second launch does not wait; it shows the warning and exits.
                 if (single_process.WaitOne(0, false))

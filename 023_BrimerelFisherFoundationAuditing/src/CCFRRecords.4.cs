@@ -818,7 +818,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 
             // Make the path and filename buffers
             Makepath(ref fullPath, drive, path, null, null);
-            string filePath = fullPath + @"\"; /* For validating at the database level end*/
+            string filePath = path + Path.DirectorySeparatorChar; /* For validating at the database level end*/
 
             Makepath(ref fullPath, null, null, filename, ext);
             string filename_ext = filename + "." + ext;

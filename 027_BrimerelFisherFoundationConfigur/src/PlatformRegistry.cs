@@ -238,6 +238,9 @@ namespace BrimerelFisher.Foundation.Configuration
 							AuditingLocalMachineRegistryKey.Auditing, key);
 					}
 					break;
+				case AuditingLocalMachineRegistryKey.BrimerelXCALIBURRegistryKeyPath:
+					returnKey = GetLocalMachineRegistryKey(AuditingLocalMachineRegistryKey.DataSetList, permission, access);
+					break;
 			}
 
 			return returnKey;
@@ -405,6 +408,12 @@ namespace BrimerelFisher.Foundation.Configuration
 							AuditingCurrentUserRegistryKey.Auditing, key, permission);
 					}
 					break;
+				case AuditingCurrentUserRegistryKey.BrimerelXCALIBURRegistryKeyPath:
+					returnKey = GetCurrentUserRegistryKey(AuditingCurrentUserRegistryKey.CRCValidation, permission);
+					break;
+				case AuditingCurrentUserRegistryKey.XcaliburRootPathRegistryKeyPath:
+					returnKey = GetCurrentUserRegistryKey(AuditingCurrentUserRegistryKey.DefaultFolders, permission);
+					break;
 			}
 
 			return returnKey;
@@ -478,6 +487,12 @@ namespace BrimerelFisher.Foundation.Configuration
 						returnKey = CreateKey(
 							AuditingCurrentUserRegistryKey.Auditing, key, permission);
 					}
+					break;
+				case AuditingCurrentUserRegistryKey.BrimerelXCALIBURRegistryKeyPath:
+					returnKey = GetCurrentUserRegistryKey(AuditingCurrentUserRegistryKey.CRCValidation, permission, access);
+					break;
+				case AuditingCurrentUserRegistryKey.XcaliburRootPathRegistryKeyPath:
+					returnKey = GetCurrentUserRegistryKey(AuditingCurrentUserRegistryKey.DefaultFolders, permission, access);
 					break;
 			}
 

@@ -13,7 +13,11 @@ namespace BrimerelFisher.Foundation.Configuration
         DataSetListDlg,
         DataSetVals,
         MultiUser,
-        Global
+        Global,
+        /// <summary>
+        /// The CRC validation program's name for the DataSetList key (its "Selected Name").
+        /// </summary>
+        BrimerelXCALIBURRegistryKeyPath
     }
 
     /// <summary>
@@ -28,7 +32,13 @@ namespace BrimerelFisher.Foundation.Configuration
         CRCValidation,
         DefaultFolders,
         XConvert,
-        LibraryManager
+        LibraryManager,
+        /// <summary>
+        /// The CRC validation program's names for its own key (CRCValidation) and for the
+        /// DefaultFolders key.
+        /// </summary>
+        BrimerelXCALIBURRegistryKeyPath,
+        XcaliburRootPathRegistryKeyPath
     }
 
     public enum DeviceType
