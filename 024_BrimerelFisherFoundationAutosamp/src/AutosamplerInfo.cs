@@ -14,9 +14,9 @@ namespace BrimerelFisher.Foundation.Autosampler {
     #endregion
     #region Functions
     #region Interface Functions
-    unsafe private IAutoSamplerConfigInterface* m_autoSamplerConfiguration = null;
-    unsafe private IAutoSamplerInfoInterface2* m_autoSamplerInformation = null;
-    unsafe private IASInjectionValidation* m_autoSamplerInjectionValidation = null;
+    private IAutoSamplerConfigInterface m_autoSamplerConfiguration = null;
+    private IAutoSamplerInfoInterface2 m_autoSamplerInformation = null;
+    private IASInjectionValidation m_autoSamplerInjectionValidation = null;
     #endregion
     #region Private functions
     /// <summary>

@@ -109,7 +109,7 @@ namespace BrimerelFisher.Foundation.Devices
                     DeviceConfigInfo config = new DeviceConfigInfo(deviceName);
 
                     // Create an instance of the device COM object.
-                    _virtualControllerType = Type.GetTypeFromProgID(config.VirtualDeviceProgId, true);
+                    _virtualControllerType = ComActivation.ProgIds.GetTypeFromProgID(config.VirtualDeviceProgId, true);
                     _xControl = Activator.CreateInstance(_virtualControllerType);
 
                     // The sinks connect the controller's callbacks to the handlers below. They are
@@ -607,7 +607,7 @@ namespace BrimerelFisher.Foundation.Devices
                     // The sub-storage is only probed for existence here. It is released straight
                     // away, and the controller gets the file names instead.
                     isStorageFound = true;
-                    Marshal.ReleaseComObject(deviceStorage);
+                    if (Marshal.IsComObject(deviceStorage)) Marshal.ReleaseComObject(deviceStorage);
                 }
                 catch (Exception exception)
                 {
@@ -619,7 +619,7 @@ namespace BrimerelFisher.Foundation.Devices
             {
                 // The method storage is always released, including on the early return when the
                 // device storage is missing.
-                Marshal.ReleaseComObject(methodStorage);
+                if (Marshal.IsComObject(methodStorage)) Marshal.ReleaseComObject(methodStorage);
             }
 
             if (_xControl != null)
@@ -761,7 +761,7 @@ namespace BrimerelFisher.Foundation.Devices
                                 {
                                     // The sub-storage is released only after the controller
                                     // returns, so the controller must not keep it past the call.
-                                    Marshal.ReleaseComObject(deviceStorage);
+                                    if (Marshal.IsComObject(deviceStorage)) Marshal.ReleaseComObject(deviceStorage);
                                 }
 
                             }
@@ -781,7 +781,7 @@ namespace BrimerelFisher.Foundation.Devices
                 }
                 finally
                 {
-                    Marshal.ReleaseComObject(methodStorage);
+                    if (Marshal.IsComObject(methodStorage)) Marshal.ReleaseComObject(methodStorage);
                 }
             }
 
@@ -986,7 +986,7 @@ namespace BrimerelFisher.Foundation.Devices
             {
                 try
                 {
-                    Marshal.ReleaseComObject(_xControl);
+                    if (Marshal.IsComObject(_xControl)) Marshal.ReleaseComObject(_xControl); else (_xControl as IDisposable)?.Dispose();
                 }
                 catch (Exception exception)
                 {

@@ -102,7 +102,7 @@ namespace BrimerelFisher.Foundation.Devices
             }
             // Any validation result other than Ok counts as failure; the specific reason is not
             // passed back.
-            return _autoSampler.ValidateVial(vial, trayName, isAcquisition) == AutosamplerInfo.Validate.Ok;
+            return _autoSampler.ValidateVial(vial, trayName, isAcquisition) == ValidationResult.Valid;
         }
 
         /// <summary>

@@ -15,5 +15,9 @@ namespace BrimerelFisher.Foundation.Devices
         /// The method has not been changed
         /// </summary>
         MethodUnchanged = 0x1,
+        /// <summary>
+        /// The device keeps the method it has: the method is unchanged
+        /// </summary>
+        DoNotSendMethod = MethodUnchanged,
     }
 }

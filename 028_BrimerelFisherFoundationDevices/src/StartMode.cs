@@ -9,6 +9,12 @@ namespace BrimerelFisher.Foundation.Devices
         Device,
     
         /// <summary>Contact closure Start Mode </summary>
-        ContactClosure
+        ContactClosure,
+
+        /// <summary>The device starts the run itself (the start device)</summary>
+        Normal = Device,
+
+        /// <summary>The device waits for the start device's contact closure</summary>
+        Subordinate = ContactClosure
     }
 }
