@@ -89,7 +89,7 @@ namespace BrimerelFisher.CommonCore.Data.Business
     {
         private const int UserColumnCount = 20;
 
-        private static readonly PropertyInfo[] Columns = typeof(SampleInformation).GetProperties()
+        internal static readonly PropertyInfo[] Columns = typeof(SampleInformation).GetProperties()
             .Where(property => property.CanWrite && property.GetSetMethod() != null).ToArray();
 
         private readonly string[] _labels = new string[UserColumnCount];
@@ -220,13 +220,13 @@ namespace BrimerelFisher.CommonCore.Data.Business
         {
         }
 
-        private static string ToText(object value)
+        internal static string ToText(object value)
         {
             return value is Enum ? Convert.ToInt32(value, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture)
                                  : Convert.ToString(value, CultureInfo.InvariantCulture);
         }
 
-        private static object FromText(string text, Type type)
+        internal static object FromText(string text, Type type)
         {
             return type.IsEnum ? Enum.ToObject(type, int.Parse(text, CultureInfo.InvariantCulture))
                                : Convert.ChangeType(text, type, CultureInfo.InvariantCulture);

@@ -35,6 +35,7 @@ namespace Devices.Tests
             Directory.CreateDirectory(Path.Combine(Folder, "registry"));
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Folder, "registry"));
             Environment.SetEnvironmentVariable("TMPDIR", Folder);
+            AppDomain.CurrentDomain.DomainUnload += (sender, args) => Directory.Delete(Folder, true);
             Install(Instrument, "MS", "StandIn.Instrument");
             Install(Autosampler, "Autosampler", "StandIn.Autosampler");
             Install("Missing", "LC", "No.Such.Driver");
