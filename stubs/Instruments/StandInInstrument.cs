@@ -34,7 +34,7 @@ namespace InstrumentStandIn
         /// <summary>
         /// Where a device's settings are while its driver is created (028's Devices key).
         /// </summary>
-        private const string SettingsKey = @"Software\Daltelix\Xcalibur\Devices\{0}\Settings";
+        internal const string SettingsKey = @"Software\Daltelix\Xcalibur\Devices\{0}\Settings";
 
         /// <summary>
         /// The message flag of an error and the error code of a refused command.
@@ -290,7 +290,7 @@ namespace InstrumentStandIn
         /// <summary>
         /// The first installed device whose value names this ProgID.
         /// </summary>
-        protected static string FindDevice(string progId, string valueName)
+        internal static string FindDevice(string progId, string valueName)
         {
             using (RegistryKey devices = Registry.LocalMachine.OpenSubKey(DevicesKey))
             {
