@@ -104,6 +104,33 @@ namespace Devices.Tests
         }
 
         [Fact]
+        public void TheDriverIsMadeWithTheInstrumentsSavedSettingsAndTheDevicesOwnComeBack()
+        {
+            const string Saved = @"Software\BrimerelFisher\Foundation\Instruments\Bench\" + TestEnvironment.Autosampler + @"\Settings";
+            using (var settings = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(Saved))
+            {
+                settings.SetValue("Trays", "Rack");
+                settings.SetValue("VialsX", 2);
+                settings.SetValue("VialsY", 2);
+            }
+            string method = TestEnvironment.MethodFile(1, 0.01);
+            using (var device = new DeviceEx(TestEnvironment.Autosampler, "Bench"))
+            {
+                device.Initialize();
+                Assert.True(TestEnvironment.WaitFor(() => device.Status == DeviceStatus.Ready));
+                Assert.False(device.PrepareForRun("s.raw", method, "seq.sld", 1, StartMode.Normal, "Rack:5", 5, RunOptions.None));
+                Assert.True(device.PrepareForRun("s.raw", method, "seq.sld", 1, StartMode.Normal, "Rack:4", 5, RunOptions.None));
+                // The autosampler information is asked after the device's own settings are back.
+                Assert.True(device.ValidateVial("Tray1:5", null, true));
+            }
+            using (var own = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Daltelix\Xcalibur\Devices\" + TestEnvironment.Autosampler + @"\Settings"))
+            {
+                Assert.Equal(10, own.GetValue("VialsX"));
+            }
+            Assert.Null(Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\BrimerelFisher\Foundation\AcquisitionServer\TempSettings"));
+        }
+
+        [Fact]
         public void ADeviceThatIsNotAnAutosamplerHasNoAutosamplerInfo()
         {
             Assert.Throws<System.ArgumentException>(() => new AutosamplerInfo(TestEnvironment.Instrument));
