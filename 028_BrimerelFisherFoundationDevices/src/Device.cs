@@ -18,8 +18,8 @@ namespace BrimerelFisher.Foundation.Devices
         /// <summary>
         /// All three keys are opened under HKEY_LOCAL_MACHINE.
         /// </summary>
-        private const string XcaliburDevicesKey = @"Software\Daltelix\Xcalibur\Devices";
-        private const string InstrumentsKey = @"Software\BrimerelFisher\Foundation\Instruments";
+        private const string XcaliburDevicesKey = @"Software\Finnigan\Xcalibur\Devices";
+        private const string InstrumentsKey = @"Software\Brimerel Scientific\Foundation\Instruments";
         /// <summary>
         /// Only one device at a time can use this backup key, because every instance uses the same
         /// path.

@@ -60,7 +60,7 @@ namespace DevicesExample
                 }
                 Registry.LocalMachine.CreateSubKey(@"Software\Finnigan\Xcalibur\CurrentConfig\" + device[0]).Close();
             }
-            using (RegistryKey settings = Registry.LocalMachine.CreateSubKey(@"Software\Daltelix\Xcalibur\Devices\" + Autosampler + @"\Settings"))
+            using (RegistryKey settings = Registry.LocalMachine.CreateSubKey(@"Software\Finnigan\Xcalibur\Devices\" + Autosampler + @"\Settings"))
             {
                 settings.SetValue("Trays", "Tray1;Tray2");
                 settings.SetValue("VialsX", 10);

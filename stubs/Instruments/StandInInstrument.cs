@@ -32,9 +32,9 @@ namespace InstrumentStandIn
         private const string DevicesKey = @"Software\Finnigan\Xcalibur\Devices";
 
         /// <summary>
-        /// Where a device's settings are while its driver is created (028's Devices key).
+        /// Where a device's settings are while its driver is created (027's Devices key too, as 028 reads it).
         /// </summary>
-        internal const string SettingsKey = @"Software\Daltelix\Xcalibur\Devices\{0}\Settings";
+        internal const string SettingsKey = @"Software\Finnigan\Xcalibur\Devices\{0}\Settings";
 
         /// <summary>
         /// The message flag of an error and the error code of a refused command.

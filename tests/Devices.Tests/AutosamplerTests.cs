@@ -106,7 +106,7 @@ namespace Devices.Tests
         [Fact]
         public void TheDriverIsMadeWithTheInstrumentsSavedSettingsAndTheDevicesOwnComeBack()
         {
-            const string Saved = @"Software\BrimerelFisher\Foundation\Instruments\Bench\" + TestEnvironment.Autosampler + @"\Settings";
+            const string Saved = @"Software\Brimerel Scientific\Foundation\Instruments\Bench\" + TestEnvironment.Autosampler + @"\Settings";
             using (var settings = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(Saved))
             {
                 settings.SetValue("Trays", "Rack");
@@ -123,7 +123,7 @@ namespace Devices.Tests
                 // The autosampler information is asked after the device's own settings are back.
                 Assert.True(device.ValidateVial("Tray1:5", null, true));
             }
-            using (var own = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Daltelix\Xcalibur\Devices\" + TestEnvironment.Autosampler + @"\Settings"))
+            using (var own = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Finnigan\Xcalibur\Devices\" + TestEnvironment.Autosampler + @"\Settings"))
             {
                 Assert.Equal(10, own.GetValue("VialsX"));
             }

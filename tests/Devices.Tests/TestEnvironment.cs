@@ -39,7 +39,7 @@ namespace Devices.Tests
             Install(Instrument, "MS", "StandIn.Instrument");
             Install(Autosampler, "Autosampler", "StandIn.Autosampler");
             Install("Missing", "LC", "No.Such.Driver");
-            using (RegistryKey settings = Registry.LocalMachine.CreateSubKey(@"Software\Daltelix\Xcalibur\Devices\" + Autosampler + @"\Settings"))
+            using (RegistryKey settings = Registry.LocalMachine.CreateSubKey(@"Software\Finnigan\Xcalibur\Devices\" + Autosampler + @"\Settings"))
             {
                 settings.SetValue("Trays", "Tray1;Tray2");
                 settings.SetValue("VialsX", 10);
