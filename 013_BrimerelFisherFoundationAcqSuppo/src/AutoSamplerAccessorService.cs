@@ -3,13 +3,14 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.ServiceModel;
-using System.ServiceProcess;
+using ServiceProcessStandIn;
 using System.Threading;
 using System.Windows.Forms;
 using BrimerelFisher.Foundation.Acquisition;
 using BrimerelFisher.Foundation.Autosampler;
 using BrimerelFisher.Foundation.Configuration;
 using BrimerelFisher.Foundation.Data;
+using MonoProcessStandIn;
 using IAutoSamplerAccessor = BrimerelFisher.Foundation.Acquisition.IAutoSamplerAccessor;
 
 /// <summary>
@@ -261,17 +262,8 @@ namespace BrimerelFisher.Foundation.AcqSupportTray
 
         private static bool IsInstrumentConfigRunning()
         {
-            foreach (var process in Process.GetProcesses())
-            {
-                // Substring match, so any process whose name contains "InstConfig" counts as
-                // running.
-                if (process.ProcessName.Contains(InstConfigProcessName))
-                {
-                    return true;
-                }
-            }
-
-            return false;
+            // Mono names a program's process after the runtime: found by its program file.
+            return MonoProcess.GetProcessesByName(InstConfigProcessName).Length > 0;
         }
 
         private static bool IsAcquisitionServiceRunning()
@@ -688,6 +680,9 @@ namespace BrimerelFisher.Foundation.AcqSupportTray
         {
             InitializeComponent();
 
+            // The tray icon is all this application shows.
+            notifyIconSupportTray.Visible = true;
+
             // Minimize this form becuase this app only has a tray icon
             WindowState = FormWindowState.Minimized;
         }
@@ -734,7 +729,7 @@ namespace BrimerelFisher.Foundation.AcqSupportTray
                 _autosamplerAccessorServiceHost = new ServiceHost(new AutoSamplerAccessorService(this), new[] { new System.Uri(AutoSamplerAccessorService.Uri) });
                 // The pipe endpoint address is resolved relative to the Uri base address given to
                 // the ServiceHost.
-                _autosamplerAccessorServiceHost.AddServiceEndpoint(typeof(IAutoSamplerAccessor), new NetNamedPipeBinding(), AutoSamplerAccessorService.PipeName);
+                _autosamplerAccessorServiceHost.AddServiceEndpoint(typeof(IAutoSamplerAccessor), NetNamedPipeBindingHelper.DefaultBinding, AutoSamplerAccessorService.PipeName);
                 _autosamplerAccessorServiceHost.Open();
 
                 _launchResponse = new BrimerelFisher.Foundation.SyncLaunch.LaunchResponse();
@@ -808,6 +803,9 @@ namespace BrimerelFisher.Foundation.AcqSupportTray
         /// </param>
         private void FormMain_FormClosed(object sender, FormClosedEventArgs e)
         {
+            // Mono takes the icon out of the tray only while the message loop runs, not on Dispose.
+            notifyIconSupportTray.Visible = false;
+
             // End the WCF host for the AutoSampler accessor service
             try
             {

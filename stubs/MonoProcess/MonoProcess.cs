@@ -17,16 +17,18 @@ namespace MonoProcessStandIn
             foreach (Process process in Process.GetProcesses())
             {
                 string[] args;
+                string name;
                 try
                 {
                     args = File.ReadAllText("/proc/" + process.Id + "/cmdline").Split('\0');
+                    name = process.ProcessName;
                 }
-                catch (IOException)
+                catch (Exception e) when (e is IOException || e is InvalidOperationException)
                 {
-                    continue;
+                    continue; // it has exited
                 }
                 string program = args.Skip(1).FirstOrDefault(arg => !arg.StartsWith("-", StringComparison.Ordinal));
-                if (process.ProcessName == processName || (Path.GetFileName(args[0]).StartsWith("mono", StringComparison.Ordinal)
+                if (name == processName || (Path.GetFileName(args[0]).StartsWith("mono", StringComparison.Ordinal)
                     && program != null && string.Equals(Path.GetFileName(program), processName + ".exe", StringComparison.OrdinalIgnoreCase)))
                 {
                     found.Add(process);
