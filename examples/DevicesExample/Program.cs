@@ -59,6 +59,8 @@ namespace DevicesExample
                     key.SetValue("ConfigUIProgId", device[2] + "Config");
                 }
                 Registry.LocalMachine.CreateSubKey(@"Software\Finnigan\Xcalibur\CurrentConfig\" + device[0]).Close();
+                // Every installed device has its Settings: an instrument keeps its devices as copies of them.
+                Registry.LocalMachine.CreateSubKey(@"Software\Finnigan\Xcalibur\Devices\" + device[0] + @"\Settings").Close();
             }
             using (RegistryKey settings = Registry.LocalMachine.CreateSubKey(@"Software\Finnigan\Xcalibur\Devices\" + Autosampler + @"\Settings"))
             {

@@ -59,5 +59,10 @@ namespace NamedMutexStandIn
         {
             file.Dispose();
         }
+
+        public void Close()
+        {
+            Dispose();
+        }
     }
 }

@@ -42,7 +42,7 @@ namespace BrimerelFisher.Foundation.InstConfig
             // A device with no config UI ProgID gets no COM object at all and is never Valid.
             if (deviceInfo.ConfigUIProgId != null)
             {
-               m_virtualControllerType2 = Type.GetTypeFromProgID(deviceInfo.ConfigUIProgId, true);
+               m_virtualControllerType2 = ComActivation.ProgIds.GetTypeFromProgID(deviceInfo.ConfigUIProgId, true);
                try
                {
                   m_xControl2 = Activator.CreateInstance(m_virtualControllerType2);

@@ -85,8 +85,9 @@ namespace BrimerelFisher.Foundation.InstConfig
 							// Load all devices
 							instrument.AddDevices(instname.Value.DeviceNames, true);
 
-							// Mark the newly added instrument as the default
-							if (instname.Key == defInst)
+							// Mark the newly added instrument as the default (registry key names
+							// ignore case, and may come back in another case than the value)
+							if (string.Equals(instname.Key, defInst, StringComparison.OrdinalIgnoreCase))
 							{
 								// Setting the default here still rebuilds the current config from
 								// the registry, and this runs after all its devices were added.
@@ -161,7 +162,7 @@ namespace BrimerelFisher.Foundation.InstConfig
 
 							// Copy settings from instrument to current config
                             string instSettingPath = string.Format(CultureInfo.InvariantCulture, @"{0}\{1}\{2}\Settings", @"Software\Brimerel Scientific\Foundation\Instruments", instName, di.Name);
-							string curConfSettingPath = string.Format(CultureInfo.InvariantCulture, @"{0}\{1}\Settings", @"Software\Daltelix\Xcalibur\Devices", di.Name);
+							string curConfSettingPath = string.Format(CultureInfo.InvariantCulture, @"{0}\{1}\Settings", @"Software\Finnigan\Xcalibur\Devices", di.Name);
 							// For instrument "A" and device "B", this copies
 							// Instruments\A\B\Settings onto Devices\B\Settings, replacing what was
 							// there.
@@ -229,7 +230,7 @@ namespace BrimerelFisher.Foundation.InstConfig
 			{
                 if (m_isLoadingXcalibur == false)
                 {
-                    using (RegistryKey currentConfigKey = Registry.LocalMachine.OpenSubKey(@"Software\Daltelix\Xcalibur\CurrentConfig", true))
+                    using (RegistryKey currentConfigKey = Registry.LocalMachine.OpenSubKey(@"Software\Finnigan\Xcalibur\CurrentConfig", true))
                     {
                         // The empty using block only creates the key and closes its handle.
                         using (RegistryKey dev = currentConfigKey.CreateSubKey(deviceName)) { }
@@ -244,7 +245,7 @@ namespace BrimerelFisher.Foundation.InstConfig
 			if (instrument == m_defaultInstrument)
 			{
 				string instSettingPath = string.Format(CultureInfo.InvariantCulture, @"{0}\{1}\{2}\Settings", @"Software\Brimerel Scientific\Foundation\Instruments", m_defaultInstrument.Name, deviceName);
-				string curConfSettingPath = string.Format(CultureInfo.InvariantCulture, @"{0}\{1}\Settings", @"Software\Daltelix\Xcalibur\Devices", deviceName);
+				string curConfSettingPath = string.Format(CultureInfo.InvariantCulture, @"{0}\{1}\Settings", @"Software\Finnigan\Xcalibur\Devices", deviceName);
 				RegistryUtility.CopySubKeyTree(Registry.LocalMachine, instSettingPath, Registry.LocalMachine, curConfSettingPath, true);
 			}
 		}
@@ -254,7 +255,7 @@ namespace BrimerelFisher.Foundation.InstConfig
 			// If this is the default instrument, then update the current config for Xcalibur
 			if (instrument == m_defaultInstrument)
 			{
-				using (RegistryKey currentConfigKey = Registry.LocalMachine.OpenSubKey(@"Software\Daltelix\Xcalibur\CurrentConfig", true))
+				using (RegistryKey currentConfigKey = Registry.LocalMachine.OpenSubKey(@"Software\Finnigan\Xcalibur\CurrentConfig", true))
 				{
 					try
 					{

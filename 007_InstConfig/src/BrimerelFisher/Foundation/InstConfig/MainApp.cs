@@ -11,6 +11,8 @@ using System.Globalization;
 using BrimerelFisher.Foundation.InstConfig.Properties;
 using System.Collections.Specialized;
 using BrimerelFisher.Foundation.Auditing.CommonUtil;
+using Mutex = NamedMutexStandIn.Mutex;
+using MonoProcessStandIn;
 
 namespace BrimerelFisher.Foundation.InstConfig
 {
@@ -156,12 +158,12 @@ namespace BrimerelFisher.Foundation.InstConfig
             string processName = "BrimerelFisher.Foundation.AcqSupportTray";
             
             // Is the support tray program currently running?
-            Process[] existingProcesses = System.Diagnostics.Process.GetProcessesByName(processName);
+            Process[] existingProcesses = MonoProcess.GetProcessesByName(processName);
             foreach (Process proc in existingProcesses)
             {
                 // Restarts from the running copy's full path; without one, the bare file name in
                 // the field is used. With several copies, the last path wins.
-                _acqSupportTrayExecutable = proc.MainModule.FileName;
+                _acqSupportTrayExecutable = MonoProcess.GetMainModuleFileName(proc);
                 proc.Kill();
                 // Waits at most 5000 ms per process; one still alive after that is not reported.
                 proc.WaitForExit(5000);
@@ -178,7 +180,7 @@ namespace BrimerelFisher.Foundation.InstConfig
                     Process process = Process.Start(_acqSupportTrayExecutable);
                 
                     // Wait for process to spin up and enter its message loop.
-                    bool isIdle = process.WaitForInputIdle(5000);
+                    bool isIdle = MonoProcess.WaitForInputIdle(process, 5000);
                     if (!isIdle)
                     {
                         // Unsuccessful relaunch.
@@ -243,7 +245,8 @@ namespace BrimerelFisher.Foundation.InstConfig
             string _mutexNm = "{C5CBE2F2-A2A1-46b8-BB44-102BB9E92DE6}";
             // initiallyOwned is false, so only the name's existence marks a running copy; without
             // a Global\ prefix it is per session.
-            m_Mutex = new Mutex(false, _mutexNm, out _createdMutex);
+            m_Mutex = new Mutex(false, _mutexNm);
+            _createdMutex = m_Mutex.WaitOne(0, false);
 
             // Did the mutex object get create
             if (!_createdMutex)

@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using BrimerelFisher.Foundation.Configuration;
 
-namespace RegisterConfiguredDevicesApp
+namespace BrimerelFisher.Foundation.Configuration
 {
-    internal static class XcaliburInfo
+    public static class XcaliburInfo
     {
         public const string ConfigRoot = @"Software\Finnigan\Xcalibur\CurrentConfig";
         public const string DevicesRoot = @"Software\Finnigan\Xcalibur\Devices";
