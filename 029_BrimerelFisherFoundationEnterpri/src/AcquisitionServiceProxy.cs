@@ -6,7 +6,7 @@ using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Reflection;
-using System.ServiceProcess;
+using ServiceProcessStandIn;
 using System.Threading;
 using BrimerelFisher.Foundation.Acquisition;
 using BrimerelFisher.Foundation.Configuration;

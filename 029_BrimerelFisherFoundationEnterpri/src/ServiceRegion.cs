@@ -31,5 +31,19 @@ namespace BrimerelFisher.Foundation.Enterprise.Client {
         /// The interface needed to communicate with iLink3 X (IAcquisition).
         /// </summary>
         IAcquisition,
+        /// <summary>
+        /// An entity the enterprise service hands a VI extension's event to: an application that
+        /// registered as an entity (IDataAcquisitionRequest).
+        /// </summary>
+        VacuumExtensionRequest = IDataAcquisitionRequest,
+        /// <summary>
+        /// An entity the enterprise service hands an entity's request to: a VI extension that
+        /// registered as an entity (IVIExtension).
+        /// </summary>
+        ViExtensionRequest = IVIExtension,
+        /// <summary>
+        /// The region a VI extension registers its entity id under (IVIExtension).
+        /// </summary>
+        Entity = IVIExtension,
     }
 }

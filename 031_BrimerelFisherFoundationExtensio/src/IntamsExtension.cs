@@ -611,7 +611,7 @@ namespace BrimerelFisher.Foundation.Extensions
                     if (disposing)
                     {
                         // Free your own state.
-                        while (0 < System.Runtime.InteropServices.Marshal.ReleaseComObject(m_COMObject))
+                        while (System.Runtime.InteropServices.Marshal.IsComObject(m_COMObject) && 0 < System.Runtime.InteropServices.Marshal.ReleaseComObject(m_COMObject))
                         {
                         };
 
@@ -653,7 +653,7 @@ namespace BrimerelFisher.Foundation.Extensions
             {
                 // GetTypeFromProgID returns null for a ProgID that is not registered. In that case
                 // no object is created and Call returns null.
-                if (progID != null && null != (this.m_COMType = Type.GetTypeFromProgID(progID)))
+                if (progID != null && null != (this.m_COMType = ComActivation.ProgIds.GetTypeFromProgID(progID, false)))
                 {
                     this.m_COMObject = Activator.CreateInstance(this.m_COMType);
                 }

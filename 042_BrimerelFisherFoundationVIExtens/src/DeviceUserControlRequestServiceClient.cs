@@ -59,7 +59,7 @@ namespace BrimerelFisher.Foundation.VIExtension
         /// <param name="responseAddress">The response address.</param>
         /// <param name="binding">The binding.</param>
         /// <param name="remoteAddress">The remote address.</param>
-        public DeviceUserControlRequestServiceProxy(string responseAddress, NetMsmqBinding binding, EndpointAddress remoteAddress)
+        public DeviceUserControlRequestServiceProxy(string responseAddress, System.ServiceModel.Channels.Binding binding, EndpointAddress remoteAddress)
             : base(responseAddress, binding, remoteAddress)
         {
         }

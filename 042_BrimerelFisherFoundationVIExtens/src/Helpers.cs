@@ -1,5 +1,5 @@
 namespace BrimerelFisher.Foundation.VIExtension {
-	using System.ServiceProcess;
+	using ServiceProcessStandIn;
 	using System.Collections.Generic;
 	using System.Linq;
 	using System.ServiceModel;

@@ -9,6 +9,10 @@ namespace BrimerelFisher.Foundation.VIExtension
 	{
 		Register,
 		RaiseEvent,
+		/// <summary>
+		/// The name the enterprise service routes a raised event under: the same operation.
+		/// </summary>
+		Send = RaiseEvent,
 		DeviceExists,
 		GetExtensionList,
 		Log

@@ -161,8 +161,8 @@ namespace BrimerelFisher.Foundation.VIExtension
 
                         IEnumerable<KeyValuePair<int, VIExtensionInfo>> clients = from value in _viExtensionCallbacks
                                                                                       where
-                                                                                         CommunicationState.Faulted != value.Value.Callback.State &&
-                                                                                         !(CommunicationState.Closed == value.Value.Callback.State)
+                                                                                         CommunicationState.Faulted != ((ICommunicationObject)value.Value.Callback).State &&
+                                                                                         !(CommunicationState.Closed == ((ICommunicationObject)value.Value.Callback).State)
                                                                                       select value;
 
                         // A client receives the event when the addressees include All, AllDevices,
@@ -506,7 +506,7 @@ namespace BrimerelFisher.Foundation.VIExtension
                         // Faulted or closed channels are collected first and removed afterwards
                         // because a Dictionary cannot be modified while it is enumerated.
                         faultedCallbackHashCode = (from value in _viExtensionCallbacks
-                                                   where CommunicationState.Faulted == value.Value.Callback.State || CommunicationState.Closed == value.Value.Callback.State
+                                                   where CommunicationState.Faulted == ((ICommunicationObject)value.Value.Callback).State || CommunicationState.Closed == ((ICommunicationObject)value.Value.Callback).State
                                                    select value.Key).ToList();
 
                         if (0 < faultedCallbackHashCode.Count)

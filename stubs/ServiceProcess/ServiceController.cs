@@ -21,7 +21,7 @@ namespace ServiceProcessStandIn
         Paused = 7,
     }
 
-    public class ServiceController
+    public class ServiceController : IDisposable
     {
         public ServiceController(string name)
         {
@@ -29,6 +29,10 @@ namespace ServiceProcessStandIn
         }
 
         public string ServiceName { get; private set; }
+
+        public void Dispose()
+        {
+        }
 
         private string LockFile
         {
