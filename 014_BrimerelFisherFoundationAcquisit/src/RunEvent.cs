@@ -70,11 +70,22 @@ namespace BrimerelFisher.Foundation.Acquisition
     }
 
     /// <summary>
+    /// What a run state and a run event have in common: the sequence and sample they concern.
+    /// </summary>
+    [Serializable]
+    public abstract class RunInfo
+    {
+        public Guid SequenceId { get; protected set; }
+
+        public Guid SampleId { get; protected set; }
+    }
+
+    /// <summary>
     /// A run event with the sequence and sample it concerns, the devices that failed and the
     /// instrument's own message, if any.
     /// </summary>
     [Serializable]
-    public class RunEventInfo
+    public class RunEventInfo : RunInfo
     {
         public RunEventInfo(RunEvent runEvent, bool isError, Guid sequenceId, Guid sampleId, string[] failedDeviceNames)
             : this(runEvent, isError, sequenceId, sampleId, failedDeviceNames, null)
@@ -94,10 +105,6 @@ namespace BrimerelFisher.Foundation.Acquisition
         public RunEvent RunEvent { get; private set; }
 
         public bool IsError { get; private set; }
-
-        public Guid SequenceId { get; private set; }
-
-        public Guid SampleId { get; private set; }
 
         public string[] FailedDeviceNames { get; private set; }
 

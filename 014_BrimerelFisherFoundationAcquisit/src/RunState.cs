@@ -81,7 +81,7 @@ namespace BrimerelFisher.Foundation.Acquisition
     /// form is DataContractRunStateInfo.
     /// </summary>
     [Serializable]
-    public class RunStateInfo
+    public class RunStateInfo : RunInfo
     {
         public RunStateInfo(RunState runState, string runStateAlias)
             : this(runState, runStateAlias, Guid.Empty, Guid.Empty)
@@ -102,10 +102,6 @@ namespace BrimerelFisher.Foundation.Acquisition
         /// Text shown for the state instead of its name; null when the state's own text applies.
         /// </summary>
         public string RunStateAlias { get; private set; }
-
-        public Guid SequenceId { get; private set; }
-
-        public Guid SampleId { get; private set; }
 
         /// <summary>
         /// Rebuilds the run state from SerializedWcfDataContract's text; null for null or empty

@@ -16,6 +16,8 @@ namespace BrimerelFisher.Foundation.AcquisitionMonitor
     using BrimerelFisher.Foundation.Acquisition;
     using BrimerelFisher.Foundation.Configuration;
     using Microsoft.Win32;
+    using ServiceController = ServiceProcessStandIn.ServiceController;
+    using ServiceControllerStatus = ServiceProcessStandIn.ServiceControllerStatus;
 
     public class AcquisitionMonitorService : ServiceBase
     {

@@ -10,6 +10,8 @@ using BrimerelFisher.Foundation.Acquisition;
 using BrimerelFisher.Foundation.Data.CommonDataExchange;
 using NetMQ;
 using NetMQ.Sockets;
+using ServiceController = ServiceProcessStandIn.ServiceController;
+using ServiceControllerStatus = ServiceProcessStandIn.ServiceControllerStatus;
 
 namespace BrimerelFisher.Foundation.AcquisitionService
 {

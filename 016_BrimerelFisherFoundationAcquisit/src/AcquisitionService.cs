@@ -133,7 +133,14 @@ namespace BrimerelFisher.Foundation.AcquisitionService
             // 
             this._eventLog.Log = "BrimerelFisher Foundation Acquisition";
             this._eventLog.Source = "Acquisition Service";
-            this._eventLog.ModifyOverflowPolicy(OverflowAction.OverwriteAsNeeded, 0);
+            try
+            {
+                this._eventLog.ModifyOverflowPolicy(OverflowAction.OverwriteAsNeeded, 0);
+            }
+            catch (NotSupportedException)
+            {
+                // Mono's event logs keep no overflow policy.
+            }
 
             // 
             // AcquisitionService

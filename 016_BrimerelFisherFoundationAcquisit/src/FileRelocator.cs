@@ -4,6 +4,8 @@ using System.IO;
 using System.Threading;
 
 using BrimerelFisher.Foundation.Acquisition;
+using BrimerelFisher.CommonCore.Data.Business;
+using BrimerelFisher.CommonCore.Data.Interfaces;
 
 // Ignore Spelling: relocator
 
@@ -133,7 +135,7 @@ namespace BrimerelFisher.Foundation.AcquisitionService
             {
                 // The result is ignored here. Requests leave the queue only through
                 // ProcessSequenceEndPoint.
-                foreach (var request in _moveRequests)
+                foreach (FileRelocatorItem request in _moveRequests)
                 {
                     ProcessMoveItem(request);
                 }
@@ -205,7 +207,7 @@ namespace BrimerelFisher.Foundation.AcquisitionService
                 // needs the previous one done.
                 if (!item.IsFileCopyComplete && item.CanTryFileCopy)
                 {
-                    item.IsFileCopyComplete = true;
+                    item.IsFileCopyComplete = CopyRawFile(item);
                     item.SetFileCopyTime();
                 }
 
@@ -213,13 +215,13 @@ namespace BrimerelFisher.Foundation.AcquisitionService
                 {
                     if (!item.IsSequenceRowUpdated && item.CanTrySequenceRowUpdate)
                     {
-                        item.IsSequenceRowUpdated = true;
+                        item.IsSequenceRowUpdated = UpdateSequenceRow(item);
                         item.IncrementSequenceRowUpdateRetryCount();
                     }
 
                     if (item.IsSequenceRowUpdated && !item.IsLocalFileDeleted && item.CanTryLocalFileDelete)
                     {
-                        item.IsLocalFileDeleted = true;
+                        item.IsLocalFileDeleted = DeleteLocalFile(item);
                         item.IncrementLocalFileDeleteRetryCount();
                         
                     }
@@ -235,6 +237,66 @@ namespace BrimerelFisher.Foundation.AcquisitionService
             return false;
         }
         
+        /// <summary>
+        /// Copies the raw file to its final folder as the submitting user; false while it cannot.
+        /// </summary>
+        private static bool CopyRawFile(FileRelocatorItem item)
+        {
+            try
+            {
+                item.UserId.Impersonate();
+                File.Copy(Path.Combine(item.SourcePath, item.RawFileName), Path.Combine(item.DestinationPath, item.RawFileName), true);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Tracing.WriteLine(Tracing.Severity.Error, "FileRelocator.CopyRawFile", ex.Message);
+                return false;
+            }
+            finally
+            {
+                item.UserId.Undo();
+            }
+        }
+
+        /// <summary>
+        /// Points the raw file's row of the working sequence file at the final folder.
+        /// </summary>
+        private static bool UpdateSequenceRow(FileRelocatorItem item)
+        {
+            try
+            {
+                using (ISequenceFileWriter writer = SequenceFileWriterFactory.CreateSequenceFileWriter(item.SequenceFile, true))
+                {
+                    if (writer.IsError)
+                    {
+                        return false;
+                    }
+                    writer.Samples[item.SequenceRowIndex].Path = item.DestinationPath;
+                    return writer.Save();
+                }
+            }
+            catch (Exception ex)
+            {
+                Tracing.WriteLine(Tracing.Severity.Error, "FileRelocator.UpdateSequenceRow", ex.Message);
+                return false;
+            }
+        }
+
+        private static bool DeleteLocalFile(FileRelocatorItem item)
+        {
+            try
+            {
+                File.Delete(Path.Combine(item.SourcePath, item.RawFileName));
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Tracing.WriteLine(Tracing.Severity.Error, "FileRelocator.DeleteLocalFile", ex.Message);
+                return false;
+            }
+        }
+
         public void Start()
         {
             // Calling Start again while the thread exists does nothing.

@@ -54,7 +54,7 @@ namespace BrimerelFisher.Foundation.AcquisitionService
         // The list file sits under SequenceArchiveRoot, resolved against the executable's folder.
         // A rooted SequenceArchiveRoot replaces that folder, as Path.Combine does with a rooted
         // second argument.
-        _tempSquenceListFilePath = Path.Combine(Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), _instrumentManager.SequenceArchiveRoot), TempSquenceListFileName);
+        _tempSquenceListFilePath = Path.Combine(Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), _instrumentManager.SequenceArchiveRoot), TempSquenceListFileName);
 
         if (string.IsNullOrEmpty(_tempSquenceListFilePath) == false)
         {
@@ -120,7 +120,7 @@ namespace BrimerelFisher.Foundation.AcquisitionService
         // this line leaves the result false.
         successful = this.Info.DeviceInfo.Select(deviceInfo => this.Devices[deviceInfo.Name]).Any(device => device != null);
 
-        foreach (var device in this.Devices)
+        foreach (DeviceEx device in this.Devices)
         {
           if (device != null)
           {
@@ -275,7 +275,7 @@ namespace BrimerelFisher.Foundation.AcquisitionService
       try
       {
         // Unlike the list overload, detached devices are initialised too.
-        foreach (var device in this.Devices)
+        foreach (DeviceEx device in this.Devices)
         {
           if ((device == null) || (device.Initialize() == false))
           {

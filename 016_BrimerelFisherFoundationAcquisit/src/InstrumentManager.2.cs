@@ -14,6 +14,7 @@ using BrimerelFisher.Foundation.Data;
 using BrimerelFisher.Foundation.Devices;
 using BrimerelFisher.Foundation.Multiplexing;
 using BrimerelFisher.Foundation.Utilities;
+using Device = BrimerelFisher.CommonCore.Data.Business.Device;
 
 namespace BrimerelFisher.Foundation.AcquisitionService
 {

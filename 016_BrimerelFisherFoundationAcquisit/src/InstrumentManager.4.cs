@@ -331,11 +331,11 @@ namespace BrimerelFisher.Foundation.AcquisitionService {
         public void DoWaitInitialize() {
             try {
                 // Error takes priority, so the state does not change while any device is in error.
-                // The state moves on only while some device is still Initializing.
+                // The state moves on only once no device is still Initializing.
                 bool isBusy = _statuses.Cast<DeviceStatusInfo>().Any(deviceStatusInfo => deviceStatusInfo.Status == DeviceStatus.Initializing);
                 if (_statuses.IsError)
                     return;
-                if (isBusy) {
+                if (!isBusy) {
                     UpdateDevicesInUse();
                     SetRunState(_statuses.IsReady ? RunState.PrepForRun : RunState.Initialize);
                 }

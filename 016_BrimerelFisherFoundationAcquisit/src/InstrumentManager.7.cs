@@ -203,9 +203,9 @@ namespace BrimerelFisher.Foundation.AcquisitionService
 						string seedRawFileNameWithDateTime = string.Format(CultureInfo.InvariantCulture, "{0}_{1}", Path.GetFileNameWithoutExtension(seedRawFilePathName), dateTimeNow.ToString("yyMMddHHmmss", CultureInfo.InvariantCulture));
 						seedRawFilePathName = Path.Combine(acquisitionParameters.FinalDestinationFolder, seedRawFileNameWithDateTime);
 					}
-					// When the flag is set the full combined path is returned; otherwise the
+					// When the flag is set the free candidate's name is returned; otherwise the
 					// caller gets the unmodified sample name.
-					seedRawFileName = exists ? seedRawFilePathName : sample.RawFileName;
+					seedRawFileName = exists ? Path.GetFileNameWithoutExtension(seedRawFilePathName) : sample.RawFileName;
 				}
 			}
 			catch(Exception e)
@@ -718,9 +718,9 @@ namespace BrimerelFisher.Foundation.AcquisitionService
 
 			try
 			{
-				// A sequence is accepted only when its status reads Error; any other status is
+				// A sequence is accepted only when its status reads Unknown; any other status is
 				// taken to mean it is already known, and the submission is rejected.
-				if (sequence == null || (GetSequenceStatus(sequence.Id) != SequenceStatus.Error))
+				if (sequence == null || (GetSequenceStatus(sequence.Id) != SequenceStatus.Unknown))
 				{
 					Tracing.WriteLine(Tracing.Severity.Informational, "InstrumentManager.SubmitSequence", "Invalid or non-unique sequence");
 					return false;

@@ -172,7 +172,11 @@ namespace BrimerelFisher.Foundation.AcquisitionService
             LocalUserAbort,
             MuxStopSingleSample,
             MuxStopWholeSequence,
-            OtherAsCatchAll
+            OtherAsCatchAll,
+            DoAbortCausedByErrorResolution,
+            AllDevicedNowNormalResetAfterDoAbortCausedByErrorResolution,
+            RecoverFromDeviceError,
+            Expired
         }
         private ImmediateLastDoAbortReason _immediateLastDoAbortReason;
         private bool _issueStartCommandForMuxUponUserSubmitionAfterRecoveringFromDeviceError;
@@ -193,7 +197,7 @@ namespace BrimerelFisher.Foundation.AcquisitionService
                 _sequencePostRunModePolicy = new SequencePostRunModePolicy(this);
                 _instrumentManagerAccessor = new InstrumentManagerAccessor
                                              {
-                                                 PlatformInstalledDirectory = Path.GetDirectoryName(Application.ExecutablePath)
+                                                 PlatformInstalledDirectory = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location)
                                              };
 
                 // Wires both directions: responses from this manager go to the accessor, and
@@ -227,7 +231,7 @@ namespace BrimerelFisher.Foundation.AcquisitionService
                 _changeOperatingModeQueue = new Queue();
                 _runState = RunState.Off;
 
-                string sequenceArchiveDirectory = Path.GetDirectoryName(Application.ExecutablePath);
+                string sequenceArchiveDirectory = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
                 // The archive lives in the "Sequence Archive" folder beside the executable, with
                 // one subfolder per instrument name; each level is created when missing.
                 sequenceArchiveDirectory = Path.Combine(sequenceArchiveDirectory, SequenceArchiveRoot);

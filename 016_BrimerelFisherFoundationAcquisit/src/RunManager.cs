@@ -99,6 +99,9 @@ namespace BrimerelFisher.Foundation.AcquisitionService {
                     // Reset before the timer starts so the first tick is not refused as a pass
                     // already running.
                     _isInTimerHandler = false;
+                    // Mono's Windows Forms gives a thread its message queue on first use; a timer
+                    // started on a thread without one never ticks.
+                    Application.DoEvents();
                     timer.Start();
                     Application.Run();
                     timer.Stop();
@@ -251,6 +254,8 @@ namespace BrimerelFisher.Foundation.AcquisitionService {
 
                         // States without a case here, such as RunState.Inactive, take no action on
                         // this pass.
+                        // A case's further names are those that other revisions of the state
+                        // handlers set for the same step.
                         switch (this._runStateInProcessing) {
                             case RunState.Error:
                             manager.DoError();
@@ -262,12 +267,15 @@ namespace BrimerelFisher.Foundation.AcquisitionService {
                             manager.DoInitialize();
                             break;
                             case RunState.WaitInitialize:
+                            case RunState.WaitForPrepForRun:
                             manager.DoWaitInitialize();
                             break;
                             case RunState.WaitReady:
                             manager.DoWaitReady();
                             break;
                             case RunState.Ready:
+                            case RunState.PrepForRun:
+                            case RunState.Done:
                             manager.DoReady();
                             break;
                             case RunState.ReadBarCode:
@@ -277,21 +285,28 @@ namespace BrimerelFisher.Foundation.AcquisitionService {
                             manager.DoWaitBarCode();
                             break;
                             case RunState.WaitBarCodeError:
+                            case RunState.BarcodePause:
+                            case RunState.BarcodeDeviceError:
                             manager.DoWaitBarCodeError();
                             break;
                             case RunState.SendMethod:
+                            case RunState.Start:
+                            case RunState.WaitStart:
                             manager.DoSendMethod();
                             break;
                             case RunState.WaitMethodReady:
+                            case RunState.WritePreviousComplete:
                             manager.DoWaitMethodReady();
                             break;
                             case RunState.PreAcquisitionProgram:
+                            case RunState.RunPreAcquisitionProgram:
                             manager.DoPreAcquisitionProgram();
                             break;
                             case RunState.WaitPreAcquisitionProgram:
                             manager.DoWaitPreAcquisitionProgram();
                             break;
                             case RunState.WaitStartSlaves:
+                            case RunState.WaitForStartRun:
                             manager.DoWaitStartSlaves();
                             break;
                             case RunState.WaitStartMaster:
@@ -307,15 +322,18 @@ namespace BrimerelFisher.Foundation.AcquisitionService {
                             manager.DoWaitMethodRun();
                             break;
                             case RunState.PostAcquisitionProgram:
+                            case RunState.StartPostAcquisitionProgram:
                             manager.DoPostAcquisitionProgram();
                             break;
                             case RunState.WaitPostAcquisitionProgram:
                             manager.DoWaitPostAcquisitionProgram();
                             break;
                             case RunState.PostRun:
+                            case RunState.Idle:
                             manager.DoPostRun();
                             break;
                             case RunState.Abort:
+                            case RunState.Aborting:
                             manager.DoAbort();
                             break;
                         }
@@ -495,7 +513,7 @@ namespace BrimerelFisher.Foundation.AcquisitionService {
                 lock (_acquisitionCFRClient) {
                     try {
                         Tracing.WriteLine(Tracing.Severity.Info, "RunManager.LogFileChangesToCfrAudit", "AddFileTrackingRecord");
-                        _acquisitionCFRClient.AddFileTrackingRecord(fullFilename, new CFRSequenceAuditData(auditData.LogOnName, auditData.FullName, auditData.WorkstationName, auditData.ClientApplicationName, auditData.DataSetName, auditData.Comment), fileStatus);
+                        _acquisitionCFRClient.AddFileTrackingRecord(fullFilename, new CFRSequenceAuditData(auditData.LogOnName, auditData.FullName, auditData.WorkstationName, auditData.ClientApplicationName, auditData.DataSetName, auditData.Comment), (CFRFileStatus)fileStatus);
                     } catch (Exception error) {
                         Tracing.WriteLine(Tracing.Severity.Error, "RunManager.LogFileChangesToCfrAudit(string, CFRAuditFileStatus, CfrAuditData)", error.Message);
                     }

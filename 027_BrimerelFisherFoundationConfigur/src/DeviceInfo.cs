@@ -48,11 +48,19 @@ namespace BrimerelFisher.Foundation.Configuration
         }
 
         /// <summary>
+        /// Whether the device checks the method of every sequence row, not only each method once
+        /// (the value ValidateMethodForAllRows, non-zero).
+        /// </summary>
+        public bool ShouldValidateMethodForAllRows { get; private set; }
+
+        /// <summary>
         /// Reads the device's values from its key.
         /// </summary>
         protected virtual void Read(RegistryKey key)
         {
             m_description = ReadString(key, "Description");
+            string allRows = ReadString(key, "ValidateMethodForAllRows");
+            ShouldValidateMethodForAllRows = allRows.Length != 0 && allRows != "0";
             object type = key.GetValue("DeviceType");
             DeviceType deviceType;
             if (type is int)

@@ -71,6 +71,14 @@ namespace BrimerelFisher.Foundation.Configuration
         /// </summary>
         NoAction = 0,
         StopDevicesPauseSequence,
-        TurnOffDevicesPauseSequence
+        TurnOffDevicesPauseSequence,
+
+        // The names the acquisition service's parts use for the same three modes.
+        None = NoAction,
+        Nothing = NoAction,
+        DoNothing = NoAction,
+        Stop = StopDevicesPauseSequence,
+        TurnOffDevicesStopSequence = StopDevicesPauseSequence,
+        PowerDown = TurnOffDevicesPauseSequence
     }
 }

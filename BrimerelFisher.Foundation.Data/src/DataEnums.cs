@@ -56,4 +56,16 @@ namespace BrimerelFisher.Foundation.Data
 
         public string Name { get; set; }
     }
+
+    /// <summary>
+    /// The file changes the acquisition service audits, under the audit database's file status
+    /// (CommonDataExchange.CFRFileStatus) that each is recorded with.
+    /// </summary>
+    public enum CFRAuditFileStatus
+    {
+        Created = CommonDataExchange.CFRFileStatus.None,
+        CREATED = Created,
+        PROCESSING_CHANGED = CommonDataExchange.CFRFileStatus.Modified,
+        WorkingCopyProgressStatusUpdated = CommonDataExchange.CFRFileStatus.Modified
+    }
 }

@@ -70,7 +70,7 @@ namespace BrimerelFisher.Foundation.Data
 
         public Guid Id { get; set; }
 
-        public string Barcode { get; set; }
+        public string Barcode { get; set; } = string.Empty;
 
         public BarcodeStatus BarcodeStatus { get; set; }
 

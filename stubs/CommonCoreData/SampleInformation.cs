@@ -63,3 +63,16 @@ namespace BrimerelFisher.CommonCore.Data.Business
         MS
     }
 }
+
+namespace BrimerelFisher.CommonCore.Data.FilterEnums
+{
+    /// <summary>
+    /// Whether a scan filter item must be on, must be off, or is not tested.
+    /// </summary>
+    public enum TriState
+    {
+        On,
+        Off,
+        Any
+    }
+}

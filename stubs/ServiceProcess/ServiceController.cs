@@ -102,6 +102,19 @@ namespace ServiceProcessStandIn
         }
 
         /// <summary>
+        /// Asks a paused service to continue (mono-service continues it on SIGUSR2).
+        /// </summary>
+        public void Continue()
+        {
+            Process process = ServiceProcess;
+            if (process == null)
+            {
+                throw new InvalidOperationException("The service " + ServiceName + " has not been started.");
+            }
+            Process.Start(new ProcessStartInfo("kill", "-USR2 " + process.Id) { UseShellExecute = false }).WaitForExit();
+        }
+
+        /// <summary>
         /// The installed services.
         /// </summary>
         public static ServiceController[] GetServices()

@@ -323,6 +323,9 @@ namespace BrimerelFisher.Foundation.AcquisitionService.XCaliburAcqServer
 				// queue.
 				_isInAdapterNotificationQueueTimerHandler = false;
 				_shouldProcessNotificationQueue = true;
+				// Mono's Windows Forms gives a thread its message queue on first use; a timer
+				// started on a thread without one never ticks.
+				Application.DoEvents();
 				timer.Start();
 				// Blocks until Stop calls Application.Exit. The timer is stopped and released only
 				// after that.
@@ -1094,8 +1097,8 @@ namespace BrimerelFisher.Foundation.AcquisitionService.XCaliburAcqServer
 					stopRow: runCount,
 					hasPriority: hasPriority,
 					shouldStartWhenReady: shouldStartWhenReady,
-					startupIm: strStartupIm,
-					shutdownIm: strShutdownIm,
+					startUpIm: strStartupIm,
+					shutDownIm: strShutdownIm,
 					preAcquisitionProgramCommand: preAcquisitionProgramCommand,
 					postAcquisitionProgramCommand: postAcquisitionProgramCommand,
 					shouldSynchronouslyRunPre: shouldSynchronouslyRunPre,
@@ -2885,8 +2888,8 @@ namespace BrimerelFisher.Foundation.AcquisitionService.XCaliburAcqServer
                     stopRow: stopRowNumber,
                     hasPriority: hasPriority,
                     shouldStartWhenReady: shouldStartWhenReady,
-                    startupIm: startUpIm,
-                    shutdownIm: shutDownIm,
+                    startUpIm: startUpIm,
+                    shutDownIm: shutDownIm,
                     preAcquisitionProgramCommand: preAcquisitionProgramCommand,
                     postAcquisitionProgramCommand: postAcquisitionProgramCommand,
                     shouldSynchronouslyRunPre: shouldSynchronouslyRunPre,
