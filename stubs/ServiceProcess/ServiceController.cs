@@ -21,7 +21,7 @@ namespace ServiceProcessStandIn
         Paused = 7,
     }
 
-    public class ServiceController
+    public class ServiceController : IDisposable
     {
         public ServiceController(string name)
         {
@@ -29,6 +29,10 @@ namespace ServiceProcessStandIn
         }
 
         public string ServiceName { get; private set; }
+
+        public void Dispose()
+        {
+        }
 
         private string LockFile
         {
@@ -95,6 +99,19 @@ namespace ServiceProcessStandIn
                 throw new InvalidOperationException("The service " + ServiceName + " has not been started.");
             }
             Process.Start(new ProcessStartInfo("kill", process.Id.ToString()) { UseShellExecute = false }).WaitForExit();
+        }
+
+        /// <summary>
+        /// Asks a paused service to continue (mono-service continues it on SIGUSR2).
+        /// </summary>
+        public void Continue()
+        {
+            Process process = ServiceProcess;
+            if (process == null)
+            {
+                throw new InvalidOperationException("The service " + ServiceName + " has not been started.");
+            }
+            Process.Start(new ProcessStartInfo("kill", "-USR2 " + process.Id) { UseShellExecute = false }).WaitForExit();
         }
 
         /// <summary>

@@ -44,6 +44,9 @@ namespace CrcValidation.Tests
         {
             Directory.CreateDirectory(SecurityFolder);
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Folder);
+            // Mono keeps HKCU under the home folder whatever MONO_REGISTRY_PATH says: start without
+            // the folder history and choices that earlier runs left there.
+            Registry.CurrentUser.DeleteSubKeyTree(@"Software\Brimerel Scientific\Foundation\Auditing\CRCValidation", false);
             Registry.LocalMachine.CreateSubKey(@"Software\Brimerel Scientific\Foundation\Auditing").Close();
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Daltelix\Xcalibur\Global"))
             {
