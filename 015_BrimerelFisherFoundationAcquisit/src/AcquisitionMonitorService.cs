@@ -76,7 +76,9 @@ namespace BrimerelFisher.Foundation.AcquisitionMonitor
 
         private static void RunMessagePump()
         {
-            Application.Run();
+            // Mono's message loop needs an X display, which a service has not; nothing here
+            // uses the loop, it only keeps the process alive until OnStop aborts the thread.
+            Thread.Sleep(Timeout.Infinite);
         }
 
         private void OnCheckAcquisitionService(object source, System.EventArgs e)

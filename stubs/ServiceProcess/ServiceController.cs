@@ -84,6 +84,9 @@ namespace ServiceProcessStandIn
             {
                 throw new InvalidOperationException("An instance of the service is already running.");
             }
+            // A lock file that names no live process is stale (a program that ends its own process
+            // leaves it behind), and mono-service starts no service over it.
+            File.Delete(LockFile);
             string folder = Path.GetDirectoryName(typeof(ServiceController).Assembly.Location);
             Process.Start(new ProcessStartInfo("mono-service", "-l:\"" + LockFile + "\" -d:\"" + folder + "\" \"" + Path.Combine(folder, program) + "\"") { UseShellExecute = false });
         }
