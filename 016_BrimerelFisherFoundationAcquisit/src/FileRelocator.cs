@@ -134,8 +134,14 @@ namespace BrimerelFisher.Foundation.AcquisitionService
             if (_moveRequests.Count > 0)
             {
                 // The result is ignored here. Requests leave the queue only through
-                // ProcessSequenceEndPoint.
-                foreach (FileRelocatorItem request in _moveRequests)
+                // ProcessSequenceEndPoint. A copy is walked: other threads add requests meanwhile.
+                FileRelocatorItem[] requests;
+                lock (((System.Collections.ICollection)_moveRequests).SyncRoot)
+                {
+                    requests = new FileRelocatorItem[_moveRequests.Count];
+                    ((System.Collections.ICollection)_moveRequests).CopyTo(requests, 0);
+                }
+                foreach (FileRelocatorItem request in requests)
                 {
                     ProcessMoveItem(request);
                 }

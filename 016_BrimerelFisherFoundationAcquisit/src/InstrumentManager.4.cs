@@ -542,8 +542,8 @@ namespace BrimerelFisher.Foundation.AcquisitionService {
 
         public void DoSendMethod() {
             try {
-                // The start flag is cleared before a new method is sent. DoWaitMethodReady then
-                // waits for a fresh start unless a device is in ReadyToDownload.
+                // The start flag is cleared before a new method is sent, so a run that waits for
+                // a start (IsReadyForRun) waits for a fresh one.
                 _isStartRun = false;
 
                 bool wrotePreviousComplete;
@@ -581,9 +581,9 @@ namespace BrimerelFisher.Foundation.AcquisitionService {
         public void DoWaitMethodReady() {
             try {
                 var sequence = _currentSubmission.Sequence;
-                // Each device must be Ready with a start received. A ReadyToDownload device passes
-                // without a start. A device missing from the instrument counts as not ready and
-                // makes this pass wait.
+                // Each device must be Ready or ReadyToDownload; whether the run waits for a start
+                // is decided below (IsReadyForRun). A device missing from the instrument counts as
+                // not ready and makes this pass wait.
                 foreach (var deviceName in sequence.AcquisitionParameters.DeviceNames) {
                     var writing = false;
                     var stale = false;
@@ -599,7 +599,7 @@ namespace BrimerelFisher.Foundation.AcquisitionService {
                     }
                     if (!stale) {
                         //If one isn't ready then wait for the next pass.
-                        if (!writing || !_isStartRun) {
+                        if (!writing) {
                             return;
                         }
                     }
