@@ -156,6 +156,11 @@ namespace BrimerelFisher.CommonCore.Data.Business
                         {
                             column.SetValue(sample, FromText(value.Value, column.PropertyType));
                         }
+                        else if (column.PropertyType == typeof(string))
+                        {
+                            // A text column the row leaves empty reads as empty text.
+                            column.SetValue(sample, string.Empty);
+                        }
                     }
                     foreach (XElement text in row.Elements("UserText"))
                     {

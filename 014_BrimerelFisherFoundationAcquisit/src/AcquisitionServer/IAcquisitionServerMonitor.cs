@@ -15,8 +15,8 @@ namespace BrimerelFisher.Foundation.Acquisition.AcquisitionServer
       /// OneWay lets the server return without waiting for the monitor to finish, so any exception
       /// the monitor throws never reaches the server.
       /// </summary>
-      [OneWay] void DisplayMessage(AdapterMonitorDisplayMessage message);         
-      [OneWay] void Event(AdapterMonitorEventMessage message);                   
-      [OneWay] void MethodCheckFail(AdapterMonitorCheckFailMessage message);    
+      void DisplayMessage(AdapterMonitorDisplayMessage message);         
+      void Event(AdapterMonitorEventMessage message);                   
+      void MethodCheckFail(AdapterMonitorCheckFailMessage message);    
    }
 }

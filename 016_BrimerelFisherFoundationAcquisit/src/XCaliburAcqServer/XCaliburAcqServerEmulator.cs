@@ -2134,6 +2134,9 @@ namespace BrimerelFisher.Foundation.AcquisitionService.XCaliburAcqServer
 					}
 
 					case RunEvent.InvalidInstrumentMethod:
+					// The names the run manager's method check raises for the same failure.
+					case RunEvent.InstrumentMethodFail:
+					case RunEvent.ProcessingMethodNotFound:
 						{
 							string strInstrumentMessage = string.Empty;
 							if (runEventInfo.InstrumentMessage != null)
@@ -2181,6 +2184,18 @@ namespace BrimerelFisher.Foundation.AcquisitionService.XCaliburAcqServer
 							}
 
 							SendDisplayMessage(messageBegin, MessageType.Error, !isIsd);
+
+							// The submitting client also hears it as a method check failure.
+							SequenceInfo checkedSequence = GetSequenceInfo(runEventInfo.SequenceId);
+							if (checkedSequence != null)
+							{
+								lock (_adapterNotificationQueue.SyncRoot)
+								{
+									_adapterNotificationQueue.Enqueue(new AdapterMonitorCheckFailMessage(0, messageBegin, checkedSequence.ClientGenericName,
+										checkedSequence.ClientSpecificName, checkedSequence.ClientId, checkedSequence.SubmissionId, false, -1,
+										string.Empty, checkedSequence.SequenceFileName, string.Empty, checkedSequence.ProcessingData));
+								}
+							}
 							break;
 						}
 
