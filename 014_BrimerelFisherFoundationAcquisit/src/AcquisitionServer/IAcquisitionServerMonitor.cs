@@ -12,8 +12,8 @@ namespace BrimerelFisher.Foundation.Acquisition.AcquisitionServer
       string ExitNotificationPath { get; set; }       
 
       /// <summary>
-      /// OneWay lets the server return without waiting for the monitor to finish, so any exception
-      /// the monitor throws never reaches the server.
+      /// Two-way calls: Mono's TCP remoting breaks the connection that carried a one-way call for
+      /// the next call on it (the monitor's Id check), and the server then drops the monitor.
       /// </summary>
       void DisplayMessage(AdapterMonitorDisplayMessage message);         
       void Event(AdapterMonitorEventMessage message);                   
