@@ -32,6 +32,8 @@ namespace AcquisitionService.Tests
                 _monitor.RunStateChanged += (s, e) => Add("state " + e.RunState.RunState);
                 _monitor.RunEventNotify += (s, e) => Add("event " + e.RunEvent.RunEvent + (e.RunEvent.InstrumentMessage != null ? " " + e.RunEvent.InstrumentMessage.Message : ""));
                 _monitor.DeviceStatusChanged += (s, e) => Add("device " + e.DeviceStatus.DeviceInfo.Name + " " + e.DeviceStatus.Status);
+                _monitor.Paused += (s, e) => Add("paused");
+                _monitor.Resumed += (s, e) => Add("resumed");
                 Assert.True(_monitor.Connect(Acquisition, true));
             }
 
@@ -106,6 +108,131 @@ namespace AcquisitionService.Tests
                 }
                 Assert.True(WaitFor(() => AuditedFiles().Contains(Path.Combine(folder, "s3.raw"))));
                 Assert.Contains(Path.Combine(folder, "Batch.sld"), AuditedFiles());
+            });
+        }
+
+        [Fact]
+        public void ARunIsPausedResumedStoppedAndAbortedItsSamplesChangedAndADeviceSetToStandby()
+        {
+            Run(() =>
+            {
+                string folder = NewFolder();
+                string method = Method(folder, "long", "0.1");
+                AcquisitionSample[] samples = { Sample(method, folder, 1), Sample(method, folder, 2), Sample(method, folder, 3) };
+                var sequence = Sequence(folder, string.Empty, true, samples);
+                using (var heard = new Heard())
+                {
+                    Assert.True(Acquisition.SubmitSequence(Instrument, sequence, false, false, null));
+                    Assert.Equal(new[] { sequence.Id }, Acquisition.GetSequenceQueue(Instrument));
+                    Assert.True(WaitFor(() => heard.Count("state Acquire") == 1));
+                    Acquisition.Pause(Instrument);
+                    Assert.True(Acquisition.IsPaused(Instrument));
+                    Acquisition.Resume(Instrument);
+                    Assert.False(Acquisition.IsPaused(Instrument));
+                    Assert.True(WaitFor(() => heard.Has("paused") && heard.Has("resumed")));
+
+                    Assert.True(Acquisition.InsertSample(Instrument, sequence.Id, 1, Sample(method, folder, 9)));
+                    Assert.True(Acquisition.RemoveSample(Instrument, sequence.Id, samples[2].Id));
+                    Assert.Equal(new[] { "S1", "S9", "S2" }, Acquisition.GetSequence(Instrument, sequence.Id).AcquisitionSamples.Cast<AcquisitionSample>().Select(x => x.SampleName));
+                    Assert.Contains(Acquisition.GetDeviceStatus(Instrument), d => d.DeviceInfo.Name == Devices[0] && d.Status == DeviceStatus.Running);
+
+                    // Stop ends the sample's run and holds the sequence; Resume goes on with the next.
+                    Assert.True(WaitFor(() => heard.Count("state Acquire") == 2));
+                    Assert.True(Acquisition.StopRun(Instrument));
+                    Assert.True(WaitFor(() => Acquisition.IsPaused(Instrument) && heard.Has("state Abort")));
+                    Assert.Equal(SequenceStatus.Running, Acquisition.GetSequenceStatus(Instrument, sequence.Id));
+                    Acquisition.Resume(Instrument);
+                    Assert.True(WaitFor(() => heard.Count("state Acquire") == 3));
+                    // Removing the running sequence aborts it.
+                    Assert.True(Acquisition.RemoveSequence(Instrument, sequence.Id));
+                    Assert.True(Done(sequence));
+                    Assert.Equal(2, heard.Count("state Abort"));
+                    Assert.Equal(new[] { "s1.raw", "s2.raw", "s9.raw" }, Directory.GetFiles(folder, "*.raw").Select(Path.GetFileName).OrderBy(f => f));
+                }
+                Acquisition.SetDeviceOperatingMode(Instrument, Devices[0], DeviceOperatingMode.Standby);
+                Assert.True(WaitFor(() => Acquisition.GetDeviceStatus(Instrument).Any(d => d.DeviceInfo.Name == Devices[0] && d.Status == DeviceStatus.Standby)));
+                Assert.True(WaitFor(() => Acquisition.GetRunStateInfo(Instrument).RunState == RunState.PrepForRun));
+            });
+        }
+
+        private sealed class LegacyMonitor : MarshalByRefObject, IAcquisitionServerMonitor
+        {
+            public readonly List<string> Lines = new List<string>();
+            public override object InitializeLifetimeService() { return null; }
+            public string Id { get; set; }
+            public string ExitNotificationPath { get; set; }
+            public void DisplayMessage(AdapterMonitorDisplayMessage message) { lock (Lines) Lines.Add("display " + message.MessageText); }
+            public void Event(AdapterMonitorEventMessage message) { lock (Lines) Lines.Add("event " + message.Code + " " + message.SampleName); }
+            public void MethodCheckFail(AdapterMonitorCheckFailMessage message) { lock (Lines) Lines.Add("check " + message.ErrorMessage); }
+            public bool Has(string line) { lock (Lines) return Lines.Any(l => l.StartsWith(line, StringComparison.Ordinal)); }
+        }
+
+        [Fact]
+        public void TheLegacyServerRunsARowRangeOfASequenceFileAndTellsItsMonitors()
+        {
+            Run(() =>
+            {
+                string folder = NewFolder();
+                string good = Method(folder, "good", "0.02"), bad = Method(folder, "bad", null);
+                Func<string, string, int, string> sequenceFile = (name, method, rows) =>
+                {
+                    string path = Path.Combine(folder, name + ".sld");
+                    var writer = SequenceFileWriterFactory.CreateSequenceFileWriter(path, false);
+                    for (int row = 1; row <= rows; row++)
+                    {
+                        writer.Samples.Add(new SampleInformation { RowNumber = row, SampleName = "L" + row, RawFileName = "l" + row, Path = folder,
+                            InstrumentMethodFile = method, Vial = "Tray1:" + row, InjectionVolume = 5 });
+                    }
+                    Assert.True(writer.Save());
+                    return path;
+                };
+
+                var channel = new TcpChannel(new System.Collections.Hashtable { { "name", "legacy-monitor" }, { "port", 0 }, { "machineName", "localhost" } },
+                    null, new BinaryServerFormatterSinkProvider { TypeFilterLevel = TypeFilterLevel.Full });
+                ChannelServices.RegisterChannel(channel, false);
+                try
+                {
+                    var server = (IAcquisitionServer)Activator.GetObject(typeof(IAcquisitionServer),
+                        BrimerelFisher.Foundation.Acquisition.AcquisitionService.GetUrl("localhost", "AcqServer"));
+                    int client = server.GenerateNewClientId();
+                    var monitor = new LegacyMonitor();
+                    server.RegisterMonitor(monitor);
+                    string[] devices;
+                    server.GetDeviceNames(out devices);
+                    Assert.Equal(new[] { "Stand-in MS", "Stand-in Autosampler" }, devices);
+
+                    Assert.True(server.SubmitSequence(client, "Tests", "legacy", "analyst", sequenceFile("legacy", good, 4), 2, 3, false, true, "", "", "", "", false, false,
+                        devices, devices[1], DeviceOperatingMode.On, null) > 0);
+                    Assert.True(WaitFor(() => monitor.Has("event RunSampleFinished L3")));
+                    Assert.Equal(new[] { "l2.raw", "l3.raw" }, Directory.GetFiles(folder, "*.raw").Select(Path.GetFileName).OrderBy(f => f));
+                    Assert.True(monitor.Has("event RunSampleFinished L2"));
+
+                    Assert.Equal(-3, server.SubmitSequence(client, "Tests", "legacy", "analyst", sequenceFile("bad", bad, 1), 1, 1, false, true, "", "", "", "", false, false,
+                        devices, devices[1], DeviceOperatingMode.On, null));
+                    Assert.True(WaitFor(() => monitor.Has("check Sequence Row #1") && monitor.Has("display Sequence Row #1")));
+                    Assert.True(server.IsMonitorRegistered(monitor.Id));
+                }
+                finally
+                {
+                    ChannelServices.UnregisterChannel(channel);
+                }
+            });
+        }
+
+        [Fact]
+        public void ASampleWhoseMethodFailsTheDevicesCheckIsRefused()
+        {
+            Run(() =>
+            {
+                string folder = NewFolder();
+                var sequence = Sequence(folder, string.Empty, true, Sample(Method(folder, "bad", null), folder, 1));
+                using (var heard = new Heard())
+                {
+                    Assert.False(Acquisition.SubmitSequence(Instrument, sequence, false, false, null));
+                    Assert.True(WaitFor(() => heard.Lines.Any(l => l.StartsWith("event ProcessingMethodNotFound Sequence Row #1") &&
+                                                                  l.Contains("Method is missing for the following device:" + Environment.NewLine + Devices[0]))));
+                    Assert.Empty(Acquisition.GetSequenceQueue(Instrument));
+                }
             });
         }
 
