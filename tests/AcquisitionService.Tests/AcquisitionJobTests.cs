@@ -22,7 +22,7 @@ namespace AcquisitionService.Tests
         /// <summary>
         /// What a client's AcquisitionMonitor hears, one line per callback.
         /// </summary>
-        private sealed class Heard : IDisposable
+        internal sealed class Heard : IDisposable
         {
             private readonly AcquisitionMonitor _monitor = new AcquisitionMonitor();
             private readonly List<string> _lines = new List<string>();
@@ -63,12 +63,12 @@ namespace AcquisitionService.Tests
             }
         }
 
-        private static AcquisitionSample Sample(string method, string folder, int vial, double volume = 5)
+        internal static AcquisitionSample Sample(string method, string folder, int vial, double volume = 5)
         {
             return new AcquisitionSample(method, "Tray1:" + vial, volume) { RawFileName = "s" + vial, Path = folder, SampleName = "S" + vial };
         }
 
-        private static AcquisitionSequence Sequence(string folder, string finalFolder, bool startWhenReady, params AcquisitionSample[] samples)
+        internal static AcquisitionSequence Sequence(string folder, string finalFolder, bool startWhenReady, params AcquisitionSample[] samples)
         {
             var collection = new AcquisitionSampleCollection();
             foreach (AcquisitionSample sample in samples)
@@ -79,7 +79,7 @@ namespace AcquisitionService.Tests
             return new AcquisitionSequence("Batch", collection, parameters, BracketType.None);
         }
 
-        private static bool Done(AcquisitionSequence sequence)
+        internal static bool Done(AcquisitionSequence sequence)
         {
             return WaitFor(() => !Acquisition.GetSequenceQueue(Instrument).Contains(sequence.Id) &&
                                  Acquisition.GetRunStateInfo(Instrument).RunState == RunState.Ready, 90);
