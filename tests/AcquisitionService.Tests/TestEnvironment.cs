@@ -180,7 +180,7 @@ namespace AcquisitionService.Tests
                 {
                     return false;
                 }
-            }, 90));
+            }, 180));
             return server;
         }
 
