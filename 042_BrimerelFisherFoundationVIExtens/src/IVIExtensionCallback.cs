@@ -11,8 +11,7 @@ namespace BrimerelFisher.Foundation.VIExtension
 		/// Notify the client that it has been pinged.
 		/// </summary>
 		/// <param name="originator">Originator of the ping.</param>
-		[OperationContract]
-		[FaultContract(typeof(VIExtensionFault))]
+		[OperationContract(IsOneWay = true)]
 		void OnPinged(string originator);
 
 		/// <summary>
@@ -20,8 +19,7 @@ namespace BrimerelFisher.Foundation.VIExtension
 		/// </summary>
 		/// <param name="originator">Originator of the event.</param>
 		/// <param name="xmlMessage">Event object in XML format.</param>
-		[OperationContract]
-		[FaultContract(typeof(VIExtensionFault))]
+		[OperationContract(IsOneWay = true)]
 		void OnMessageReceived(string originator, string xmlMessage);
 	}
 }

@@ -294,7 +294,7 @@ namespace BrimerelFisher.Foundation.VIExtension
                 if (0 == addressees.Length || string.IsNullOrEmpty(viExtensionMessageTransport))
                     return;
 
-                IVIExtensionCallback callback = OperationContext.Current.GetCallbackChannel<IVIExtensionCallback>();
+                IVIExtensionCallback callback = WcfLoopback.CallbackChannels.Get<IVIExtensionCallback>(OperationContext.Current);
                 // Clients are keyed by the hash code of their callback channel, so only a caller
                 // whose channel was registered through Register can raise events.
                 if (!_viExtensionCallbacks.ContainsKey(callback.GetHashCode()))
@@ -374,7 +374,7 @@ namespace BrimerelFisher.Foundation.VIExtension
             if (!PeerType.IsValidStringRepresentationOfDefaultType(peerType) && !isEntityModeParticipant)
                 return false;
 
-            IVIExtensionCallback callback = OperationContext.Current.GetCallbackChannel<IVIExtensionCallback>();
+            IVIExtensionCallback callback = WcfLoopback.CallbackChannels.Get<IVIExtensionCallback>(OperationContext.Current);
             // A missing callback channel is reported as success without registering anything.
             if (null == callback) 
                 return true;
@@ -454,6 +454,7 @@ namespace BrimerelFisher.Foundation.VIExtension
             try
             {
                
+                sender = WcfLoopback.CallbackChannels.ProxyOf(sender);
                 if (sender is IVIExtensionCallback)
                 {
                     IVIExtensionCallback callback = sender as IVIExtensionCallback;
