@@ -82,10 +82,13 @@ namespace WcfLoopback
 
         /// <summary>
         /// The net.tcp address on this machine that an address of the binding's scheme maps to.
+        /// The environment variable WCF_LOOPBACK_SEED, when set, goes into the port with the path:
+        /// processes that share it meet, apart from those of another seed (a second installation,
+        /// a test).
         /// </summary>
         public static Uri ToLoopback(Uri address)
         {
-            string path = address.AbsolutePath.Trim('/').ToLowerInvariant();
+            string path = Environment.GetEnvironmentVariable("WCF_LOOPBACK_SEED") + address.AbsolutePath.Trim('/').ToLowerInvariant();
             int port;
             using (MD5 md5 = MD5.Create())
             {
