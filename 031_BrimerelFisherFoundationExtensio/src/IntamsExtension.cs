@@ -590,7 +590,9 @@ namespace BrimerelFisher.Foundation.Extensions
             {
                 this.m_progID = progID;
 
-                System.Threading.Thread.CurrentThread.SetApartmentState(System.Threading.ApartmentState.MTA);
+                // Mono refuses to set a started thread's apartment, even to the MTA it is in.
+                if (System.Threading.Thread.CurrentThread.GetApartmentState() != System.Threading.ApartmentState.MTA)
+                    System.Threading.Thread.CurrentThread.SetApartmentState(System.Threading.ApartmentState.MTA);
             }
 
             ~COMInvoke()
