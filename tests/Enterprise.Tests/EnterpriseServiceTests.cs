@@ -79,6 +79,12 @@ namespace Enterprise.Tests
             channel.RaiseEvent(new[] { new DataContractPeerType(PeerType.Applications).JSon }, DataContractSerializationHelper.ToXml(new VIExtensionMessageTransport(requestId, message.XmlMessage)));
         }
 
+        private static IVIExtension Open(VIExtensionCallbackImp callback)
+        {
+            return new DuplexChannelFactory<IVIExtension>(new InstanceContext(callback), NetNamedPipeBindingHelper.DefaultBinding,
+                new EndpointAddress(VIExtensionService.Uri + "/" + VIExtensionService.PipeName)).CreateChannel();
+        }
+
         private readonly Services _services;
 
         public EnterpriseServiceTests(Services services)
@@ -90,9 +96,7 @@ namespace Enterprise.Tests
         public void AVIExtensionRegistersAnswersAnApplicationsRequestAndRaisesEventsToIt()
         {
             var extension = new Extension();
-            var factory = new DuplexChannelFactory<IVIExtension>(new InstanceContext(extension), NetNamedPipeBindingHelper.DefaultBinding,
-                new EndpointAddress(VIExtensionService.Uri + "/" + VIExtensionService.PipeName));
-            IVIExtension channel = extension.Channel = factory.CreateChannel();
+            IVIExtension channel = extension.Channel = Open(extension);
             Assert.True(channel.Register(PeerType.AllDevices.StringRepresentation, false));
             Assert.Equal(new[] { PeerType.AllDevices.StringRepresentation }, channel.GetExtensionList());
             Assert.True(channel.DeviceExists(PeerType.AllDevices.StringRepresentation));
@@ -155,6 +159,39 @@ namespace Enterprise.Tests
                 RunState state;
                 Assert.True(heard.TryTake(out state, 10000));
                 Assert.Equal(RunState.Acquire, state);
+            }
+        }
+    
+
+        [Fact]
+        public void AnEventToAnEntityReachesTheApplicationRegisteredAsItAndNoOtherAddresseeDoes()
+        {
+            IVIExtension channel = Open(new VIExtensionCallbackImp());
+            Assert.True(channel.Register(PeerType.AllDevices.StringRepresentation, false));
+            var heard = new BlockingCollection<string>();
+            EventHandlerTemplate<string, VIExtensionMessage> onEvent = (peer, message) => heard.Add(message.MessageBody);
+            DataAquisitionClient.EventRaised += onEvent;
+            try
+            {
+                using (var client = new DataAquisitionClient("balance-7", "127.0.0.1"))
+                {
+                    Assert.True(client.IsRegistered());
+                    var entity = new DataContractPeerType(client.MyPeerType).JSon;
+                    var container = new DataContractPeerType(PeerType.ControlsContainer).JSon;
+                    var message = new VIExtensionMessage(PeerType.AllDevices, ExchangeType.Event, Guid.NewGuid(), "to the controls");
+                    channel.RaiseEvent(new[] { container }, DataContractSerializationHelper.ToXml(new VIExtensionMessageTransport(Guid.Empty, message.XmlMessage)));
+                    message = new VIExtensionMessage(PeerType.AllDevices, ExchangeType.Event, Guid.NewGuid(), "to the balance");
+                    channel.RaiseEvent(new[] { entity }, DataContractSerializationHelper.ToXml(new VIExtensionMessageTransport(Guid.Empty, message.XmlMessage)));
+                    string answer;
+                    Assert.True(heard.TryTake(out answer, 10000));
+                    Assert.Equal("to the balance", answer);
+                    Assert.False(heard.TryTake(out answer, 1000));
+                }
+            }
+            finally
+            {
+                DataAquisitionClient.EventRaised -= onEvent;
+                ((ICommunicationObject)channel).Abort();
             }
         }
     }
