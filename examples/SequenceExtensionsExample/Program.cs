@@ -18,9 +18,9 @@ namespace SequenceExtensionsExample
     {
         /// <summary>
         /// The stand-in processor's rules: after row 1 duplicate row 3 to position 1 and give row 4
-        /// another vial; after row 2 delete row 5 and insert a blank as row 4.
+        /// another vial; after row 2 delete row 5 and insert a blank as row 3.
         /// </summary>
-        private const string IntamsRules = "1: DUPROW 3 1\n1: MODIFY 4 Vial=Tray1:9 Comment=modified\n2: DELETE 5\n2: INSERT 4 Name=Blank Vial=Tray1:10 Raw=blank Path={0} Inst={1}";
+        private const string IntamsRules = "1: DUPROW 3 1\n1: MODIFY 4 Vial=Tray1:9 Comment=modified\n2: DELETE 5\n2: INSERT 3 Name=Blank Vial=Tray1:10 InjVol=5 Raw=blank Path={0} Inst={1}";
 
         private static int Main(string[] args)
         {
