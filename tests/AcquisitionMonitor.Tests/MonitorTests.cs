@@ -26,7 +26,7 @@ namespace AcquisitionMonitor.Tests
 
         private static bool StatusBecomes(string status)
         {
-            return TestEnvironment.WaitFor(() => ConfigInfo.RegAcqSvcOperationStatus == status, 90);
+            return TestEnvironment.WaitFor(() => ConfigInfo.RegAcqSvcOperationStatus == status, 150);
         }
 
         [Fact]

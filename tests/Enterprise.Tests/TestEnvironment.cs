@@ -10,8 +10,8 @@ namespace System.Runtime.CompilerServices
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// Gives the test process a registry and temporary folder of its own (service lock files,
-    /// queues) and its own loopback ports, before anything reads them.
+    /// Gives the test process a registry and its own loopback ports, before anything reads them
+    /// (its temporary folder, for service lock files and queues, is the project's own: see the project file).
     /// </summary>
     internal static class TestEnvironment
     {
@@ -19,9 +19,8 @@ namespace Enterprise.Tests
         internal static void Init()
         {
             string path = Path.Combine(Path.GetTempPath(), "bf-enterprise-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(path, "tmp"));
+            Directory.CreateDirectory(path);
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", path);
-            Environment.SetEnvironmentVariable("TMPDIR", Path.Combine(path, "tmp"));
             Environment.SetEnvironmentVariable("WCF_LOOPBACK_SEED", path);
         }
     }
