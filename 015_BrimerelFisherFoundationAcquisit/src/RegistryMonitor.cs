@@ -24,6 +24,8 @@ namespace BrimerelFisher.Foundation.AcquisitionMonitor
 
         private volatile bool _isStopping;
 
+        private string _last;
+
         public RegistryMonitor(RegistryHive hive, string name)
         {
             _hive = hive;
@@ -41,6 +43,8 @@ namespace BrimerelFisher.Foundation.AcquisitionMonitor
                 return;
             }
             _isStopping = false;
+            // The first reading is taken here, so a change made once Start has returned is seen.
+            _last = Read();
             _thread = new Thread(Monitor) { IsBackground = true, Name = "RegistryMonitor " + _name };
             _thread.Start();
         }
@@ -63,19 +67,16 @@ namespace BrimerelFisher.Foundation.AcquisitionMonitor
 
         private void Monitor()
         {
-            string last = null;
-            bool isFirst = true;
             while (!_isStopping)
             {
                 try
                 {
                     string reading = Read();
-                    if (!isFirst && reading != last)
+                    if (reading != _last)
                     {
                         RegistryChanged?.Invoke(this, EventArgs.Empty);
                     }
-                    last = reading;
-                    isFirst = false;
+                    _last = reading;
                 }
                 catch (Exception e)
                 {

@@ -34,7 +34,13 @@ namespace AcquisitionMonitor.Tests
         {
             StartMonitor();
             TestEnvironment.TakeRegisteredAppIds();
-            ConfigInfo.RequestOperationToAcquisitionService = "Start";
+            // The monitor watches the request shortly after clearing it at its start: ask until it is taken.
+            Assert.True(TestEnvironment.WaitFor(() =>
+            {
+                ConfigInfo.RequestOperationToAcquisitionService = "Start";
+                System.Threading.Thread.Sleep(1000);
+                return ConfigInfo.RequestOperationToAcquisitionService == "Invalid";
+            }));
             Assert.True(StatusBecomes("Open"));
             Process service = TestEnvironment.ServiceProcess(TestEnvironment.AcquisitionService);
             Assert.NotNull(service);

@@ -61,6 +61,10 @@ namespace AcquisitionService.Tests
             Environment.SetEnvironmentVariable("TMPDIR", Folder);
             Environment.SetEnvironmentVariable("MSMQ_ROOT", Path.Combine(Folder, "msmq"));
             Environment.SetEnvironmentVariable("MONO_IOMAP", "all");
+            // The service these tests start listens on this assembly's port (App.config), apart from a running service's.
+            File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BrimerelFisher.Foundation.AcquisitionService.exe.config"),
+                "<configuration><appSettings><add key=\"AcquisitionServicePort\" value=\"" +
+                BrimerelFisher.Foundation.Acquisition.AcquisitionService.Port + "\" /></appSettings></configuration>");
             new Thread(NamespaceThread) { IsBackground = true }.Start();
             AppDomain.CurrentDomain.DomainUnload += (sender, args) =>
             {
