@@ -96,12 +96,7 @@ namespace ServiceProcessStandIn
         /// </summary>
         public void Stop()
         {
-            Process process = ServiceProcess;
-            if (process == null)
-            {
-                throw new InvalidOperationException("The service " + ServiceName + " has not been started.");
-            }
-            Process.Start(new ProcessStartInfo("kill", process.Id.ToString()) { UseShellExecute = false }).WaitForExit();
+            Signal("-TERM");
         }
 
         /// <summary>
@@ -109,12 +104,17 @@ namespace ServiceProcessStandIn
         /// </summary>
         public void Continue()
         {
+            Signal("-USR2");
+        }
+
+        private void Signal(string signal)
+        {
             Process process = ServiceProcess;
             if (process == null)
             {
                 throw new InvalidOperationException("The service " + ServiceName + " has not been started.");
             }
-            Process.Start(new ProcessStartInfo("kill", "-USR2 " + process.Id) { UseShellExecute = false }).WaitForExit();
+            Process.Start(new ProcessStartInfo("kill", signal + " " + process.Id) { UseShellExecute = false }).WaitForExit();
         }
 
         /// <summary>
