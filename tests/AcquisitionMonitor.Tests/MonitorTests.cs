@@ -34,12 +34,19 @@ namespace AcquisitionMonitor.Tests
         {
             StartMonitor();
             TestEnvironment.TakeRegisteredAppIds();
-            // The monitor watches the request shortly after clearing it at its start: ask until it is taken.
+            // The monitor watches the request shortly after clearing it at its start, and acts on a
+            // change: ask until it is taken, clearing the request between asks.
             Assert.True(TestEnvironment.WaitFor(() =>
             {
                 ConfigInfo.RequestOperationToAcquisitionService = "Start";
                 System.Threading.Thread.Sleep(1000);
-                return ConfigInfo.RequestOperationToAcquisitionService == "Invalid";
+                if (ConfigInfo.RequestOperationToAcquisitionService == "Invalid")
+                {
+                    return true;
+                }
+                ConfigInfo.RequestOperationToAcquisitionService = "Invalid";
+                System.Threading.Thread.Sleep(1000);
+                return false;
             }));
             Assert.True(StatusBecomes("Open"));
             Process service = TestEnvironment.ServiceProcess(TestEnvironment.AcquisitionService);
