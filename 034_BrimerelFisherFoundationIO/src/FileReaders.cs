@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.IO;
+using System.Resources;
 using System.Runtime.InteropServices;
 
 namespace BrimerelFisher.Foundation.IO
@@ -83,14 +85,15 @@ namespace BrimerelFisher.Foundation.IO
 
     internal partial class Resources
     {
+        private static readonly ResourceManager StringTable = new ResourceManager("BrimerelFisher.Foundation.IO.StringTable", typeof(Resources).Assembly);
+
         /// <summary>
-        /// A string of the resource library's string table, null when it has none.
+        /// A string of the string table that ships in this assembly (StringTable.resx, keyed by
+        /// id), null when it has none.
         /// </summary>
-        internal static unsafe string LoadStringW(uint id)
+        internal static string LoadStringW(uint id)
         {
-            char* buffer = stackalloc char[256];
-            int length = Module1.LoadStringW(hResFileIO, id, buffer, 256);
-            return length > 0 ? new string(buffer, 0, length) : null;
+            return StringTable.GetString(id.ToString(CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
         }
     }
 }

@@ -18,7 +18,6 @@ internal static unsafe class Module1
 
     [DllImport(Native)] internal static extern void delete(void* p);
     [DllImport(Native)] internal static extern int AfxFreeLibrary(HINSTANCE__* module);
-    [DllImport(Native, CharSet = CharSet.Unicode)] internal static extern int LoadStringW(HINSTANCE__* module, uint id, char* buffer, int size);
 
     // The file readers: open a file into its native object, null when it cannot be read.
     [DllImport(Native, CharSet = CharSet.Unicode)] internal static extern CXQNFile* OpenQuanSequenceFile(string fileName, [MarshalAs(UnmanagedType.U1)] bool readOnly);
