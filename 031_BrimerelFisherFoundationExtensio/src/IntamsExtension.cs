@@ -510,12 +510,8 @@ namespace BrimerelFisher.Foundation.Extensions
                         m_IAcquisition.RemoveSample(instrumentName, sequenceId, acquisitionSample.Id);
                     }
                     // The position is the 0-based form of the 1-based RowIndex, e.g. RowIndex 3
-                    // goes in at position 2. The insert is made only while RowIndex is below
-                    // Count.
-                    if (nSampleIndex_1Based < acquisitionSequence.AcquisitionSamples.Count)
-                    {
-                        m_IAcquisition.InsertSample(instrumentName, sequenceId, nSampleIndex_1Based - 1, acquisitionSample);
-                    }
+                    // goes in at position 2, and RowIndex Count + 1 at the end.
+                    m_IAcquisition.InsertSample(instrumentName, sequenceId, nSampleIndex_1Based - 1, acquisitionSample);
                     break;
                 case eIntamsOp.DUPROW:
                     // The copy gets a fresh Id because RemoveSample and IndexOf locate samples by

@@ -48,6 +48,15 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void TheLastRowCanBeModifiedAndARowInsertedAfterIt()
+        {
+            var server = new TestServer("S1", "S2", "S3");
+            Complete(Intams(server, "1: MODIFY 3 Vial=1:9\n1: INSERT 4 Name=Blank"), server, "S1");
+            Assert.Equal(new[] { "S1", "S2", "S3", "Blank" }, server.Names);
+            Assert.Equal("1:9", server.Sequence.AcquisitionSamples[2].Vial);
+        }
+
+        [Fact]
         public void ThePlugInHandedToSubmitSequenceDuplicatesAndDeletesRowsAfterTheFirstSample()
         {
             var server = new TestServer("S1", "S2", "S3", "S4");
