@@ -18,8 +18,15 @@ namespace BrimerelFisher.Foundation.QueueManager
         public static void CreateLocalPrivateQueue(string queueName)
         {
             string path = GetPrivatePath(queueName);
-            if (!MessageQueue.Exists(path))
-                MessageQueue.Create(path);
+            try
+            {
+                if (!MessageQueue.Exists(path))
+                    MessageQueue.Create(path);
+            }
+            catch (Exception) when (MessageQueue.Exists(path))
+            {
+                // Another thread or program made it meanwhile: it is the queue wanted.
+            }
         }
 
         public static string GetPrivatePath(string queueName)

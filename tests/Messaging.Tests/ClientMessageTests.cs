@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Messaging;
+using System.Threading;
 using BrimerelFisher.Foundation.QueueManager;
 using Xunit;
 
@@ -95,6 +97,31 @@ namespace Messaging.Tests
                 Assert.DoesNotContain("secret text", secured);
                 Assert.Contains("<BODY>secret text</BODY>", RijndaelCipher.GetString(RijndaelCipher.Action.Decrypt, secured));
                 Assert.Contains(bodies, body => body.Contains("<BODY>plain text</BODY>"));
+            }
+        }
+
+        [Fact]
+        public void TracesOfThreadsThatStartAtOnceOnAFreshMachineAllArrive()
+        {
+            using (TestEnvironment.FreshQueues())
+            {
+                // No queue exists yet: each trace's thread makes the listener's queues, and the program lives.
+                Barrier start = new Barrier(10);
+                Thread[] threads = Enumerable.Range(0, 10).Select(i => new Thread(() =>
+                {
+                    start.SignalAndWait();
+                    ClientMessage.Trace(TraceLevel.Error, "trace " + i, false);
+                })).ToArray();
+                Array.ForEach(threads, thread => thread.Start());
+                Array.ForEach(threads, thread => thread.Join());
+
+                // With no listener settings queued yet, they wait in the local temporary queue.
+                string path = MsmqWrapper.GetPrivatePath(Definitions.ListenerWellKnownQueues[(int)PPQ.TEMPORARYDATA]);
+                List<string> traces = new List<string>();
+                for (string trace; traces.Count < 10 && (trace = TestEnvironment.Poll(() => ClientMessage.Receive(MsgType.Ascii, path)) as string) != null; )
+                    traces.Add(trace);
+                traces.Sort(StringComparer.Ordinal);
+                Assert.Equal(Enumerable.Range(0, 10).Select(i => "trace " + i), traces);
             }
         }
 
