@@ -482,11 +482,15 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 
         /// <summary>
         /// Writes the session's tasks that the request commits: to the configured database while
-        /// it is connected, else to the backup database to be replayed later.
+        /// it is connected, else to the backup database to be replayed later. A write that fails
+        /// because the connected database went out of reach (its life check fails too) takes the
+        /// connection down and goes to the backup.
         /// </summary>
         public void ProcessCommitTask(ref CommitChange parameterCommitChange)
         {
             string instanceName = parameterCommitChange.InstanceName;
+            string lifeTest = "SELECT DISTINCT 1 FROM Application_type";
+            DataSet lifeTestRecords = null;
             foreach (CFRRecordTask task in TasksOf(parameterCommitChange))
             {
                 CFRRecordTask current = task;
@@ -496,6 +500,11 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                     current.FilePath = parameterCommitChange.FilePath;
                 }
                 string message = ConnectionOk() || current.DBSource.Length > 0 ? WritingTask(ref current) : BackupTask(ref current);
+                if (!string.IsNullOrEmpty(message) && ConnectionOk() && current.DBSource.Length == 0 && !string.IsNullOrEmpty(OpenDatabaseForBatchUpdate(ref lifeTest, ref lifeTestRecords, ref m_pConnection)))
+                {
+                    ConnectionOk(false);
+                    message = BackupTask(ref current);
+                }
                 long count = current.GetHistoryRecordsSize + current.GetNumberOfEventRecords + current.GetFileTrackingRecordsSize + current.GetNumberOfInstErrorRecords;
                 WriteServiceLog(string.IsNullOrEmpty(message) ? ServiceEvent.UpdateSuccess : ServiceEvent.UpdateFail, ref instanceName, current.RecordType, count);
             }

@@ -1,10 +1,12 @@
 // Stands in for System.Data.OleDb's command, parameters, data adapter and command builder over
 // Jet: each command runs on the SQLite connection beneath its OleDbConnection, its SQL turned
-// into SQLite's dialect by JetSql.
+// into SQLite's dialect by JetSql. A command on an open connection whose file is no longer at
+// its path (its folder renamed or removed) fails, as Jet's do on a lost share.
 using System;
 using System.Collections;
 using System.Data;
 using System.Data.Common;
+using System.IO;
 
 namespace OleDbStandIn
 {
@@ -114,6 +116,10 @@ namespace OleDbStandIn
         private T Run<T>(Func<T> action)
         {
             PrepareInner();
+            if (connection != null && connection.State == ConnectionState.Open && !File.Exists(OleDbConnection.FileOf(connection.DataSource)))
+            {
+                throw new OleDbException("Disk or network error.", null);
+            }
             try
             {
                 return action();

@@ -152,27 +152,46 @@ namespace Auditing.Tests
             sink.Dispose();
         }
 
-        [Fact]
-        public void RecordsWaitInTheBackupWhileTheDatabaseIsOutOfReachAndAreReplayedInOrder()
+        /// <summary>
+        /// A database thread of its own, as the service starts it, on the database and backup named
+        /// (the backup made from the shipped script).
+        /// </summary>
+        private static ServiceManagerClass StartService(string database, string backup)
         {
-            Assert.NotNull(AuditService.Client);
-            string share = Path.Combine(AuditService.Folder, "share");
-            string backup = Path.Combine(AuditService.Folder, "backup.mdb");
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CFRBackup.sql"), Path.ChangeExtension(backup, ".sql"));
             ServiceManagerClass service;
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(CFRDBDeclarations.RegistryKeyPath))
             {
                 object central = key.GetValue("DataSource"), centralBackup = key.GetValue("BackupDataSource");
-                key.SetValue("DataSource", Path.Combine(share, "audit.mdb"));
+                key.SetValue("DataSource", database);
                 key.SetValue("BackupDataSource", backup);
                 service = new ServiceManagerClass();
                 key.SetValue("DataSource", central);
                 key.SetValue("BackupDataSource", centralBackup);
             }
             service.StartRun();
+            return service;
+        }
+
+        /// <summary>
+        /// Queues a session's history records, or its event records, and commits them as its client does.
+        /// </summary>
+        private static void Commit(ServiceManagerClass service, DBServiceTableType table, params string[] items)
+        {
             string instance = "offline session";
-            var task = new CFRRecordTask(DBServiceTableType.eHistoryLog, 2, ref instance, string.Empty) { HistoryCollection = History("offline first", "offline second") };
-            foreach (DBHistoryRecord record in task.HistoryCollection)
+            var task = new CFRRecordTask(table, items.Length, ref instance, string.Empty);
+            foreach (string item in items)
+            {
+                if (table == DBServiceTableType.eHistoryLog)
+                {
+                    task.HistoryCollection.Add(History(item)[0]);
+                }
+                else
+                {
+                    task.EventCollection.Add(new DBEventRecord { DateTime = DateTime.Now, Event = item, UserResponse = "OK", Comments = "offline" });
+                }
+            }
+            foreach (CDBCommonItems record in task.HistoryCollection.Cast<CDBCommonItems>().Concat(task.EventCollection))
             {
                 record.ComputerName = Environment.MachineName;
                 record.UserName = "analyst";
@@ -180,7 +199,17 @@ namespace Auditing.Tests
                 record.ApplicationName = "Tests";
             }
             service.AddToTaskQueue(task);
-            service.AddToCommitChangeQueue(new CommitChange(true, DBServiceTableType.eHistoryLog, ref instance, "offline.raw", "/data/", null));
+            service.AddToCommitChangeQueue(new CommitChange(true, table, ref instance, "offline.raw", "/data/", null));
+        }
+
+        [Fact]
+        public void RecordsWaitInTheBackupWhileTheDatabaseIsOutOfReachAndAreReplayedInOrder()
+        {
+            Assert.NotNull(AuditService.Client);
+            string share = Path.Combine(AuditService.Folder, "share");
+            string backup = Path.Combine(AuditService.Folder, "backup.mdb");
+            ServiceManagerClass service = StartService(Path.Combine(share, "audit.mdb"), backup);
+            Commit(service, DBServiceTableType.eHistoryLog, "offline first", "offline second");
             Assert.Equal(new[] { "offline first", "offline second" }, Until(() => Column(backup, "SELECT item_changed FROM History_log ORDER BY history_log_id"), 2));
             Assert.False(service.ConnectionOk());
 
@@ -188,6 +217,35 @@ namespace Auditing.Tests
             Assert.Equal(new[] { "offline first", "offline second" },
                 Until(() => Column(Path.Combine(share, "audit.mdb"), "SELECT item_changed FROM History_log ORDER BY history_log_id"), 2));
             Assert.Empty(Until(() => Column(backup, "SELECT item_changed FROM History_log"), 0, true));
+            service.StopServiceThread();
+        }
+
+        [Fact]
+        public void RecordsCommittedAfterTheConnectedDatabaseGoesOutOfReachAreBackedUpAndReplayedInOrder()
+        {
+            Assert.NotNull(AuditService.Client);
+            string share = Path.Combine(AuditService.Folder, "lost share");
+            string audit = Path.Combine(share, "audit.mdb");
+            string backup = Path.Combine(AuditService.Folder, "lost backup.mdb");
+            Directory.CreateDirectory(share);
+            ServiceManagerClass service = StartService(audit, backup);
+            for (int i = 0; i < 100 && !service.ConnectionOk(); i++)
+            {
+                Thread.Sleep(100);
+            }
+            Assert.True(service.ConnectionOk());
+
+            Directory.Move(share, share + " away");
+            Commit(service, DBServiceTableType.eHistoryLog, "lost first", "lost second");
+            Commit(service, DBServiceTableType.eEventLog, "lost event first", "lost event second");
+            string[] history = { "lost first", "lost second" }, events = { "lost event first", "lost event second" };
+            Assert.Equal(history, Until(() => Column(backup, "SELECT item_changed FROM History_log ORDER BY history_log_id"), 2));
+            Assert.Equal(events, Until(() => Column(backup, "SELECT event FROM Event_log ORDER BY event_log_id"), 2));
+
+            Directory.Move(share + " away", share);
+            Assert.Equal(history, Until(() => Column(audit, "SELECT item_changed FROM History_log ORDER BY history_log_id"), 2));
+            Assert.Equal(events, Until(() => Column(audit, "SELECT event FROM Event_log WHERE event LIKE 'lost%' ORDER BY event_log_id"), 2));
+            Assert.Empty(Until(() => Column(backup, "SELECT item_changed FROM History_log UNION ALL SELECT event FROM Event_log"), 0, true));
             service.StopServiceThread();
         }
 
