@@ -24,6 +24,25 @@ namespace Security.Tests
             return events;
         }
 
+        /// <summary>
+        /// The user's 1004 needs a supervisor (Supervisors may), 1005 the signatures of QA, then Supervisors.
+        /// </summary>
+        private static void WriteSigningSettings(string application)
+        {
+            Hosts.WriteSettings(application, @"[Authorization]
+private\Operators;" + application + @"=100420,100510
+private\Supervisors;" + application + @"=100440
+[Private Group Members]
+Operators=" + User + @"
+Supervisors=super1
+QA=signer1
+[Signature Groups]
+private\Operators;1005=QA,Supervisors
+[System]
+Private Groups=TRUE
+");
+        }
+
         [Fact]
         public void AnApplicationAsksTheRulesOfTheOutiFileAndTheAnswersAreAudited()
         {
@@ -77,6 +96,21 @@ Private Groups=TRUE
         }
 
         [Fact]
+        public void ASupervisorsApprovalLeavesTheUsersSignatureListInForce()
+        {
+            WriteSigningSettings("SupervisorTest");
+            using (new DialogAnswers(new[] { "super1", "boss" }, new[] { "signer1", "sign1" }, new[] { "super1", "boss" }))
+            {
+                var security = new SecurityCheck("SupervisorTest");
+                Assert.True(security.IsAllowed(1004, 0, "Supervisor", string.Empty, false));
+                Assert.True(security.IsAllowed(1005, 0, "Signatures", string.Empty, false));
+                Assert.Equal(new[] { "signer1", "super1" }, security.LogOnNameSignatureList());
+            }
+            Assert.Equal(new[] { "super1: Supervisor accepted", "signer1: Signature 1 of 2 accepted", "super1: Signature 2 of 2 accepted" },
+                WaitForAudit("SupervisorTest", 3));
+        }
+
+        [Fact]
         public void TheHighestPermissionOfTheUsersPrivateGroupsWins()
         {
             Hosts.WriteSettings("GroupsTest", @"[Authorization]
@@ -116,17 +150,7 @@ Private Groups=TRUE
         [Fact]
         public void ASignerOutOfTurnIsDeniedAndCancellingEndsTheSignatures()
         {
-            Hosts.WriteSettings("OrderTest", @"[Authorization]
-private\Operators;OrderTest=100510
-[Private Group Members]
-Operators=" + User + @"
-Supervisors=super1
-QA=signer1
-[Signature Groups]
-private\Operators;1005=QA,Supervisors
-[System]
-Private Groups=TRUE
-");
+            WriteSigningSettings("OrderTest");
             using (new DialogAnswers(new[] { "super1", "boss" }, null))
             {
                 var security = new SecurityCheck("OrderTest");

@@ -1704,7 +1704,8 @@ namespace BrimerelFisher.Foundation.Auditing.FinSSClientLibrary
 
 			InitializeNamedPermissionInitINIReadWorkbookPaths(csApp, myPrivateIni);
 
-			InitializeNamedPermissionInitINIReadSignatureGroups(cslGroupList, myPrivateIni);
+			if (csUserName == m_userName)	// the signature lists are the user's; a supervisor's lookup leaves them
+				InitializeNamedPermissionInitINIReadSignatureGroups(cslGroupList, myPrivateIni);
 
 			return InitializeNamedPermissionInitINIReadAuthorization(csApp, cslGroupList, myPrivateIni);
         }
