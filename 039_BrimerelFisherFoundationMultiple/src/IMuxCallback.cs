@@ -10,51 +10,40 @@ namespace BrimerelFisher.Foundation.Multiplexing
     /// </summary>
     public interface IMuxCallback
     {
-        [OperationContract]
-        [FaultContract(typeof(MuxFault))]
+        [OperationContract(IsOneWay = true)]
         void OnNotifiedUserSubmitSequence(bool isPriority, string sequence);
 
-        [OperationContract]
-        [FaultContract(typeof(MuxFault))]
+        [OperationContract(IsOneWay = true)]
         void OnNotifiedUserPauseAttempt();
 
-        [OperationContract]
-        [FaultContract(typeof(MuxFault))]
+        [OperationContract(IsOneWay = true)]
         void OnNotifiedUserResumeAttempt();
 
-        [OperationContract]
-        [FaultContract(typeof(MuxFault))]
+        [OperationContract(IsOneWay = true)]
         void OnNotifiedUserStartRunAttempt();
 
-        [OperationContract]
-        [FaultContract(typeof(MuxFault))]
+        [OperationContract(IsOneWay = true)]
         void OnNotifiedUserStopRunAttempt();
 
-        [OperationContract]
-        [FaultContract(typeof(MuxFault))]
+        [OperationContract(IsOneWay = true)]
         void OnNotifiedUserDeleteSamplesAttempt(Guid sequenceId, Guid[] sampleIds);
 
-        [OperationContract]
-        [FaultContract(typeof(MuxFault))]
+        [OperationContract(IsOneWay = true)]
         void OnNotifiedUserDeleteSamplesAttemptBySpecifier(string specifierPath);
 
-        [OperationContract]
-        [FaultContract(typeof(MuxFault))]
+        [OperationContract(IsOneWay = true)]
         void OnNotifiedUserDeleteSequenceAttempt(Guid sequenceId);
 
-        [OperationContract]
-        [FaultContract(typeof(MuxFault))]
+        [OperationContract(IsOneWay = true)]
         void OnNotifiedSampleComplete(Guid sampleId);
 
-        [OperationContract]
-        [FaultContract(typeof(MuxFault))]
+        [OperationContract(IsOneWay = true)]
         void OnNotifiedRunMangerStateChange(RunState runState);
 
         /// <summary>
         /// Matches the Ping event and lets the service check that the client is still reachable.
         /// </summary>
-        [OperationContract]
-        [FaultContract(typeof(MuxFault))]
+        [OperationContract(IsOneWay = true)]
         void OnPing();
     }
 }

@@ -147,6 +147,9 @@ namespace BrimerelFisher.Foundation.Multiplexing
                 }
                 catch (Exception e)
                 {
+                    // The VI is gone: its callback is closed, as .NET faults it (Mono leaves it
+                    // Opened once its session has ended), and the service no longer waits for it.
+                    ((ICommunicationObject)callback).Abort();
                     MuxFault fault = MuxFault.Construct(MuxErrorCategory.MuxServiceAcquisitionServiceEventThreadProc, e);
                     Tracing.WriteLine(Tracing.Severity.Error, "InstrumentManagerAccessor.Notify", fault.Message + ", " + fault.Details);
                 }

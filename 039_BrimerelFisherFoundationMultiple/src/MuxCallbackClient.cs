@@ -39,7 +39,7 @@ namespace BrimerelFisher.Foundation.Multiplexing
         public abstract void OnNotifiedRunMangerStateChange(RunState runState);
 
         /// <summary>
-        /// Answering is all the service needs to know the client is reachable.
+        /// Receiving it is all the service needs to know the client is reachable.
         /// </summary>
         public virtual void OnPing()
         {
