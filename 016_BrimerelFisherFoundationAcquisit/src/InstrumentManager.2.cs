@@ -570,12 +570,12 @@ namespace BrimerelFisher.Foundation.AcquisitionService
                 sequence.AcquisitionSamples[_sampleIndex].Status = SampleStatus.Acquired;
               }
 
-              // The same status change is copied to the stored original submission at the same
-              // index, so its IsAcquired reflects progress.
+              // The same status change is copied to the same sample of the stored original
+              // submission, so its IsAcquired reflects progress.
               if (IsMuxDeviceConnected && 0 < _currentSubmission.Sequence.AcquisitionSamples.Count && _acquisitionQueue.Contains(_currentSubmission.Sequence.AcquisitionSamples[0].Id)
-                                       && _acquisitionQueue.GetSubmission(_currentSubmission.Sequence.AcquisitionSamples[0].Id).Sequence.AcquisitionSamples[_sampleIndex].Status == SampleStatus.Pending)
+                                       && _acquisitionQueue.GetSubmission(_currentSubmission.Sequence.AcquisitionSamples[0].Id).GetSample(sequence.AcquisitionSamples[_sampleIndex].Id).Status == SampleStatus.Pending)
               {
-                _acquisitionQueue.GetSubmission(_currentSubmission.Sequence.AcquisitionSamples[0].Id).Sequence.AcquisitionSamples[_sampleIndex].Status = SampleStatus.Acquired;
+                _acquisitionQueue.GetSubmission(_currentSubmission.Sequence.AcquisitionSamples[0].Id).GetSample(sequence.AcquisitionSamples[_sampleIndex].Id).Status = SampleStatus.Acquired;
               }
             }
           }

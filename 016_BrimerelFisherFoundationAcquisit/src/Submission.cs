@@ -173,9 +173,9 @@ namespace BrimerelFisher.Foundation.AcquisitionService
 
         public bool IsLastSampleToAcquire(Guid sampleId)
         {
-            // True when every other sample has left NotAcquired; this holds even if sampleId is
+            // True when every other sample has left Pending; this holds even if sampleId is
             // not in the sequence.
-            return Sequence.AcquisitionSamples.All(sample => sample.Id == sampleId || (SampleStatus.NotAcquired != sample.Status));
+            return Sequence.AcquisitionSamples.All(sample => sample.Id == sampleId || (SampleStatus.Pending != sample.Status));
         }
 
         public bool IsFirstSample(Guid sampleId)
@@ -195,7 +195,7 @@ namespace BrimerelFisher.Foundation.AcquisitionService
             get
             {
                 // An empty sequence counts as acquired.
-                return !Sequence.AcquisitionSamples.Any(sample => SampleStatus.NotAcquired == sample.Status);
+                return !Sequence.AcquisitionSamples.Any(sample => SampleStatus.Pending == sample.Status);
             }
         }
 
