@@ -640,8 +640,8 @@ namespace BrimerelFisher.Foundation.AcquisitionService {
                         if (null != monitor) {
                             _monitors.Add(monitor);
                         }
-                        // OthersClientsCount follows the list size after any change made here.
-                        ConfigInfo.OthersClientsCount = _monitors.Count;
+                        // OthersClientsCount follows the clients' count after any change made here.
+                        ConfigInfo.OthersClientsCount = ClientsCount;
                     }
                 } catch (Exception error) {
                     Tracing.WriteLine(Tracing.Severity.Error, "RunManager.RegisterMonitor(IMonitor)", error.Message);
@@ -650,16 +650,26 @@ namespace BrimerelFisher.Foundation.AcquisitionService {
         }
 
         /// <summary>
-        /// ArrayList.Remove drops only the first match, so it is repeated until no copy remains.
-        /// The count is updated even when nothing was removed.
+        /// The monitors of clients, reached through remoting; the service's own legacy emulator
+        /// registers an in-process monitor, which is no client.
+        /// </summary>
+        private int ClientsCount {
+            get { return _monitors.ToArray().Count(System.Runtime.Remoting.RemotingServices.IsTransparentProxy); }
+        }
+
+        /// <summary>
+        /// Every copy is removed, found by reference as RegisterMonitor finds it (Equals on a
+        /// client's proxy would call the client). The count is updated even when nothing was removed.
         /// </summary>
         public void UnregisterMonitor(IMonitor monitor) {
             lock (_monitors.SyncRoot) {
                 try {
-                    while (_monitors.Contains(monitor)) {
-                        _monitors.Remove(monitor);
+                    for (int i = _monitors.Count - 1; 0 <= i; --i) {
+                        if (monitor == _monitors[i]) {
+                            _monitors.RemoveAt(i);
+                        }
                     }
-                    ConfigInfo.OthersClientsCount = _monitors.Count;
+                    ConfigInfo.OthersClientsCount = ClientsCount;
                 } catch (Exception error) {
                     Tracing.WriteLine(Tracing.Severity.Error, "RunManager.UnregisterMonitor(IMonitor)", error.Message);
                 }

@@ -29,11 +29,8 @@ namespace AcquisitionMonitor.Tests
             return TestEnvironment.WaitFor(() => ConfigInfo.RegAcqSvcOperationStatus == status, 150);
         }
 
-        [Fact]
-        public void StartAndStopRequestsStartAndStopTheAcquisitionServiceAndTheStatusIsWrittenBack()
+        private static void RequestStart()
         {
-            StartMonitor();
-            TestEnvironment.TakeRegisteredAppIds();
             // The monitor watches the request shortly after clearing it at its start, and acts on a
             // change: ask until it is taken, clearing the request between asks.
             Assert.True(TestEnvironment.WaitFor(() =>
@@ -49,11 +46,36 @@ namespace AcquisitionMonitor.Tests
                 return false;
             }));
             Assert.True(StatusBecomes("Open"));
+        }
+
+        [Fact]
+        public void StartAndStopRequestsStartAndStopTheAcquisitionServiceAndTheStatusIsWrittenBack()
+        {
+            StartMonitor();
+            TestEnvironment.TakeRegisteredAppIds();
+            RequestStart();
             Process service = TestEnvironment.ServiceProcess(TestEnvironment.AcquisitionService);
             Assert.NotNull(service);
             Assert.Equal("Invalid", ConfigInfo.RequestOperationToAcquisitionService);
             Assert.Equal(new[] { TestEnvironment.MsAppId, TestEnvironment.AsAppId }, TestEnvironment.TakeRegisteredAppIds());
 
+            ConfigInfo.RequestOperationToAcquisitionService = "Stop";
+            Assert.True(StatusBecomes("Closed"));
+            Assert.True(service.HasExited);
+        }
+
+        [Fact]
+        public void AStopRequestStopsTheServiceOnceItsLastClientHasDisconnected()
+        {
+            StartMonitor();
+            RequestStart();
+            Process service = TestEnvironment.ServiceProcess(TestEnvironment.AcquisitionService);
+            var client = new BrimerelFisher.Foundation.Acquisition.AcquisitionMonitor();
+            Assert.True(TestEnvironment.WaitFor(() => client.Connect(TestEnvironment.Server, false)));
+            Assert.True(StatusBecomes("Running"));
+            client.Disconnect();
+
+            Assert.True(StatusBecomes("Open"));
             ConfigInfo.RequestOperationToAcquisitionService = "Stop";
             Assert.True(StatusBecomes("Closed"));
             Assert.True(service.HasExited);

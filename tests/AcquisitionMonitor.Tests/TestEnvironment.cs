@@ -4,7 +4,9 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using BrimerelFisher.Foundation.Acquisition;
 using Microsoft.Win32;
+using Service = BrimerelFisher.Foundation.Acquisition.AcquisitionService;
 
 namespace System.Runtime.CompilerServices
 {
@@ -32,6 +34,22 @@ namespace AcquisitionMonitor.Tests
 
         internal static string Folder { get; private set; }
 
+        internal static int Port { get; private set; }
+
+        /// <summary>
+        /// The acquisition service as a client reaches it through 014 (GetServer registers the
+        /// client channel), on the port the service was given.
+        /// </summary>
+        internal static IAcquisition Server
+        {
+            get
+            {
+                Service.GetServer();
+                return (IAcquisition)Activator.GetObject(typeof(IAcquisition),
+                    "tcp://localhost:" + Port + "/" + Service.ApplicationName + "/" + Service.ServerObjectUri);
+            }
+        }
+
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void Init()
         {
@@ -43,12 +61,12 @@ namespace AcquisitionMonitor.Tests
             AppDomain.CurrentDomain.DomainUnload += (sender, args) => Directory.Delete(Folder, true);
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             foreach (string program in new[] { AcquisitionService + ".exe", "RegisterConfiguredDevicesApp.exe" })
             {
                 File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, program + ".config"),
-                    "<configuration><appSettings><add key=\"AcquisitionServicePort\" value=\"" + port + "\" /></appSettings></configuration>");
+                    "<configuration><appSettings><add key=\"AcquisitionServicePort\" value=\"" + Port + "\" /></appSettings></configuration>");
             }
             foreach (string[] device in new[] { new[] { "StandInMS", "MS", MsAppId }, new[] { "StandInAS", "Autosampler", AsAppId }, new[] { "StandInUV", "UV", null } })
             {
