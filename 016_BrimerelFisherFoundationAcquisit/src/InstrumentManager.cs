@@ -602,11 +602,12 @@ namespace BrimerelFisher.Foundation.AcquisitionService
         {
             get
             {
-                // && binds tighter than ||, so Ready and Complete count as idle only with an empty
+                // && binds tighter than ||, so Ready (and PrepForRun and Done, which the run
+                // manager handles as Ready) and Complete count as idle only with an empty
                 // queue, while Loading, Initializing, Off, Unknown and Disposed are idle whatever
                 // the queue holds; every other state is busy.
                 return
-                    _runState == RunState.Ready && _queue.Count == 0 ||
+                    (_runState == RunState.Ready || _runState == RunState.PrepForRun || _runState == RunState.Done) && _queue.Count == 0 ||
                     _runState == RunState.Complete && _queue.Count == 0 ||
                     _runState == RunState.Loading ||
                     _runState == RunState.Initializing ||

@@ -172,20 +172,25 @@ namespace AcquisitionService.Tests
             Assert.True(WaitFor(() => File.Exists(Path.Combine(Folder, "DaltelixDatabaseService.lock"))));
             Start("BrimerelFisher.Foundation.AcquisitionService", "BrimerelFisher.Foundation.AcquisitionService.exe");
             IAcquisition server = BrimerelFisher.Foundation.Acquisition.AcquisitionService.GetServer();
-            Assert.True(WaitFor(() =>
-            {
-                try
-                {
-                    DeviceStatusInfo[] statuses = server.GetDeviceStatus(server.DefaultInstrumentName);
-                    return statuses.Length == 2 && statuses.All(s => s.Status == DeviceStatus.Ready) &&
-                           server.GetRunStateInfo(server.DefaultInstrumentName).RunState == RunState.PrepForRun;
-                }
-                catch (Exception)
-                {
-                    return false;
-                }
-            }, 180));
+            Assert.True(WaitFor(() => IsReady(server), 180));
             return server;
+        }
+
+        /// <summary>
+        /// The service has loaded its instrument and both devices are ready.
+        /// </summary>
+        internal static bool IsReady(IAcquisition server)
+        {
+            try
+            {
+                DeviceStatusInfo[] statuses = server.GetDeviceStatus(server.DefaultInstrumentName);
+                return statuses.Length == 2 && statuses.All(s => s.Status == DeviceStatus.Ready) &&
+                       server.GetRunStateInfo(server.DefaultInstrumentName).RunState == RunState.PrepForRun;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         private static void Start(string service, string program)
