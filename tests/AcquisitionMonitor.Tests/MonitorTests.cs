@@ -20,6 +20,9 @@ namespace AcquisitionMonitor.Tests
 
         private static void StartMonitor()
         {
+            // The monitor clears the request as it starts: what an earlier monitor left there
+            // would look the same.
+            ConfigInfo.RequestOperationToAcquisitionService = string.Empty;
             TestEnvironment.Start(TestEnvironment.Monitor, "BrimerelFisher.Foundation.AcquisitionMonitor.exe");
             Assert.True(TestEnvironment.WaitFor(() => ConfigInfo.RequestOperationToAcquisitionService == "Invalid"));
         }
