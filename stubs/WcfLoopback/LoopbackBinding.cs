@@ -5,10 +5,14 @@
 // service and its callers meet at the same port. There are no queues: a one-way message reaches
 // a service that is listening at the time it is sent.
 using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.Text;
+using System.Threading.Tasks;
 using System.Xml;
 
 namespace WcfLoopback
@@ -155,7 +159,7 @@ namespace WcfLoopback
             }
             context.ListenUriBaseAddress = LoopbackBinding.ToLoopback(address);
             context.ListenUriRelativeAddress = string.Empty;
-            return _tcp.BuildChannelListener<TChannel>(context);
+            return new LoopbackChannelListener<TChannel>(_tcp.BuildChannelListener<TChannel>(context), context.Binding);
         }
     }
 
@@ -200,6 +204,133 @@ namespace WcfLoopback
         {
             _tcp.Close(timeout);
             base.OnClose(timeout);
+        }
+    }
+
+    /// <summary>
+    /// net.tcp's listener with the accepting done here: each connection is taken from the socket
+    /// when the service asks for a channel and goes straight into a net.tcp session channel of
+    /// Mono's own (an internal class, so made by reflection, with the settings of Mono's listener,
+    /// which is never opened). Mono's listener passes each connection from its accepting thread to
+    /// the asking one through a queue without a lock (Queue&lt;TcpClient&gt;), wakes the asker with
+    /// no lock either, and passes over a connection whose peer address an open channel has: with
+    /// concurrent connections, as the enterprise service sends each message on its own, a
+    /// connection was accepted and never read, and its sender waited for good.
+    /// </summary>
+    internal sealed class LoopbackChannelListener<TChannel> : ChannelListenerBase<TChannel> where TChannel : class, IChannel
+    {
+        private static readonly Type SessionChannel = typeof(TcpTransportBindingElement).Assembly.GetType("System.ServiceModel.Channels.NetTcp.TcpDuplexSessionChannel");
+
+        private readonly ChannelListenerBase<TChannel> _tcp;
+
+        private TcpListener _listener;
+
+        private Task<TcpClient> _accepting;
+
+        public LoopbackChannelListener(IChannelListener<TChannel> tcp, IDefaultCommunicationTimeouts timeouts) : base(timeouts)
+        {
+            _tcp = (ChannelListenerBase<TChannel>)tcp;
+        }
+
+        public override Uri Uri
+        {
+            get { return _tcp.Uri; }
+        }
+
+        public override T GetProperty<T>()
+        {
+            return _tcp.GetProperty<T>();
+        }
+
+        protected override TChannel OnAcceptChannel(TimeSpan timeout)
+        {
+            // The service asks for one channel at a time; a connection not yet taken waits in
+            // the socket's backlog, and one accept outlives a timed-out ask.
+            _accepting = _accepting ?? _listener.AcceptTcpClientAsync();
+            if (!_accepting.Wait(timeout))
+            {
+                return null;
+            }
+            TcpClient client = _accepting.Result;
+            _accepting = null;
+            object info = _tcp.GetType().GetField("info", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_tcp);
+            return (TChannel)Activator.CreateInstance(SessionChannel, _tcp, info, client);
+        }
+
+        protected override IAsyncResult OnBeginAcceptChannel(TimeSpan timeout, AsyncCallback callback, object state)
+        {
+            return Begin(() => OnAcceptChannel(timeout), callback, state);
+        }
+
+        protected override TChannel OnEndAcceptChannel(IAsyncResult result)
+        {
+            return ((Task<TChannel>)result).GetAwaiter().GetResult();
+        }
+
+        protected override bool OnWaitForChannel(TimeSpan timeout)
+        {
+            _accepting = _accepting ?? _listener.AcceptTcpClientAsync();
+            return _accepting.Wait(timeout);
+        }
+
+        protected override IAsyncResult OnBeginWaitForChannel(TimeSpan timeout, AsyncCallback callback, object state)
+        {
+            return Begin(() => OnWaitForChannel(timeout), callback, state);
+        }
+
+        protected override bool OnEndWaitForChannel(IAsyncResult result)
+        {
+            return ((Task<bool>)result).GetAwaiter().GetResult();
+        }
+
+        protected override void OnOpen(TimeSpan timeout)
+        {
+            // As Mono's listener: every address of the machine, the address's port.
+            _listener = new TcpListener(IPAddress.Any, Uri.Port);
+            _listener.Start();
+        }
+
+        protected override IAsyncResult OnBeginOpen(TimeSpan timeout, AsyncCallback callback, object state)
+        {
+            return Begin(() => { OnOpen(timeout); return true; }, callback, state);
+        }
+
+        protected override void OnEndOpen(IAsyncResult result)
+        {
+            ((Task<bool>)result).GetAwaiter().GetResult();
+        }
+
+        protected override void OnClose(TimeSpan timeout)
+        {
+            OnAbort();
+        }
+
+        protected override IAsyncResult OnBeginClose(TimeSpan timeout, AsyncCallback callback, object state)
+        {
+            return Begin(() => { OnClose(timeout); return true; }, callback, state);
+        }
+
+        protected override void OnEndClose(IAsyncResult result)
+        {
+            ((Task<bool>)result).GetAwaiter().GetResult();
+        }
+
+        protected override void OnAbort()
+        {
+            if (_listener != null)
+            {
+                _listener.Stop();
+            }
+        }
+
+        private static Task<T> Begin<T>(Func<T> call, AsyncCallback callback, object state)
+        {
+            var task = Task.Factory.StartNew(unused => call(), state);
+            if (callback != null)
+            {
+                task.ContinueWith(done => callback(done), TaskContinuationOptions.ExecuteSynchronously);
+            }
+            return task;
         }
     }
 }

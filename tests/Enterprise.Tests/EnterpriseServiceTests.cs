@@ -19,7 +19,7 @@ using Xunit;
 
 namespace Enterprise.Tests
 {
-    public class EnterpriseServiceTests : IClassFixture<EnterpriseServiceTests.Services>
+    public partial class EnterpriseServiceTests : IClassFixture<EnterpriseServiceTests.Services>
     {
         /// <summary>
         /// The enterprise service as its service host starts it, and the acquisition service it
