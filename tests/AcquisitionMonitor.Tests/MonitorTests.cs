@@ -115,8 +115,19 @@ namespace AcquisitionMonitor.Tests
             File.WriteAllText(Path.Combine(TestEnvironment.Folder, TestEnvironment.AcquisitionService + ".lock"), service.Id.ToString());
             StartMonitor();
             Assert.True(StatusBecomes("Open"));
-            ConfigInfo.XCaliburClientsCount = 1;
-            Assert.True(StatusBecomes("Running"));
+            // The monitor's registry watches take their first reading just after its first status
+            // (a count changed before that is no change): count a client until the status tells it.
+            Assert.True(TestEnvironment.WaitFor(() =>
+            {
+                ConfigInfo.XCaliburClientsCount = 1;
+                if (TestEnvironment.WaitFor(() => ConfigInfo.RegAcqSvcOperationStatus == "Running", 2))
+                {
+                    return true;
+                }
+                ConfigInfo.XCaliburClientsCount = 0;
+                System.Threading.Thread.Sleep(1000);
+                return false;
+            }, 150));
             ConfigInfo.RequestOperationToAcquisitionService = "Stop";
             Assert.True(TestEnvironment.WaitFor(() => ConfigInfo.RequestOperationToAcquisitionService == "Invalid"));
             ConfigInfo.XCaliburClientsCount = 0;
