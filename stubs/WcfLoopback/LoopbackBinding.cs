@@ -223,6 +223,11 @@ namespace WcfLoopback
 
         private readonly ChannelListenerBase<TChannel> _tcp;
 
+        /// <summary>
+        /// The settings of Mono's listener that each session channel is made with.
+        /// </summary>
+        private readonly object _info;
+
         private TcpListener _listener;
 
         private Task<TcpClient> _accepting;
@@ -230,6 +235,7 @@ namespace WcfLoopback
         public LoopbackChannelListener(IChannelListener<TChannel> tcp, IDefaultCommunicationTimeouts timeouts) : base(timeouts)
         {
             _tcp = (ChannelListenerBase<TChannel>)tcp;
+            _info = _tcp.GetType().GetField("info", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_tcp);
         }
 
         public override Uri Uri
@@ -253,8 +259,7 @@ namespace WcfLoopback
             }
             TcpClient client = _accepting.Result;
             _accepting = null;
-            object info = _tcp.GetType().GetField("info", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_tcp);
-            return (TChannel)Activator.CreateInstance(SessionChannel, _tcp, info, client);
+            return (TChannel)Activator.CreateInstance(SessionChannel, _tcp, _info, client);
         }
 
         protected override IAsyncResult OnBeginAcceptChannel(TimeSpan timeout, AsyncCallback callback, object state)

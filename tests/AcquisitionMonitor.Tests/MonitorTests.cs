@@ -32,22 +32,31 @@ namespace AcquisitionMonitor.Tests
             return TestEnvironment.WaitFor(() => ConfigInfo.RegAcqSvcOperationStatus == status, 150);
         }
 
-        private static void RequestStart()
+        /// <summary>
+        /// The monitor's registry watches take their first reading just after its start, and it acts
+        /// on a change: a value written before that is no change. Writes the value until the
+        /// monitor has taken it, clearing it between writes.
+        /// </summary>
+        private static void WriteUntilTaken(Action write, Func<bool> taken, Action clear, int seconds)
         {
-            // The monitor watches the request shortly after clearing it at its start, and acts on a
-            // change: ask until it is taken, clearing the request between asks.
             Assert.True(TestEnvironment.WaitFor(() =>
             {
-                ConfigInfo.RequestOperationToAcquisitionService = "Start";
-                System.Threading.Thread.Sleep(1000);
-                if (ConfigInfo.RequestOperationToAcquisitionService == "Invalid")
+                write();
+                if (TestEnvironment.WaitFor(taken, 2))
                 {
                     return true;
                 }
-                ConfigInfo.RequestOperationToAcquisitionService = "Invalid";
+                clear();
                 System.Threading.Thread.Sleep(1000);
                 return false;
-            }));
+            }, seconds));
+        }
+
+        private static void RequestStart()
+        {
+            WriteUntilTaken(() => ConfigInfo.RequestOperationToAcquisitionService = "Start",
+                () => ConfigInfo.RequestOperationToAcquisitionService == "Invalid",
+                () => ConfigInfo.RequestOperationToAcquisitionService = "Invalid", 30);
             Assert.True(StatusBecomes("Open"));
         }
 
@@ -115,19 +124,9 @@ namespace AcquisitionMonitor.Tests
             File.WriteAllText(Path.Combine(TestEnvironment.Folder, TestEnvironment.AcquisitionService + ".lock"), service.Id.ToString());
             StartMonitor();
             Assert.True(StatusBecomes("Open"));
-            // The monitor's registry watches take their first reading just after its first status
-            // (a count changed before that is no change): count a client until the status tells it.
-            Assert.True(TestEnvironment.WaitFor(() =>
-            {
-                ConfigInfo.XCaliburClientsCount = 1;
-                if (TestEnvironment.WaitFor(() => ConfigInfo.RegAcqSvcOperationStatus == "Running", 2))
-                {
-                    return true;
-                }
-                ConfigInfo.XCaliburClientsCount = 0;
-                System.Threading.Thread.Sleep(1000);
-                return false;
-            }, 150));
+            WriteUntilTaken(() => ConfigInfo.XCaliburClientsCount = 1,
+                () => ConfigInfo.RegAcqSvcOperationStatus == "Running",
+                () => ConfigInfo.XCaliburClientsCount = 0, 150);
             ConfigInfo.RequestOperationToAcquisitionService = "Stop";
             Assert.True(TestEnvironment.WaitFor(() => ConfigInfo.RequestOperationToAcquisitionService == "Invalid"));
             ConfigInfo.XCaliburClientsCount = 0;
