@@ -922,7 +922,7 @@ namespace BrimerelFisher.Foundation.Auditing.AuditViewer
                 // splitting on single spaces are taken as the times, so the text must split into
                 // at least 11 tokens. Replace changes every occurrence, so when both times are
                 // equal one call prefixes both, and a second call would produce "@ @ ".
-                if (filterValues.Contains("FROM") && filterValues.Contains("TO") && !filterValues.Contains("@"))
+                if (filterValues.Contains("FROM") && filterValues.Contains("TO") && !filterValues.Contains("@") && filterValues.Split(' ').Length > 10)
                 {
                     string[] values = filterValues.Split(' ');
                     string dates = values[5];
