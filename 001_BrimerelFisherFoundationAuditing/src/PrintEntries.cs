@@ -214,7 +214,7 @@ namespace BrimerelFisher.Foundation.Auditing.AuditViewer
                     else
                     {
                         this.filterConditions = this.filterConditions.Replace(filterConditionWords[8], appendString);
-                        appendString = filterConditionWords[13];
+                        appendString = filterConditionWords[15];
                         appendString = "@ " + appendString;
                         this.filterConditions = this.filterConditions.Replace(filterConditionWords[15], appendString);
                     }
