@@ -681,9 +681,8 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
                     m_nUserMustSign = 1;
                     if (m_currentUserSign.Contains(strSelected) == false)
                     {
-                        // The set is cleared before adding, so at most one group and menu pair
-                        // holds the current-user rule at a time.
-                        m_currentUserSign.Clear();
+                        // Earlier group and menu pairs keep their current-user rule, as those
+                        // read from the settings file do.
                         m_currentUserSign.Add(strSelected);
                         m_dataBaseEventsLog.AddAuditEntry("Current User Must Sign", "", "NO", "Yes", lstSecureGroups.SelectedItem.ToString());
                     }
