@@ -432,9 +432,9 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
 		{
 			foreach (string value in nodeColl)
 			{
-				// This is a prefix match, so a key that is a prefix of another key can pick up
-				// that key's value if the longer key comes first.
-				if (value.StartsWith(key))
+				// The key must be followed by exactly the two digit value, so a key that is a
+				// prefix of another key does not pick up that key's value.
+				if (value.StartsWith(key) && value.Length == key.Length + 2)
 				{
 					return value;
 				}
