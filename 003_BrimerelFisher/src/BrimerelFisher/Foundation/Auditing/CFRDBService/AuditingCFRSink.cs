@@ -22,7 +22,7 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBService
         private enum Severity { Fatal=1, Error, Warning, Info}
         private ObservableCollection<string> _incomingMessages = new ObservableCollection<string>();
         private readonly AutoResetEvent WaitServicesReady = new AutoResetEvent(false);
-        private bool _listening = true;
+        private volatile bool _listening = true;
         public AuditingCFRSink()
         {
             _incomingMessages = new ObservableCollection<string>();
@@ -100,8 +100,11 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBService
                 {
                     while (_listening)
                     {
-                        string incomingString = pullSocket.ReceiveFrameString();
-                        _incomingMessages.Add(incomingString);
+                        string incomingString;
+                        if (pullSocket.TryReceiveFrameString(TimeSpan.FromMilliseconds(100), out incomingString))
+                        {
+                            _incomingMessages.Add(incomingString);
+                        }
                         Thread.Sleep(10);
                     }
                 }
