@@ -75,7 +75,17 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBService
             // the finalizer or directly.
             if (!isDisposed)
             {
-                Clean();
+                try
+                {
+                    Clean();
+                }
+                catch
+                {
+                    if (disposing)
+                    {
+                        throw;
+                    }
+                }
             }
             isDisposed = true;
         }
@@ -282,7 +292,7 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBService
             int hr = 0;
             if (remObject != null && IsDBServiceRunning() == true)
             {
-                hr = remObject.ConvertExistingEventRecords(parameterTaskId);
+                hr = remObject.ConvertExistingHistoryRecords(parameterTaskId);
             }
             return hr;
         }
@@ -1026,8 +1036,8 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBService
             {
                 ServiceController oServiceController = new ServiceController(strServiceName);
                 
-                // Status is read once. Any status other than Running, including StartPending,
-                // StopPending and Paused, leads to a Start request below.
+                // Status is read once. Any status other than Running leads to a Start request
+                // below, except StartPending; either way the call then waits for Running.
                 if (oServiceController.Status == ServiceControllerStatus.Running)
                 {
                     bRetVal = true;
@@ -1037,7 +1047,22 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBService
                     // Start throws InvalidOperationException when the service cannot be started,
                     // for example when it is disabled or the caller lacks the right to start
                     // services.
-                    oServiceController.Start();
+                    if (oServiceController.Status != ServiceControllerStatus.StartPending)
+                    {
+                        oServiceController.Start();
+                    }
+                    // The status is read afresh while the start is pending; a service that does
+                    // not come up leads to an exception, as a failed Start does.
+                    oServiceController.Refresh();
+                    while (oServiceController.Status == ServiceControllerStatus.StartPending)
+                    {
+                        System.Threading.Thread.Sleep(100);
+                        oServiceController.Refresh();
+                    }
+                    if (oServiceController.Status != ServiceControllerStatus.Running)
+                    {
+                        throw new InvalidOperationException("Service " + strServiceName + " did not start.");
+                    }
                     bRetVal = true;					
 				}
             }
