@@ -75,7 +75,7 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBService
             try
             {
                 BinaryServerFormatterSinkProvider provider = new BinaryServerFormatterSinkProvider();
-                provider.TypeFilterLevel = TypeFilterLevel.Full;
+                provider.TypeFilterLevel = TypeFilterLevel.Low;
 
                 Hashtable ipcProperties = new Hashtable();
                 ipcProperties.Add("portName", "ServiceManager");
@@ -116,14 +116,14 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBService
             // Have write access to add key entries
             subkey = "AppID\\{CDE271DF-06DA-451b-81CD-35EC876502E2}";
             appID = Registry.ClassesRoot.OpenSubKey(subkey, RegistryKeyPermissionCheck.ReadWriteSubTree,
-                                                    RegistryRights.SetValue | RegistryRights.QueryValues);
+                                                    RegistryRights.SetValue | RegistryRights.QueryValues | RegistryRights.CreateSubKey);
 
 
-            localService = appID.CreateSubKey("LocalService");
+            localService = appID;
 
 
             localService.SetValue("LocalService", "CFRDBService");
-            sb.Append("Added Subkey  'LocalService'  to HKEY_CLASSES_ROOT\\AppID\\{CDE271DF-06DA-451b-81CD-35EC876502E2}");
+            sb.Append("Added value  'LocalService'  to HKEY_CLASSES_ROOT\\AppID\\{CDE271DF-06DA-451b-81CD-35EC876502E2}");
 
             sb.Append("\r\n");
             var appPath = CommonUtils.GetPlatformPath + "CFRDBService.exe";
@@ -132,7 +132,7 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBService
             appID = null;
             subkey = "CLSID\\{AC2A4BF1-E8B5-4919-8820-19D255A8D3A6}";
             appID = Registry.ClassesRoot.OpenSubKey(subkey, RegistryKeyPermissionCheck.ReadWriteSubTree,
-                                                    RegistryRights.SetValue | RegistryRights.QueryValues);
+                                                    RegistryRights.SetValue | RegistryRights.QueryValues | RegistryRights.CreateSubKey);
             localServer = appID.CreateSubKey("LocalServer32");
 
             localServer.SetValue("", appPath);
