@@ -119,6 +119,7 @@ namespace BrimerelFisher.Foundation.Auditing.CRCValidation
 
             if (m_szBaseKey.Contains("vshost"))
                 m_szBaseKey = "CRCValidation";
+            sBaseKey = AppName();
             
             m_sApplicationName = "CRCValidation";
             
@@ -196,13 +197,15 @@ namespace BrimerelFisher.Foundation.Auditing.CRCValidation
                 else if (Convert.ToInt32(nError.ToString(), System.Threading.Thread.CurrentThread.CurrentCulture) ==
                     BrimerelFisher.Foundation.Auditing.CFRDBResources.CFRDBDeclarations.DatabaseServiceGeneralError)
                 {
-                    // Unlike the wording of the message, the constructor does not exit after this
-                    // branch.
+                    // As the message says, the application is shut down after this branch.
                     MessageBox.Show((Convert.ToString(("The application has failed to connect to the compliance database.\n It will be shut down to comply with 21 CFR Part 11 requirements.\n Please contact your system administrator for possible network errors."),
                                      System.Threading.Thread.CurrentThread.CurrentCulture)), 
                                      Convert.ToString("CRCValidaton",
                                      System.Threading.Thread.CurrentThread.CurrentCulture), 
                                      MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    isServiceUp = false;
+                    //Shutdown the application immediately
+                    Environment.Exit(1);
                 }
             }
 
