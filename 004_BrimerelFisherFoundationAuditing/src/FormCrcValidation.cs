@@ -515,7 +515,7 @@ namespace BrimerelFisher.Foundation.Auditing.CRCValidation
 				}
 			}
 			int sel = this.cmbCBSourceFolder.FindStringExact(holdSource);
-			if (sel > 0) 
+			if (sel >= 0) 
 			{
 				this.cmbCBSourceFolder.SelectedIndex = sel;
 			}
@@ -989,7 +989,7 @@ namespace BrimerelFisher.Foundation.Auditing.CRCValidation
 
 				regkeyLM.SetValue(holdDataFolders,dataFolders);
 			}
-			if (regkeyLM.GetValue("DataFolders") != null) 
+			if (regkeyLM != null && regkeyLM.GetValue("DataFolders") != null) 
 			{
 				rootPath = regkeyLM.GetValue("DataFolders").ToString();
 			}
@@ -1347,7 +1347,18 @@ namespace BrimerelFisher.Foundation.Auditing.CRCValidation
 				// this handler returns at once. Every list and counter update from the scan must
 				// be marshalled back with BeginInvoke, which is why the InvokeRequired checks
 				// exist.
-				sedel.BeginInvoke(null,null);
+				sedel.BeginInvoke(delegate(IAsyncResult ar)
+				{
+					try
+					{
+						sedel.EndInvoke(ar);
+					}
+					catch (Exception scanEx)
+					{
+						CommonUtils.WriteToLogFile("GetFileInfo", scanEx.StackTrace);
+						ResetCursor();
+					}
+				}, null);
                 // ListView.Clear above also removes the columns, so they are rebuilt for each run.
                 // Rows posted by the worker are processed on this thread only after this handler
                 // returns, so the columns exist before any row arrives.
