@@ -232,6 +232,9 @@ namespace BrimerelFisher.Foundation.Auditing.CRCValidation
        
         private void OnBeginPrint( object sender, PrintEventArgs e )
         {
+            m_nStartRow = 0;
+            m_nStartCol = 0;
+            iCounter = 1;
             PreparePrint();
         }
 
@@ -243,6 +246,7 @@ namespace BrimerelFisher.Foundation.Auditing.CRCValidation
         private void OnPrintPage( object sender, PrintPageEventArgs e )
         {
             int itemsCount = GetItemsCount();
+            int nStartCounter = iCounter;
             // With nothing to print, or with the rows already used up, the job ends on this page.
             if( itemsCount == 0 || m_nStartRow >= itemsCount )
             {
@@ -586,7 +590,7 @@ namespace BrimerelFisher.Foundation.Auditing.CRCValidation
             }
             else
             {
-                iCounter--;
+                iCounter = ( nNextCol == 0 ) ? iCounter - 1 : nStartCounter;
             }
             Filters.Clear();
             brHeader.Dispose();
