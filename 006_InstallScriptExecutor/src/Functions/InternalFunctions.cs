@@ -31,9 +31,9 @@ namespace InstallScriptExecutor.Functions
                 var found = false;
                 var valueFound = false;
                 var line = reader.ReadLine();
-                // Reading stops at the first empty line, or at a line with neither '[' nor '=',
+                // Empty lines are skipped; reading stops at a line with neither '[' nor '=',
                 // even when the section has not been found.
-                while ((!string.IsNullOrEmpty(line) && (line.StartsWith("[") || line.Contains("=")) && !valueFound))
+                while ((line != null && (line.Length == 0 || line.StartsWith("[") || line.Contains("=")) && !valueFound))
                 {
                     // Brackets are removed, so "[ResponseResult]" compares equal to the section
                     // name; the comparison is case-sensitive.
