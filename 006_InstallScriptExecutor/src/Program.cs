@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
@@ -79,17 +80,26 @@ namespace InstallScriptExecutor
                     {
                         // When MainModule is null the previous "Executing" message is written a
                         // second time.
-                        if (process.MainModule != null)
+                        try
                         {
-                            writeOutMessage = string.Format("\r\n{0}: Process '{1}-{2}' running...'{3}'",
-                                DateTime.Now.ToShortTimeString(), 
-                                process.Id, process.ProcessName, process.MainModule.FileName);
+                            if (process.MainModule != null)
+                            {
+                                writeOutMessage = string.Format("\r\n{0}: Process '{1}-{2}' running...'{3}'",
+                                    DateTime.Now.ToShortTimeString(), 
+                                    process.Id, process.ProcessName, process.MainModule.FileName);
+                            }
+                        }
+                        catch (Win32Exception)
+                        {
+                        }
+                        catch (InvalidOperationException)
+                        {
                         }
                         InternalFunctions.WriteMessageToLog(writeOutMessage);
 
-                        // This polling loop already blocks until the process exits, so the
+                        // Without a delay this polling loop blocks until the process exits, so the
                         // WaitForExit call below returns at once.
-                        while (!process.HasExited)
+                        while (processedDelay <= 0 && !process.HasExited)
                         {
                             process.Refresh();
                             Thread.Sleep(500);
