@@ -121,7 +121,7 @@ namespace BrimerelFisher.Foundation.InstConfig
 				m_defaultInstrument = value;
 
 				// The default's name is stored so it can be selected again on the next load.
-				if (!m_isLoadingInstruments)
+				if (!m_isLoadingInstruments && m_defaultInstrument != null)
 				{
 					using (RegistryKey defaultInstrumentKey = Registry.LocalMachine.OpenSubKey(@"Software\Brimerel Scientific\Foundation\Instruments", true))
 					{
@@ -153,6 +153,10 @@ namespace BrimerelFisher.Foundation.InstConfig
                             // devices remain.
                             currentConfigKey.DeleteSubKeyTree(dn);
 						}
+
+                        // With no default instrument, the current config is left empty
+                        if (m_defaultInstrument == null)
+                            return;
 
                         // Loop thru all devices for the default instrument
                         string instName = m_defaultInstrument.Name;
