@@ -166,12 +166,12 @@ namespace RALNELIO
             return 0;
         }
         /// <summary>
-        /// lib is shifted by 24, not 28, and the result is masked to 28 bits, so LIB_NUM on this
-        /// result always gives 0; ftype is not used.
+        /// lib goes in the top 4 bits and loc in the low 28 bits, matching LIB_NUM and LIB_LOC;
+        /// ftype is not used.
         /// </summary>
         public static Int32 LIB_RECLOC(Int32 loc, Int32 lib, Int32 ftype)
         {
-            return (lib << 24 | loc) & 268435455;
+            return lib << 28 | (loc & 268435455);
         }
         /// <summary>
         /// Returns the text from pos up to the first NUL, cut to maxlen when maxlen is 0 or more;
