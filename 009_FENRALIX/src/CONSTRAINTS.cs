@@ -31,7 +31,7 @@ namespace FENRALIX
 		/// OTHER covers every bit above the named types, so bits_instr_type can accept any unlisted
 		/// type.
 		/// </summary>
-		public const int BIT_INSTR_TYPE_OTHER = unchecked((int)0xFFFFFFE0);
+		public const int BIT_INSTR_TYPE_OTHER = unchecked((int)0xFFFFFFC0);
 		/* max components */
 		/* length of elements */
 		/* max peaks */
