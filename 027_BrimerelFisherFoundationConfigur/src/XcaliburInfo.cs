@@ -17,9 +17,15 @@ namespace BrimerelFisher.Foundation.Configuration
             List<DeviceConfigInfo> configuredDevicesSorted = new List<DeviceConfigInfo>(allDeviceNames.Length);
             foreach (string deviceName in allDeviceNames)
             {
-                // An exception from any device here escapes the static constructor, so every later
-                // use of XcaliburInfo fails with a TypeInitializationException.
-                configuredDevicesSorted.Add(new DeviceConfigInfo(deviceName));
+                try
+                {
+                    // An installed device that fails to open is left out of the installed list.
+                    configuredDevicesSorted.Add(new DeviceConfigInfo(deviceName));
+                }
+                catch (Exception)
+                {
+                    // Ignore devices that cannot be opened
+                }
             }
             
             // Sort devices by name
