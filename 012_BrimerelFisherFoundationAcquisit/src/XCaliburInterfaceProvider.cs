@@ -137,7 +137,7 @@ namespace BrimerelFisher.Foundation.Acquisition.AcquisitionServer.Adapter
                 }
                 catch (RemotingException)
                 {
-                    ChannelServices.UnregisterChannel(_clientChannel);
+                    ChannelServices.UnregisterChannel(ChannelServices.GetChannel(_clientChannel.ChannelName));
                     ChannelServices.RegisterChannel(_clientChannel, !ConfigInfo.TurnoffImpersonation);
                 }
 
