@@ -256,7 +256,7 @@ namespace BrimerelFisher.Foundation.AcqSupportTray
             // open.
             if (_formMain.RestartApplication)
             {
-                _formMain.Close();
+                _formMain.BeginInvoke(new MethodInvoker(_formMain.Close));
             }
         }
 
@@ -814,6 +814,11 @@ namespace BrimerelFisher.Foundation.AcqSupportTray
                     // Closing the host stops the named pipe endpoint; any failure during shutdown
                     // is ignored.
                     _autosamplerAccessorServiceHost.Close();
+                    var service = _autosamplerAccessorServiceHost.SingletonInstance as IDisposable;
+                    if (service != null)
+                    {
+                        service.Dispose();
+                    }
                 }
             }
             catch (Exception)
