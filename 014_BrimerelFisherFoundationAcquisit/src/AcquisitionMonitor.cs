@@ -561,9 +561,10 @@ namespace BrimerelFisher.Foundation.Acquisition
                     _deviceEvents.Remove(Thread.CurrentThread.ManagedThreadId);
                 }
             }
-            if (info != null)
+            EventHandler<DeviceEventArgs> handler = DeviceEventRaised;
+            if (info != null && handler != null)
             {
-                DeviceEventRaised(this, info); 
+                handler(this, info); 
             } 
         }
 
