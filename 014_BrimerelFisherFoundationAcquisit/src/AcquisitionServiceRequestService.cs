@@ -36,7 +36,7 @@ namespace BrimerelFisher.Foundation.Acquisition
          */
         private Dictionary<string, string> _mapResponseAddresses = new Dictionary<string, string>();
         private const Int32 CallbackPingIntervalInMs = 60000; //60 seconds
-        private bool _runCallbackPingLoop = false;
+        private bool _runCallbackPingLoop = true;
 
 
         /*
@@ -65,7 +65,7 @@ namespace BrimerelFisher.Foundation.Acquisition
             {
                 _pingThread.Abort();
             }
-            _pingThread = new Thread(PingCallback);
+            _pingThread = new Thread(PingCallback) { IsBackground = true };
             _pingThread.Start();
         }
 
@@ -268,11 +268,12 @@ namespace BrimerelFisher.Foundation.Acquisition
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
 
                 // Exceptions from Add, including any thrown by CollectionChanged handlers, are
-                // swallowed above. Execution still reaches this point and the success
-                // confirmation.
+                // rethrown above to the outer catch, which sends a failure confirmation. Only a
+                // successful Add reaches this point and the success confirmation.
                 Tracing.WriteLine(Tracing.Severity.Info, "AcquisitionServiceRequestService.Request", "record added");
 
                 // The return should be inmediate to the caller by doing the error handling
