@@ -284,6 +284,7 @@ namespace BrimerelFisher.Foundation.Acquisition
         {
             // Elapsed fires on a thread pool thread, not on the constructing thread.
             _watchDog.Elapsed += ProcessSessionTick;
+            ((ICommunicationObject)this).Closed += (sender, args) => _watchDog.Dispose();
             _watchDog.Enabled = true;
         }
 
