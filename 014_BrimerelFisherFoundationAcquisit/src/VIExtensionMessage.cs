@@ -200,7 +200,7 @@ namespace BrimerelFisher.Foundation.Acquisition
 
             //DateTime
             var datetime = doc.CreateElement(_messageConstructTemplate[4]);
-            datetime.AppendChild(doc.CreateTextNode(dateTime.ToString(XmlDateTimeFormat)));
+            datetime.AppendChild(doc.CreateTextNode(dateTime.ToString(XmlDateTimeFormat, System.Globalization.CultureInfo.InvariantCulture)));
             originator.AppendChild(datetime);
 
             //Type
