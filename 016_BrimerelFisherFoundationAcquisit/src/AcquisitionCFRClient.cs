@@ -64,6 +64,11 @@ namespace BrimerelFisher.Foundation.AcquisitionService
         private bool isExisting = false;
 
         /// <summary>
+        /// The thread that receives responses from the service.
+        /// </summary>
+        private Thread _listeningThread;
+
+        /// <summary>
         /// Used to wait on the CFR service to begin running.
         /// </summary>
         private readonly AutoResetEvent WaitServicesReady = new AutoResetEvent(false);
@@ -154,11 +159,16 @@ namespace BrimerelFisher.Foundation.AcquisitionService
 
                 //_incomingMessages is an observable collection. It contain received frame, when a message is received.
                 //When _incomingMessages collection change, ReceivedFrameStringCollectionChanged will be triggered
+                _incomingMessages.CollectionChanged -= ReceivedFrameStringCollectionChanged;
                 _incomingMessages.CollectionChanged += ReceivedFrameStringCollectionChanged;
 
                 //Process messages from all sockets
-                var listeningThread = new Thread(Listen);
-                listeningThread.Start();
+                isExisting = false;
+                if (_listeningThread == null || !_listeningThread.IsAlive)
+                {
+                    _listeningThread = new Thread(Listen);
+                    _listeningThread.Start();
+                }
             }
             catch (Exception ex)
             {
