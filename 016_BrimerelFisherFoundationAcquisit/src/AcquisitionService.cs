@@ -190,6 +190,7 @@ namespace BrimerelFisher.Foundation.AcquisitionService
             catch (Exception ex)
             {
                 Tracing.WriteLine(Tracing.Severity.Error, "AcquisitionService.OnStart", ex.Message);
+                throw;
             }
         }
 
