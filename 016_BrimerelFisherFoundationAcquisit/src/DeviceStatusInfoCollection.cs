@@ -87,13 +87,16 @@ namespace BrimerelFisher.Foundation.AcquisitionService
         {
             get
             {
-                foreach (DeviceStatusInfo deviceStatusInfo in InnerList)
+                lock (_updateLock)
                 {
-                    if (_inuseDeviceNames.Count <= 0 || _inuseDeviceNames.Contains(deviceStatusInfo.Name))
+                    foreach (DeviceStatusInfo deviceStatusInfo in InnerList)
                     {
-                        if (deviceStatusInfo.Status != DeviceStatus.Ready && deviceStatusInfo.Status != DeviceStatus.ReadyForNewFile)
+                        if (_inuseDeviceNames.Count <= 0 || _inuseDeviceNames.Contains(deviceStatusInfo.Name))
                         {
-                            return false;
+                            if (deviceStatusInfo.Status != DeviceStatus.Ready && deviceStatusInfo.Status != DeviceStatus.ReadyForNewFile)
+                            {
+                                return false;
+                            }
                         }
                     }
                 }
