@@ -34,13 +34,14 @@ namespace BrimerelFisher.Foundation.AcquisitionService
 
         /// <summary>
         /// Removes the first item for the sequence, or returns null if there is none. The lookup
-        /// and the removal take the lock separately.
+        /// and the removal happen under a single hold of the lock.
         /// </summary>
         public FileRelocatorItem Dequeue(System.Guid sequenceId)
         {
-            FileRelocatorItem item = Peek(sequenceId);
+            FileRelocatorItem item;
             lock (InnerList.SyncRoot)
             {
+                item = Peek(sequenceId);
                 if (InnerList.Count > 0)
                 {
                     InnerList.Remove(item);
