@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 
@@ -73,7 +74,7 @@ namespace BrimerelFisher.Foundation.AcquisitionService
                         // A number is taken as an OLE Automation date, e.g. 2.5 is noon on 1
                         // January 1900; anything else is parsed as date text in the current
                         // culture.
-                        if (double.TryParse(strValue, out d))
+                        if (double.TryParse(strValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out d))
                         {
                             record.DateTime = System.DateTime.FromOADate(d);
                         }
@@ -140,7 +141,7 @@ namespace BrimerelFisher.Foundation.AcquisitionService
                     {
                         strValue = subReader.ReadString();
                         double d;
-                        if (double.TryParse(strValue, out d))
+                        if (double.TryParse(strValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out d))
                         {
                             record.TimeOffset = d;
                         }
