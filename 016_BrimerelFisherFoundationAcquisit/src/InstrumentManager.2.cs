@@ -28,12 +28,12 @@ namespace BrimerelFisher.Foundation.AcquisitionService
       if (IsMuxDeviceConnected && 0 < _acquisitionQueue.Count)
       {
         // Only the first entry of the acquisition queue is looked at. It counts as a new sequence
-        // when its original submission has already left _queue or the sample is that submission's
+        // when no original submission is found for it or the sample is that submission's
         // first sample. An empty queue or no mux device gives false.
         isNewSequenceStarted = _acquisitionQueue.Select(sampleId => new
         {
           sampleId,
-          originalSubmission = _queue.Peek(_acquisitionQueue.GetSequenceId(sampleId))
+          originalSubmission = _acquisitionQueue.GetSubmission(sampleId) ?? _queue.Peek(_acquisitionQueue.GetSequenceId(sampleId))
         }).Select(e => null == e.originalSubmission ? true : e.originalSubmission.IsFirstSample(e.sampleId)).FirstOrDefault();
         return isNewSequenceStarted; 
       }
@@ -182,6 +182,7 @@ namespace BrimerelFisher.Foundation.AcquisitionService
       Submission submission = null;
       var listChanged = false;
       var locksFailed = false;
+      var invalidDeviceList = false;
       var locksFailedError = new List<string>();
       
       try
@@ -235,7 +236,21 @@ namespace BrimerelFisher.Foundation.AcquisitionService
               _lastQueueSize = _queue.Count - 1;
 
               // Remove the submission from the queue.
-              _queue.Dequeue();
+              if (IsMuxDeviceConnected && 0 < sequence.AcquisitionSamples.Count)
+              {
+                var firstSampleId = sequence.AcquisitionSamples[0].Id;
+                var originalSubmission = _queue.Peek(_acquisitionQueue.GetSequenceId(firstSampleId));
+                if (null == _acquisitionQueue.GetSubmission(firstSampleId))
+                {
+                  _acquisitionQueue.SetSubmission(firstSampleId, originalSubmission);
+                }
+                _queue.Remove(originalSubmission.Sequence.Id);
+                invalidDeviceList = true;
+              }
+              else
+              {
+                _queue.Dequeue();
+              }
 
               listChanged = true;
               return false;
@@ -296,6 +311,17 @@ namespace BrimerelFisher.Foundation.AcquisitionService
             if (0 < submission.Sequence.AcquisitionSamples.Count && _acquisitionQueue.Contains(submission.Sequence.AcquisitionSamples[0].Id))
             {
               OnRunEventNotify(_acquisitionQueue.GetSubmission(submission.Sequence.AcquisitionSamples[0].Id), RunEvent.SequenceCancel, true, locksFailedError);
+              if (invalidDeviceList)
+              {
+                lock (this)
+                {
+                  var originalSequenceId = _acquisitionQueue.GetSequenceId(submission.Sequence.AcquisitionSamples[0].Id);
+                  foreach (var sampleId in _acquisitionQueue.Where(id => object.Equals(_acquisitionQueue.GetSequenceId(id), originalSequenceId)).ToList())
+                  {
+                    _acquisitionQueue.Remove(sampleId);
+                  }
+                }
+              }
             }
           }
         }
