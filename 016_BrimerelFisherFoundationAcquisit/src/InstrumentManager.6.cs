@@ -349,10 +349,10 @@ namespace BrimerelFisher.Foundation.AcquisitionService
                     additionalInfoInJson
                 );
 
-                // In multiplexing mode the notification goes to the submission that owns the first
-                // sample in the acquisition queue, not to _currentSubmission itself. If that
-                // sample is not queued, the message is dropped.
-                if (!IsMuxDeviceConnected)
+                // In multiplexing mode with a current submission, the notification goes to the
+                // submission that owns the first sample in the acquisition queue, not to
+                // _currentSubmission itself. If that sample is not queued, the message is dropped.
+                if (!IsMuxDeviceConnected || _currentSubmission == null)
                 {
                     OnRunEventNotify(_currentSubmission, RunEvent.Notification, false, deviceName, instrumentMessage);
                 }
