@@ -71,6 +71,8 @@ namespace BrimerelFisher.Foundation.AcquisitionService
 					// Copying runs as the submitting user, who may have access to the remote share
 					// that the service account lacks.
 					submitter.Impersonate();
+					try
+					{
 					foreach (AcquisitionSample row in sequence.AcquisitionSamples)
 					{
 						string rowMethod = row.InstrumentMethodFileName;
@@ -121,7 +123,11 @@ namespace BrimerelFisher.Foundation.AcquisitionService
 						}
 					}
 
-					submitter.Undo();
+					}
+					finally
+					{
+						submitter.Undo();
+					}
 				}
 			}
 			catch (Exception e)
