@@ -456,11 +456,14 @@ namespace BrimerelFisher.Foundation.AcquisitionService
         /// </summary>
         internal void PingMuxVi()
         {
-            if (IsMuxDeviceConnected)
+            while (_pingMuxVi)
             {
-                _instrumentManagerAccessor.OnPing();
+                if (IsMuxDeviceConnected)
+                {
+                    _instrumentManagerAccessor.OnPing();
+                }
+                ThreadSleep(MuxViPingIntervalInMs);
             }
-            ThreadSleep(MuxViPingIntervalInMs);
         }
 
         private void ThreadSleep(int sleepTime)
