@@ -186,10 +186,12 @@ namespace BrimerelFisher.Foundation.AcquisitionService {
         /// _isInTimerHandler is set, a second caller returns at once.
         /// </summary>
         private void ExecuteStateMachine() {
-            if (_isInTimerHandler) { // executing the state machine in timer handler
-                return;
+            lock (this) {
+                if (_isInTimerHandler) { // executing the state machine in timer handler
+                    return;
+                }
+                _isInTimerHandler = true;
             }
-            _isInTimerHandler = true;
             try {
                 try {
                     // The abort flag is read once so the whole pass sees one value even if Stop
@@ -803,13 +805,13 @@ namespace BrimerelFisher.Foundation.AcquisitionService {
         }
 
         public RunStateInfo GetRunStateInfo(string instrumentName) {
-            if (string.IsNullOrEmpty(instrumentName)) {
-                instrumentName = DefaultInstrumentName;
-            }
             // Before Start and after Stop there is no thread, so the state is reported as Inactive
             // without a lookup. An instrument with no manager is reported as Error.
             if (null == _thread) {
                 return new RunStateInfo(RunState.Inactive, null);
+            }
+            if (string.IsNullOrEmpty(instrumentName)) {
+                instrumentName = DefaultInstrumentName;
             }
             _lockInstruments.AcquireReaderLock(-1);
             try {
