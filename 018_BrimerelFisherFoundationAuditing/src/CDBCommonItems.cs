@@ -596,7 +596,7 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBResources
                                        string name = Words[1];
                                        if (name.Contains("]"))
                                        {
-                                           name = name.Substring(0, name.Length - 1);
+                                           name = name.Substring(0, name.IndexOf(']'));
                                        }
                                        if (returnMap != null)
                                        {
