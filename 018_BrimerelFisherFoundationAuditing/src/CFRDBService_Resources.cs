@@ -742,9 +742,9 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBResources
 
                     if (eventRecords != null)
                         {
-                        for (int index = 0; index < iSize; index++)
+                        for (int index = 0; index < iSize && index < eventRecords.Count; index++)
                             {
-                            DBEventRecord eventRecord = eventRecords[0];
+                            DBEventRecord eventRecord = eventRecords[index];
                             eventRecord.CopyFromSafeArray(parArray, eventDefaultValues);
                             }
                         }
@@ -779,9 +779,9 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBResources
 
                     for (int index = 0; index < iSize; index++)
                         {
-                        if (records != null)
+                        if (records != null && index < records.Count)
                             {
-                            DBFileTrackingRecord record = records[0];
+                            DBFileTrackingRecord record = records[index];
                             record.CopyFromSafeArray(parArray, defaultValues);
                             }
                         }
@@ -1277,7 +1277,7 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBResources
             // is using this contract incorrectly.
             DBEventRecord eventRecord = (DBEventRecord)Fields[0];
 
-            ((CDBCommonItems)eventRecord).CopyFromSafeArray(Fields, eventDefaults);
+            base.CopyFromSafeArray(Fields, eventDefaults);
             m_sEvent = eventRecord.Event;
             m_sUserResponse = eventRecord.UserResponse;
             m_sComments = eventRecord.Comments;
