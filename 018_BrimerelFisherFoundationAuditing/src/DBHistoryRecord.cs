@@ -411,7 +411,7 @@ using System.Collections;
         Object[] item = (Object[])element;
         DBHistoryRecord histRecord = (DBHistoryRecord)item[0];
 
-        ((CDBCommonItems)histRecord).CopyFromSafeArray(item, defaults);
+        base.CopyFromSafeArray(item, defaults);
 
         // Specific to this file:
         this.m_sFileName = histRecord.FileName;
