@@ -291,11 +291,11 @@ using System.Collections;
       if (instErrorElement != null)
       {
         Object[] newItem = (Object[])instErrorElement;
-        // Index 0 must hold a DBInstErrorRecord. Its base fields are filled from the array and the
-        // defaults first.
+        // Index 0 must hold a DBInstErrorRecord. This record's base fields are filled from the array
+        // and the defaults first.
         DBInstErrorRecord dbInstErrorRecord = (DBInstErrorRecord)newItem[0];
         
-        ((CDBCommonItems)dbInstErrorRecord).CopyFromSafeArray(newItem, instErrorDefaults);
+        base.CopyFromSafeArray(newItem, instErrorDefaults);
         
         this.ErrorCode = dbInstErrorRecord.ErrorCode;
         this.ErrorSeverity = dbInstErrorRecord.ErrorSeverity;
