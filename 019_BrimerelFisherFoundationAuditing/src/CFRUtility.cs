@@ -47,7 +47,7 @@ namespace BrimerelFisher.Foundation.Auditing.CFRUtil
         public CFRUtility()
         {
             // Passing true means a stopped service is started and waited for. The constructor
-            // therefore blocks until the service status reads Running.
+            // therefore blocks while the service status reads as pending.
             if (CFRUtility.IsServiceRunning(DaltelixDatabaseServiceName, true))
             {
                 remoteObject = new CCFRRecords();
@@ -2420,8 +2420,8 @@ namespace BrimerelFisher.Foundation.Auditing.CFRUtil
 
         /// <summary>
         /// Per-call guard used by nearly every wrapper below. If the service is not Running it
-        /// issues Start and does not wait. Both branches set true, so the wrappers go on to call
-        /// the remote object as soon as a start has been requested.
+        /// starts a stopped service and waits while the status is pending. It returns true only
+        /// once the status reads Running, so the wrappers call the remote object only then.
         /// </summary>
         public bool IsDBServiceRunning()
         {
@@ -2436,21 +2436,18 @@ namespace BrimerelFisher.Foundation.Auditing.CFRUtil
             }
             else
             {
-                // Start throws if the service is already starting or running by the time it is
-                // called. Such an exception is not caught here and reaches the caller of the
-                // wrapper.
-                sController.Start();
-                bReturn = true;
+                // Start is issued only for a stopped service. A service that fails to start or
+                // stays paused yields false.
+                bReturn = StartAndWait(sController);
             }
             return bReturn;
         }
 
         /// <summary>
         /// Static check used by the constructor before the remote object is created. If the service
-        /// is running it returns true at once. If it is stopped and start is true, it requests a
-        /// start and then polls StartService every 100 ms. It returns true only once the status
-        /// reads Running. There is no upper bound on the number of polls, so the calling thread
-        /// stays here until the service reports Running.
+        /// is running it returns true at once. If it is not running and start is true, it starts a
+        /// stopped service and polls every 100 ms while the status is pending. It returns true only
+        /// once the status reads Running, and false when the service stops or stays paused.
         /// </summary>
         public static bool IsServiceRunning(string serviceName, bool start)
         {
@@ -2463,16 +2460,10 @@ namespace BrimerelFisher.Foundation.Auditing.CFRUtil
                 }
                 else if (start == true)
                 {
-                    sc.Start();
-                    // StartService builds a fresh ServiceController on each pass, so every poll
-                    // reads the current status rather than a cached one. At 100 ms per pass, a
-                    // service that takes 3 seconds to come up costs about 30 polls.
-                    while (!StartService(serviceName))
-                    {
-                        Thread.Sleep(100);
-                    }
-
-                    return true;
+                    // StartAndWait refreshes the status on each pass, so every poll reads the
+                    // current status rather than a cached one. At 100 ms per pass, a service
+                    // that takes 3 seconds to come up costs about 30 polls.
+                    return StartAndWait(sc);
                 }
                 else
                 {
@@ -2486,6 +2477,28 @@ namespace BrimerelFisher.Foundation.Auditing.CFRUtil
                 // propagates to whoever wrote new CFRUtility().
                 throw;
             }
+        }
+
+        private static bool StartAndWait(ServiceController sc)
+        {
+            sc.Refresh();
+            while (sc.Status == ServiceControllerStatus.StopPending)
+            {
+                Thread.Sleep(100);
+                sc.Refresh();
+            }
+            if (sc.Status == ServiceControllerStatus.Stopped)
+            {
+                sc.Start();
+                sc.Refresh();
+            }
+            while (sc.Status == ServiceControllerStatus.StartPending ||
+                   sc.Status == ServiceControllerStatus.ContinuePending)
+            {
+                Thread.Sleep(100);
+                sc.Refresh();
+            }
+            return sc.Status == ServiceControllerStatus.Running;
         }
 
         /// <summary>

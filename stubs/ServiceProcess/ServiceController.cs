@@ -65,9 +65,61 @@ namespace ServiceProcessStandIn
             }
         }
 
+        /// <summary>
+        /// When this controller last started the service; until its lock file names a live process, for up to
+        /// 30 seconds, the service counts as start-pending.
+        /// </summary>
+        private DateTime started = DateTime.MinValue;
+
         public ServiceControllerStatus Status
         {
-            get { return ServiceProcess != null ? ServiceControllerStatus.Running : ServiceControllerStatus.Stopped; }
+            get
+            {
+                Process process = ServiceProcess;
+                if (process != null)
+                {
+                    return Started(process) ? ServiceControllerStatus.Running : ServiceControllerStatus.StartPending;
+                }
+                return DateTime.UtcNow - started < TimeSpan.FromSeconds(30) ? ServiceControllerStatus.StartPending : ServiceControllerStatus.Stopped;
+            }
+        }
+
+        /// <summary>
+        /// Whether the service's OnStart has returned, as the service control manager reports Running only then.
+        /// mono-service writes the lock file before it calls OnStart and catches SIGTERM only after it; a process
+        /// that is not run by mono-service (one that hosts the service object itself) counts as started.
+        /// </summary>
+        private static bool Started(Process process)
+        {
+            try
+            {
+                string folder = "/proc/" + process.Id + "/";
+                if (!File.ReadAllText(folder + "cmdline").Contains("mono-service"))
+                {
+                    return true;
+                }
+                foreach (string line in File.ReadAllLines(folder + "status"))
+                {
+                    if (line.StartsWith("SigCgt:", StringComparison.Ordinal))
+                    {
+                        return (Convert.ToUInt64(line.Substring(7).Trim(), 16) & (1UL << 14)) != 0;
+                    }
+                }
+            }
+            catch (IOException)
+            {
+            }
+            catch (UnauthorizedAccessException)
+            {
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// The status is read afresh on each call, so there is nothing to refresh.
+        /// </summary>
+        public void Refresh()
+        {
         }
 
         /// <summary>
@@ -80,13 +132,14 @@ namespace ServiceProcessStandIn
             {
                 throw new InvalidOperationException("Service " + ServiceName + " was not found on computer '.'.");
             }
-            if (Status == ServiceControllerStatus.Running)
+            if (ServiceProcess != null)
             {
                 throw new InvalidOperationException("An instance of the service is already running.");
             }
             // A lock file that names no live process is stale (a program that ends its own process
             // leaves it behind), and mono-service starts no service over it.
             File.Delete(LockFile);
+            started = DateTime.UtcNow;
             string folder = Path.GetDirectoryName(typeof(ServiceController).Assembly.Location);
             Process.Start(new ProcessStartInfo("mono-service", "-l:\"" + LockFile + "\" -d:\"" + folder + "\" \"" + Path.Combine(folder, program) + "\"") { UseShellExecute = false });
         }
