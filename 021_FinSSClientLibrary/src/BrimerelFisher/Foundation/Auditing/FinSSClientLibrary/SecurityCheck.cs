@@ -2592,7 +2592,7 @@ namespace BrimerelFisher.Foundation.Auditing.FinSSClientLibrary
 			if (m_OKtoAuditLog)
 			{
 			    var recordComputer = Environment.MachineName;
-			    var recordUser = (csSuperName != null) ? csSuperName : m_userName;
+			    var recordUser = !string.IsNullOrEmpty(csSuperName) ? csSuperName : m_userName;
 			    var avCollection = new DBEventCollection();
 				DBEventRecord recordCollection = new DBEventRecord();
 				recordCollection.ComputerName = recordComputer;
@@ -3008,6 +3008,10 @@ namespace BrimerelFisher.Foundation.Auditing.FinSSClientLibrary
 			            ShowMessage(messageText);
 			            var itemChanged = m_Signature + val + m_of + nNumSigsRequired + m_lcDenied;
 			            AddAuditEntry(itemChanged, tempComments, csEvent, csAppComment, dlg.SupervisorName);
+			            if (IsOutOfTries(++nTries))
+			            {
+			                break;
+			            }
 			        }
 			        else
 			        {
@@ -3164,7 +3168,7 @@ namespace BrimerelFisher.Foundation.Auditing.FinSSClientLibrary
 			    bool disallowShown;
 			    bResult = HandleCorrectSupervisorName(bCommentRequired, csAppComment, csEvent, out disallowShown,
 			                                              tempComments, tempSuperUser);
-			    if (disallowShown)
+			    if (disallowShown || (!bResult && IsOutOfTries(++nTries)))
 			    {
 			        break;
 			    }
