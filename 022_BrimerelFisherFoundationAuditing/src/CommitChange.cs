@@ -163,10 +163,15 @@ namespace BrimerelFisher.Foundation.Auditing.IPCRemotableObjects
         {
             get
             {
-                // The DateTime constructor reads the stored number as ticks, not as the
-                // yyyyMMddHHmm digits, and a negative value throws ArgumentOutOfRangeException.
+                // The stored number is read as yyyyMMddHHmm digits, and a value that does not
+                // hold a valid date throws ArgumentOutOfRangeException.
                 // Zero gives DateTime.MinValue.
-                DateTime dtdate = new DateTime(m_timeStamp);
+                if (m_timeStamp == 0)
+                    return DateTime.MinValue;
+                DateTime dtdate = new DateTime((int)(m_timeStamp / 100000000), (int)(m_timeStamp / 1000000 % 100),
+                                               (int)(m_timeStamp / 10000 % 100))
+                                  .AddHours(m_timeStamp / 100 % 100)
+                                  .AddMinutes(m_timeStamp % 100);
                 return dtdate;
             }
         }
