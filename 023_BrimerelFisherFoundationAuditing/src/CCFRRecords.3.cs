@@ -121,6 +121,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                 if (lpszErrorString.Length == 0)
                 {
                     parameterNumberOfRecord = GetRecordCount(recordReader);
+                    returnValue = ErrorConstants.cFDataAccessNoError;
                     if (!ConvertRecordsetToAll(pRecordSet, ref resultArray))
                     {
                         returnValue = CFRDBDeclarations.DatabaseServiceGeneralError;
@@ -129,7 +130,6 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                     {
                         recordReader.Close();
                     }
-                    returnValue = ErrorConstants.cFDataAccessNoError;
                     objResults = resultArray;
                 }
                 else
@@ -448,8 +448,11 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                                     dpRecordSet.Tables[0].Columns.Add(recIDColumn);
                                     dpRecordSet.Tables[0].Columns.Add(typeColumn);
 
-                                    dpRecordSet.Tables[0].Rows[0]["RecID"] = 0;
-                                    dpRecordSet.Tables[0].Rows[0]["Type"] = "H";
+                                    foreach (DataRow row in dpRecordSet.Tables[0].Rows)
+                                    {
+                                        row["RecID"] = 0;
+                                        row["Type"] = "H";
+                                    }
                                     CFRDBServiceResources.CopyHistoryQueryResultsToSafeArray(dpRecordSet, ref arrayToReturn);
                                 }
                                 returnValue = ErrorConstants.cFDataAccessNoError;
@@ -614,8 +617,11 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                                         tempDataSet.Tables[0].Columns.Add(recIDColumn);
                                         tempDataSet.Tables[0].Columns.Add(typeColumn);
 
-                                        tempDataSet.Tables[0].Rows[0]["RecID"] = 0;
-                                        tempDataSet.Tables[0].Rows[0]["Type"] = "E";
+                                        foreach (DataRow row in tempDataSet.Tables[0].Rows)
+                                        {
+                                            row["RecID"] = 0;
+                                            row["Type"] = "E";
+                                        }
                                         CFRDBServiceResources.CopyEventQueryResultsToSafeArray(tempDataSet, ref arrayToReturn);
                                         foundEventMessageDetails = false;
                                     }
@@ -777,8 +783,11 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                                         tempDataSet.Tables[0].Columns.Add(recIDColumn);
                                         tempDataSet.Tables[0].Columns.Add(typeColumn);
 
-                                        tempDataSet.Tables[0].Rows[0]["RecID"] = 0;
-                                        tempDataSet.Tables[0].Rows[0]["Type"] = "F";
+                                        foreach (DataRow row in tempDataSet.Tables[0].Rows)
+                                        {
+                                            row["RecID"] = 0;
+                                            row["Type"] = "F";
+                                        }
                                         serviceResources.CopyFileTrackingQueryResultsToSafeArray(tempDataSet, ref arrayToReturn);
                                         foundFileTrackingDetails = false;
                                     }
