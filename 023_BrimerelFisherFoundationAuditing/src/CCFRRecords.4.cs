@@ -674,13 +674,13 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
             if (!string.IsNullOrEmpty(_localDataSource))
             {
                 OleDbConnection conn = null;
+                bool closeConn = false;
                 try
                 {
                     filename = Path.GetFileName(filename);
                     string sqlStatement = "SELECT crc FROM File_tracking_log,Xcalibur_files WHERE Xcalibur_files.file_id = File_tracking_log.file_id" +
                                             " AND file_name= ?";
 
-                    bool closeConn = false;
                     // If the local database connection is not open, then open it before executing the query.
                     // If we opened and closed it for every get a UI client is going to be sending, it would slow down and probably lock up
                     // the UI (as I can attest to from my prototype), so instead we will rely on the UI guy to manage open/closing of the client
@@ -706,7 +706,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                 }
                 finally
                 {
-                    if (conn != null && conn.State == ConnectionState.Open)
+                    if (closeConn && conn != null && conn.State == ConnectionState.Open)
                     {
                         conn.Close();
                     }
@@ -947,9 +947,9 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                     tempRecord.Append("Path" + "||" + dbFileRecord.FilePath + "!!");
                     tempRecord.Append("CRC" + "||" + dbFileRecord.CRC.ToString(Thread.CurrentThread.CurrentCulture) + "!!");
                     tempRecord.Append("File_Status" + "||" + dbFileRecord.FileStatus + "!!");
-                    tempRecord.Append("Comments" + "||" + dbFileRecord.Comments);
+                    tempRecord.Append("Comments" + "||" + dbFileRecord.Comments + "~|~");
                 }
-                result.Append(tempRecord.Append("~|~"));
+                result.Append(tempRecord);
             }
 
             return result.ToString();
