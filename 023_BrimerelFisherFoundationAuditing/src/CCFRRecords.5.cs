@@ -144,7 +144,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
             catch (Exception ex)
             {
                 RemoteObjectLayerException roe = new RemoteObjectLayerException(ex.Message);
-                GetServiceManager().WriteToFile("CFRRecords.LogSystemEvent() :: " + roe.InnerException.StackTrace, this);
+                GetServiceManager().WriteToFile("CFRRecords.LogSystemEvent() :: " + roe.Message + "\n" + ex.StackTrace, this);
                 return -1;
             }
             Thread.Sleep(1);
@@ -451,6 +451,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                     if (!ConvertFileTrackRecord(dataSet, ref fileTrackArray))
                         result = CFRDBDeclarations.DatabaseServiceGeneralError;
                     Object[] fileTrackRecord = fileTrackArray.ToArray();
+                    objResults = fileTrackRecord;
 
                     string  fileTrackingRecords= CastValidateDataToStringStream(dataSet);
                 }
