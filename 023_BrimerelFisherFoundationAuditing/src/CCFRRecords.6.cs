@@ -97,14 +97,18 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 						{
 							CFRRecordTask currentTask = new CFRRecordTask(DBServiceTableType.HistoryTable ,System.Convert.ToInt32(recordCount), ref m_sInstanceName, _localDataSource);
 
-							// A single record object is reused for every row, so each Add receives
-							// the same instance.
+							// A new record object is created for every row, so each Add receives
+							// its own instance.
 							DBHistoryRecord historyRecord = new DBHistoryRecord();
-							DBHistoryCollection historyCollection = new DBHistoryCollection();
+							DBHistoryCollection historyCollection = currentTask.GetHistoryCollection;
 
+							// GetRecordCount has read the reader to its end, so a fresh one is taken.
+							dataReader = dataSet.CreateDataReader();
+							dataReader.Read();
 							// The loop stops early once a record exceeds a text field limit.
 							for (int i = 0; (long)i < recordCount && string.IsNullOrEmpty(verifyFieldSizeMsg); i++)
 							{
+								historyRecord = new DBHistoryRecord();
 								historyRecord.ApplicationName = m_sApplicationName;
 								historyRecord.InstanceName = m_sInstanceName;
 								// Dates are parsed with the current thread culture, so the stored
@@ -172,7 +176,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 
 								// The reader advances before validation so that a break leaves it
 								// past the failing row.
-								dataReader.NextResult();
+								dataReader.Read();
 
 								// A record over a field limit is not added to the collection and
 								// ends the whole conversion as an error task.
@@ -369,10 +373,13 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 							CFRRecordTask currentTask = new CFRRecordTask(DBServiceTableType.EventTable ,System.Convert.ToInt32(recordCount), ref m_sInstanceName, _localDataSource);
 							
 							DBEventRecord eventRecord = new DBEventRecord();
-							DBEventCollection eventCollection = new DBEventCollection();
+							DBEventCollection eventCollection = currentTask.GetEventCollection;
 
+							dataReader = dataset.CreateDataReader();
+							dataReader.Read();
 							for (int i = 0; (long)i < recordCount && string.IsNullOrEmpty(verifyFieldSizeMsg); i++)
 							{
+								eventRecord = new DBEventRecord();
 								eventRecord.ApplicationName = m_sApplicationName;
 								eventRecord.InstanceName = m_sInstanceName;
 								eventRecord.DateTime = Convert.ToDateTime(dataReader[objDateTime.ToString()], System.Threading.Thread.CurrentThread.CurrentCulture);
@@ -387,7 +394,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 								eventRecord.UserResponse = CommonClass.GetStringFromVariant(dataReader[objUserResponse.ToString()]);
 								eventRecord.Comments = CommonClass.GetStringFromVariant(dataReader[objMessage.ToString()]);
 
-								dataReader.NextResult();
+								dataReader.Read();
 								
 								verifyFieldSizeMsg = eventRecord.VerifyTextFieldLengthLimits();
 		
@@ -509,6 +516,8 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 
 							DBFileTrackingRecord fileTrackingRecord = new DBFileTrackingRecord();
 							int i;
+							dataReader = dataSet.CreateDataReader();
+							dataReader.Read();
 							for (i = 0; (long)i < recordCount && string.IsNullOrEmpty(verifyFieldSizeMsg); i++)
 							{
 								fileTrackingRecord.ApplicationName = m_sApplicationName;
@@ -540,7 +549,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 									fileTrackingRecord.FileStatus = System.Convert.ToInt32(XcaliburFileStatus.NEW_FILEHEADERSTS, System.Threading.Thread.CurrentThread.CurrentCulture).ToString(System.Threading.Thread.CurrentThread.CurrentCulture);
 								}
 		
-								dataReader.NextResult();
+								dataReader.Read();
 
 								verifyFieldSizeMsg = fileTrackingRecord.VerifyTextFieldLengthLimits();
 		
@@ -824,9 +833,9 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 				objImp.RevertToSelf();
 			}
 
-			// The commit is created with the history table type although this task holds events.
+			// The commit is created with the event table type, matching this task's events.
 			CommitChange commitAcquire = new CommitChange(true, 
-							DBServiceTableType.HistoryTable, ref m_sInstanceName, null, null,
+							DBServiceTableType.EventTable, ref m_sInstanceName, null, null,
 							null);
 			
 			commitAcquire.SetDBSource(ref _localDataSource);
