@@ -6,6 +6,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Runtime.Remoting.Lifetime;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.IO;
 using System.Security;
 using System.Threading;
@@ -610,7 +611,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
         {
             bool bRet = false;
             string sSQL = string.Empty;
-            sSQL = parameterAllSql = parameterAllSql.Trim().Replace(" AND ", " $$ ").Replace("AND", "").Replace(" $$ ", " AND ");
+            sSQL = parameterAllSql = Regex.Replace(parameterAllSql.Trim().Replace(" AND ", " $$ "), @"^AND\b|\bAND$", "").Replace(" $$ ", " AND ");
 
             parameterDateSql = parameterDateSql.Trim().ToLower(CultureInfo.CurrentCulture).Replace(" AND ", " $$ ").Replace("AND", "").Replace(" $$ ", " AND ");
 
@@ -674,7 +675,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                             dsTemp.Add(recordSetFileTracking);
                         }
                     }
-                    else if (recordSetHistory != null)
+                    else if (recordSetHistory != null && recordSetHistory.Tables[0].Columns.Count > 2)
                     {
                         if (recordSetHistory.Tables[0].Columns.Count > 2)
                         {
@@ -700,6 +701,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                     }
                     foreach (DataSet ds in dsTemp)
                     {
+                        if (ds == null) continue;
                         foreach (DataRow dr in ds.Tables[0].Rows)
                         {
                             if (parameterResults != null)
