@@ -403,6 +403,8 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                     }
                     else
                     {
+                        if (eProvide != DBProvider.SqlServer)
+                            datetimecolumn = "to_timestamp('" + Convert.ToDateTime(fromDT).ToString(FORMAT_DATEONLY, CultureInfo.InvariantCulture) + "', '" + timeIn + "')";
                         if (i == 0)
                         {
                             if (eProvide == DBProvider.SqlServer)
@@ -440,6 +442,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                                 }
                             }
                         }
+                        sb.Append(i == 0 ? ")) " : ") ");
                     }
                 }
 
@@ -536,7 +539,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                             }
                             loopCount++;
                             sb.Append(sortConditions[i]);
-                            if (i < nSE - 1 && ColumnType.LookupColumnType(sortConditions[i + 1].ToString()) == EnumColumnType.NoneColumnType)
+                            if (i < nSE - 1 && sortConditions[i + 1] != null && ColumnType.LookupColumnType(sortConditions[i + 1].ToString()) == EnumColumnType.NoneColumnType)
                             {
                                 sb.Append(sortConditions[++i]);
                             }
