@@ -89,11 +89,11 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                     }
                 }
 
-                // The value is passed through GetLegalSqlString before it is stored, which is the
-                // same form the WHERE clause compares against. If the stored and queried forms
+                // The value is stored as given, which is the value the escaped WHERE literal
+                // compares against. If the stored and queried forms
                 // ever differed, the lookup would miss and a new row would be inserted on every
                 // call.
-                rpRS.Tables[0].Rows[0]["application_name"] = CommonClass.GetLegalSqlString(parameterAppName);
+                rpRS.Tables[0].Rows[0]["application_name"] = parameterAppName;
 
                 // Pads the label list to exactly five entries so the five user_label columns below
                 // can be indexed without running past the end; the caller's list is modified in
@@ -203,12 +203,12 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                     var refernceNumber = value == null ? string.Empty : value.ToString();
 
                     // isSame is 1 when the stored and given reference numbers are equal ignoring
-                    // case, and 0 otherwise. Because of the test below, an unchanged number is
-                    // written back and an empty incoming number replaces the stored one. The
+                    // case, and 0 otherwise. Because of the test below, only a non-empty number
+                    // that differs from the stored one is written. The
                     // result of that update is not checked.
                     var isSame = string.Compare(refernceNumber.ToLower(CultureInfo.CurrentCulture), parameterFileReferenceNumber.ToLower(CultureInfo.CurrentCulture)) != 0 ? 0 : 1;
 
-                    if (parameterFileReferenceNumber.Length == 0 || isSame != 0)
+                    if (parameterFileReferenceNumber.Length != 0 && isSame == 0)
                     {
                         rpRS.Tables[0].Rows[0]["file_ref_number"] = parameterFileReferenceNumber;
                         this.UpdateDatabase(ref rpRS, rpSQL, parameterCon);
@@ -252,8 +252,8 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                     parameterFileReferenceNumber = Ref;
                 }
 
-                rpRS.Tables[0].Rows[0]["file_name"] = CommonClass.GetLegalSqlString(parameterFileName);
-                rpRS.Tables[0].Rows[0]["path"] = CommonClass.GetLegalSqlString(parameterPath);
+                rpRS.Tables[0].Rows[0]["file_name"] = parameterFileName;
+                rpRS.Tables[0].Rows[0]["path"] = parameterPath;
                 rpRS.Tables[0].Rows[0]["file_date_time"] = parameterDateTime;
                 rpRS.Tables[0].Rows[0]["computer_info_id"] = parameterComputerId;
                 rpRS.Tables[0].Rows[0]["user_info_id"] = parameterUserId;
@@ -348,7 +348,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                     }
                 }
 
-                rpRS.Tables[0].Rows[0]["dataset_name"] = CommonClass.GetLegalSqlString(dataSetName);
+                rpRS.Tables[0].Rows[0]["dataset_name"] = dataSetName;
 
                 returnedErrorMsg = this.UpdateDatabase(ref rpRS, rpSql, rpCon);
 
