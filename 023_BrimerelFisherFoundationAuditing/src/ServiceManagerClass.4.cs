@@ -132,10 +132,9 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                     }
                 }
                 
-                // Only the central path pushes the staged rows. This runs even when the open step
-                // failed, so sResult here reflects the update and overwrites the earlier open
-                // error.
-                if (bRead)
+                // Only the central path pushes the staged rows, and only when the open step
+                // succeeded, so an earlier open error is kept in sResult.
+                if (bRead && String.IsNullOrEmpty(sResult))
                 {
                     sResult = UpdateDatabaseBatch(ref parameterRecordSet, sTemp, rpCon);
                 }
@@ -372,7 +371,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 
                 //CFRRecordTask knows to check for a null parameterFileTracking object and 
                 //just won't add it to the array it is trying to delete.
-                char[] cParseString = parameterFileTracking.FilePath.ToCharArray(0, 2);
+                char[] cParseString = (parameterFileTracking != null && parameterFileTracking.FilePath != null && parameterFileTracking.FilePath.Length >= 2) ? parameterFileTracking.FilePath.ToCharArray(0, 2) : new char[2];
                 // A path with a drive letter, such as "C:\data", makes sure a change journal
                 // exists for drive C before the file is tracked.
                 if (cParseString[1] == ':')
@@ -600,9 +599,9 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                     if (iRows > 0)
                     {
                         // Delete only marks rows that are still in the database. A row in the
-                        // Added state is removed from the collection, so the count read beforehand
-                        // can overrun once such rows are gone.
-                        for (int iCntr = 0; iCntr < iRows; iCntr++)
+                        // Added state is removed from the collection, so the loop runs from the
+                        // last row down to keep the remaining indexes valid.
+                        for (int iCntr = iRows - 1; iCntr >= 0; iCntr--)
                         {
                             DataRow dr = parameterRecordSet.Tables[0].Rows[iCntr];
                             dr.Delete();
@@ -820,7 +819,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                 }
                 
                 //To check the enumeratorServiceTableType is central database to update the batch
-                if (bRead)
+                if (bRead && String.IsNullOrEmpty(sResult))
                 {
                     // Only the central table is written here. Staged rows wait in table 3 for a
                     // later save.
