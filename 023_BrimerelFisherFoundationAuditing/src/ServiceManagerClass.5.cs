@@ -717,7 +717,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                 WriteToFile(logBuilder.ConnectionString);
                 connection.ConnectionString = connectionString;
                 connection.Open();
-                this.OpenDatabase(ref parameterSql, ref parameterRecordSet, ref connection, false);
+                m_sLatestError = this.OpenDatabase(ref parameterSql, ref parameterRecordSet, ref connection, false);
             }
             catch (Exception e)
             {
@@ -784,7 +784,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
             {
                 connection.ConnectionString = connectionString;
                 connection.Open();
-                this.OpenDatabase(ref parameterSql, ref parameterRecordSet, ref connection, false, startIndex, pageSize, tableName);
+                m_sLatestError = this.OpenDatabase(ref parameterSql, ref parameterRecordSet, ref connection, false, startIndex, pageSize, tableName);
             }
             catch (Exception e)
             {
