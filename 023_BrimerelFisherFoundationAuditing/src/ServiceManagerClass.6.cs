@@ -541,6 +541,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
             processToken.PInstanceName = parameterInstanceName;
 
             // try to create a token
+            Monitor.Enter(m_ProcessTokenCritSection);
             try
             {
                 // do not allow a duplicate token
@@ -575,6 +576,11 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                 string message = fmIOex.Message + "\\.....\\" + fmIOex.StackTrace;
                 WriteToFile(message, this);
                 throw;
+            }
+            finally
+            {
+                // release critical section regardless of outcome.
+                Monitor.Exit(m_ProcessTokenCritSection);
             }
 
             return bCreated;
@@ -620,7 +626,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                 {
                     // ASSIGN INTERFACE OBJECT TO WHICH THE TASK ITSELF BELONGS
                     string instanceName = parameterRecordTask.InstanceName;
-                    FindCFRRecordInterfaceObject(ref instanceName);
+                    listOfTaskIds = FindCFRRecordInterfaceObject(ref instanceName) ?? listOfTaskIds;
 
                     // now check the status of the record id'd by this task
                     // remember , we're answering back to the 
@@ -1084,7 +1090,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                     try
                     {
                         // enable to show-up connection in the service log window on the service start.
-                        WriteToFile(connectionString, null);
+                        WriteToFile(csds.DataSource, null);
 
                         // now test to see if a database table exists if we can query the db and find a result
                         DataSet recordset = null;
