@@ -57,6 +57,10 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 						{
 							sMessage = this.AddEventRecord(ref pRecordSet, pRecord, ref pConnection);
 						}
+						if (!System.String.IsNullOrEmpty(sMessage))
+						{
+							break;
+						}
 					}
 					if (System.String.IsNullOrEmpty(sMessage))
 					{
@@ -80,6 +84,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 			}
 			catch (System.Exception ex)
 			{
+				sMessage = "Updating EventCollection failed: " + ex.Message;
 				WriteToFile(ex.StackTrace, this);
 			}
 			finally
@@ -302,7 +307,10 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 							}
 
 						}
-						sMessage = this.DeleteRecords(ref pRecordSet);
+						if (System.String.IsNullOrEmpty(sMessage))
+						{
+							sMessage = this.DeleteRecords(ref pRecordSet);
+						}
 						if (System.String.IsNullOrEmpty(sMessage))
 						{
 							if (pConnection != null)
@@ -411,29 +419,42 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 				}
 				if (recordTask.GetNumberOfEventRecords > 0L)
 				{
-					message = this.BackupEventRecord(DBServiceTableType.DBEventTable, ref recordTask, ref recordSet, ref this.m_pBackupConnection);
-					if (System.String.IsNullOrEmpty(message))
+					string sStepMessage = this.BackupEventRecord(DBServiceTableType.DBEventTable, ref recordTask, ref recordSet, ref this.m_pBackupConnection);
+					if (System.String.IsNullOrEmpty(sStepMessage))
 					{
 						this.m_bBackupItems = true;
+					}
+					else
+					{
+						message = sStepMessage;
 					}
 				}
 				if (recordTask.GetFileTrackingRecordsSize > 0L)
 				{
-					message = this.BackupFileTrackingRecord(DBServiceTableType.DBFileTrackingTable, ref recordTask, ref recordSet, ref this.m_pBackupConnection);
-					if (System.String.IsNullOrEmpty(message))
+					string sStepMessage = this.BackupFileTrackingRecord(DBServiceTableType.DBFileTrackingTable, ref recordTask, ref recordSet, ref this.m_pBackupConnection);
+					if (System.String.IsNullOrEmpty(sStepMessage))
 					{
 						this.m_bBackupItems = true;
+					}
+					else
+					{
+						message = sStepMessage;
 					}
 				}
 				if (recordTask.GetNumberOfInstErrorRecords > 0L)
 				{
+					string sStepMessage = System.String.Empty;
 					if (this.CreateInstErrorTable(this.m_pBackupConnection))
 					{
-						message = this.BackupInstErrorRecord(DBServiceTableType.DBInstErrorTable, ref recordTask, ref recordSet, ref this.m_pBackupConnection);
+						sStepMessage = this.BackupInstErrorRecord(DBServiceTableType.DBInstErrorTable, ref recordTask, ref recordSet, ref this.m_pBackupConnection);
 					}
-					if (System.String.IsNullOrEmpty(message))
+					if (System.String.IsNullOrEmpty(sStepMessage))
 					{
 						this.m_bBackupItems = true;
+					}
+					else
+					{
+						message = sStepMessage;
 					}
 				}
 				CloseRecordSet(recordSet);
@@ -527,10 +548,12 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 			{
 				string strCreateInstTable = "Create Table Inst_error_log(inst_error_log_id AUTOINCREMENT PRIMARY KEY,computer_name Text,user_name Text,full_name Text,application_name Text,dataset_name Text,date_time DateTime,instance_name Text,inst_name Text,inst_error_code Number,inst_error_severity Number,inst_error_string Text,acquire_mode Number,file_id Number,time_offset Number,inst_info_id Number,response Text,comments Memo)";
 				OleDbCommand command = new OleDbCommand(strCreateInstTable, conn);
-				command.ExecuteReader();
+				command.ExecuteNonQuery();
+				command.Dispose();
 				strCreateInstTable = "Create Table Inst_Info(inst_info_id AUTOINCREMENT PRIMARY KEY,inst_name Text)";
 				command = new OleDbCommand(strCreateInstTable, conn);
-				command.ExecuteReader();
+				command.ExecuteNonQuery();
+				command.Dispose();
 				flag = true;
 			}
 			return flag;
@@ -553,6 +576,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 						return result;
 					}
 					historyRecord = new DBHistoryCollection();
+					ArrayList alDeleteIds = new ArrayList();
 					for (int i = 0; i < numOfRecords; i++)
 					{
 						var parameterHistoryRecord = new DBHistoryRecord();
@@ -579,6 +603,10 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 						parameterHistoryRecord.UserData5 = parameterRecordSet.Tables[0].Rows[i]["user_data_5"].ToString();
 						historyRecord.Add(parameterHistoryRecord);
 						int numToDelete = Convert.ToInt32(parameterRecordSet.Tables[0].Rows[i]["history_log_id"]);
+						alDeleteIds.Add(numToDelete);
+					}
+					foreach (int numToDelete in alDeleteIds)
+					{
 						this.DeleteRecord(numToDelete, "History_log");
 					}
 				}
