@@ -63,14 +63,18 @@ namespace BrimerelFisher.Foundation.Configuration
             {
                 string instKeyOriginalLoc = string.Format(CultureInfo.InvariantCulture, @"{0}\{1}", InstrumentsRoot, originalName);
                 string instKeyNewLoc = string.Format(CultureInfo.InvariantCulture, @"{0}\{1}", InstrumentsRoot, newName);
+                if (string.Equals(originalName, newName, StringComparison.OrdinalIgnoreCase))
+                {
+                    return;
+                }
                 // The original key is deleted only after the copy reports success, so a failed
                 // copy leaves the instrument under its old name instead of losing it.
                 if (RegistryUtility.CopySubKeyTree(Hive, instKeyOriginalLoc, Hive, instKeyNewLoc, false))
                 {
                     using (RegistryKey key = Hive.OpenSubKey(InstrumentsRoot, true))
                     {
-                        // If newName equals originalName, the copy lands on the same key and this
-                        // line then deletes it.
+                        // newName differs from originalName here, so this line deletes only the
+                        // old key.
                         key.DeleteSubKeyTree(originalName);
                     }
                 }
