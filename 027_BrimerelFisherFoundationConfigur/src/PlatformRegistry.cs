@@ -208,7 +208,7 @@ namespace BrimerelFisher.Foundation.Configuration
 					if (returnKey == null)
 					{
 						returnKey = CreateLocalMachineKey(
-							AuditingLocalMachineRegistryKey.Auditing, key);
+							AuditingLocalMachineRegistryKey.DataSetList, key);
 					}
 					break;
 				case AuditingLocalMachineRegistryKey.DataSetVals:
@@ -217,7 +217,7 @@ namespace BrimerelFisher.Foundation.Configuration
 					if (returnKey == null)
 					{
 						returnKey = CreateLocalMachineKey(
-							AuditingLocalMachineRegistryKey.Auditing, key);
+							AuditingLocalMachineRegistryKey.DataSetList, key);
 					}
 					break;
 				case AuditingLocalMachineRegistryKey.Global:
@@ -226,7 +226,7 @@ namespace BrimerelFisher.Foundation.Configuration
 					if (returnKey == null)
 					{
 						returnKey = CreateLocalMachineKey(
-							AuditingLocalMachineRegistryKey.Auditing, key);
+							AuditingLocalMachineRegistryKey.ApplicationRoot, key);
 					}
 					break;
 				case AuditingLocalMachineRegistryKey.MultiUser:
@@ -247,7 +247,7 @@ namespace BrimerelFisher.Foundation.Configuration
 		}
 
 		/// <summary>
-		/// Opens the parent read/write with QueryValues|SetValue through the three-argument
+		/// Opens the parent read/write with QueryValues|SetValue|CreateSubKey through the three-argument
 		/// overload, then creates the child under it. CreateSubKey returns the existing key if
 		/// another caller created it first.
 		/// </summary>
@@ -256,7 +256,8 @@ namespace BrimerelFisher.Foundation.Configuration
 		{
 			RegistryKey key = GetLocalMachineRegistryKey(parentKey, RegistryKeyPermissionCheck.ReadWriteSubTree,
 				System.Security.AccessControl.RegistryRights.QueryValues |
-				System.Security.AccessControl.RegistryRights.SetValue);
+				System.Security.AccessControl.RegistryRights.SetValue |
+				System.Security.AccessControl.RegistryRights.CreateSubKey);
 
 			// The subkey name is the enum member name, for example Auditing becomes "Auditing", so
 			// renaming a member changes the registry path it maps to.
@@ -513,7 +514,7 @@ namespace BrimerelFisher.Foundation.Configuration
 		}
 
 		/// <summary>
-		/// The parent is always opened ReadWriteSubTree with QueryValues|SetValue, whatever the
+		/// The parent is always opened ReadWriteSubTree with QueryValues|SetValue|CreateSubKey, whatever the
 		/// caller passes. Only the new child uses the permission argument.
 		/// </summary>
 		private static RegistryKey CreateKey(AuditingCurrentUserRegistryKey parentKey,
@@ -521,7 +522,8 @@ namespace BrimerelFisher.Foundation.Configuration
 		{
 			RegistryKey key = GetCurrentUserRegistryKey(parentKey, RegistryKeyPermissionCheck.ReadWriteSubTree,
 				System.Security.AccessControl.RegistryRights.QueryValues |
-				System.Security.AccessControl.RegistryRights.SetValue);
+				System.Security.AccessControl.RegistryRights.SetValue |
+				System.Security.AccessControl.RegistryRights.CreateSubKey);
 
 			return key.CreateSubKey(System.Enum.GetName(typeof(AuditingCurrentUserRegistryKey),
 				keyToCreate), permission);
