@@ -19,7 +19,7 @@ namespace BrimerelFisher.Foundation.Devices.COM
 		/// Differences come back as a two-dimensional string array; resetStartPoint controls
 		/// whether the start point is set again.
 		/// </summary>
-		void ProduceDifferences(string[,] differenceList, bool resetStartPoint);
+		void ProduceDifferences([In, Out] string[,] differenceList, bool resetStartPoint);
 	}
 
 }
