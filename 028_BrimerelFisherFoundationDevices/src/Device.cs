@@ -650,7 +650,7 @@ namespace BrimerelFisher.Foundation.Devices
                 catch (Exception exception)
                 {
                     Tracing.WriteLine(Tracing.Severity.Error,
-                        "Device.ValidateMethod2", "device " + Name + " does not support ValidateMethod, error:" + exception.InnerException.Message);
+                        "Device.ValidateMethod2", "device " + Name + " does not support ValidateMethod, error:" + (exception.InnerException ?? exception).Message);
                     return message;
                 }
             }
@@ -755,7 +755,7 @@ namespace BrimerelFisher.Foundation.Devices
                                 catch (Exception exception)
                                 {
                                     Tracing.WriteLine(Tracing.Severity.Error, "Device.ValidateMethod",
-                                        "device " + Name + " does not support ValidateMethod, error:" + exception.InnerException.Message);
+                                        "device " + Name + " does not support ValidateMethod, error:" + (exception.InnerException ?? exception).Message);
                                 }
                                 finally
                                 {
@@ -776,7 +776,7 @@ namespace BrimerelFisher.Foundation.Devices
                     catch (Exception exception)
                     {
                         Tracing.WriteLine(Tracing.Severity.Error, "Device.ValidateMethod",
-                            "device " + Name + " does not support ValidateMethod, error:" + exception.InnerException.Message);
+                            "device " + Name + " does not support ValidateMethod, error:" + (exception.InnerException ?? exception).Message);
                     }
                 }
                 finally
@@ -833,7 +833,7 @@ namespace BrimerelFisher.Foundation.Devices
             catch (System.Exception exception)
             {
                 Tracing.WriteLine(Tracing.Severity.Error,
-                    "Device.ChangeOperatingMode", "device " + Name + " error:" + exception.InnerException.Message);
+                    "Device.ChangeOperatingMode", "device " + Name + " error:" + (exception.InnerException ?? exception).Message);
                 Dispose();
             }
 
@@ -905,7 +905,7 @@ namespace BrimerelFisher.Foundation.Devices
             catch (System.Exception exception)
             {
                 Tracing.WriteLine(Tracing.Severity.Error,
-                    "Device.ReadBarcode", "device " + Name + " error:" + exception.InnerException.Message);
+                    "Device.ReadBarcode", "device " + Name + " error:" + (exception.InnerException ?? exception).Message);
             }
 
             return BarcodeStatus.Failed;
@@ -950,7 +950,7 @@ namespace BrimerelFisher.Foundation.Devices
             catch (System.Exception exception)
             {
                 Tracing.WriteLine(Tracing.Severity.Error,
-                    "Device.NotificationEvent", "device " + Name + " error:" + exception.InnerException.Message);
+                    "Device.NotificationEvent", "device " + Name + " error:" + (exception.InnerException ?? exception).Message);
             }
         }
 
@@ -1098,9 +1098,11 @@ namespace BrimerelFisher.Foundation.Devices
                         "Device.OnSinkSendMessage", "received message: " + message);
                     // BeginInvoke runs the subscriber on a thread-pool thread, so the controller's
                     // callback returns without waiting for the handler. BeginInvoke only accepts a
-                    // delegate with a single target. With two or more subscribers it throws
-                    // ArgumentException, which is caught below, so the message reaches no one.
-                    OnSendMessage.BeginInvoke(this, eventArgs, null, null);
+                    // delegate with a single target, so each subscriber is invoked separately.
+                    foreach (EventHandler<SendMessageArgs> handler in OnSendMessage.GetInvocationList())
+                    {
+                        handler.BeginInvoke(this, eventArgs, null, null);
+                    }
                 }
                 catch (Exception exception)
                 {
@@ -1122,8 +1124,8 @@ namespace BrimerelFisher.Foundation.Devices
                         try
                         {
                             AddErrorRecordsArgs eventArgs = new AddErrorRecordsArgs(xmlRecords);
-                            // This is asynchronous, so the same single-subscriber rule as
-                            // OnSinkSendMessage applies. Records arriving after the controller has
+                            // This is asynchronous, and BeginInvoke only accepts a delegate with a
+                            // single target. Records arriving after the controller has
                             // been released are dropped, because _xControl is then null.
                             OnAddErrorRecords.BeginInvoke(this, eventArgs, null, null);
                         }
@@ -1146,9 +1148,12 @@ namespace BrimerelFisher.Foundation.Devices
                 try
                 {
                     GiveBarcodeArgs eventArgs = new GiveBarcodeArgs(barcode, flags);
-                    // This is asynchronous, so the same single-subscriber rule as
-                    // OnSinkSendMessage applies to barcode events.
-                    OnGiveBarcode.BeginInvoke(this, eventArgs, null, null);
+                    // This is asynchronous, so as in OnSinkSendMessage each subscriber is
+                    // invoked separately.
+                    foreach (EventHandler<GiveBarcodeArgs> handler in OnGiveBarcode.GetInvocationList())
+                    {
+                        handler.BeginInvoke(this, eventArgs, null, null);
+                    }
                 }
                 catch (Exception exception)
                 {
