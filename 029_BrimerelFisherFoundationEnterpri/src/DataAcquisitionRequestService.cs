@@ -142,7 +142,8 @@ namespace BrimerelFisher.Foundation.Enterprise.Client
             }
 
             // The ping thread starts with the service and runs for its lifetime.
-            this.pingThread = new Thread(this.PingCallback);
+            this.runCallbackPingLoop = true;
+            this.pingThread = new Thread(this.PingCallback) { IsBackground = true };
             this.pingThread.Start();
         }
 
