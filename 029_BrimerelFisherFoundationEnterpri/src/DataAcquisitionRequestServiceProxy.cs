@@ -96,6 +96,7 @@ namespace BrimerelFisher.Foundation.Enterprise.Client
             catch (Exception exception)
             {
                 Tracing.WriteLine(Tracing.Severity.Error, EnterpriseSharedParams.DefaultEnterpriseServiceMessageGroupIdentifier, "DataAcquisitionRequestServiceProxy.Request", exception.Message);
+                result = Guid.Empty;
             }
             return result;
         }
@@ -170,8 +171,14 @@ namespace BrimerelFisher.Foundation.Enterprise.Client
                 return;
             }
             _isProcessingTick = true;
-            Ping();
-            _isProcessingTick = false;
+            try
+            {
+                Ping();
+            }
+            finally
+            {
+                _isProcessingTick = false;
+            }
         }
     }
 }
