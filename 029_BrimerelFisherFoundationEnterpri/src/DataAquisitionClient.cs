@@ -469,7 +469,8 @@ namespace BrimerelFisher.Foundation.Enterprise.Client
 		{
 			// When IAcquisition returns null, the parked entry for this thread is never removed
 			// and the event is dropped.
-			if (null == IAcquisition)
+			var iAcquisition = IAcquisition;
+			if (null == iAcquisition)
 				return;//if for some reason the acquisition info is sent before we are ready to process it
 			DataAcquisitionSystemEvent dataAcquisitionSystemEvent;
 			bool lockWasTaken = false;
@@ -489,7 +490,7 @@ namespace BrimerelFisher.Foundation.Enterprise.Client
 			}
 			// The handler runs outside the lock, so a slow subscriber does not hold up other
 			// dispatch threads.
-			IAcquisition.DispatchAcquisitionServiceEvent(dataAcquisitionSystemEvent);
+			iAcquisition.DispatchAcquisitionServiceEvent(dataAcquisitionSystemEvent);
 		}
 		
 		private void OnRegistrationConfirmed(string entityId)
@@ -699,7 +700,14 @@ namespace BrimerelFisher.Foundation.Enterprise.Client
 			{
 				// Runs on the per-event dispatch thread, so subscribers are called off the
 				// message-receiving thread.
-				_specificAcquisitionEvents[dataAcquisitionSystemEvent.EventContext](dataAcquisitionSystemEvent);
+				try
+				{
+					_specificAcquisitionEvents[dataAcquisitionSystemEvent.EventContext](dataAcquisitionSystemEvent);
+				}
+				catch (Exception ex)
+				{
+					Tracing.WriteLine(Tracing.Severity.Error, EnterpriseSharedParams.DefaultEnterpriseServiceMessageGroupIdentifier, "DataAquisitionClient.PlatformIAcquisitionSupport.DispatchAcquisitionServiceEvent", ex.Message);
+				}
 			}
 
 			public List<Guid> GetSequenceQueue()
