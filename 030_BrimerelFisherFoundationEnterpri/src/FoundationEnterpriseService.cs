@@ -89,8 +89,8 @@ namespace BrimerelFisher.Foundation.Enterprise.Service
             var currentMethodNameString = String.Format(MethodBase.GetCurrentMethod().ToString());
             BrimerelTracing.WriteLine(BrimerelTracing.Severity.Information, BrimerelEnterpriseSharedParams.DefaultEnterpriseServiceMessageGroupIdentifier, currentMethodNameString, " - ENTERING");
 
-            // An exception from either host is traced and not rethrown. If the first host fails,
-            // the second is not hosted.
+            // An exception from either host is traced and rethrown, so the start fails. If the
+            // first host fails, the second is not hosted.
             try
             {
 
@@ -101,6 +101,7 @@ namespace BrimerelFisher.Foundation.Enterprise.Service
             catch (Exception ex)
             {
                 BrimerelTracing.WriteLine(BrimerelTracing.Severity.Error, BrimerelEnterpriseSharedParams.DefaultEnterpriseServiceMessageGroupIdentifier, "FoundationEnterpriseService.OnStart", "Error message - " + ex.Message + ", StackTrace - " + ex.StackTrace);
+                throw;
             }
             finally
             {
