@@ -297,9 +297,9 @@ namespace BrimerelFisher.Foundation.FConvert
             uint count = _MaxCount;
             if ((_Dst != null) && (_Src != null) && (_SizeInBytes > 0) && (_MaxCount > 0))
             {
-                // When the destination is smaller than the requested count, one byte is held back
+                // When the destination is not larger than the requested count, one byte is held back
                 // for the terminator. Example: size 8, count 20 copies at most 7.
-                if (_SizeInBytes < _MaxCount)
+                if (_SizeInBytes <= _MaxCount)
                 {
                     count = (_SizeInBytes - 1);
                 }
