@@ -1073,7 +1073,7 @@ internal partial class Module1
         if (bxh((StdStreamBuffer*)a) == (sbyte*)a + 72)
         {
             sbyte* num = *(sbyte**)((byte*)a + 64);
-            bxu((StdStreamBuffer*)a, *(sbyte**)((byte*)a + 60), num, num);
+            bxu((StdStreamBuffer*)a, *(sbyte**)((byte*)a + 60), *(sbyte**)((byte*)a + 60), num);
         }
     }
 
