@@ -49,11 +49,13 @@ namespace BrimerelFisher.Foundation.IntamsExtensions
       //  - duplicate row-3 and insert after row-2
       //  - delete row-3      
       if (rowRunning == 0 && cnt > 2) {
+        WindowsImpersonationContext impersonation = null;
         if (null != m_WindowsIdentity) {
           // Server calls that follow run under the user passed to Initialize, and only when one
           // was supplied.
-          m_WindowsIdentity.Impersonate();
+          impersonation = m_WindowsIdentity.Impersonate();
         }
+        try {
 
         DbgDumpReloadSeqAndSampleThenDumpAgain("prior to any Intams Changes to Sequence");
 
@@ -90,6 +92,12 @@ namespace BrimerelFisher.Foundation.IntamsExtensions
         var sampleToDeleteFromSeqAt3 = m_samples[3];
         m_IAcquisition.RemoveSample(instrumentName, sequenceId, sampleToDeleteFromSeqAt3.Id);        
         DbgDumpReloadSeqAndSampleThenDumpAgain("Row# 3 DELETED");
+        } finally {
+          if (null != impersonation) {
+            impersonation.Undo();
+            impersonation.Dispose();
+          }
+        }
       }//if        
     }//func
 
