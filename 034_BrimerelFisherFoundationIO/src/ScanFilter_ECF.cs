@@ -35,13 +35,15 @@ namespace BrimerelFisher.Foundation.IO
         private Double[] _compensationVoltages;
 
         /// <summary>
-        /// MemberwiseClone is shallow, so the clone shares the source fragmentation valid array and
-        /// the compensation voltage array with this filter. A Set call on either object changes
-        /// both.
+        /// The clone gets its own copies of the source fragmentation valid array and the
+        /// compensation voltage array, so a Set call on one object does not change the other.
         /// </summary>
         public override object Clone()
         {
-            return (ScanFilter)MemberwiseClone();
+            ScanFilter clone = (ScanFilter)base.Clone();
+            clone.m_sourceFragmentationInfoValid = (SourceFragmentationInfoValidType[])this.m_sourceFragmentationInfoValid?.Clone();
+            clone._compensationVoltages = (Double[])this._compensationVoltages?.Clone();
+            return clone;
         }
 
         /// <summary>
@@ -148,22 +150,22 @@ namespace BrimerelFisher.Foundation.IO
                     case SourceFragmentationValueType.SingleValue:
                         this.SourceFragmentationInfoCount = 1;
                         this.SetSourceFragmentationInfo(0, scanEvent.GetSourceFragmentationInfo(0));
-                        // Each copied value is marked Any, not Energy.
-                        this.SetSourceFragmentationInfoValid(0, SourceFragmentationInfoValidType.Any);
+                        // Each copied value is marked Energy.
+                        this.SetSourceFragmentationInfoValid(0, SourceFragmentationInfoValidType.Energy);
                         break;
                     case SourceFragmentationValueType.Ramp:
                         this.SourceFragmentationInfoCount = 2;
                         this.SetSourceFragmentationInfo(0, scanEvent.GetSourceFragmentationInfo(0));
-                        this.SetSourceFragmentationInfoValid(0, SourceFragmentationInfoValidType.Any);
+                        this.SetSourceFragmentationInfoValid(0, SourceFragmentationInfoValidType.Energy);
                         this.SetSourceFragmentationInfo(1, scanEvent.GetSourceFragmentationInfo(1));
-                        this.SetSourceFragmentationInfoValid(1, SourceFragmentationInfoValidType.Any);
+                        this.SetSourceFragmentationInfoValid(1, SourceFragmentationInfoValidType.Energy);
                         break;
                     case SourceFragmentationValueType.SIM:
                         this.SourceFragmentationInfoCount = scanEvent.SourceFragmentationInfoCount;
                         for (int j = 0; j < scanEvent.SourceFragmentationInfoCount; ++j)
                         {
                             this.SetSourceFragmentationInfo(j, scanEvent.GetSourceFragmentationInfo(j));
-                            this.SetSourceFragmentationInfoValid(j, SourceFragmentationInfoValidType.Any);
+                            this.SetSourceFragmentationInfoValid(j, SourceFragmentationInfoValidType.Energy);
                         }
                         break;
                 }
