@@ -38,10 +38,13 @@ namespace BrimerelFisher.Foundation.IO
 		protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool bool_0)
 		{
 			// Both branches free the same pointer; true arrives from the public Dispose().
+			if (this.m_pScanIndex == null)
+				return;
 			if (bool_0)
 				Module1.delete((void*)this.m_pScanIndex);
 			else
 				this.FinalizeNative();
+			this.m_pScanIndex = null;
 		}
 
 		public virtual unsafe object Clone()
