@@ -30,10 +30,12 @@ namespace BrimerelFisher.Foundation.IO
                 if (index > 0 &&
                     index <= MAX_ION_RATIO_AMOUNTS)
                 {
-                    CIonRatioTable table = new CIonRatioTable();
                     // The result is stored in m_Amount, so each valid call overwrites the value
                     // that later out-of-range calls will return.
-                    m_Amount = table.getAmount(index);
+                    if (m_Amounts != null && index <= m_Amounts.Length)
+                    {
+                        m_Amount = m_Amounts[index - 1];
+                    }
                 }
 
                 return m_Amount;
@@ -107,6 +109,11 @@ namespace BrimerelFisher.Foundation.IO
                 FromXcaliburTargetIonRatio(CIonRatioTable* oldObject)
         {
             XcaliburTargetIonRatio ratio = new XcaliburTargetIonRatio(oldObject);
+            ratio.m_Amounts = new double[MAX_ION_RATIO_AMOUNTS];
+            for (int i = 1; i <= MAX_ION_RATIO_AMOUNTS; i++)
+            {
+                ratio.m_Amounts[i - 1] = oldObject->getAmount(i);
+            }
                 return ratio;
         }
         #endregion
@@ -120,6 +127,7 @@ namespace BrimerelFisher.Foundation.IO
         private static int MAX_ION_RATIO_AMOUNTS = 5;
 
         internal double m_Amount;
+        internal double[] m_Amounts;
         internal int m_AmountCount;
         internal ValueType m_DateTime;
         internal string m_Id;
