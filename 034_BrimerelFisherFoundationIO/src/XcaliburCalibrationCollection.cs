@@ -79,6 +79,11 @@ namespace BrimerelFisher.Foundation.IO
         public virtual object Clone()
         {
             XcaliburCalibrationCollection collection = (XcaliburCalibrationCollection) base.MemberwiseClone();
+            unsafe
+            {
+                collection.pCalibrationFile = null;
+                collection.pCalibrationData = null;
+            }
             XcaliburHeader header = this.m_Header;
             if (header != null)
             {
