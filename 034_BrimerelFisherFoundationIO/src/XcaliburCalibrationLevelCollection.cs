@@ -45,9 +45,10 @@ namespace BrimerelFisher.Foundation.IO
     /// </returns>
     public XcaliburCalibrationLevel Add(int index, XcaliburCalibrationLevel calibrationLevel)
     {
-      // Negative indexes are clamped to 0. An index above Count is not clamped, so List.Insert
-      // throws ArgumentOutOfRangeException; Count itself appends.
+      // Negative indexes are clamped to 0. An index above Count is clamped to Count,
+      // so the level is appended; Count itself appends.
       index = index >= 0 ? index : 0;
+      index = index <= m_CalibrationLevel.Count ? index : m_CalibrationLevel.Count;
       // Insert shifts later levels up by one. Inserting at 1 into [A,B] gives [A,new,B].
       m_CalibrationLevel.Insert(index, calibrationLevel);
       // Returns the inserted object itself, read back from the same position.
