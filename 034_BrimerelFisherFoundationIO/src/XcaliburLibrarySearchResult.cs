@@ -1048,7 +1048,7 @@ public partial class XcaliburRawInfo : System.ICloneable {
             XcaliburDetectorType result;
             // The index is one-based, and any index outside the accepted range returns XNoDevice
             // rather than throwing.
-            if(index >= 1 && index < m_DetectorCount)
+            if(index >= 1 && index <= m_DetectorCount)
                 result  = (XcaliburDetectorType)m_DetectorTypes[index - 1];
             else
                 result  = XcaliburDetectorType.XNoDevice;
