@@ -98,6 +98,9 @@ namespace BrimerelFisher.Foundation.IO
             // objects are then cloned one by one so changes to the copy's sections do not reach
             // this instance.
             XcaliburProcessingMethod xcaliburProcessingMethod = (XcaliburProcessingMethod)MemberwiseClone();
+            // The native object stays owned by this instance alone; the copy holds no handle.
+            xcaliburProcessingMethod.m_ProcFile = null;
+            xcaliburProcessingMethod.component = null;
             XcaliburHeader xcaliburHeader = m_Header;
             // A section that is null here stays null in the copy instead of failing on Clone().
             if (xcaliburHeader != null)
