@@ -45,9 +45,10 @@ namespace BrimerelFisher.Foundation.IO
     /// </returns>
     public XcaliburQCLevel Add(int index, XcaliburQCLevel qcLevel)
     {
-      // Negative index becomes 0. An index greater than Count makes Insert throw, despite the doc
-      // text promising an append.
+      // Negative index becomes 0. An index greater than Count becomes Count, so the level is
+      // appended to the end.
       index = index >= 0 ? index : 0;
+      index = index <= m_QCLevel.Count ? index : m_QCLevel.Count;
       m_QCLevel.Insert(index, qcLevel);
 
       // Returns the item just inserted, which now sits at the clamped index.
