@@ -186,11 +186,15 @@ namespace BrimerelFisher.Foundation.IO
 
         public virtual object Clone()
         {
-            // MemberwiseClone copies the native reader pointer as is, so the clone and the
-            // original refer to the same native reader. Flags and the file name are copied
+            // MemberwiseClone copies the native reader pointer, which is then cleared on the
+            // clone so that only the original owns and frees the native reader. Flags and the file name are copied
             // directly. Each non-null child object below is cloned, so edits to one copy's
             // children do not reach the other, and null children stay null.
             XcaliburResults dst = (XcaliburResults)this.MemberwiseClone();
+            unsafe
+            {
+                dst.pRsltFile = null;
+            }
             if (this.m_DetectedQualPeaks != null)
             {
                 dst.m_DetectedQualPeaks = (XcaliburDetectedQualPeakCollection)this.m_DetectedQualPeaks.Clone();
