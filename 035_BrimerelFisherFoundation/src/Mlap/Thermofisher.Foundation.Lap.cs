@@ -393,7 +393,7 @@ namespace BrimerelFisher.Foundation.Mlap
                 {
                     do
                     {
-                        *((sbyte*)entry + 614 + index) = (sbyte)System.Convert.ToByte(value[index]);
+                        *((sbyte*)entry + 614 + index) = unchecked((sbyte)value[index]);
                         index++;
                     }
                     while (index < count);
@@ -410,6 +410,7 @@ namespace BrimerelFisher.Foundation.Mlap
                 if (current != null)
                 {
                     Module1.delete(current);
+                    entry = null;
                 }
             }
         }
@@ -482,6 +483,7 @@ namespace BrimerelFisher.Foundation.Mlap
                 if (current != null)
                 {
                     Module1.delete(current);
+                    ptrMassList = null;
                 }
             }
         }
