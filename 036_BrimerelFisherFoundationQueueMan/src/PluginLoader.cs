@@ -38,6 +38,11 @@ namespace BrimerelFisher.Foundation.QueueManager
 			_dynamicObject = Activator.CreateInstance(type);
 
 			_methodInfo = type.GetMethod((methodName));
+			if (null == _methodInfo)
+			{
+				// Reported as not loaded, so GetPluginAdapter gives null and the plug-in is skipped.
+				return ret;
+			}
 
 			// Reaching this line means no step threw. Failures surface as exceptions, not as
 			// false.
