@@ -55,8 +55,9 @@ namespace BrimerelFisher.Foundation.QueueManager
 		/// <param name="attachments">The attachments with this message</param>
 		public void SendMessages(string mailFrom, List<string> mailTos, string mailSubject, string mailBody, List<string> attachments)
 		{
-			// Only SmtpFailedRecipientsException is swallowed, and it ends the loop, so recipients
-			// after the failing one get nothing. Other exceptions propagate.
+			// A rejected recipient does not end the loop; the first such failure is rethrown
+			// after all recipients were tried. Other exceptions propagate.
+			SmtpFailedRecipientException recipientFailure = null;
 			try
 			{
 				// Parameters check...
@@ -80,13 +81,24 @@ namespace BrimerelFisher.Foundation.QueueManager
 						}
 
 						// Send it out...
-						_smtpClient.Send(aMessage);
+						try
+						{
+							_smtpClient.Send(aMessage);
+						}
+						catch (SmtpFailedRecipientException ex)
+						{
+							if (null == recipientFailure)
+								recipientFailure = ex;
+						}
 					}
 				}
 			}
 			catch (SmtpFailedRecipientsException)
 			{
 			}
+
+			if (null != recipientFailure)
+				throw recipientFailure;
 		}
 
 		#endregion
