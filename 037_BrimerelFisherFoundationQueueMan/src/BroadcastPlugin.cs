@@ -76,14 +76,15 @@ namespace BrimerelFisher.Foundation.QueueManager
             }
             catch (Exception e)
             {
+                returnValue = false;
                 if (!string.IsNullOrEmpty(e.Message.Trim()))
                 {
                     ClientMessage.Trace(TraceLevel.Error, 9267542, string.Format(null, "BroadcastPlugin.ProcessMessage: {0}", e.Message), true);
                 }
             }
 
-            // An exception part way through the list returns the result so far, which may still be
-            // true if the earlier sends all succeeded.
+            // An exception part way through the list returns false, even if the earlier sends all
+            // succeeded.
             return returnValue;
         }
     }    
