@@ -64,7 +64,7 @@ namespace BrimerelFisher.Foundation.QueueManager
 					return returnedValue;
 				}
 
-				pluginAdapter = _mapPlugins[ioType];
+				_mapPlugins.TryGetValue(ioType, out pluginAdapter);
 
 				if (pluginAdapter == null)
 				{
@@ -423,7 +423,7 @@ namespace BrimerelFisher.Foundation.QueueManager
 				{
 					MsmqWrapper.Send(MsgPriority.Normal, MsmqWrapper.GetDirectPrivateName(hostName, Definitions.ListenerWellKnownQueues[(int)PPQ.CONFIGURATION]), configParser.MD5Hash, CreateServerConfig(configParser, hostName), true);
 					System.Threading.Thread.Sleep(1000);
-					while (!PeekClientConfig(hostName, configParser.MD5Hash))
+					while (PeekClientConfig(hostName) && !PeekClientConfig(hostName, configParser.MD5Hash))
 					{
 						MsmqWrapper.Receive(MsgType.Normal, MsmqWrapper.GetDirectPrivateName(hostName, Definitions.ListenerWellKnownQueues[(int)PPQ.CONFIGURATION]));
 					}
