@@ -471,7 +471,7 @@ namespace BrimerelFisher.Foundation.Multiplexing
                     }
                 }
                 // The subscriber check happened on the callback thread, so a handler removed since
-                // then leaves a null delegate, and the call below will throw.
+                // then leaves a null delegate, which the calls below skip.
                 if (eArg == null)
                 {
                     return;
@@ -513,7 +513,7 @@ namespace BrimerelFisher.Foundation.Multiplexing
                             // delete the file after content read
                             File.Delete(sequenceFilePath);
 
-                            OnUserSubmissionEventHandler(this,
+                            OnUserSubmissionEventHandler?.Invoke(this,
                                 new UserSubmissionEventArgs((bool) eArg.Parameters[0], contents));
                         }
                     }
@@ -521,55 +521,55 @@ namespace BrimerelFisher.Foundation.Multiplexing
 
                     case AcquisitionServiceEvent.UserStartRunAttempt:
                     {
-                        OnUserStartRunAttemptEventHandler(this,
+                        OnUserStartRunAttemptEventHandler?.Invoke(this,
                             new UserStartRunAttemptArgs());
                     }
                         break;
 
                     case AcquisitionServiceEvent.UserStopRunAttempt:
                     {
-                        OnUserStopRunAttemptEventHandler(this,
+                        OnUserStopRunAttemptEventHandler?.Invoke(this,
                             new UserStopRunAttemptArgs());
                     }
                         break;
 
                     case AcquisitionServiceEvent.UserPauseAttempt:
                     {
-                        OnUserPauseAttemptEventHandler(this,
+                        OnUserPauseAttemptEventHandler?.Invoke(this,
                             new UserPauseAttemptArgs());
                     }
                         break;
 
                     case AcquisitionServiceEvent.UserResumeAttempt:
                     {
-                        OnUserResumeAttemptEventHandler(this,
+                        OnUserResumeAttemptEventHandler?.Invoke(this,
                             new UserResumeAttemptArgs());
                     }
                         break;
 
                     case AcquisitionServiceEvent.UserDeleteSequenceAttempt:
                     {
-                        OnUserDeleteSequenceEventHandler(this, new UserDeleteSequenceArgs((Guid) eArg.Parameters[0]));
+                        OnUserDeleteSequenceEventHandler?.Invoke(this, new UserDeleteSequenceArgs((Guid) eArg.Parameters[0]));
                     }
                         break;
 
                     case AcquisitionServiceEvent.UserDeleteSampleAttempt:
                     {
-                        OnUserDeleteSamplesEventHandler(this,
+                        OnUserDeleteSamplesEventHandler?.Invoke(this,
                             new UserDeleteSamplesArgs((Guid) eArg.Parameters[0], (Guid[]) eArg.Parameters[1]));
                     }
                         break;
 
                     case AcquisitionServiceEvent.SampleComplete:
                     {
-                        OnSampleCompletionEventHandler(this,
+                        OnSampleCompletionEventHandler?.Invoke(this,
                             new SampleCompletionEventArgs((Guid) eArg.Parameters[0]));
                     }
                         break;
 
                     case AcquisitionServiceEvent.RunMangerStateChange:
                     {
-                        OnRunManagerStateChangeEventHandler(this,
+                        OnRunManagerStateChangeEventHandler?.Invoke(this,
                             new RunManagerStateChangeArgs((RunState) eArg.Parameters[0]));
                     }
                         break;
