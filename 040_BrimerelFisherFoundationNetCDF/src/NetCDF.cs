@@ -78,6 +78,7 @@ namespace BrimerelFisher.Foundation.NetCDF
             sbyte* __ip;
             IntPtr __ip_ptr = Marshal.StringToHGlobalAnsi((string)ip);
             __ip = (sbyte *)__ip_ptr.ToPointer();
+            for (sbyte* p = __ip; p != null && *p != 0; p++) *p = 0;
 
             int _ret = Module1.nc_get_att_text(netCDFIdentifier, variableIdentifier, _name, __ip);
             ip = new string(__ip);
