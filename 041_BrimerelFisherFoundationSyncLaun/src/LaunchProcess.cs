@@ -94,8 +94,9 @@ namespace BrimerelFisher.Foundation.SyncLaunch
             Object launchResult = null;
             do
             {
+               // only this request's reply (labelled with its job id); others stay for their owners
                launchResult = ClientMessage.Receive(MsgType.Request,
-                     MsmqWrapper.GetPrivatePath(Definitions.WellKnownQueues[1]));
+                     MsmqWrapper.GetPrivatePath(Definitions.WellKnownQueues[1]), _jobId.ToString());
             } while (null == launchResult && new TimeSpan(0, 0, TimeOutinSecs) > DateTime.Now - requestTime);
 
             if (null != launchResult)
