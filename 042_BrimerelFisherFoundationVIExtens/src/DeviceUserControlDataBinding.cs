@@ -73,6 +73,11 @@ namespace BrimerelFisher.Foundation.VIExtension {
     private const string PublicPropertiesValueString = "PublicPropertiesValue";
     private const string CommitValueString = "CommitValue";
 
+    /// <summary>
+    /// True while the CommitValue change handler should be attached to the control.
+    /// </summary>
+    private bool _commitValueChangedHooked;
+
     public event EventHandlerTemplate<string, string> OnCommitValueChanged = (pluginName, newValue) => { return; };
   #endregion
 
@@ -139,6 +144,14 @@ namespace BrimerelFisher.Foundation.VIExtension {
           // written on demand.
           if (publicPropertyValue.CompareTo (CommitValueString) == 0) {
             metaData.AddValueChanged (control, NotifyCommitValueChanged);
+            _commitValueChangedHooked = true;
+            control.Unloaded += (s, e) => metaData.RemoveValueChanged (control, NotifyCommitValueChanged);
+            control.Loaded += (s, e) => {
+              if (_commitValueChangedHooked) {
+                metaData.RemoveValueChanged (control, NotifyCommitValueChanged);
+                metaData.AddValueChanged (control, NotifyCommitValueChanged);
+              }
+            };
           }
 
           // Add throws on a duplicate name, so calling this twice, or listing a name twice, stops
@@ -164,6 +177,7 @@ namespace BrimerelFisher.Foundation.VIExtension {
           && DependencyPropertyDescriptors[DeviceUserControlDataBinding.CommitValueString] != null) {
         DependencyPropertyDescriptors[DeviceUserControlDataBinding.CommitValueString].RemoveValueChanged (dependencyObject,
                                                                                                            NotifyCommitValueChanged);
+        _commitValueChangedHooked = false;
       }
 
       if (this.OnCommitValueChanged != null) {
