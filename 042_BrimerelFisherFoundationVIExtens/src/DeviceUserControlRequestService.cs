@@ -57,6 +57,14 @@ namespace BrimerelFisher.Foundation.VIExtension
             }
         }
 
+        private static bool TryGetResponseAddress(string containerId, out string responseAddress)
+        {
+            lock (MapResponseAddresses)
+            {
+                return MapResponseAddresses.TryGetValue(containerId, out responseAddress);
+            }
+        }
+
         private static void UnregisterUserControls(string userControlsContainerIdentifier)
         {
             if (string.IsNullOrEmpty(userControlsContainerIdentifier))
@@ -116,7 +124,10 @@ namespace BrimerelFisher.Foundation.VIExtension
             do
             {
                 // Process Sleep Delay (5-Seconds)
-                if (_shutdownEvent.WaitOne((5) * 1000))
+                var shutdownEvent = _shutdownEvent;
+                if (shutdownEvent == null)
+                    Thread.Sleep((5) * 1000);
+                else if (shutdownEvent.WaitOne((5) * 1000))
                     return;
 
                 // Send device events
@@ -139,8 +150,15 @@ namespace BrimerelFisher.Foundation.VIExtension
                         deviceUserControlEvent.Add("Channel3Value", now.ToString("HH:mm:ss.f"));
                         deviceUserControlEvent.Add("Channel4Value", now.ToString("HH:mm:ss.f"));
 
-                        channelFactory.CreateChannel().OnEvent(deviceUserControlEvent.DeviceUserControlId, XmlDeviceUserControlEventHelper.CreateDeviceUserControlEvent(deviceUserControlEvent), null);
-                        channelFactory.Close();
+                        try
+                        {
+                            channelFactory.CreateChannel().OnEvent(deviceUserControlEvent.DeviceUserControlId, XmlDeviceUserControlEventHelper.CreateDeviceUserControlEvent(deviceUserControlEvent), null);
+                            channelFactory.Close();
+                        }
+                        catch (Exception)
+                        {
+                            channelFactory.Abort();
+                        }
                     }
                 }
             }
@@ -154,7 +172,10 @@ namespace BrimerelFisher.Foundation.VIExtension
             do
             {
                 // Process Sleep Delay (5-Seconds)
-                if (_shutdownEvent.WaitOne((5) * 1000))
+                var shutdownEvent = _shutdownEvent;
+                if (shutdownEvent == null)
+                    Thread.Sleep((5) * 1000);
+                else if (shutdownEvent.WaitOne((5) * 1000))
                     return;
 
                 // Send device events
@@ -175,8 +196,15 @@ namespace BrimerelFisher.Foundation.VIExtension
                         deviceUserControlEvent.Add("RealtimeElapsedValue", now.ToString("HH:mm:ss.f"));
                         deviceUserControlEvent.Add("RepeatCountValue", now.ToString("HH:mm:ss.f"));
 
-                        channelFactory.CreateChannel().OnEvent(deviceUserControlEvent.DeviceUserControlId, XmlDeviceUserControlEventHelper.CreateDeviceUserControlEvent(deviceUserControlEvent), null);
-                        channelFactory.Close();
+                        try
+                        {
+                            channelFactory.CreateChannel().OnEvent(deviceUserControlEvent.DeviceUserControlId, XmlDeviceUserControlEventHelper.CreateDeviceUserControlEvent(deviceUserControlEvent), null);
+                            channelFactory.Close();
+                        }
+                        catch (Exception)
+                        {
+                            channelFactory.Abort();
+                        }
                     }
                 }
             }
@@ -425,12 +453,13 @@ namespace BrimerelFisher.Foundation.VIExtension
                     // The message is forwarded only when it deserialized, names a container,
                     // targets ControlsContainer receivers and that container has registered;
                     // otherwise it is dropped.
+                    string responseAddress = null;
                     if (message != null && !string.IsNullOrEmpty(message.ContainerId) &&
                         request.ReceiverTypes.Contains(PeerType.ControlsContainer) &&
-                        MapResponseAddresses.ContainsKey(message.ContainerId))
+                        TryGetResponseAddress(message.ContainerId, out responseAddress))
                     {
                         // Create channel factory
-                        var channelFactory = new ChannelFactory<IDeviceUserControlResponse>(NetMsmqBindingHelper.DefaultBinding, new EndpointAddress(MapResponseAddresses[message.ContainerId]));
+                        var channelFactory = new ChannelFactory<IDeviceUserControlResponse>(NetMsmqBindingHelper.DefaultBinding, new EndpointAddress(responseAddress));
 
                         // Send to host user control container
                         var deviceUserControlEvent = new DeviceUserControlEvent(message.UserControlId);
