@@ -44,6 +44,10 @@ namespace BrimerelFisher.Foundation.VIExtension
         {
             if (userControlAssemblies == null || userControlAssemblies.Length == 0)
             {
+                if (error != null)
+                {
+                    DownloadDeviceUserControlsError(ResponseContext.Current.RequestId);
+                }
                 return;
             }
 
@@ -51,6 +55,11 @@ namespace BrimerelFisher.Foundation.VIExtension
 
             foreach (var item in userControlAssemblies)
             {
+                if (Path.GetFileName(item.AssemblyName) != item.AssemblyName)
+                {
+                    continue;
+                }
+
                 var deleteFileError = false;
 
                 if (File.Exists(Path.Combine(DefaultDeviceUserControlClientStorage, item.AssemblyName)))
@@ -151,6 +160,10 @@ namespace BrimerelFisher.Foundation.VIExtension
         {
             if (string.IsNullOrEmpty(clientId))
             {
+                if (error != null)
+                {
+                    RegistrationError(ResponseContext.Current.RequestId);
+                }
                 return;
             }
 
