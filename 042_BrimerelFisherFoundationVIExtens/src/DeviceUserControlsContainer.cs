@@ -86,6 +86,10 @@ namespace BrimerelFisher.Foundation.VIExtension
         /// </summary>
         public void Close()
         {
+            DeviceUserControlResponseService.ServerUserControlSignaturListSent -= OnUserControlSignaturListReceivedByServer;
+            DeviceUserControlResponseService.DownloadDeviceUserControlsCompleted -= OnDeviceUserControlsDownloadCompleted;
+            DeviceUserControlResponseService.ResponseRaised -= OnResponseRaised;
+            DeviceUserControlResponseService.EventRaised -= OnEventRaised;
             if (_hostIDeviceControlEvent != null)
             {
                 _hostIDeviceControlEvent.Close();
@@ -141,11 +145,14 @@ namespace BrimerelFisher.Foundation.VIExtension
             // Only replies to requests sent from OnDeviceUserControlCommitValueChanged are
             // applied. The entry is removed on first use, so a repeated reply with the same id is
             // ignored.
-            if (!_requests.ContainsKey(requestId))
+            lock (this)
             {
-                return;
+                if (!_requests.ContainsKey(requestId))
+                {
+                    return;
+                }
+                _requests.Remove(requestId);
             }
-            _requests.Remove(requestId);
 
             DeviceUserControlDataBinding userControlPluginData = _userControlPlugins.SelectPluginData(userControlIdentifier);
             var helper = new XmlDeviceUserControlEventHelper(responseMessage);
@@ -191,6 +198,7 @@ namespace BrimerelFisher.Foundation.VIExtension
                 }
                 _userControlPlugins.LoadPlugin(userControlIdentifier, pluginPath);
             }
+            _userControlPlugins.NotifyCommitValueChanged -= OnDeviceUserControlCommitValueChanged;
             _userControlPlugins.NotifyCommitValueChanged += OnDeviceUserControlCommitValueChanged;
             // OnDownloadCompleted is static, so handlers hear completions from every container.
             OnDownloadCompleted();
@@ -355,12 +363,16 @@ namespace BrimerelFisher.Foundation.VIExtension
         /// <param name="disposing"><c>true</c> to release managed resources; <c>false</c> to do nothing.</param>
         protected virtual void Dispose(bool disposing)
         {
-            // The finalizer path does nothing. Dispose only closes the host; unregistering and
-            // deleting the queue happen only in Close.
+            // The finalizer path does nothing. Dispose detaches the service events and closes the
+            // host; unregistering and deleting the queue happen only in Close.
             if (_disposed || !disposing)
             {
                 return;
             }
+            DeviceUserControlResponseService.ServerUserControlSignaturListSent -= OnUserControlSignaturListReceivedByServer;
+            DeviceUserControlResponseService.DownloadDeviceUserControlsCompleted -= OnDeviceUserControlsDownloadCompleted;
+            DeviceUserControlResponseService.ResponseRaised -= OnResponseRaised;
+            DeviceUserControlResponseService.EventRaised -= OnEventRaised;
             if (_hostIDeviceControlEvent != null)
             {
                 _hostIDeviceControlEvent.Close();
