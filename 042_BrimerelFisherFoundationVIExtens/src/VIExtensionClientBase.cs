@@ -9,7 +9,7 @@ namespace BrimerelFisher.Foundation.VIExtension
 {
     /// <summary>
     /// Duplex proxy to the extension service over a named pipe. A timer started in the constructor
-    /// probes the channel every five minutes for the life of the instance.
+    /// probes the channel every five minutes until the client is closed.
     /// </summary>
     internal sealed class VIExtensionClientBase : DuplexClientBase<IVIExtension>, IVIExtension
     {
@@ -74,10 +74,9 @@ namespace BrimerelFisher.Foundation.VIExtension
         /// <returns>bool value that tells if client is still alive </returns>
         public bool IsAlive()
         {
-            // This starts as true and is only overwritten by a successful call. Any exception
-            // therefore reports the link as alive, so callers cannot use this to detect a dead
-            // channel.
-            var isAlive = true;
+            // This starts as false and is only overwritten by a successful call. Any exception
+            // therefore reports the link as not alive.
+            var isAlive = false;
             // The order of the catch clauses matters. FaultException<VIExtensionFault> must
             // precede FaultException, and the specific communication exceptions must precede
             // CommunicationException, otherwise the compiler rejects the later, unreachable
@@ -134,7 +133,7 @@ namespace BrimerelFisher.Foundation.VIExtension
             {
             }
             // When the service answers, its own result is returned. When the call fails, the
-            // initial true is returned.
+            // initial false is returned.
             return isAlive;
         }
 
@@ -430,6 +429,12 @@ namespace BrimerelFisher.Foundation.VIExtension
         /// <param name="e">Event</param>
         private void ProcessSessionTick(object sender, EventArgs e)
         {
+            if (State == CommunicationState.Closed)
+            {
+                // The client has been closed or aborted, so the watchdog is no longer needed
+                _watchDog.Dispose();
+                return;
+            }
             // This is a plain bool read and write across thread-pool threads, so two ticks
             // arriving together can both pass the check. With a five-minute interval, overlap
             // needs a probe that blocks that long.
