@@ -189,7 +189,14 @@ namespace BrimerelFisher.Foundation.VIExtension
 									{
                                         // An entity originator is reported by its EntityId, any
                                         // other by its string representation.
-                                        client.Value.Callback.OnMessageReceived(enterpriseServiceEventArgs.Originator.IsEntity ? enterpriseServiceEventArgs.Originator.EntityId.ToString() : enterpriseServiceEventArgs.Originator.StringRepresentation, DataContractSerializationHelper.ToXml(messageTransport));
+                                        try
+                                        {
+                                            client.Value.Callback.OnMessageReceived(enterpriseServiceEventArgs.Originator.IsEntity ? enterpriseServiceEventArgs.Originator.EntityId.ToString() : enterpriseServiceEventArgs.Originator.StringRepresentation, DataContractSerializationHelper.ToXml(messageTransport));
+                                        }
+                                        catch (Exception callbackExp)
+                                        {
+                                            Tracing.WriteLine(Tracing.Severity.Error, EnterpriseSharedParams.DefaultEnterpriseServiceMessageGroupIdentifier, "VIExtensionService.PlatformEnterpriseServiceEventThreadProc", callbackExp.Message);
+                                        }
 									}
                                 }
 							}
