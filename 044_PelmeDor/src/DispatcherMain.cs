@@ -256,6 +256,12 @@ namespace PelmeDor
 
             DebugUtil.WriteLine("Received message: {0}", GetMessageString(message));
 
+            if (msgRoot.Header == null || msgRoot.Header.From == null || msgRoot.Header.To == null)
+            {
+                DebugUtil.WriteLine("Received message without From or To queue: {0}", GetMessageString(message));
+                return;
+            }
+
             if (msgRoot.Header.From.ToUpper() == DispatchQueueName)
             {
                 DebugUtil.WriteLine("Client program error, can't use server queue as from queue {0}", msgRoot.Header.From);
@@ -273,7 +279,7 @@ namespace PelmeDor
                             if (DispatchMessage(queueName, message) == false)
                             {
                                 DebugUtil.WriteLine("Failed to dispatch message to {0}", queueName);
-                                break;
+                                continue;
                             }
                             else
                             {
