@@ -27,8 +27,8 @@ namespace Brimerel.LSMS.DevVI.DeviceMsgUtil
         internal Log(string queueName)
         {
             // Logging is off by default, unless feature is enabled by registry setting.
-            var brimerelKey = Registry.LocalMachine.CreateSubKey(RootKey);
-            var logLabel = brimerelKey.GetValue(LogLabel);
+            var brimerelKey = Registry.LocalMachine.OpenSubKey(RootKey);
+            var logLabel = brimerelKey != null ? brimerelKey.GetValue(LogLabel) : null;
             if (logLabel != null && logLabel is string && ((string)logLabel).ToUpper() == "YES")
             {
                 // Filename is unique each time based on date and run.
