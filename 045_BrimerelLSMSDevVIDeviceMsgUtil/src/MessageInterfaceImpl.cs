@@ -72,7 +72,7 @@ namespace Brimerel.LSMS.DevVI.DeviceMsgUtil
                 // .NET 4.0 changed the behavior to create an individual queue per user.
                 // Since we need the queue to be accessible from Brimerel.DevVi.DispatcherW2K8 and Brimerel.LSMS.UI
                 // while these win32 services are running (All Users), we need to set permissions so that the 
-                // access rights that exist in this call are wide open to all the users.
+                // all the users are able to send messages to this queue.
 
                 // Use a WellKnownSidType to get the correct name for the world sid. In .net 3.0, the SID name
                 // was 'everyone', however in VISTA it was localized to the default language.
@@ -87,7 +87,7 @@ namespace Brimerel.LSMS.DevVI.DeviceMsgUtil
                 if (!String.IsNullOrWhiteSpace(worldSidValue))
                 {
                     m_queue.SetPermissions(worldSidValue, 
-                        MessageQueueAccessRights.FullControl, AccessControlEntryType.Allow);
+                        MessageQueueAccessRights.WriteMessage, AccessControlEntryType.Allow);
                 }
 
                 #endregion
