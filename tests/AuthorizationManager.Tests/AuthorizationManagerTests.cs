@@ -63,6 +63,26 @@ namespace AuthorizationManager.Tests
         }
 
         [Fact]
+        public void CurrentUserMustSignSetOnASecondItemStaysOnTheFirst()
+        {
+            using (var m = new Manager())
+            {
+                m.Secure("root");
+                foreach (string item in new[] { "Example Program/Tools/Sign", "Example Program/File/Save" })
+                {
+                    m.Set(item, "rdSignatureLst");
+                    m.List("lbAvailableSignGroups").SelectedItem = "root";
+                    m.Click("btnAddSignature_Click");
+                    m.Get<CheckBox>("chkCurrentUser").Checked = true;
+                }
+                m.Set("Example Program/Tools/Sign");
+                Assert.True(m.Get<CheckBox>("chkCurrentUser").Checked);
+                m.Form.SaveSecuritySettings(saved);
+            }
+            Assert.Equal("root;Example=100100,100214,100300,100514,100400,100600", Section(saved, "Authorization")[0]);
+        }
+
+        [Fact]
         public void APrivateGroupIsCreatedAndItsMembersEditedAndAGroupsUsersListed()
         {
             var users = new List<string>();
