@@ -90,9 +90,10 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
 
                 foreach (string origkey in originalList)
                 {
-                    // Matching is by prefix, so a token that is a prefix of another key can match
-                    // the wrong entry. The first match wins and the loop stops.
-                    if (origkey.StartsWith(strToken) && (strToken.Length > 0))
+                    // The token must be followed by exactly the two digit value, so a token that
+                    // is a prefix of another key does not match that key's entry. The first match
+                    // wins and the loop stops.
+                    if (origkey.StartsWith(strToken) && origkey.Length == strToken.Length + 2 && (strToken.Length > 0))
                     {
                         // Each token is rewritten as its prefix, then the permission digit, then
                         // the low three option bits as a digit. Adding 48 turns 0..9 into the
@@ -197,7 +198,7 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
 
                 foreach (string origkey in originalList)
                 {
-                    if (origkey.StartsWith(strToken) && (strToken.Length > 0))
+                    if (origkey.StartsWith(strToken) && origkey.Length == strToken.Length + 2 && (strToken.Length > 0))
                     {
                         // This writes the same token format as UpdateTreePermission, but takes the
                         // permission from the stored info instead of a parameter. Only optionBit &
