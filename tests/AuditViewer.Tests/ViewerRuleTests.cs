@@ -1,6 +1,9 @@
 using System;
+using System.Collections;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using BrimerelFisher.Foundation.Auditing.AuditViewer;
 using BrimerelFisher.Foundation.Auditing.CFRDBResources;
 using Xunit;
@@ -32,6 +35,18 @@ namespace AuditViewer.Tests
 
             Assert.Equal(" AND (date_time >= #01/02/24  10:00:00# AND date_time <= #01/03/24  11:30:05# )",
                 AuditViewerForm.ToPrintFilter(" AND (FROM 01/02/24  10:00:00 TO 01/03/24  11:30:05 )"));
+        }
+
+        [Fact]
+        public void AFilterWhoseValueHoldsFromAndToIsListedInTheFilterDialog()
+        {
+            string entry = " AND item_changed EQUALS \"FROM A TO B\"";
+            using (var filter = new FilterEntries())
+            {
+                filter.SetFiltersList(new ArrayList { entry });
+                var list = (ListBox)typeof(FilterEntries).GetField("lstFilterConditions", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(filter);
+                Assert.Equal(new[] { entry }, list.Items.Cast<object>().Select(i => i.ToString()));
+            }
         }
 
         [Fact]
