@@ -512,7 +512,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 							// LCquan Access files.
 							currentTask.DBOperation = DatabaseOperation.MigrateRecordsForLcqAccess;
 
-							DBFileTrackingCollection fileTrackingRecords = new DBFileTrackingCollection();
+							DBFileTrackingCollection fileTrackingRecords = currentTask.GetFileTrackingCollection;
 
 							DBFileTrackingRecord fileTrackingRecord = new DBFileTrackingRecord();
 							int i;
@@ -520,6 +520,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 							dataReader.Read();
 							for (i = 0; (long)i < recordCount && string.IsNullOrEmpty(verifyFieldSizeMsg); i++)
 							{
+								fileTrackingRecord = new DBFileTrackingRecord();
 								fileTrackingRecord.ApplicationName = m_sApplicationName;
 								fileTrackingRecord.InstanceName = m_sInstanceName;
 								// Legacy tracking rows carry no user data, so the current
