@@ -418,10 +418,12 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                                 DataColumn query2 = new DataColumn("Type");
                                 objHistoryTableRecords.Tables[0].Columns.Add(query);
                                 objHistoryTableRecords.Tables[0].Columns.Add(query2);
-                                // Only the first row gets RecID 0 and Type "H". The other rows
-                                // keep DBNull in both columns.
-                                objHistoryTableRecords.Tables[0].Rows[0]["RecID"] = 0;
-                                objHistoryTableRecords.Tables[0].Rows[0]["Type"] = "H";
+                                // Every row gets RecID 0 and Type "H".
+                                foreach (DataRow row in objHistoryTableRecords.Tables[0].Rows)
+                                {
+                                    row["RecID"] = 0;
+                                    row["Type"] = "H";
+                                }
 
                                 // Strips a leading or trailing "AND" from the SQL where fragment
                                 // so DataTable.Select can parse it. Inner " AND " joins are
@@ -571,8 +573,11 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                                     DataColumn query2 = new DataColumn("Type");
                                     newDataSet.Tables[0].Columns.Add(query);
                                     newDataSet.Tables[0].Columns.Add(query2);
-                                    newDataSet.Tables[0].Rows[0]["RecID"] = 0;
-                                    newDataSet.Tables[0].Rows[0]["Type"] = "E";
+                                    foreach (DataRow row in newDataSet.Tables[0].Rows)
+                                    {
+                                        row["RecID"] = 0;
+                                        row["Type"] = "E";
+                                    }
 
                                     string whereClause = whereFilterFields.Trim().Replace(" AND ", " $$ ").Replace("AND", "").Replace(" $$ ", " AND ");
                                     if (!string.IsNullOrEmpty(afterFilterFields) && afterFilterFields.StartsWith(" AND ".Trim()))
