@@ -427,9 +427,9 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 
                                 // Strips a leading or trailing "AND" from the SQL where fragment
                                 // so DataTable.Select can parse it. Inner " AND " joins are
-                                // protected by the "$$" placeholder while bare "AND" is removed.
-                                // Any "AND" inside a value or a name is also removed.
-                                string whereClause = whereCmdFields.Trim().Replace(" AND ", " $$ ").Replace("AND", "").Replace(" $$ ", " AND ");
+                                // protected by the "$$" placeholder while a bare leading or
+                                // trailing "AND" is removed.
+                                string whereClause = System.Text.RegularExpressions.Regex.Replace(whereCmdFields.Trim().Replace(" AND ", " $$ "), @"^AND\b|\bAND$", "").Replace(" $$ ", " AND ");
                                 // The date range fragment starts with "AND". It is trimmed and put
                                 // in front of the string filter: "AND d > x" with "a = 1" gives "d
                                 // > x AND a = 1".
@@ -579,7 +579,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                                         row["Type"] = "E";
                                     }
 
-                                    string whereClause = whereFilterFields.Trim().Replace(" AND ", " $$ ").Replace("AND", "").Replace(" $$ ", " AND ");
+                                    string whereClause = System.Text.RegularExpressions.Regex.Replace(whereFilterFields.Trim().Replace(" AND ", " $$ "), @"^AND\b|\bAND$", "").Replace(" $$ ", " AND ");
                                     if (!string.IsNullOrEmpty(afterFilterFields) && afterFilterFields.StartsWith(" AND ".Trim()))
                                     {
                                         afterFilterFields = afterFilterFields.Trim(' ');
