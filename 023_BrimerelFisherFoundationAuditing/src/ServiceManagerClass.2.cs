@@ -909,7 +909,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                 return -1;
 
                 // Both values pass through GetLegalSqlString before being placed in quotes. The
-                // same escaped forms are stored below, so later lookups match.
+                // values are stored as given below, which is what the quoted literals match.
                 string sql = @"SELECT user_info_id, user_name, full_name FROM User_info WHERE user_name = '" + CommonClass.GetLegalSqlString(parameterUserName) +
                              "' AND full_name = '" + CommonClass.GetLegalSqlString(parameterFullName) + @"'";
                 CommonClass.CreateRecordSet(ref dataSet, 0);
@@ -946,8 +946,8 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                             return -1;
                         }
                     }
-                    dataSet.Tables[0].Rows[0]["user_name"] = CommonClass.GetLegalSqlString(parameterUserName);
-                    dataSet.Tables[0].Rows[0]["full_name"] = CommonClass.GetLegalSqlString(parameterFullName);
+                    dataSet.Tables[0].Rows[0]["user_name"] = parameterUserName;
+                    dataSet.Tables[0].Rows[0]["full_name"] = parameterFullName;
                     error = UpdateDatabase(ref dataSet, sql, parameterConnection);
                     if (!string.IsNullOrEmpty(error))
                     {
@@ -1021,7 +1021,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                             }
                         }
 
-                        dataSet.Tables[0].Rows[0]["computer_name"] = CommonClass.GetLegalSqlString(parameterReferenceComputerName);
+                        dataSet.Tables[0].Rows[0]["computer_name"] = parameterReferenceComputerName;
                         error = UpdateDatabase(ref dataSet, sql, rpCon);
                         if (!string.IsNullOrEmpty(error))
                         {
@@ -1095,7 +1095,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                         }
 
                         
-                        dataSet.Tables[0].Rows[0]["inst_name"] = CommonClass.GetLegalSqlString(parameterInstName);
+                        dataSet.Tables[0].Rows[0]["inst_name"] = parameterInstName;
                         error = UpdateDatabase(ref dataSet, sql, rpCon);
 
                         // The DataSet lock is released before the error check and the recursive
