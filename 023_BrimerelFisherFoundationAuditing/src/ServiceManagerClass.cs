@@ -142,6 +142,10 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 							{
 								sMessage = this.AddFileTrackingRecord(ref pRecordSet, pRecord, ref pConnection);
 							}
+							if (!System.String.IsNullOrEmpty(sMessage))
+							{
+								break;
+							}
 						}
 					}
 					else if (!System.String.IsNullOrEmpty(parameterRecordTask.DBSource) && parameterRecordTask.DBOperation == DatabaseOperation.UpdateOrAdd)
@@ -150,6 +154,10 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 						{
 							DBFileTrackingRecord pRecord = pFileTrackingRecords[i];
 							sMessage = AddOrUpdateFileTrackingRecord(ref pRecordSet, pRecord, ref pConnection);
+							if (!System.String.IsNullOrEmpty(sMessage))
+							{
+								break;
+							}
 						}
 					}
 					if (System.String.IsNullOrEmpty(sMessage))
@@ -174,6 +182,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 			}
 			catch (System.Exception ex)
 			{
+				sMessage = "Updating file tracking failed: " + ex.Message;
 				WriteToFile(ex.StackTrace, this);
 			}
 			finally
@@ -225,6 +234,10 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 						{
 							sMessage = this.AddInstErrorRecord(ref pRecordSet, pRecord, ref pConnection);
 						}
+						if (!System.String.IsNullOrEmpty(sMessage))
+						{
+							break;
+						}
 					}
 					if (System.String.IsNullOrEmpty(sMessage))
 					{
@@ -246,6 +259,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 			}
 			catch (System.Exception ex)
 			{
+				sMessage = "Updating instrument error failed: " + ex.Message;
 				WriteToFile(ex.StackTrace, this);
 			}
 			finally
@@ -331,6 +345,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 					}
 					catch (System.Exception ex)
 					{
+						sMessage = "deleting records failed: " + ex.Message;
 						WriteToFile(ex.StackTrace, this);
 					}
 					finally
