@@ -692,6 +692,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 							return result;
 						}
 						parameterEventRecord = new DBEventCollection();
+						ArrayList alDeleteIds = new ArrayList();
 						for (int i = 0; (long)i < parameterNumberOfRecords; i++)
 						{
 							DBEventRecord newEventRecord = new DBEventRecord();
@@ -708,6 +709,10 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 							newEventRecord.Comments = parameterRecordSet.Tables[0].Rows[i]["comments"].ToString();
 							parameterEventRecord.Add(newEventRecord);
 							int numToDelete = Convert.ToInt32(parameterRecordSet.Tables[0].Rows[i]["event_log_id"]);
+							alDeleteIds.Add(numToDelete);
+						}
+						foreach (int numToDelete in alDeleteIds)
+						{
 							this.DeleteRecord(numToDelete, "Event_log");
 						}
 					}
@@ -754,6 +759,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 						return result;
 					}
 					fileTrackingRecord = new DBFileTrackingCollection();
+					ArrayList alDeleteIds = new ArrayList();
 					for (int i = 0; i < (int)parameterNumberOfRecords; i++)
 					{
 						DBFileTrackingRecord newFileTrackingRecord = new DBFileTrackingRecord();
@@ -772,6 +778,10 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 						newFileTrackingRecord.Comments = parameterRecordSet.Tables[0].Rows[i]["comments"].ToString();
 						fileTrackingRecord.Add(newFileTrackingRecord);
 						int numToDelete = Convert.ToInt32(parameterRecordSet.Tables[0].Rows[i]["file_tracking_log_id"]);
+						alDeleteIds.Add(numToDelete);
+					}
+					foreach (int numToDelete in alDeleteIds)
+					{
 						this.DeleteRecord(numToDelete, "File_tracking_log");
 					}
 				}
