@@ -143,6 +143,25 @@ namespace Auditing.Tests
         }
 
         [Fact]
+        public void HistoryOfADataSetAndFileNamedWithAnApostropheIsWrittenOnce()
+        {
+            CFRUtility client = AuditService.Client;
+            var records = new DBHistoryCollection { new DBHistoryRecord { DateTime = DateTime.Now, ChangeType = "Modified", ItemChanged = "oven of o'neil", OldValue = "1", NewValue = "2", DataSetName = "O'Neil's set" } };
+            Assert.Equal(0, client.AddHistoryRecords(records, 1));
+            Assert.Equal(0, client.CommitHistory("o'neil.raw", "/data/"));
+
+            object[] rows = null;
+            for (int i = 0; i < 50 && (rows == null || rows.Length < 1); i++)
+            {
+                Thread.Sleep(200);
+                Assert.Equal(0, Query(client, "OVEN OF", out rows));
+            }
+            Assert.Single(rows);
+            Assert.Equal("O'Neil's set", ((object[])rows[0])[2]);
+            Assert.Equal("o'neil.raw", ((object[])rows[0])[7]);
+        }
+
+        [Fact]
         public void JetSqlIsTranslatedOutsideQuotedText()
         {
             int markers;
