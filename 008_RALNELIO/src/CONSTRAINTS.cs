@@ -30,10 +30,10 @@ namespace RALNELIO
         public const Int32 BIT_INSTR_TYPE_HCD = 16;
         public const Int32 BIT_INSTR_TYPE_ITFT = 32;
         /// <summary>
-        /// -32 in two's complement has every bit from 32 upward set, so "other" covers bit 32 and
-        /// every bit above.
+        /// -64 in two's complement has every bit from 64 upward set, so "other" covers every bit
+        /// above ITFT.
         /// </summary>
-        public const Int32 BIT_INSTR_TYPE_OTHER = (-BIT_INSTR_TYPE_ITFT);
+        public const Int32 BIT_INSTR_TYPE_OTHER = (-2 * BIT_INSTR_TYPE_ITFT);
 
         public uint mw_min;
         public uint mw_max;
