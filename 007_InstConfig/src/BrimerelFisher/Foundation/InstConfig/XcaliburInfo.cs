@@ -22,9 +22,14 @@ namespace BrimerelFisher.Foundation.InstConfig
             List<DeviceConfigInfo> listOfDevices = new List<DeviceConfigInfo>(allDevices.Length);
             foreach (string name in allDevices)
             {
-                // An exception from this constructor fails the type initializer, and every later
-                // use of the class throws TypeInitializationException.
-                listOfDevices.Add(new DeviceConfigInfo(name));
+                try
+                {
+                    // An installed device that fails to open is left out of the installed list.
+                    listOfDevices.Add(new DeviceConfigInfo(name));
+                }
+                catch (Exception)
+                {
+                }
             }
 
             listOfDevices = SortDevicesByName(listOfDevices);
