@@ -26,6 +26,21 @@ namespace InstallConfig.Tests
         }
 
         [Fact]
+        public void TheResultCodeIsFoundAfterTheBlankLinesBetweenSectionsOfTheSetupLog()
+        {
+            // A setup log has its sections separated by blank lines, [ResponseResult] not first.
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            string setup = Path.Combine(dir, "setup.sh");
+            File.WriteAllText(setup, "printf '[Application]\\r\\nName=Suite\\r\\n\\r\\n" +
+                "[ResponseResult]\\r\\nResultCode=-3\\r\\n' > \"" + Path.Combine(dir, "setup.log") + "\"\nsleep 1\n");
+            Assert.Equal(-3, InstallScriptExecutor.Program.Main(new[]
+            {
+                "30", "/bin/sh", setup, "-s", "-f1" + Path.Combine(dir, "setup.iss"), "-f2" + Path.Combine(dir, "setup.log"), "-SMS"
+            }));
+        }
+
+        [Fact]
         public void TooFewArgumentsGiveMinus100WithoutStartingAnything()
         {
             Assert.Equal(-100, InstallScriptExecutor.Program.Main(new[] { "30", "setup", "-s" }));
