@@ -40,6 +40,20 @@ namespace InstConfig.Tests
         }
 
         [Fact]
+        public void RenamingAnInstrumentInTheCaseOfItsNameOnlyKeepsItsSettings()
+        {
+            Seed();
+            using (var form = new frmInstrumentConfiguration())
+            {
+                Instrument instrument = form.CreateInstrument("LC-MS", string.Empty);
+                form.AddDevices(new[] { AsDevice });
+                form.ModifyInstrument(instrument, "LC-ms", string.Empty);
+            }
+
+            Assert.Equal(10, Read(InstrumentsKey + @"\LC-MS\" + AsDevice + @"\Settings", "VialsX"));
+        }
+
+        [Fact]
         public void DeletingTheDefaultInstrumentMakesTheFirstOneLeftTheDefaultAndItsDevicesTheCurrentConfiguration()
         {
             Seed();
