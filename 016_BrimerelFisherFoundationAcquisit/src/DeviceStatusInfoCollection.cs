@@ -112,13 +112,16 @@ namespace BrimerelFisher.Foundation.AcquisitionService
         {
             get
             {
-                foreach (DeviceStatusInfo deviceStatusInfo in InnerList)
+                lock (_updateLock)
                 {
-                    if (_inuseDeviceNames.Count <= 0 || _inuseDeviceNames.Contains(deviceStatusInfo.Name))
+                    foreach (DeviceStatusInfo deviceStatusInfo in InnerList)
                     {
-                        if (deviceStatusInfo.Status != DeviceStatus.Ready)
+                        if (_inuseDeviceNames.Count <= 0 || _inuseDeviceNames.Contains(deviceStatusInfo.Name))
                         {
-                            return false;
+                            if (deviceStatusInfo.Status != DeviceStatus.Ready)
+                            {
+                                return false;
+                            }
                         }
                     }
                 }
@@ -134,13 +137,16 @@ namespace BrimerelFisher.Foundation.AcquisitionService
         {
             get
             {
-                foreach (DeviceStatusInfo deviceStatusInfo in InnerList)
+                lock (_updateLock)
                 {
-                    if (_inuseDeviceNames.Count <= 0 || _inuseDeviceNames.Contains(deviceStatusInfo.Name))
+                    foreach (DeviceStatusInfo deviceStatusInfo in InnerList)
                     {
-                        if (deviceStatusInfo.IsError)
+                        if (_inuseDeviceNames.Count <= 0 || _inuseDeviceNames.Contains(deviceStatusInfo.Name))
                         {
-                            return true;
+                            if (deviceStatusInfo.IsError)
+                            {
+                                return true;
+                            }
                         }
                     }
                 }
@@ -154,7 +160,13 @@ namespace BrimerelFisher.Foundation.AcquisitionService
         /// </summary>
         public bool HasDetachedDevices
         {
-            get { return InnerList.Cast<DeviceStatusInfo>().Any(deviceStatusInfo => deviceStatusInfo.IsDetached); }
+            get
+            {
+                lock (_updateLock)
+                {
+                    return InnerList.Cast<DeviceStatusInfo>().Any(deviceStatusInfo => deviceStatusInfo.IsDetached);
+                }
+            }
         }
 
         /// <summary>
@@ -166,16 +178,19 @@ namespace BrimerelFisher.Foundation.AcquisitionService
             get
             {
                 List<string> result = null;
-                foreach (DeviceStatusInfo deviceStatusInfo in InnerList)
+                lock (_updateLock)
                 {
-                    if (deviceStatusInfo.IsError)
+                    foreach (DeviceStatusInfo deviceStatusInfo in InnerList)
                     {
-                        if (result == null)
+                        if (deviceStatusInfo.IsError)
                         {
-                            result = new List<string>();
-                        }
+                            if (result == null)
+                            {
+                                result = new List<string>();
+                            }
 
-                        result.Add(deviceStatusInfo.Name);
+                            result.Add(deviceStatusInfo.Name);
+                        }
                     }
                 }
 
@@ -191,16 +206,19 @@ namespace BrimerelFisher.Foundation.AcquisitionService
             get
             {
                 List<string> result = null;
-                foreach (DeviceStatusInfo deviceStatusInfo in InnerList)
+                lock (_updateLock)
                 {
-                    if (deviceStatusInfo.IsDetached)
+                    foreach (DeviceStatusInfo deviceStatusInfo in InnerList)
                     {
-                        if (result == null)
+                        if (deviceStatusInfo.IsDetached)
                         {
-                            result = new List<string>();
-                        }
+                            if (result == null)
+                            {
+                                result = new List<string>();
+                            }
 
-                        result.Add(deviceStatusInfo.Name);
+                            result.Add(deviceStatusInfo.Name);
+                        }
                     }
                 }
 
