@@ -612,7 +612,7 @@ namespace BrimerelFisher.Foundation.Devices
                 catch (Exception exception)
                 {
                     Tracing.WriteLine(Tracing.Severity.Error,
-                        "Device.ValidateMethod2", "device " + Name + " does not support ValidateMethod2, error:" + exception.InnerException.Message);
+                        "Device.ValidateMethod2", "device " + Name + " does not support ValidateMethod2, error:" + (exception.InnerException ?? exception).Message);
                 }
             }
             finally
@@ -991,7 +991,7 @@ namespace BrimerelFisher.Foundation.Devices
                 catch (Exception exception)
                 {
                     Tracing.WriteLine(Tracing.Severity.Error, "Device.Dispose",
-                        "device " + Name + " error:" + exception.InnerException.Message);
+                        "device " + Name + " error:" + (exception.InnerException ?? exception).Message);
                 }
                 finally
                 {
@@ -1125,9 +1125,12 @@ namespace BrimerelFisher.Foundation.Devices
                         {
                             AddErrorRecordsArgs eventArgs = new AddErrorRecordsArgs(xmlRecords);
                             // This is asynchronous, and BeginInvoke only accepts a delegate with a
-                            // single target. Records arriving after the controller has
+                            // single target, so each subscriber is invoked separately. Records arriving after the controller has
                             // been released are dropped, because _xControl is then null.
-                            OnAddErrorRecords.BeginInvoke(this, eventArgs, null, null);
+                            foreach (EventHandler<AddErrorRecordsArgs> handler in OnAddErrorRecords.GetInvocationList())
+                            {
+                                handler.BeginInvoke(this, eventArgs, null, null);
+                            }
                         }
                         catch (Exception exception)
                         {
