@@ -51,10 +51,14 @@ namespace BrimerelFisher.Foundation.IO
         // Methods
         public virtual object Clone()
         {
-            // The native file pointer is copied as is, so the clone and the original share it.
+            // The native file pointer is cleared on the clone, so only the original closes it.
             // Only the bracket group collection and the header are cloned, and only when they are
             // not null.
             XcaliburXQN dst = (XcaliburXQN)this.MemberwiseClone();
+            unsafe
+            {
+                dst.pXcaliburQuanFile = null;
+            }
             if (this.m_bracketColl != null)
             {
                 dst.m_bracketColl = (XcaliburBracketGroupCollection)this.m_bracketColl.Clone();
