@@ -111,9 +111,10 @@ namespace BrimerelFisher.Foundation.IO
     /// </returns>
     public XcaliburStandardDilution Add(int index, XcaliburStandardDilution standardDilution)
     {
-      // Negative indexes clamp to 0. Indexes above Count throw inside Insert rather than
-      // appending.
+      // Negative indexes clamp to 0. Indexes above Count become Count, so the level is
+      // appended.
       index = index >= 0 ? index : 0;
+      index = index <= m_StandardDilution.Count ? index : m_StandardDilution.Count;
       m_StandardDilution.Insert(index, standardDilution);
 
       // Returns the inserted item from its clamped position.
