@@ -61,5 +61,17 @@ namespace DataIO.Tests
                 Assert.Equal(("123456789012345", "C8H10N4O2"), (lib.CasString, lib.Formula));
             }
         }
+
+        [Fact]
+        public void UserFlagsReadBackCanBeWrittenAgain()
+        {
+            using (LibEntryStruct lib = new LibEntryStruct { entry = Record<_LibEntry>(622) })
+            {
+                lib.UserFlags = new[] { 'A', '\u0080' };
+                char[] flags = lib.UserFlags;
+                lib.UserFlags = flags;
+                Assert.Equal(flags, lib.UserFlags);
+            }
+        }
     }
 }
