@@ -58,6 +58,15 @@ namespace DataIO.Tests
         }
 
         [Fact]
+        public void EditingACloneLeavesTheOriginalFilterAsItWas()
+        {
+            ScanFilter filter = ScanFilter.FromString("ITMS - c NSI sid=35.00 Full ms [300.00-400.00]");
+            ScanFilter copy = (ScanFilter)filter.Clone();
+            copy.SetSourceFragmentationInfoValid(0, ScanFilter.SourceFragmentationInfoValidType.Any);
+            Assert.Equal(ScanFilter.SourceFragmentationInfoValidType.Energy, filter.GetSourceFragmentationInfoValid(0));
+        }
+
+        [Fact]
         public void DataItemsFormatTheirValuesByType()
         {
             Assert.Equal("3.142", DataItemTypeConverters.ToFormattedStringValue(new DoubleDataItem { DataType = GenericDataTypes.DOUBLE, ItemValue = 3.14159, StringLengthOrPrecision = 3 }));
