@@ -49,6 +49,37 @@ namespace Messaging.Tests
             }
         }
 
+        [Fact]
+        public void ABroadcastStillReachesTheClientsAfterOneWhoseQueueIsGone()
+        {
+            using (TestEnvironment.FreshQueues())
+            {
+                Type type = Type.GetType("PelmeDor.DispatcherService, PelmeDor", true);
+                ServiceBase service = (ServiceBase)Activator.CreateInstance(type, true);
+                type.GetMethod("OnStart", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(service, new object[] { new string[0] });
+                Client gone = new Client("TEST_CLIENT_GONE"), a = null, b = null;
+                try
+                {
+                    gone.WaitFor("ACK True");
+                    // Its program ended without unregistering: the queue is deleted, the registration stays.
+                    gone.Interface.Shutdown();
+                    a = new Client("TEST_CLIENT_A");
+                    b = new Client("TEST_CLIENT_B");
+                    a.WaitFor("ACK True");
+                    b.WaitFor("ACK True");
+
+                    a.Interface.Send("ANY", "STATUS", "1", "EVENT", "READY", "", "to all");
+                    Assert.Equal("TEST_CLIENT_A STATUS 1 EVENT READY  to all", b.WaitFor("TEST_CLIENT_A STATUS 1 EVENT READY  to all"));
+                }
+                finally
+                {
+                    a?.Interface.Shutdown();
+                    b?.Interface.Shutdown();
+                    type.GetMethod("OnStop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(service, null);
+                }
+            }
+        }
+
         /// <summary>
         /// A dispatcher client as its programs use it: its own queue, registered, keeping what its events bring.
         /// </summary>
