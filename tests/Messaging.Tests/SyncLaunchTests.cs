@@ -1,4 +1,6 @@
 using System.Diagnostics;
+using System.Linq;
+using System.Threading;
 using BrimerelFisher.Foundation.SyncLaunch;
 using Xunit;
 
@@ -30,6 +32,33 @@ namespace Messaging.Tests
                     response.Unsubscribe();
                     first?.Kill();
                     second?.Kill();
+                }
+            }
+        }
+
+        [Fact]
+        public void ClientsRequestingAtTheSameTimeEachGetTheirOwnProcess()
+        {
+            using (TestEnvironment.FreshQueues())
+            {
+                LaunchResponse response = new LaunchResponse();
+                Process[] processes = new Process[4];
+                Thread[] clients = Enumerable.Range(0, processes.Length).Select(i => new Thread(() => processes[i] = LaunchRequest.Start("sleep", (40 + i).ToString()))).ToArray();
+                try
+                {
+                    foreach (Thread client in clients)
+                        client.Start();
+                    foreach (Thread client in clients)
+                        client.Join();
+
+                    Assert.All(processes, Assert.NotNull);
+                    Assert.Equal(processes.Length, processes.Select(process => process.Id).Distinct().Count());
+                }
+                finally
+                {
+                    response.Unsubscribe();
+                    foreach (Process process in processes)
+                        process?.Kill();
                 }
             }
         }
