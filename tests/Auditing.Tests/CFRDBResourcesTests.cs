@@ -42,5 +42,15 @@ namespace Auditing.Tests
             Assert.Equal((long)XcaliburFileStatus.FlagFileDeleted, DBFileTrackingRecord.LookupFileStatus(" file was deleted "));
             Assert.Equal(-1, DBFileTrackingRecord.LookupFileStatus("File Was Eaten"));
         }
+
+        [Fact]
+        public void RecordsCopiedFromASafeArrayTakeTheUserAndTimeOfTheRecordsInIt()
+        {
+            var when = new DateTime(2024, 5, 6, 7, 8, 9);
+            var source = new DBHistoryRecord { DateTime = when, UserName = "analyst", ComputerName = "LAB1", ItemChanged = "oven" };
+            var copy = new DBHistoryRecord();
+            copy.CopyFromSafeArray(new object[] { source }, null);
+            Assert.Equal(new object[] { when, "analyst", "LAB1", "oven" }, new object[] { copy.DateTime, copy.UserName, copy.ComputerName, copy.ItemChanged });
+        }
     }
 }
