@@ -298,11 +298,15 @@ namespace BrimerelFisher.Foundation.Acquisition
             if (_isProcessingTick) { return; } //tick is reentrant so if we are already processing a tick, this one can be ignored
             _isProcessingTick = true;
 
-            // An exception thrown here is not caught, so the flag below stays true and every later
-            // tick returns early.
-            IsStillAlive();
-
-            _isProcessingTick = false; //remember to reset
+            // The flag is reset even when the ping throws, so later ticks still ping.
+            try
+            {
+                IsStillAlive();
+            }
+            finally
+            {
+                _isProcessingTick = false; //remember to reset
+            }
         }
 
     }
