@@ -564,7 +564,15 @@ namespace BrimerelFisher.Foundation.Acquisition
             EventHandler<DeviceEventArgs> handler = DeviceEventRaised;
             if (info != null && handler != null)
             {
-                handler(this, info); 
+                // A throwing subscriber must not end the process from this raw thread.
+                try
+                {
+                    handler(this, info); 
+                }
+                catch (Exception ex)
+                {
+                    Tracing.WriteLine(Tracing.Severity.Error, "AcquisitionMonitor.DeviceEventRaisedThreadProc", ex.Message);
+                }
             } 
         }
 
