@@ -587,6 +587,9 @@ namespace BrimerelFisher.Foundation.Enterprise.Client
 						// The originator is always sent as PeerType.Applications here, not
 						// MyPeerType. The message keeps the caller's ExchangePattern.
 						id = _dataAcquisitionRequestServiceProxy.Request(ApplicationIdentity.ToString(), addressees, new VIExtensionMessage(message.DateTime, PeerType.Applications, message.ExchangePattern, message.MessageType, message.MessageBody), true);
+						// Guid.Empty means the request was not sent, so no response will come.
+						if (Guid.Empty == id)
+							throw new ApplicationException("request to acquisition service was not sent");
 						_requestIdToResponseInfo.Add(id, syncResponseInfo);
 					}
 					finally
