@@ -41,6 +41,27 @@ namespace Acquisition.Tests
             Assert.Equal(InstrumentMessageSeverityLevel.Warning, instrumentMessage.Severity);
         }
 
+        [Theory]
+        [InlineData("fi-FI")]
+        [InlineData("th-TH")]
+        public void AMessageBuiltInTheUsersCultureGivesBackItsTime(string culture)
+        {
+            var time = new DateTime(2024, 5, 6, 7, 8, 9, DateTimeKind.Local);
+            System.Globalization.CultureInfo saved = System.Threading.Thread.CurrentThread.CurrentCulture;
+            VIExtensionMessage message;
+            try
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(culture);
+                message = new VIExtensionMessage(time, PeerType.AllDevices, ExchangeType.Event, Guid.NewGuid(), "door open");
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = saved;
+            }
+
+            Assert.Equal(time, new VIExtensionMessage(message.XmlMessage).DateTime);
+        }
+
         [Fact]
         public void ASequenceARunStateAndADeviceStatusComeBackFromTheirWireForms()
         {
