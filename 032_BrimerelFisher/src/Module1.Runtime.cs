@@ -149,7 +149,7 @@ internal partial class Module1
 
     internal static unsafe CArchive* CopyArchiveState(CArchive* a, CArchive* arSrc)
     {
-        btz((CppValueHandle*)((byte*)a + 20));
+        CreateValueHandle((CppValueHandle*)((byte*)a + 20));
         return a;
     }
 
@@ -254,7 +254,7 @@ internal partial class Module1
 
     internal static unsafe void DestroyRuntimeError(runtime_error* a)
     {
-        bvt((exception*)a);
+        DestroyStdException((exception*)a);
     }
 
     internal static unsafe locale* CopyLocale(locale* a, locale* _Right)
@@ -267,17 +267,17 @@ internal partial class Module1
 
     internal static unsafe void DestroySystemError(system_error* a)
     {
-        bvt((exception*)a);
+        DestroyStdException((exception*)a);
     }
 
     internal static unsafe void DestroyIosFailure(ios_base.failure* a)
     {
-        bvt((exception*)a);
+        DestroyStdException((exception*)a);
     }
 
     internal static unsafe void* DeleteRawfile(CRawfile* a, uint b)
     {
-        bvf(a);
+        RawfileDestroy(a);
         // Bit 0 of b decides whether the memory is freed. The cleanup call runs either way.
         if ((b & 1U) != 0U)
         {
@@ -288,7 +288,7 @@ internal partial class Module1
 
     internal static unsafe void* DeleteCandiDataFile(CANDIDataFile* a, uint b)
     {
-        bug(a);
+        AndiFileDestroy(a);
         if ((b & 1U) != 0U)
         {
             delete(a);
@@ -313,7 +313,7 @@ internal partial class Module1
 
     internal static unsafe char* wcsstr(char* _Str, char* _SubStr)
     {
-        return caj(_Str, _SubStr);
+        return FindWideSubstring(_Str, _SubStr);
     }
 
     internal static unsafe int SetCurrentDirectory(char* lpPathName)
@@ -599,7 +599,7 @@ internal partial class Module1
         // The byte at offset 27 counts the mass ranges. The arrays at offsets 164 and 292 each
         // span 128 bytes (32 floats), so the count is expected to stay at 32 or under.
         int num = *(b + 27);
-        btf(ScanEvent, num);
+        ScanEventSetIntC(ScanEvent, num);
         switch ((*(ushort*)(b + 4) & 31))
         {
             // For code 1 the first array holds centers and the second holds widths. Center 500
@@ -612,8 +612,8 @@ internal partial class Module1
                     byte* expr = b + 164;
                     do
                     {
-                        bsl(bvj(ScanEvent, k), *(float*)expr - *(float*)(expr + 128) * 0.5);
-                        bsm(bvj(ScanEvent, k), *(float*)(expr + 128) * 0.5 + *(float*)expr);
+                        SetMassRangeLow(ScanEventGetMassRange(ScanEvent, k), *(float*)expr - *(float*)(expr + 128) * 0.5);
+                        SetMassRangeHigh(ScanEventGetMassRange(ScanEvent, k), *(float*)(expr + 128) * 0.5 + *(float*)expr);
                         k++;
                         expr += 4;
                     } while (k < num);
@@ -629,8 +629,8 @@ internal partial class Module1
                     byte* expr = b + 164;
                     do
                     {
-                        bsl(bvj(ScanEvent, i), *(float*)expr - *(float*)(b + 28) * 0.5);
-                        bsm(bvj(ScanEvent, i), *(float*)(b + 28) * 0.5 + *(float*)expr);
+                        SetMassRangeLow(ScanEventGetMassRange(ScanEvent, i), *(float*)expr - *(float*)(b + 28) * 0.5);
+                        SetMassRangeHigh(ScanEventGetMassRange(ScanEvent, i), *(float*)(b + 28) * 0.5 + *(float*)expr);
                         i++;
                         expr += 4;
                     } while (i < num);
@@ -646,8 +646,8 @@ internal partial class Module1
                     byte* expr = b + 292;
                     do
                     {
-                        bsl(bvj(ScanEvent, j), *(float*)(expr - 128));
-                        bsm(bvj(ScanEvent, j), *(float*)expr);
+                        SetMassRangeLow(ScanEventGetMassRange(ScanEvent, j), *(float*)(expr - 128));
+                        SetMassRangeHigh(ScanEventGetMassRange(ScanEvent, j), *(float*)expr);
                         j++;
                         expr += 4;
                     } while (j < num);
@@ -693,7 +693,7 @@ internal partial class Module1
 
     internal static unsafe void* DeleteScanEvents(CMSScanEvents* a, uint b)
     {
-        bwg(a);
+        ScanEventsDestroy(a);
         if ((b & 1U) != 0U)
         {
             delete(a);
@@ -824,7 +824,7 @@ internal partial class Module1
         // The file is opened with GENERIC_READ, no sharing and OPEN_EXISTING. A missing file gives
         // INVALID_HANDLE_VALUE and the method returns 0. With share mode 0, a file that another
         // process holds open can also return 0.
-        void* h = CreateFileW(bty((AtlWideStringSource*)FileOfInterest), 2147483648U, 0U, null, 3U, 128U, null);
+        void* h = CreateFileW(StringSourceGetBuffer((AtlWideStringSource*)FileOfInterest), 2147483648U, 0U, null, 3U, 128U, null);
         if (h == (void*)(-1))
         {
             return 0;
@@ -892,11 +892,11 @@ internal partial class Module1
         // Stepping back inside the current read buffer is allowed when a byte precedes the read
         // position and either it matches _Meta or _Meta is EOF. EOF comes back as 0 so the caller
         // does not read -1 as failure.
-        if (bxi((StdStreamBuffer*)a) != null && bxh((StdStreamBuffer*)a) < bxi((StdStreamBuffer*)a))
+        if (StreamBufferPointerB((StdStreamBuffer*)a) != null && StreamBufferPointerA((StdStreamBuffer*)a) < StreamBufferPointerB((StdStreamBuffer*)a))
         {
-            if (-1 == _Meta || (byte)(*(bxi((StdStreamBuffer*)a) - 1)) == _Meta)
+            if (-1 == _Meta || (byte)(*(StreamBufferPointerB((StdStreamBuffer*)a) - 1)) == _Meta)
             {
-                bxm((StdStreamBuffer*)a);
+                StreamBufferPointerF((StdStreamBuffer*)a);
                 return (_Meta == -1) ? 0 : _Meta;
             }
         }
@@ -910,7 +910,7 @@ internal partial class Module1
             // Otherwise the byte goes into the one-byte slot at offset 72, unless reading already
             // comes from that slot. SyncStreamBuffer then points the read area at the slot.
             sbyte* ptr = (sbyte*)a + 72;
-            if (bxi((StdStreamBuffer*)a) != ptr)
+            if (StreamBufferPointerB((StdStreamBuffer*)a) != ptr)
             {
                 *ptr = (sbyte)_Meta;
                 SyncStreamBuffer(a);
@@ -941,13 +941,13 @@ internal partial class Module1
     internal static unsafe void ImbueStream(StdFileStream* a, locale* _Loc)
     {
         StdCodecvtFacet* ptr = bmw(_Loc);
-        if (bwp((codecvt_base*)ptr))
+        if (CodecvtAlwaysNoconv((codecvt_base*)ptr))
         {
             *(int*)((byte*)a + 68) = 0;
             return;
         }
         *(StdCodecvtFacet**)((byte*)a + 68) = ptr;
-        bxv((StdStreamBuffer*)a);
+        StreamBufferInit((StdStreamBuffer*)a);
     }
 
     internal static unsafe StdString* InitStringDefault(StdString* a)
@@ -1021,7 +1021,7 @@ internal partial class Module1
         *(sbyte*)((byte*)a + 73) = 0;
         // The state is reset whether or not closing succeeded, which leaves the object detached
         // from any file.
-        bxv((StdStreamBuffer*)a);
+        StreamBufferInit((StdStreamBuffer*)a);
         *(int*)((byte*)a + 84) = 0;
         *(int*)((byte*)a + 76) = ats;
         *(int*)((byte*)a + 68) = 0;
@@ -1042,14 +1042,14 @@ internal partial class Module1
         }
         *(sbyte*)((byte*)a + 80) = (sbyte)num;
         *(sbyte*)((byte*)a + 73) = 0;
-        bxv((StdStreamBuffer*)a);
+        StreamBufferInit((StdStreamBuffer*)a);
         if (_File != null)
         {
             // The stream's buffer pointers are aimed at the FILE's own buffer fields, so the
             // stream reads and writes through the CRT buffer directly.
             sbyte** tmp30_27 = (sbyte**)((byte*)_File + 8);
             _iobuf* expr5A = (_iobuf*)((byte*)_File + 4);
-            bxv((StdStreamBuffer*)a, tmp30_27, (sbyte**)_File, (int*)expr5A, tmp30_27, (sbyte**)_File, (int*)expr5A);
+            StreamBufferInit((StdStreamBuffer*)a, tmp30_27, (sbyte**)_File, (int*)expr5A, tmp30_27, (sbyte**)_File, (int*)expr5A);
         }
         *(_iobuf**)((byte*)a + 84) = _File;
         *(int*)((byte*)a + 76) = ats;
@@ -1058,22 +1058,22 @@ internal partial class Module1
 
     internal static unsafe void SetStreamCodecvt(StdFileStream* a, StdCodecvtFacet* _Newpcvt)
     {
-        if (bwp((codecvt_base*)_Newpcvt))
+        if (CodecvtAlwaysNoconv((codecvt_base*)_Newpcvt))
         {
             *(int*)((byte*)a + 68) = 0;
             return;
         }
         *(StdCodecvtFacet**)((byte*)a + 68) = _Newpcvt;
-        bxv((StdStreamBuffer*)a);
+        StreamBufferInit((StdStreamBuffer*)a);
     }
 
     internal static unsafe void ResetStreamBuffer(StdFileStream* a)
     {
         // The saved pointers are restored only while reading comes from the put-back slot.
-        if (bxh((StdStreamBuffer*)a) == (sbyte*)a + 72)
+        if (StreamBufferPointerA((StdStreamBuffer*)a) == (sbyte*)a + 72)
         {
             sbyte* num = *(sbyte**)((byte*)a + 64);
-            bxu((StdStreamBuffer*)a, *(sbyte**)((byte*)a + 60), *(sbyte**)((byte*)a + 60), num);
+            StreamBufferSetGet((StdStreamBuffer*)a, *(sbyte**)((byte*)a + 60), *(sbyte**)((byte*)a + 60), num);
         }
     }
 
@@ -1083,12 +1083,12 @@ internal partial class Module1
         // The current read pointers are saved, unless they already point at the put-back slot, so
         // ResetStreamBuffer can restore them. Reading is then limited to the single byte from
         // offset 72 to 73.
-        if (bxh((StdStreamBuffer*)a) != ptr)
+        if (StreamBufferPointerA((StdStreamBuffer*)a) != ptr)
         {
-            *(sbyte**)((byte*)a + 60) = bxh((StdStreamBuffer*)a);
-            *(sbyte**)((byte*)a + 64) = bxk((StdStreamBuffer*)a);
+            *(sbyte**)((byte*)a + 60) = StreamBufferPointerA((StdStreamBuffer*)a);
+            *(sbyte**)((byte*)a + 64) = StreamBufferPointerD((StdStreamBuffer*)a);
         }
-        bxu((StdStreamBuffer*)a, ptr, ptr, (sbyte*)a + 73);
+        StreamBufferSetGet((StdStreamBuffer*)a, ptr, ptr, (sbyte*)a + 73);
     }
 
     internal static unsafe sbyte* GetIvPointer(StdCStringRef* a)

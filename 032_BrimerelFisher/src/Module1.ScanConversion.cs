@@ -65,7 +65,7 @@ internal partial class Module1
 	{
 		byte* header = (byte*)pOAPScanHeader;
 		header[ScanTypeOffset] |= 1;
-		if (bsx(pScanEvent) == SFScanData.SFCSD_ProfileData)
+		if (ScanEventScanData(pScanEvent) == SFScanData.SFCSD_ProfileData)
 		{
 			header[ScanTypeOffset] |= 0x40;
 		}
@@ -73,7 +73,7 @@ internal partial class Module1
 		{
 			header[ScanTypeOffset] |= 0x10;
 		}
-		if (bsw(pScanEvent) == SFPolarityType.SFCPT_Positive)
+		if (ScanEventPolarity(pScanEvent) == SFPolarityType.SFCPT_Positive)
 		{
 			header[ScanModeOffset] |= 2;
 		}
@@ -82,9 +82,9 @@ internal partial class Module1
 			header[ScanModeOffset] |= 1;
 		}
 		// Chromatogram scans set scan-mode bit 0x10 in place of an MS-order bit.
-		if (bsz(pScanEvent) != SFScanType.SFCST_MSChrom)
+		if (ScanEventScanType(pScanEvent) != SFScanType.SFCST_MSChrom)
 		{
-			if (bsy(pScanEvent) == SFMSOrder.SFCMO_MS2)
+			if (ScanEventMSOrder(pScanEvent) == SFMSOrder.SFCMO_MS2)
 			{
 				header[HigherOrderBitsOffset] |= 4;
 			}
@@ -98,7 +98,7 @@ internal partial class Module1
 			header[ScanModeOffset] |= 0x10;
 		}
 		// These bits are added on top of any order bit set above.
-		switch (bsy(pScanEvent))
+		switch (ScanEventMSOrder(pScanEvent))
 		{
 		case SFMSOrder.SFCMO_UVPDA:
 			header[HigherOrderBitsOffset] |= 0x20;
@@ -110,7 +110,7 @@ internal partial class Module1
 			header[HigherOrderBitsOffset] |= 2;
 			break;
 		}
-		switch (btd(pScanEvent))
+		switch (ScanEventIonizationMode(pScanEvent))
 		{
 		case SFIonizationMode.SFCIM_EI:
 			header[HigherIonBitsOffset] |= 1;
@@ -136,7 +136,7 @@ internal partial class Module1
 			header[HigherIonBitsOffset] |= 0x10;
 			break;
 		}
-		bta(pScanEvent);
-		bzm(pScanEvent);
+		ScanEventSourceCID(pScanEvent);
+		ScanEventSourceCIDType(pScanEvent);
 	}
 }

@@ -14,13 +14,13 @@ namespace ATL
         [SpecialName]
         public unsafe static void CopyFrom(CppValueHandle* destination, CppValueHandle* source)
         {
-            Module1.btz(destination, source);
+            Module1.CreateValueHandle(destination, source);
         }
 
         [SpecialName]
         public unsafe static void Release(CppValueHandle* handle)
         {
-            Module1.bua(handle);
+            Module1.DestroyValueHandle(handle);
         }
     }
 }

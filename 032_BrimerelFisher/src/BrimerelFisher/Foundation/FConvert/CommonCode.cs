@@ -72,7 +72,7 @@ namespace BrimerelFisher.Foundation.FConvert
             {
                 *((int*) (((byte*) ScanIndex) + 8)) = -1;
             }
-            *((int*) (((byte*) ScanIndex) + 12)) = Module1.bvd(Module1.bst((CVirtualData*) pVirMS)) + 1;
+            *((int*) (((byte*) ScanIndex) + 12)) = Module1.RunHeaderQueryInt(Module1.GetVirtualRunHeader((CVirtualData*) pVirMS)) + 1;
             *((int*) (((byte*) ScanIndex) + 20)) = *((int*) (((byte*) pTr) + 284));
             *((double*) (((byte*) ScanIndex) + 24)) = starttime;
             *((double*) (((byte*) ScanIndex) + 32)) = *((double*) pTr);
@@ -86,7 +86,7 @@ namespace BrimerelFisher.Foundation.FConvert
         {
             // Only bit 0 of the byte selects the polarity.
             SFPolarity polarity = (SFPolarity) (*(((byte*) pTr) + 53) & 1);
-            Module1.bsw(rScanEvent, polarity);
+            Module1.ScanEventPolarity(rScanEvent, polarity);
             byte scanFlags = *(((byte*) pTr) + 52);
             byte zoomFlag = (byte) (scanFlags & 16);
             bool scanDataSet = false;
@@ -97,7 +97,7 @@ namespace BrimerelFisher.Foundation.FConvert
             {
                 if ((pOapScanHeader != null) && ((sbyte) (*((sbyte*) (((byte*) pOapScanHeader) + 95)) & 64) == 0))
                 {
-                    Module1.bsx(rScanEvent, SFScanData.Profile);
+                    Module1.ScanEventScanData(rScanEvent, SFScanData.Profile);
                     scanDataSet = true;
                 }
             }
@@ -110,17 +110,17 @@ namespace BrimerelFisher.Foundation.FConvert
                     {
                         if ((sbyte) (*((sbyte*) (((byte*) pOapScanHeader) + 95)) & 64) != 0)
                         {
-                            Module1.bsx(rScanEvent, SFScanData.Centroid);
+                            Module1.ScanEventScanData(rScanEvent, SFScanData.Centroid);
                         }
                         else
                         {
-                            Module1.bsx(rScanEvent, SFScanData.Profile);
+                            Module1.ScanEventScanData(rScanEvent, SFScanData.Profile);
                         }
                     }
                 }
                 else
                 {
-                    Module1.bsx(rScanEvent, SFScanData.Centroid);
+                    Module1.ScanEventScanData(rScanEvent, SFScanData.Centroid);
                 }
             }
             float sourceCidVoltage = *((float*) (((byte*) pTr) + 48));
@@ -135,7 +135,7 @@ namespace BrimerelFisher.Foundation.FConvert
             {
                 sourceCid = SFSourceCID.Off;
             }
-            Module1.bta(rScanEvent, sourceCid);
+            Module1.ScanEventSourceCID(rScanEvent, sourceCid);
             SFTurboScan turboScan;
             if (*(((byte*) pTr) + 45) != 3)
             {
@@ -145,16 +145,16 @@ namespace BrimerelFisher.Foundation.FConvert
             {
                 turboScan = SFTurboScan.On;
             }
-            Module1.btb(rScanEvent, turboScan);
+            Module1.ScanEventTurboScan(rScanEvent, turboScan);
             byte scanMode = *(((byte*) pTr) + 44);
             // Modes 10 to 19 are not dependent and 0 to 9 are; 20 and above leave the flag unset.
             if ((scanMode >= 10) && (scanMode <= 19))
             {
-                Module1.btc(rScanEvent, DependentScanFlag.Off);
+                Module1.ScanEventSetDependent(rScanEvent, DependentScanFlag.Off);
             }
             else if (scanMode <= 9)
             {
-                Module1.btc(rScanEvent, DependentScanFlag.On);
+                Module1.ScanEventSetDependent(rScanEvent, DependentScanFlag.On);
             }
             // The switch is on scanMode minus one, so case 0 is mode 1; unlisted modes leave the
             // scan type unset.
@@ -165,7 +165,7 @@ namespace BrimerelFisher.Foundation.FConvert
                 case 10:
                 case 11:
                 case 13:
-                    Module1.bsz(rScanEvent, SFScanType.Full);
+                    Module1.ScanEventScanType(rScanEvent, SFScanType.Full);
                     break;
                 case 1:
                 {
@@ -174,22 +174,22 @@ namespace BrimerelFisher.Foundation.FConvert
                     int msOrder = *((int*) (((byte*) pTr) + 84));
                     if (msOrder == 1)
                     {
-                        Module1.bsz(rScanEvent, SFScanType.SIM);
+                        Module1.ScanEventScanType(rScanEvent, SFScanType.SIM);
                     }
                     else if (msOrder == 2)
                     {
-                        Module1.bsz(rScanEvent, SFScanType.SRM);
+                        Module1.ScanEventScanType(rScanEvent, SFScanType.SRM);
                     }
                     else if (msOrder > 2)
                     {
-                        Module1.bsz(rScanEvent, SFScanType.CRM);
+                        Module1.ScanEventScanType(rScanEvent, SFScanType.CRM);
                     }
                     break;
                 }
                 case 2:
                 case 14:
                 case 15:
-                    Module1.bsz(rScanEvent, SFScanType.Zoom);
+                    Module1.ScanEventScanType(rScanEvent, SFScanType.Zoom);
                     break;
             }
             byte msOrderFlags = *(((byte*) pTr) + 57);
@@ -197,19 +197,19 @@ namespace BrimerelFisher.Foundation.FConvert
             // order.
             if ((byte) (msOrderFlags & 2) != 0)
             {
-                Module1.bsy(rScanEvent, SFMSOrder.Parent);
+                Module1.ScanEventMSOrder(rScanEvent, SFMSOrder.Parent);
             }
             else if ((byte) (msOrderFlags & 32) != 0)
             {
-                Module1.bsy(rScanEvent, SFMSOrder.NeutralGain);
+                Module1.ScanEventMSOrder(rScanEvent, SFMSOrder.NeutralGain);
             }
             else if ((byte) (msOrderFlags & 64) != 0)
             {
-                Module1.bsy(rScanEvent, SFMSOrder.NeutralLoss);
+                Module1.ScanEventMSOrder(rScanEvent, SFMSOrder.NeutralLoss);
             }
             else
             {
-                Module1.bsy(rScanEvent, (SFMSOrder) (*((int*) (((byte*) pTr) + 84))));
+                Module1.ScanEventMSOrder(rScanEvent, (SFMSOrder) (*((int*) (((byte*) pTr) + 84))));
             }
             // The trailer holds precursor masses at offset 88 and values at offset 128: ten slots of each.
             const int maxReactions = (128 - 88) / sizeof(float);
@@ -224,7 +224,7 @@ namespace BrimerelFisher.Foundation.FConvert
             {
                 reactionCount = maxReactions;
             }
-            Module1.bte(rScanEvent, reactionCount);
+            Module1.ScanEventIntB(rScanEvent, reactionCount);
             int reactionIndex = 0;
             if (0 < reactionCount)
             {
@@ -233,11 +233,11 @@ namespace BrimerelFisher.Foundation.FConvert
                 byte* precursor = ((byte*) pTr) + 128;
                 do
                 {
-                    CMSReaction* reaction = Module1.bvk(rScanEvent, reactionIndex);
-                    Module1.bsi(reaction, (double) (*((float*) (precursor - 40))));
+                    CMSReaction* reaction = Module1.ScanEventGetReaction(rScanEvent, reactionIndex);
+                    Module1.ReactionValueA(reaction, (double) (*((float*) (precursor - 40))));
                     // Every reaction gets the same fixed value of 2.
-                    Module1.bsj(reaction, 2d);
-                    Module1.bsk(reaction, (double) (*((float*) precursor)));
+                    Module1.ReactionValueB(reaction, 2d);
+                    Module1.ReactionValueC(reaction, (double) (*((float*) precursor)));
                     reactionIndex += 1;
                     precursor += 4;
                 }
@@ -248,43 +248,43 @@ namespace BrimerelFisher.Foundation.FConvert
             byte ionizationFlags = *(((byte*) pTr) + 56);
             if ((byte) (ionizationFlags & 1) != 0)
             {
-                Module1.btd(rScanEvent, SFIonizationMode.ElectronImpact);
+                Module1.ScanEventIonizationMode(rScanEvent, SFIonizationMode.ElectronImpact);
             }
             else if ((byte) (ionizationFlags & 2) != 0)
             {
-                Module1.btd(rScanEvent, SFIonizationMode.ElectronImpact);
+                Module1.ScanEventIonizationMode(rScanEvent, SFIonizationMode.ElectronImpact);
             }
             else if ((byte) (ionizationFlags & 32) != 0)
             {
-                Module1.btd(rScanEvent, SFIonizationMode.FastAtomBombardment);
+                Module1.ScanEventIonizationMode(rScanEvent, SFIonizationMode.FastAtomBombardment);
             }
             else if ((byte) (ionizationFlags & 128) != 0)
             {
-                Module1.btd(rScanEvent, SFIonizationMode.Electrospray);
+                Module1.ScanEventIonizationMode(rScanEvent, SFIonizationMode.Electrospray);
             }
             else if ((byte) (*(((byte*) pTr) + 57) & 1) != 0)
             {
-                Module1.btd(rScanEvent, SFIonizationMode.AtmosphericPressureChemicalIonization);
+                Module1.ScanEventIonizationMode(rScanEvent, SFIonizationMode.AtmosphericPressureChemicalIonization);
             }
             else if ((byte) (ionizationFlags & 64) != 0)
             {
-                Module1.btd(rScanEvent, SFIonizationMode.Thermospray);
+                Module1.ScanEventIonizationMode(rScanEvent, SFIonizationMode.Thermospray);
             }
             else if ((byte) (ionizationFlags & 16) != 0)
             {
-                Module1.btd(rScanEvent, SFIonizationMode.FieldDesorption);
+                Module1.ScanEventIonizationMode(rScanEvent, SFIonizationMode.FieldDesorption);
             }
             else
             {
-                Module1.btd(rScanEvent, SFIonizationMode.Any);
+                Module1.ScanEventIonizationMode(rScanEvent, SFIonizationMode.Any);
             }
             // A single mass range is set, taken from the same low and high masses copied into the
             // scan index.
-            Module1.btf(rScanEvent, 1);
-            CMassRange* massRange = Module1.bvj(rScanEvent, 0);
-            Module1.bsl(massRange, *((float*) (((byte*) pTr) + 8)));
-            Module1.bsm(massRange, *((float*) (((byte*) pTr) + 12)));
-            Module1.bsv(rScanEvent, 1);
+            Module1.ScanEventSetIntC(rScanEvent, 1);
+            CMassRange* massRange = Module1.ScanEventGetMassRange(rScanEvent, 0);
+            Module1.SetMassRangeLow(massRange, *((float*) (((byte*) pTr) + 8)));
+            Module1.SetMassRangeHigh(massRange, *((float*) (((byte*) pTr) + 12)));
+            Module1.ScanEventSetIntA(rScanEvent, 1);
         }
 
         /// <summary>
