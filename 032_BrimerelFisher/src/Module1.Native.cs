@@ -12,8 +12,6 @@ internal partial class Module1
 {
     internal static int ats;
 
-    internal static unsafe void RegisterFacet(std.locale.facet* f) => FacetRelease(f);
-
     // The managed C runtime's exit list: the function runs when the process exits.
     internal static unsafe void _atexit_m(delegate*<void> function)
     {

@@ -372,7 +372,7 @@ internal partial class Module1
 
     internal static unsafe void ReleaseFacet(locale.facet* a)
     {
-        RegisterFacet(a);
+        FacetRelease(a);
     }
 
     internal static unsafe int ReadMassLabScanIndex(FCMassLabScanIndexData* a, FCMassLabScanIndexData.MassLabFuncIndexData* lpIndexData, CVirtualMS* pVirtualMS, uint nNumDataPeaks, int lScanNum)
