@@ -38,8 +38,8 @@ internal static unsafe class Module1
     [DllImport(Native)] internal static extern CReplicateTable* XcaliburReplicateCollection_get_Item(void* data, int index);
     [DllImport(Native)] internal static extern int GetNumberQuanComponents(void* quanFile, int seqRow);
     [DllImport(Native)] internal static extern int GetNumberQuanComponentsForPeakType(void* quanFile, int peakType, int seqRow);
-    [DllImport(Native)] internal static extern double cta(void* range);
-    [DllImport(Native)] internal static extern double ctb(void* range);
+    [DllImport(Native)] internal static extern double MassRangeGetLow(void* range);
+    [DllImport(Native)] internal static extern double MassRangeGetHigh(void* range);
     [DllImport(Native)] internal static extern void dbv(void* destination, void* source);
     [DllImport(Native)] internal static extern void dbw(void* handle);
     [DllImport(Native)] internal static extern void dhw(void* filter);

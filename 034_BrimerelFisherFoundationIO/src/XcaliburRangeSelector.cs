@@ -124,8 +124,8 @@ namespace BrimerelFisher.Foundation.IO
     /// </summary>
     internal unsafe void Add(CMassRange* range)
     {
-      double v1 = Module1.cta(range);
-      double v2 = Module1.ctb(range);
+      double v1 = Module1.MassRangeGetLow(range);
+      double v2 = Module1.MassRangeGetHigh(range);
       XcaliburRange obj = new XcaliburRange(v1, v2);
       m_Ranges.Add(obj);
     }
