@@ -40,8 +40,8 @@ internal static unsafe class Module1
     [DllImport(Native)] internal static extern int GetNumberQuanComponentsForPeakType(void* quanFile, int peakType, int seqRow);
     [DllImport(Native)] internal static extern double MassRangeGetLow(void* range);
     [DllImport(Native)] internal static extern double MassRangeGetHigh(void* range);
-    [DllImport(Native)] internal static extern void dbv(void* destination, void* source);
-    [DllImport(Native)] internal static extern void dbw(void* handle);
+    [DllImport(Native)] internal static extern void CopyNativeHandle(void* destination, void* source);
+    [DllImport(Native)] internal static extern void DestroyNativeHandle(void* handle);
     [DllImport(Native)] internal static extern void dhw(void* filter);
     [DllImport(Native)] internal static extern int dno(void* component);
     [DllImport(Native)] internal static extern double dnp(void* component);

@@ -21,13 +21,13 @@ namespace NativeInterop
 		{
 			// Copying goes through Module1 rather than a field assignment, so duplicates are
 			// created by that call.
-			Module1.dbv(destination, source);
+			Module1.CopyNativeHandle(destination, source);
 		}
 
 		[SpecialName]
 		unsafe public static void ReleaseHandle(NativeHandle* handle)
 		{
-			Module1.dbw(handle);
+			Module1.DestroyNativeHandle(handle);
 		}
 	}
 }
