@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 namespace BrimerelFisher.Foundation.IO
 {
 	/// <summary>
-	/// Sole owner of one native CFilter; every release path runs dhw then delete and then nulls the
+	/// Sole owner of one native CFilter; every release path runs DestroyFilter then delete and then nulls the
 	/// pointer, so the filter is never freed twice.
 	/// </summary>
 	internal class FilterHandle : IDisposable
@@ -23,7 +23,7 @@ namespace BrimerelFisher.Foundation.IO
 			CFilter* ptr = m_ptr;
 			if (ptr != null)
 			{
-				Module1.dhw(ptr);
+				Module1.DestroyFilter(ptr);
 				Module1.delete((void*)ptr);
 			}
 			m_ptr = null;
@@ -34,7 +34,7 @@ namespace BrimerelFisher.Foundation.IO
 			CFilter* ptr = m_ptr;
 			if (ptr != null)
 			{
-				Module1.dhw(ptr);
+				Module1.DestroyFilter(ptr);
 				Module1.delete((void*)ptr);
 			}
 			m_ptr = null;
@@ -58,7 +58,7 @@ namespace BrimerelFisher.Foundation.IO
 			CFilter* ptr2 = m_ptr;
 			if (ptr2 != null)
 			{
-				Module1.dhw(ptr2);
+				Module1.DestroyFilter(ptr2);
 				Module1.delete((void*)ptr2);
 			}
 			m_ptr = ptr;
@@ -69,7 +69,7 @@ namespace BrimerelFisher.Foundation.IO
 			CFilter* ptr = m_ptr;
 			if (ptr != null)
 			{
-				Module1.dhw(ptr);
+				Module1.DestroyFilter(ptr);
 				Module1.delete((void*)ptr);
 			}
 			m_ptr = null;
@@ -83,7 +83,7 @@ namespace BrimerelFisher.Foundation.IO
 				CFilter* ptr = m_ptr;
 				if (ptr != null)
 				{
-					Module1.dhw(ptr);
+					Module1.DestroyFilter(ptr);
 					Module1.delete((void*)ptr);
 				}
 				m_ptr = null;

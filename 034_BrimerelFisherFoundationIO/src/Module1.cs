@@ -42,7 +42,7 @@ internal static unsafe class Module1
     [DllImport(Native)] internal static extern double MassRangeGetHigh(void* range);
     [DllImport(Native)] internal static extern void CopyNativeHandle(void* destination, void* source);
     [DllImport(Native)] internal static extern void DestroyNativeHandle(void* handle);
-    [DllImport(Native)] internal static extern void dhw(void* filter);
+    [DllImport(Native)] internal static extern void DestroyFilter(void* filter);
     [DllImport(Native)] internal static extern int dno(void* component);
     [DllImport(Native)] internal static extern double dnp(void* component);
     [DllImport(Native)] internal static extern double dnq(void* component);
