@@ -43,10 +43,10 @@ internal static unsafe class Module1
     [DllImport(Native)] internal static extern void CopyNativeHandle(void* destination, void* source);
     [DllImport(Native)] internal static extern void DestroyNativeHandle(void* handle);
     [DllImport(Native)] internal static extern void DestroyFilter(void* filter);
-    [DllImport(Native)] internal static extern int dno(void* component);
-    [DllImport(Native)] internal static extern double dnp(void* component);
-    [DllImport(Native)] internal static extern double dnq(void* component);
-    [DllImport(Native)] internal static extern int dnr(void* component);
+    [DllImport(Native)] internal static extern int ComponentGetManualRegionDetection(void* component);
+    [DllImport(Native)] internal static extern double ComponentGetNoiseLowRange(void* component);
+    [DllImport(Native)] internal static extern double ComponentGetNoiseHighRange(void* component);
+    [DllImport(Native)] internal static extern int ComponentGetRmsDetection(void* component);
     [DllImport(Native)] internal static extern ion_constraint_types drv(void* constraint);
     [DllImport(Native)] internal static extern int drw(void* constraint);
     [DllImport(Native)] internal static extern int drx(void* constraint);

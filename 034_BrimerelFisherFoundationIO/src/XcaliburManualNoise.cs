@@ -24,16 +24,16 @@ namespace BrimerelFisher.Foundation.IO
 		private unsafe XcaliburManualNoise(CComponentIO* component)
 		{
 			int num = 0;
-			if (Module1.dno(component) == 1)
+			if (Module1.ComponentGetManualRegionDetection(component) == 1)
 			{
 				num = 1;
 			}
 
 			m_ManualRegionDetection = (byte)num != 0;
-			m_NoiseLoRange = Module1.dnp(component);
-			m_NoiseHiRange = Module1.dnq(component);
+			m_NoiseLoRange = Module1.ComponentGetNoiseLowRange(component);
+			m_NoiseHiRange = Module1.ComponentGetNoiseHighRange(component);
 			int num2 = 0;
-			if (Module1.dnr(component) == 1)
+			if (Module1.ComponentGetRmsDetection(component) == 1)
 			{
 				num2 = 1;
 			}
