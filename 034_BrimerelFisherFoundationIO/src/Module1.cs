@@ -47,10 +47,10 @@ internal static unsafe class Module1
     [DllImport(Native)] internal static extern double ComponentGetNoiseLowRange(void* component);
     [DllImport(Native)] internal static extern double ComponentGetNoiseHighRange(void* component);
     [DllImport(Native)] internal static extern int ComponentGetRmsDetection(void* component);
-    [DllImport(Native)] internal static extern ion_constraint_types drv(void* constraint);
-    [DllImport(Native)] internal static extern int drw(void* constraint);
-    [DllImport(Native)] internal static extern int drx(void* constraint);
-    [DllImport(Native)] internal static extern int dry(void* constraint);
+    [DllImport(Native)] internal static extern ion_constraint_types IonConstraintGetType(void* constraint);
+    [DllImport(Native)] internal static extern int IonConstraintGetMassRange(void* constraint);
+    [DllImport(Native)] internal static extern int IonConstraintGetFrom(void* constraint);
+    [DllImport(Native)] internal static extern int IonConstraintGetTo(void* constraint);
     [DllImport(Native)] [return: MarshalAs(UnmanagedType.U1)] internal static extern bool dvn(void* ion);
     [DllImport(Native)] [return: MarshalAs(UnmanagedType.U1)] internal static extern bool dvo(void* ion);
     [DllImport(Native)] [return: MarshalAs(UnmanagedType.U1)] internal static extern bool dvp(void* ion);

@@ -20,10 +20,10 @@ namespace BrimerelFisher.Foundation.IO
 
     private unsafe XcaliburSpectralPeakConstraint(CIonConstraint* ionConstraint)
     {
-      m_From = Module1.drx(ionConstraint);
-      m_MassRange = Module1.drw(ionConstraint);
-      m_To = Module1.dry(ionConstraint);
-      ion_constraint_types type = Module1.drv(ionConstraint);
+      m_From = Module1.IonConstraintGetFrom(ionConstraint);
+      m_MassRange = Module1.IonConstraintGetMassRange(ionConstraint);
+      m_To = Module1.IonConstraintGetTo(ionConstraint);
+      ion_constraint_types type = Module1.IonConstraintGetType(ionConstraint);
       // Native types without a case leave Type at the enum's default value.
       switch (type)
       {
