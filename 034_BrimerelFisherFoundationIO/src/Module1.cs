@@ -51,11 +51,11 @@ internal static unsafe class Module1
     [DllImport(Native)] internal static extern int IonConstraintGetMassRange(void* constraint);
     [DllImport(Native)] internal static extern int IonConstraintGetFrom(void* constraint);
     [DllImport(Native)] internal static extern int IonConstraintGetTo(void* constraint);
-    [DllImport(Native)] [return: MarshalAs(UnmanagedType.U1)] internal static extern bool dvn(void* ion);
-    [DllImport(Native)] [return: MarshalAs(UnmanagedType.U1)] internal static extern bool dvo(void* ion);
-    [DllImport(Native)] [return: MarshalAs(UnmanagedType.U1)] internal static extern bool dvp(void* ion);
-    [DllImport(Native)] internal static extern double dvq(void* ion);
-    [DllImport(Native)] internal static extern double dvr(void* ion);
+    [DllImport(Native)] [return: MarshalAs(UnmanagedType.U1)] internal static extern bool QualifierIonGetPeakFound(void* ion);
+    [DllImport(Native)] [return: MarshalAs(UnmanagedType.U1)] internal static extern bool QualifierIonGetPassedIonRatioTest(void* ion);
+    [DllImport(Native)] [return: MarshalAs(UnmanagedType.U1)] internal static extern bool QualifierIonGetPassedIonCoelutionTest(void* ion);
+    [DllImport(Native)] internal static extern double QualifierIonGetTargetRatioPercent(void* ion);
+    [DllImport(Native)] internal static extern double QualifierIonGetAbsoluteWindow(void* ion);
     [DllImport(Native)] internal static extern double dvs(void* candidate);
     [DllImport(Native)] internal static extern double dvt(void* candidate);
     [DllImport(Native)] internal static extern double dvu(void* candidate);

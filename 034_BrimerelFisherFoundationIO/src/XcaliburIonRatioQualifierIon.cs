@@ -41,11 +41,11 @@ namespace BrimerelFisher.Foundation.IO
         {
             // All five values are copied out once here, so the object stays valid after the native
             // qualifier ion is released and never reflects later native changes.
-            m_AbsoluteWindow = Module1.dvr(pIon);
-            m_PassedIonCoelutionTest = Module1.dvp(pIon);
-            m_PassedIonRatioTest = Module1.dvo(pIon);
-            m_PeakFound = Module1.dvn(pIon);
-            m_TargetRatioPercent = Module1.dvq(pIon);
+            m_AbsoluteWindow = Module1.QualifierIonGetAbsoluteWindow(pIon);
+            m_PassedIonCoelutionTest = Module1.QualifierIonGetPassedIonCoelutionTest(pIon);
+            m_PassedIonRatioTest = Module1.QualifierIonGetPassedIonRatioTest(pIon);
+            m_PeakFound = Module1.QualifierIonGetPeakFound(pIon);
+            m_TargetRatioPercent = Module1.QualifierIonGetTargetRatioPercent(pIon);
         }
 
         /// <summary>
