@@ -56,14 +56,14 @@ namespace BrimerelFisher.Foundation.IO
         {
             // The eight values are copied out once at construction, so the candidate stays
             // readable after the native structure is released.
-            m_Area = Module1.dvy(pCandidate);
-            m_EndRT = Module1.dvx(pCandidate);
-            m_ForwardFit = Module1.dvs(pCandidate);
-            m_FoundRT = Module1.dvv(pCandidate);
-            m_Height = Module1.dvz(pCandidate);
-            m_Match = Module1.dvu(pCandidate);
-            m_ReverseFit = Module1.dvt(pCandidate);
-            m_StartRT = Module1.dvw(pCandidate);
+            m_Area = Module1.FindCandidateGetArea(pCandidate);
+            m_EndRT = Module1.FindCandidateGetEndRT(pCandidate);
+            m_ForwardFit = Module1.FindCandidateGetForwardFit(pCandidate);
+            m_FoundRT = Module1.FindCandidateGetFoundRT(pCandidate);
+            m_Height = Module1.FindCandidateGetHeight(pCandidate);
+            m_Match = Module1.FindCandidateGetMatch(pCandidate);
+            m_ReverseFit = Module1.FindCandidateGetReverseFit(pCandidate);
+            m_StartRT = Module1.FindCandidateGetStartRT(pCandidate);
         }
 
         /// <summary>
