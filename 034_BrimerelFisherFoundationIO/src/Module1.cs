@@ -64,18 +64,18 @@ internal static unsafe class Module1
     [DllImport(Native)] internal static extern double FindCandidateGetEndRT(void* candidate);
     [DllImport(Native)] internal static extern double FindCandidateGetArea(void* candidate);
     [DllImport(Native)] internal static extern double FindCandidateGetHeight(void* candidate);
-    [DllImport(Native)] internal static extern int dwj(void* options);
-    [DllImport(Native)] internal static extern spectrum_options dwk(void* options);
-    [DllImport(Native)] internal static extern double dwl(void* options);
-    [DllImport(Native)] internal static extern int dwm(void* options);
-    [DllImport(Native)] internal static extern int dwn(void* options);
-    [DllImport(Native)] internal static extern subtract_method dwo(void* options);
-    [DllImport(Native)] internal static extern int dwp(void* options);
-    [DllImport(Native)] internal static extern int dwq(void* options);
-    [DllImport(Native)] internal static extern subtract_method dwr(void* options);
-    [DllImport(Native)] internal static extern int dws(void* options);
-    [DllImport(Native)] internal static extern int dwt(void* options);
-    [DllImport(Native)] internal static extern double dwu(void* options);
+    [DllImport(Native)] internal static extern int SpecEnhanceOptionsGetEnabled(void* options);
+    [DllImport(Native)] internal static extern spectrum_options SpecEnhanceOptionsGetEnhancementType(void* options);
+    [DllImport(Native)] internal static extern double SpecEnhanceOptionsGetWindowSize(void* options);
+    [DllImport(Native)] internal static extern int SpecEnhanceOptionsGetNoiseThreshold(void* options);
+    [DllImport(Native)] internal static extern int SpecEnhanceOptionsGetTopRegionWidth(void* options);
+    [DllImport(Native)] internal static extern subtract_method SpecEnhanceOptionsGetLeftRegionType(void* options);
+    [DllImport(Native)] internal static extern int SpecEnhanceOptionsGetBeforePeakTop(void* options);
+    [DllImport(Native)] internal static extern int SpecEnhanceOptionsGetLeftRegionWidth(void* options);
+    [DllImport(Native)] internal static extern subtract_method SpecEnhanceOptionsGetRightRegionType(void* options);
+    [DllImport(Native)] internal static extern int SpecEnhanceOptionsGetAfterPeakTop(void* options);
+    [DllImport(Native)] internal static extern int SpecEnhanceOptionsGetRightRegionWidth(void* options);
+    [DllImport(Native)] internal static extern double SpecEnhanceOptionsGetCutoffThreshold(void* options);
     [DllImport(Native)] internal static extern void eax(void* method);
 }
 

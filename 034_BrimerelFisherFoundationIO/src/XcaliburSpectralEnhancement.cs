@@ -32,13 +32,13 @@ namespace BrimerelFisher.Foundation.IO
     /// </summary>
     private unsafe XcaliburSpectralEnhancement(CSpecEnhanceOptions* specEnhanceOptions)
     {
-      m_AfterPeakTop = Module1.dws(specEnhanceOptions);
-      m_BeforePeakTop = Module1.dwp(specEnhanceOptions);
-      m_CutoffThreshold = Module1.dwu(specEnhanceOptions);
-      int enabled = Module1.dwj(specEnhanceOptions);
+      m_AfterPeakTop = Module1.SpecEnhanceOptionsGetAfterPeakTop(specEnhanceOptions);
+      m_BeforePeakTop = Module1.SpecEnhanceOptionsGetBeforePeakTop(specEnhanceOptions);
+      m_CutoffThreshold = Module1.SpecEnhanceOptionsGetCutoffThreshold(specEnhanceOptions);
+      int enabled = Module1.SpecEnhanceOptionsGetEnabled(specEnhanceOptions);
       // Only the value 1 counts as enabled; any other nonzero value reads as disabled.
       m_EnhancementEnabled = (enabled == 1) ? true : false;
-      spectrum_options specOptions = Module1.dwk(specEnhanceOptions);
+      spectrum_options specOptions = Module1.SpecEnhanceOptionsGetEnhancementType(specEnhanceOptions);
       // Native values with no case here leave the enhancement type at the enum's default (zero)
       // value.
       switch (specOptions)
@@ -55,7 +55,7 @@ namespace BrimerelFisher.Foundation.IO
           m_EnhancementType = XcaliburEnhancementType.XThreshold;
           break;
       }
-      subtract_method leftMethod = Module1.dwo(specEnhanceOptions);
+      subtract_method leftMethod = Module1.SpecEnhanceOptionsGetLeftRegionType(specEnhanceOptions);
       // Unmatched subtraction methods leave the left region type at its default value.
       switch (leftMethod)
       {
@@ -67,9 +67,9 @@ namespace BrimerelFisher.Foundation.IO
           m_LeftRegionType = XcaliburRegionType.XAtPeak;
           break;
       }
-      m_LeftRegionWidth = Module1.dwq(specEnhanceOptions);
-      m_NoiseThreshold = Module1.dwm(specEnhanceOptions);
-      subtract_method rightMethod = Module1.dwr(specEnhanceOptions);
+      m_LeftRegionWidth = Module1.SpecEnhanceOptionsGetLeftRegionWidth(specEnhanceOptions);
+      m_NoiseThreshold = Module1.SpecEnhanceOptionsGetNoiseThreshold(specEnhanceOptions);
+      subtract_method rightMethod = Module1.SpecEnhanceOptionsGetRightRegionType(specEnhanceOptions);
       // This mapping is the same as the left side; change both together.
       switch (rightMethod)
       {
@@ -81,11 +81,11 @@ namespace BrimerelFisher.Foundation.IO
           m_RightRegionType = XcaliburRegionType.XAtPeak;
           break;
       }
-      m_RightRegionWidth = Module1.dwt(specEnhanceOptions);
-      m_TopRegionWidth = Module1.dwn(specEnhanceOptions);
+      m_RightRegionWidth = Module1.SpecEnhanceOptionsGetRightRegionWidth(specEnhanceOptions);
+      m_TopRegionWidth = Module1.SpecEnhanceOptionsGetTopRegionWidth(specEnhanceOptions);
       // The window size stays a double while the other widths are integers, matching the accessor
       // return types.
-      m_WindowSize = Module1.dwl(specEnhanceOptions);
+      m_WindowSize = Module1.SpecEnhanceOptionsGetWindowSize(specEnhanceOptions);
     }
 
     #endregion
