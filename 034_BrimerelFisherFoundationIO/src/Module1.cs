@@ -76,7 +76,7 @@ internal static unsafe class Module1
     [DllImport(Native)] internal static extern int SpecEnhanceOptionsGetAfterPeakTop(void* options);
     [DllImport(Native)] internal static extern int SpecEnhanceOptionsGetRightRegionWidth(void* options);
     [DllImport(Native)] internal static extern double SpecEnhanceOptionsGetCutoffThreshold(void* options);
-    [DllImport(Native)] internal static extern void eax(void* method);
+    [DllImport(Native)] internal static extern void DestroyProcessingMethod(void* method);
 }
 
 /// <summary>

@@ -42,9 +42,9 @@ namespace BrimerelFisher.Foundation.IO
             CProcMethod* procFile = m_ProcFile;
             if (procFile != null)
             {
-                // eax receives the handle before delete frees it; reversing these two calls would
+                // DestroyProcessingMethod receives the handle before delete frees it; reversing these two calls would
                 // pass it a freed pointer.
-                Module1.eax(procFile);
+                Module1.DestroyProcessingMethod(procFile);
                 Module1.delete((void*)procFile);
                 // Clearing the field after freeing makes a second call do nothing instead of
                 // freeing the same memory twice.
@@ -60,7 +60,7 @@ namespace BrimerelFisher.Foundation.IO
             CProcMethod* procFile = m_ProcFile;
             if (procFile != null)
             {
-                Module1.eax(procFile);
+                Module1.DestroyProcessingMethod(procFile);
                 Module1.delete((void*)procFile);
                 m_ProcFile = null;
                 component = null;
@@ -76,7 +76,7 @@ namespace BrimerelFisher.Foundation.IO
             CProcMethod* procFile = m_ProcFile;
             if (procFile != null)
             {
-                Module1.eax(procFile);
+                Module1.DestroyProcessingMethod(procFile);
                 Module1.delete((void*)procFile);
                 m_ProcFile = null;
                 component = null;
@@ -304,7 +304,7 @@ namespace BrimerelFisher.Foundation.IO
                 CProcMethod* procFile = m_ProcFile;
                 if (procFile != null)
                 {
-                    Module1.eax(procFile);
+                    Module1.DestroyProcessingMethod(procFile);
                     Module1.delete((void*)procFile);
                     m_ProcFile = null;
                     component = null;
