@@ -75,16 +75,16 @@ namespace BrimerelFisher.Foundation.NetCDF
             IntPtr name_prt = Marshal.StringToHGlobalAnsi((string)name);
             _name = (sbyte*)name_prt.ToPointer();
 
-            sbyte* __ip;
-            IntPtr __ip_ptr = Marshal.StringToHGlobalAnsi((string)ip);
-            __ip = (sbyte *)__ip_ptr.ToPointer();
-            for (sbyte* p = __ip; p != null && *p != 0; p++) *p = 0;
+            sbyte* valueBuffer;
+            IntPtr valueBufferPtr = Marshal.StringToHGlobalAnsi((string)ip);
+            valueBuffer = (sbyte *)valueBufferPtr.ToPointer();
+            for (sbyte* p = valueBuffer; p != null && *p != 0; p++) *p = 0;
 
-            int _ret = Module1.nc_get_att_text(netCDFIdentifier, variableIdentifier, _name, __ip);
-            ip = new string(__ip);
+            int _ret = Module1.nc_get_att_text(netCDFIdentifier, variableIdentifier, _name, valueBuffer);
+            ip = new string(valueBuffer);
             IntPtr ptr1 = new IntPtr(_name);
             Marshal.FreeHGlobal(ptr1);
-            Marshal.FreeHGlobal(__ip_ptr);
+            Marshal.FreeHGlobal(valueBufferPtr);
             return _ret;
         }
 
