@@ -115,20 +115,20 @@ namespace RALNELIO
         {
             // A value counts as an encoded peak m/z from F32_VALUE_ONE upward; 0xFFFFFFFF is
             // excluded.
-            return (byte)((x >= F32_VALUE_ONE && x != 4294967295u) ? 1 : 0) != 0;
+            return x >= F32_VALUE_ONE && x != 4294967295u;
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool IS_F32_MZ(uint x)
         {
             // Same as above but with the lower F32_VALUE_075 threshold.
-            return (byte)((x >= F32_VALUE_075 && x != 4294967295u) ? 1 : 0) != 0;
+            return x >= F32_VALUE_075 && x != 4294967295u;
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool IS_PRECURSOR(uint x)
         {
             // A precursor is either an encoded peak m/z or a plain value from 100 (m/z 1.00) up to
             // the encoded range.
-            return (byte)(((x >= F32_VALUE_ONE && x != 4294967295u) || (PREC_MZ_ONE <= x && x < F32_VALUE_075)) ? 1 : 0) != 0;
+            return (x >= F32_VALUE_ONE && x != 4294967295u) || (PREC_MZ_ONE <= x && x < F32_VALUE_075);
         }
         /// <summary>
         /// Example: 12345 gives 123.45; values in the encoded range go through Module1 instead.
@@ -142,7 +142,7 @@ namespace RALNELIO
             }
             else
             {
-                result = (double)x * 0.01;
+                result = x * 0.01;
             }
             return result;
         }
