@@ -153,14 +153,14 @@ namespace FENRALIX
 		{
 		
 			double result;
-			bool tempLogical_0;
-			tempLogical_0 = x >= F32_VALUE_075;
-			if (tempLogical_0)
+			bool isEncodedMz;
+			isEncodedMz = x >= F32_VALUE_075;
+			if (isEncodedMz)
 			{
-				tempLogical_0 = x != 0xFFFFFFFF;
+				isEncodedMz = x != 0xFFFFFFFF;
 			}
 			// Plain values are m/z times 100, e.g. 50025 gives 500.25.
-			if (tempLogical_0)
+			if (isEncodedMz)
 				result = Module1.NISTMS_F32_TO_DBL(x);
 			else
 				result = x * .01;
