@@ -255,10 +255,9 @@ namespace BrimerelFisher.Foundation.Auditing.CRCValidation
             else
             {
                 ShowProgressDelegate sedel = new ShowProgressDelegate(ShowProgress);
-                ShowProgressDelegate obj = sedel;
                 object[] obParams = new object[1];
                 obParams[0] = fia;
-                this.BeginInvoke(obj, obParams);
+                this.BeginInvoke(sedel, obParams);
             }
 		}
 
@@ -325,10 +324,9 @@ namespace BrimerelFisher.Foundation.Auditing.CRCValidation
 				else
 				{
 					LoadFile sedel =new LoadFile(LoadFilesInList);
-					LoadFile obj =sedel;	
 					object[] obParams = new object[1];
 					obParams[0] = fia;
-					this.BeginInvoke(obj,obParams);
+					this.BeginInvoke(sedel,obParams);
 				}
 			}
 			else
