@@ -507,7 +507,7 @@ namespace BrimerelFisher.Foundation.Auditing.AuditViewer
                 }
 
             }
-            if (txtValue.Visible && txtValue.TextLength == (int)AuditViewerConstant.ZERO)
+            if (txtValue.Visible && txtValue.TextLength == AuditViewerConstant.ZERO)
             {
                 message = Convert.ToString("A filter string must be entered.",System.Globalization.CultureInfo.CurrentCulture);
                 MessageBox.Show(message, Convert.ToString("Filter Problem",System.Globalization.CultureInfo.CurrentCulture), MessageBoxButtons.OK,
@@ -515,7 +515,7 @@ namespace BrimerelFisher.Foundation.Auditing.AuditViewer
             }
            
             
-            if (message.Length == (int)AuditViewerConstant.ZERO)
+            if (message.Length == AuditViewerConstant.ZERO)
             {
                 StringBuilder options = new StringBuilder();
                 // The connector text from cmbAnd leads the entry. BuildConditions depends on an
