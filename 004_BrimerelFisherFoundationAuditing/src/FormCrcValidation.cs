@@ -1191,7 +1191,7 @@ namespace BrimerelFisher.Foundation.Auditing.CRCValidation
 			dlg.ShowDialog();
 			this.lstDatabaseFilter.Items.Clear();
 
-			if((object)dlg.Filter==null)
+			if(dlg.Filter==null)
 			{
 				m_filterArr=null;
 			}
