@@ -216,7 +216,7 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
             Font printFont = new Font("Courier New", 7, FontStyle.Regular);
             SolidBrush myBrush = new SolidBrush(Color.Black);
 
-            linesPerPage = (float)e.MarginBounds.Height / (float)printFont.GetHeight(e.Graphics);
+            linesPerPage = e.MarginBounds.Height / printFont.GetHeight(e.Graphics);
             // The count is checked first, so no line is read and lost once the page is full.
             while ((numberOfLinesOnAPage < linesPerPage) && ((line = m_streamReader.ReadLine()) != null))
             {
