@@ -527,7 +527,7 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
 					btnSignatureMoveUp.Enabled = false;
 					btnSignatureMoveDown.Enabled = false;
 					break;
-				case 1:
+				case (int)PermissionAuthorizationManager.SignatureList:
 					rdSignatureLst.Checked = true;
 					grpBoxDisallowed.Enabled = false;
 					grpAvailable.Enabled = true;
@@ -547,20 +547,20 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
 					btnSignatureMoveUp.Enabled = false;
 					btnSignatureMoveDown.Enabled = false;
 					break;
-				case 2:
+				case (int)PermissionAuthorizationManager.SuperPass:
 					rdSupervisor.Checked = true;
 					//Bug 6030: Start
 					grpBoxOthers.Enabled = true;
 					grpBoxSignatureLst.Enabled = false;
 					grpBoxDisallowed.Enabled = false;
 					break;
-				case 3:
+				case (int)PermissionAuthorizationManager.Password:
 					rdPasswordRequired.Checked = true;
 					grpBoxDisallowed.Enabled = false;
 					grpBoxOthers.Enabled = true;
 					grpBoxSignatureLst.Enabled = false;
 					break;
-				case 4:   // Allowed
+				case (int)PermissionAuthorizationManager.Allow:   // Allowed
 					rdAllowed.Checked = true;
 					grpBoxOthers.Enabled = true;
 					grpBoxSignatureLst.Enabled = false;
