@@ -75,7 +75,7 @@ namespace BrimerelFisher.Foundation.Auditing.AuditViewer
         /// <summary>
         /// indicates the tabpage index in the viewer.
         /// </summary>
-        int tabPageIndex = -1;
+        int tabPageIndex = AuditViewerConstant.MINUS_ONE;
 
         /// <summary>
         /// The Filter Conditions to be Print in the Header.
@@ -443,13 +443,13 @@ namespace BrimerelFisher.Foundation.Auditing.AuditViewer
             bool fileStatusFlag = false;
             // Tab 3 matches the literal "File Status", while tab 4 matches resource strings.
             // Columns with a fixed set of values get a drop-down instead of the text box.
-            if (tabPageIndex == 3 && cmbDBColumns.SelectedIndex != -1 && cmbDBColumns.SelectedItem.ToString() == "File Status")
+            if (tabPageIndex == AuditViewerConstant.THREE && cmbDBColumns.SelectedIndex != AuditViewerConstant.MINUS_ONE && cmbDBColumns.SelectedItem.ToString() == "File Status")
             {
                 fileStatusFlag = true;
                 cmbFileStatus.Items.AddRange(FileStatus.ToArray());
                
             }
-            else if (tabPageIndex == 4 && cmbDBColumns.SelectedIndex != -1)
+            else if (tabPageIndex == AuditViewerConstant.FOUR && cmbDBColumns.SelectedIndex != AuditViewerConstant.MINUS_ONE)
             {
                 Array values;
                 if (cmbDBColumns.SelectedItem.ToString() == AuditViewerResource.DeviceVIState)
@@ -623,7 +623,7 @@ namespace BrimerelFisher.Foundation.Auditing.AuditViewer
             cmbDBColumns.DataSource = filterValues;
             // Binding a DataSource selects the first item, so the selection is cleared to force
             // the user to pick a field.
-            cmbDBColumns.SelectedIndex = -1;
+            cmbDBColumns.SelectedIndex = AuditViewerConstant.MINUS_ONE;
         }
 
         /// <summary>
