@@ -494,11 +494,11 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
             if (openDialog.ShowDialog() == DialogResult.OK)
             {
                 string filename = openDialog.FileName;
-                string strDefaultPath = "xcalnew.outi";
+                string strDefaultPath = Constants.NewSecurityFile;
                 string platformPath = CommonUtils.GetXcaliburIniFilesPath;
                 if (!String.IsNullOrEmpty(platformPath))
                 {
-                    strDefaultPath = platformPath + @"\xcalnew.outi";
+                    strDefaultPath = platformPath + @"\" + Constants.NewSecurityFile;
                 }
                 try
                 {
