@@ -55,7 +55,7 @@ namespace InstallScriptExecutor
         }
 
         
-        private static int StartProcessLogWriter(ProcessStartInfo startInfo, string argument)
+        private static int StartProcessLogWriter(ProcessStartInfo startInfo, string delay)
         {
             string writeOutMessage;
             var exitCode = 0;
@@ -64,9 +64,9 @@ namespace InstallScriptExecutor
                 int processedDelay;
                 // A failed parse is logged but does not stop the launch; processedDelay is then 0,
                 // so the wait further down has no time limit.
-                if (!int.TryParse(argument, NumberStyles.Number, null, out processedDelay))
+                if (!int.TryParse(delay, NumberStyles.Number, null, out processedDelay))
                 {
-                    writeOutMessage = "\r\nERROR: Could not parse '" + argument + "' to an integer value.";
+                    writeOutMessage = "\r\nERROR: Could not parse '" + delay + "' to an integer value.";
                     InternalFunctions.WriteMessageToLog(writeOutMessage);
                 }
              
