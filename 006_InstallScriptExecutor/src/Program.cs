@@ -16,14 +16,14 @@ namespace InstallScriptExecutor
         public static int Main(string[] args)
         {
             new Program();
-            return LogWriter(args);
+            return RunSetup(args);
         }
 
         /// <summary>
         /// Quote the '-f1' and '-f2' file arguments, remember the '-f2' log file
         /// and start the process with elevated priviledges
         /// </summary>
-        private static int LogWriter(string[] args)
+        private static int RunSetup(string[] args)
         {
             var writerExitCode = -100;
             
