@@ -138,7 +138,7 @@ namespace InstallScriptExecutor
                             InternalFunctions.WriteMessageToLog(writeOutMessage);
                             // The result is read from the [ResponseResult] section, ResultCode
                             // key, of the response log, not from the process exit code.
-                            exitCode = InternalFunctions.GetIntValueFromProcess(_logFile, "ResponseResult", "ResultCode");
+                            exitCode = InternalFunctions.GetIntValueFromFile(_logFile, "ResponseResult", "ResultCode");
                         }
                     }
                 }

@@ -23,7 +23,7 @@ namespace InstallScriptExecutor.Functions
             }
         }
 
-        internal static int GetIntValueFromProcess(string filename, string sectionname, string valuename)
+        internal static int GetIntValueFromFile(string filename, string sectionname, string valuename)
         {
             var result = "0";
             using (var reader = new StreamReader(filename))
