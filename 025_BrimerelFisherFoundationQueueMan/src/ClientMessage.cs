@@ -793,11 +793,11 @@ namespace BrimerelFisher.Foundation.QueueManager
 
             RegisteredClients.Add(session = Guid.NewGuid(), clientMessage);
 
-            clientMessage.Regsiter(peekOnly, queueName, callback);
+            clientMessage.Register(peekOnly, queueName, callback);
             return session;
         }
 
-        protected void Regsiter(bool peekOnly, String queueName, Object callback)
+        protected void Register(bool peekOnly, String queueName, Object callback)
         {
             if (_queueSubscription != null)
                 return;
