@@ -80,7 +80,7 @@ namespace BrimerelFisher.Foundation.QueueManager
                                                                                                           }
                                                                                                   };
 
-        private readonly String[] _messageConstructTemplate333 =
+        private readonly String[] _messageConstructTemplate =
             {
                 "TIMESTAMP",
                 "IDENTIFIER",
