@@ -964,13 +964,13 @@ namespace BrimerelFisher.Foundation.QueueManager
             return null;
         }
 
-        protected static String Send(MsgPriority messagePriority, TraceLevel traceLevel, int channel, Guid messageIdentifier, object clientObject, bool needMessgeRecoverable)
+        protected static String Send(MsgPriority messagePriority, TraceLevel traceLevel, int channel, Guid messageIdentifier, object clientObject, bool needMessageRecoverable)
         {
             object clientObjectClone = DeepCopy(clientObject);
 
             if(clientObject != null)
             {
-                ClientMessage clientMessage = new ClientMessage(messagePriority, traceLevel, channel, messageIdentifier, clientObjectClone, needMessgeRecoverable);
+                ClientMessage clientMessage = new ClientMessage(messagePriority, traceLevel, channel, messageIdentifier, clientObjectClone, needMessageRecoverable);
 
                 return clientMessage.Send(true);
             }
@@ -993,10 +993,10 @@ namespace BrimerelFisher.Foundation.QueueManager
             return null;
         }
 
-        public static String Send(int channel, String messageBody, bool secured, bool needMessgeRecoverable)
+        public static String Send(int channel, String messageBody, bool secured, bool needMessageRecoverable)
         {
             if (!String.IsNullOrEmpty(messageBody))
-                return Send(MsgPriority.Normal, TraceLevel.System, channel, Guid.NewGuid(), null, null, messageBody, secured, needMessgeRecoverable);
+                return Send(MsgPriority.Normal, TraceLevel.System, channel, Guid.NewGuid(), null, null, messageBody, secured, needMessageRecoverable);
 
             return null;
         }
@@ -1009,10 +1009,10 @@ namespace BrimerelFisher.Foundation.QueueManager
             return null;
         }
 
-        public static String Send(int channel, Guid messageIdentifier, object clientObject, bool needMessgeRecoverable)
+        public static String Send(int channel, Guid messageIdentifier, object clientObject, bool needMessageRecoverable)
         {
             if (clientObject != null) 
-                return Send(MsgPriority.Normal, TraceLevel.System, channel, messageIdentifier, clientObject, needMessgeRecoverable);
+                return Send(MsgPriority.Normal, TraceLevel.System, channel, messageIdentifier, clientObject, needMessageRecoverable);
 
             return null;
         }
@@ -1025,10 +1025,10 @@ namespace BrimerelFisher.Foundation.QueueManager
             return null;
         }
 
-        public static String Send(int channel, Object clientObject, bool needMessgeRecoverable)
+        public static String Send(int channel, Object clientObject, bool needMessageRecoverable)
         {
             if(clientObject != null) 
-                return Send(MsgPriority.Normal, TraceLevel.System, channel, Guid.NewGuid(), clientObject, needMessgeRecoverable);
+                return Send(MsgPriority.Normal, TraceLevel.System, channel, Guid.NewGuid(), clientObject, needMessageRecoverable);
 
             return null;
         }
@@ -1161,7 +1161,7 @@ namespace BrimerelFisher.Foundation.QueueManager
         #endregion
 
         #region Message body construction
-        protected ClientMessage(MsgPriority messagePriority, TraceLevel traceLevel, int channel, Guid messageIdentifier, object clientObject, bool needMessgeRecoverable)
+        protected ClientMessage(MsgPriority messagePriority, TraceLevel traceLevel, int channel, Guid messageIdentifier, object clientObject, bool needMessageRecoverable)
         {
             DateTime timeStamp = DateTime.Now;
 
@@ -1237,10 +1237,10 @@ namespace BrimerelFisher.Foundation.QueueManager
 
             this._messageIdentifier = messageIdentifier;
 
-            this.IsMessageRecoverable = needMessgeRecoverable;
+            this.IsMessageRecoverable = needMessageRecoverable;
         }
 
-        protected ClientMessage(MsgPriority messagePriority, TraceLevel traceLevel, int channel, Guid messageIdentifier, String productName, String methodName, string messageBody, bool secured, bool needMessgeRecoverable)
+        protected ClientMessage(MsgPriority messagePriority, TraceLevel traceLevel, int channel, Guid messageIdentifier, String productName, String methodName, string messageBody, bool secured, bool needMessageRecoverable)
         {
             DateTime timeStamp = DateTime.Now;
 
@@ -1351,7 +1351,7 @@ namespace BrimerelFisher.Foundation.QueueManager
 
             this._messageIdentifier = messageIdentifier;
 
-            this.IsMessageRecoverable = needMessgeRecoverable;
+            this.IsMessageRecoverable = needMessageRecoverable;
         }
         #endregion
 
