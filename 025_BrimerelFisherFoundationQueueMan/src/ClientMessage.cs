@@ -787,7 +787,7 @@ namespace BrimerelFisher.Foundation.QueueManager
 
             if (!(callback is MessageEventHandler ||
                   callback is SerializationEventHandler))
-                return new Guid("713f290c-a31a-49c1-a37f-b10abaa87a98");
+                return new Guid(Definitions.NullSession);
 
             ClientMessage clientMessage = new ClientMessage {_msgType = (callback is SerializationEventHandler ? MsgType.Binary : MsgType.Ascii)};
 
@@ -1050,7 +1050,7 @@ namespace BrimerelFisher.Foundation.QueueManager
         public static void Trace(TraceLevel traceLevel, String messageBody, bool secured)
         {
             if (!String.IsNullOrEmpty(messageBody) )
-                Send(MsgPriority.Normal, traceLevel, 9267541, Guid.NewGuid(), null, null, messageBody, secured, false);
+                Send(MsgPriority.Normal, traceLevel, Definitions.DefaultChannel, Guid.NewGuid(), null, null, messageBody, secured, false);
         }
 
         public static void Trace(MsgPriority messagePriority, TraceLevel traceLevel, int channel, String messageBody, bool secured)
@@ -1062,7 +1062,7 @@ namespace BrimerelFisher.Foundation.QueueManager
         public static void Trace(MsgPriority messagePriority, TraceLevel traceLevel, String messageBody, bool secured)
         {
             if (!String.IsNullOrEmpty(messageBody) )
-                Send(messagePriority, traceLevel, 9267541, Guid.NewGuid(), null, null, messageBody, secured, false);
+                Send(messagePriority, traceLevel, Definitions.DefaultChannel, Guid.NewGuid(), null, null, messageBody, secured, false);
         }
 
         public static void Trace(MsgPriority messagePriority, TraceLevel traceLevel, int channel, Guid messageIdentifier, String productName, String methodName, String messageBody, bool secured)
@@ -1094,12 +1094,12 @@ namespace BrimerelFisher.Foundation.QueueManager
             if (String.IsNullOrEmpty(LocalMessageQueue))
             {
                 long msmqLookupId;
-                string listenerSettings = MsmqWrapper.Peek(out msmqLookupId, MsgType.Ascii, MsmqWrapper.GetDirectPrivateName(Definitions.ListenerWellKnownQueues[2])) as string;
+                string listenerSettings = MsmqWrapper.Peek(out msmqLookupId, MsgType.Ascii, MsmqWrapper.GetDirectPrivateName(Definitions.ListenerWellKnownQueues[(int)PPQ.CONFIGURATION])) as string;
                 string serverHostName = null;
 
                 if (String.IsNullOrEmpty(listenerSettings))
                 {
-                    MsmqWrapper.CreateLocalPrivateQueue(Definitions.ListenerWellKnownQueues[2]);
+                    MsmqWrapper.CreateLocalPrivateQueue(Definitions.ListenerWellKnownQueues[(int)PPQ.CONFIGURATION]);
                     MsmqWrapper.CreateLocalPrivateQueue(Definitions.ListenerWellKnownQueues[_msgType == MsgType.Ascii ? 3 : 4]);
                 }
                 else
@@ -1129,11 +1129,11 @@ namespace BrimerelFisher.Foundation.QueueManager
                 switch (_msgType)
                 {
                     case MsgType.Binary:
-                        MsmqWrapper.Send(_messagePriority, serverHostName == null ? MsmqWrapper.GetDirectPrivateName(Definitions.ListenerWellKnownQueues[4]) : MsmqWrapper.GetDirectPrivateName(serverHostName, Definitions.ListenerWellKnownQueues[0]), MessageLabel, Message as Serialization, IsMessageRecoverable);
+                        MsmqWrapper.Send(_messagePriority, serverHostName == null ? MsmqWrapper.GetDirectPrivateName(Definitions.ListenerWellKnownQueues[4]) : MsmqWrapper.GetDirectPrivateName(serverHostName, Definitions.ListenerWellKnownQueues[(int)PPQ.ADVANCEDDATA]), MessageLabel, Message as Serialization, IsMessageRecoverable);
                         break;
 
                     case MsgType.Ascii:
-                        MsmqWrapper.Send(_messagePriority, serverHostName == null ? MsmqWrapper.GetDirectPrivateName(Definitions.ListenerWellKnownQueues[3]) : MsmqWrapper.GetDirectPrivateName(serverHostName, Definitions.ListenerWellKnownQueues[1]), MessageLabel, Message as string, _secured, IsMessageRecoverable);
+                        MsmqWrapper.Send(_messagePriority, serverHostName == null ? MsmqWrapper.GetDirectPrivateName(Definitions.ListenerWellKnownQueues[(int)PPQ.TEMPORARYDATA]) : MsmqWrapper.GetDirectPrivateName(serverHostName, Definitions.ListenerWellKnownQueues[(int)PPQ.NORMALDATA]), MessageLabel, Message as string, _secured, IsMessageRecoverable);
                         break;
                 }
                 return;
