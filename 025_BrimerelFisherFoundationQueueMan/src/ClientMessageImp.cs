@@ -422,7 +422,7 @@ namespace BrimerelFisher.Foundation.QueueManager
         {
             int retVal = 0;
 
-            if ((traceLevel <= 4) && (traceLevel >= 1) && !string.IsNullOrEmpty(messageBody))
+            if ((traceLevel <= (int)TraceLevel.Info) && (traceLevel >= (int)TraceLevel.Fatal) && !string.IsNullOrEmpty(messageBody))
             {
                 ClientMessage.Trace((BrimerelFisher.Foundation.QueueManager.TraceLevel)traceLevel, messageBody, true);
                 retVal = 1;
@@ -447,7 +447,7 @@ namespace BrimerelFisher.Foundation.QueueManager
         {
             int retVal = 0;
 
-            if ((traceLevel <= 4) && (traceLevel >= 1) && (messagePriority <= 2) && (messagePriority >= 0) && !string.IsNullOrEmpty(messageBody))
+            if ((traceLevel <= (int)TraceLevel.Info) && (traceLevel >= (int)TraceLevel.Fatal) && (messagePriority <= (int)MsgPriority.Urgent) && (messagePriority >= (int)MsgPriority.Normal) && !string.IsNullOrEmpty(messageBody))
             {
                 ClientMessage.Trace((BrimerelFisher.Foundation.QueueManager.MsgPriority)messagePriority, (BrimerelFisher.Foundation.QueueManager.TraceLevel)traceLevel, channelId, new Guid(messageIdentifier), productName, methodName, messageBody, secured);
                 retVal = 1;
