@@ -75,20 +75,20 @@ namespace BrimerelFisher.Foundation.QueueManager
                 algorithm.Padding = PaddingMode.ISO10126;
 
                 PasswordDeriveBytes keyGen = new PasswordDeriveBytes(GetMD5(c_key), Encoding.ASCII.GetBytes(GetMD5(c_key).Length.ToString()));
-                byte[] plainText = (action == Action.Encrypt) ? Encoding.Unicode.GetBytes(inputText) : Convert.FromBase64String(inputText);
+                byte[] inputBytes = (action == Action.Encrypt) ? Encoding.Unicode.GetBytes(inputText) : Convert.FromBase64String(inputText);
 
-                cipherStream = (action == Action.Encrypt) ? new MemoryStream() : new MemoryStream(plainText);
+                cipherStream = (action == Action.Encrypt) ? new MemoryStream() : new MemoryStream(inputBytes);
                 cryptoStream = new CryptoStream(cipherStream, (action == Action.Encrypt) ? algorithm.CreateEncryptor(keyGen.GetBytes(32), keyGen.GetBytes((algorithm.BlockSize / 8))) : algorithm.CreateDecryptor(keyGen.GetBytes(32), keyGen.GetBytes((algorithm.BlockSize / 8))), (action == Action.Encrypt) ? CryptoStreamMode.Write : CryptoStreamMode.Read);
 
                 switch (action)
                 {
                     case Action.Encrypt:
-                        cryptoStream.Write(plainText, 0, plainText.Length);
+                        cryptoStream.Write(inputBytes, 0, inputBytes.Length);
                         cryptoStream.FlushFinalBlock();
                         outputText = Convert.ToBase64String(cipherStream.ToArray());
                         break;
                     case Action.Decrypt:
-                        byte[] decryptText = new byte[plainText.Length];
+                        byte[] decryptText = new byte[inputBytes.Length];
                         outputText = Encoding.Unicode.GetString(decryptText, 0, cryptoStream.Read(decryptText, 0, decryptText.Length));
                         break;
                 }
