@@ -14,13 +14,13 @@ namespace BrimerelFisher.Foundation.Configuration
         static XcaliburInfo()
         {
             string[] allDeviceNames = ConfigInfo.GetAllDeviceNames();
-            List<DeviceConfigInfo> configuredDevicesSorted = new List<DeviceConfigInfo>(allDeviceNames.Length);
+            List<DeviceConfigInfo> installedDevicesSorted = new List<DeviceConfigInfo>(allDeviceNames.Length);
             foreach (string deviceName in allDeviceNames)
             {
                 try
                 {
                     // An installed device that fails to open is left out of the installed list.
-                    configuredDevicesSorted.Add(new DeviceConfigInfo(deviceName));
+                    installedDevicesSorted.Add(new DeviceConfigInfo(deviceName));
                 }
                 catch (Exception)
                 {
@@ -29,11 +29,11 @@ namespace BrimerelFisher.Foundation.Configuration
             }
             
             // Sort devices by name
-            configuredDevicesSorted = SortDevicesByName(configuredDevicesSorted);
+            installedDevicesSorted = SortDevicesByName(installedDevicesSorted);
 
             // Stored sorted so indices follow name order.
-            m_devices = new DeviceConfigInfo[configuredDevicesSorted.Count];
-            configuredDevicesSorted.CopyTo(m_devices);
+            m_devices = new DeviceConfigInfo[installedDevicesSorted.Count];
+            installedDevicesSorted.CopyTo(m_devices);
 
             string[] configuredDeviceNames = ConfigInfo.GetConfiguredDeviceNames();
             {
