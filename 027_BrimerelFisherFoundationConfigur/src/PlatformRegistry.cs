@@ -37,9 +37,9 @@ namespace BrimerelFisher.Foundation.Configuration
 					{
 						// Disposing the base key after OpenSubKey is fine because the returned
 						// subkey holds its own handle.
-						using (RegistryKey x64Key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
+						using (RegistryKey registry32Key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
 						{
-							returnKey = x64Key.OpenSubKey(rootName);
+							returnKey = registry32Key.OpenSubKey(rootName);
 						}
 					}
 					else
@@ -100,9 +100,9 @@ namespace BrimerelFisher.Foundation.Configuration
 				case AuditingLocalMachineRegistryKey.ApplicationRoot:
 					if (Environment.Is64BitProcess)
 					{
-						using (RegistryKey x64Key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
+						using (RegistryKey registry32Key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
 						{
-							returnKey = x64Key.OpenSubKey(rootName, permission);
+							returnKey = registry32Key.OpenSubKey(rootName, permission);
 						}
 					}
 					else
@@ -162,9 +162,9 @@ namespace BrimerelFisher.Foundation.Configuration
 				case AuditingLocalMachineRegistryKey.ApplicationRoot:
 					if (Environment.Is64BitProcess)
 					{
-						using (RegistryKey x64Key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
+						using (RegistryKey registry32Key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
 						{
-							returnKey = x64Key.OpenSubKey(rootName, permission, access);
+							returnKey = registry32Key.OpenSubKey(rootName, permission, access);
 						}
 					}
 					else
