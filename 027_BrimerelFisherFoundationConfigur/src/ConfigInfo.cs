@@ -195,8 +195,8 @@ namespace BrimerelFisher.Foundation.Configuration
         {
             get
             {
-                string[] instDescriptions = GetInstrumentNames();
-                return instDescriptions.Length;
+                string[] instrumentNames = GetInstrumentNames();
+                return instrumentNames.Length;
             }
         }
         #endregion Constants
