@@ -75,7 +75,7 @@ namespace BrimerelFisher.Foundation.Devices
                 string.Format(CultureInfo.InvariantCulture, @"{0}\{1}\Settings", XcaliburDevicesKey, deviceName);
             // Without an instrument, this is the same key as registrySubKeyName, and it is never
             // used.
-            string registrySubKeyName2 = (isCopyRequired) ?
+            string instrumentSettingsSubKeyName = (isCopyRequired) ?
                 string.Format(CultureInfo.InvariantCulture, @"{0}\{1}\{2}\Settings",
                     InstrumentsKey, instrumentName, deviceName) : registrySubKeyName;
 
@@ -98,7 +98,7 @@ namespace BrimerelFisher.Foundation.Devices
             // controller is then created and configured while that key holds the instrument's
             // values. If this copy returns false, no controller is created and the finally block
             // below does not run.
-            if (!isCopyRequired || RegistryUtility.CopySubKeyTree(Registry.LocalMachine, registrySubKeyName2,
+            if (!isCopyRequired || RegistryUtility.CopySubKeyTree(Registry.LocalMachine, instrumentSettingsSubKeyName,
                 Registry.LocalMachine, registrySubKeyName, true))
             {
                 // Any failure to read the config, resolve the program id or create the controller
