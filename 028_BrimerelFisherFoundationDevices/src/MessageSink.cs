@@ -85,9 +85,9 @@ namespace BrimerelFisher.Foundation.Devices
 			return 0;
 		}
 
-		int COM.IVirMessage.VIGiveBarcode(string message, int flags)
+		int COM.IVirMessage.VIGiveBarcode(string barcode, int flags)
 		{
-			_giveBarcodeEventHandler(message,flags);
+			_giveBarcodeEventHandler(barcode,flags);
 			return 0;
 		}
 	}
