@@ -531,9 +531,9 @@ namespace BrimerelFisher.Foundation.Enterprise.Client
 			_waitUnregistrationReady.Set();
 		}
 
-		private void OnUnregistrationError(string entiyId, string error)
+		private void OnUnregistrationError(string entityId, string error)
 		{
-			Tracing.WriteLine(Tracing.Severity.DebugInfo, EnterpriseSharedParams.DefaultEnterpriseServiceMessageGroupIdentifier, "DataAquisitionClient.OnUnregistrationError", "called: " + entiyId);
+			Tracing.WriteLine(Tracing.Severity.DebugInfo, EnterpriseSharedParams.DefaultEnterpriseServiceMessageGroupIdentifier, "DataAquisitionClient.OnUnregistrationError", "called: " + entityId);
 			// Any unregistration error releases Dispose's wait, whatever the entity id.
 			_waitUnregistrationReady.Set();
 		}
