@@ -78,7 +78,7 @@ namespace BrimerelFisher.Foundation.Extensions
         private static string logDirectory;
         const string logSubDirectory = "Log";
         const string logFileNameWithoutExtension = "LOG_Intams";
-        const string backlash = "\\";
+        const string backslash = "\\";
         const string backupLogFileExtension = ".OLD";
         const string logFileExtension = ".LOG";
 
@@ -807,7 +807,7 @@ namespace BrimerelFisher.Foundation.Extensions
         {
             // This produces a path such as "<logDirectory>\LOG_Intams.LOG", or one ending in
             // ".OLD" for the backup.
-            return traceFilesDir + backlash + fileName + (bOldBackup ? backupLogFileExtension : logFileExtension);
+            return traceFilesDir + backslash + fileName + (bOldBackup ? backupLogFileExtension : logFileExtension);
         }
 
     }
