@@ -792,15 +792,15 @@ namespace BrimerelFisher.Foundation.Extensions
         {
             // The file is opened and closed for every message, so no handle is held between writes
             // and the rotation above can copy and delete it.
-            var chWr = new StreamWriter(filePath, bAppend);
+            var writer = new StreamWriter(filePath, bAppend);
 
-            chWr.WriteLine(message);
+            writer.WriteLine(message);
             if (bLineSpaceBetweenMessage)
             {
-                chWr.WriteLine(string.Empty);
+                writer.WriteLine(string.Empty);
             }
-            chWr.Flush();
-            chWr.Close();
+            writer.Flush();
+            writer.Close();
         }
 
         private static string GetTraceFilePath(string traceFilesDir, string fileName, bool bOldBackup)
