@@ -676,7 +676,7 @@ namespace BrimerelFisher.Foundation.Extensions
                 // with inputParams as their index arguments.
                 objResult = this.m_COMType.InvokeMember(
                     memberName
-                  , (int)eInvokeType == (int)InvokeType.METHOD
+                  , eInvokeType == InvokeType.METHOD
                         ? BindingFlags.InvokeMethod
                         : BindingFlags.GetProperty
                   , null
