@@ -704,7 +704,7 @@ namespace BrimerelFisher.Foundation.Extensions
 
             public string GetElement(string nodePath)
             {
-                string path = null;
+                string text = null;
                 XPathNavigator nav = this.m_XPathDocument.CreateNavigator();
 
                 // Select the nodes
@@ -712,11 +712,11 @@ namespace BrimerelFisher.Foundation.Extensions
 
                 // Callers depend on three outcomes: null when no node matches, string.Empty when
                 // the node exists but is empty, and otherwise the text value of the first match.
-                path = iterator.MoveNext()
+                text = iterator.MoveNext()
                     ? iterator.Current.Value.Length == 0 ? string.Empty : iterator.Current.Value
                     : null;
 
-                return (path);
+                return (text);
             }
 
             public ArrayList GetElements(string nodePath)
