@@ -57,7 +57,7 @@ namespace BrimerelFisher.Foundation.IntamsExtensions
         }
         try {
 
-        DbgDumpReloadSeqAndSampleThenDumpAgain("prior to any Intams Changes to Sequence");
+        ReloadSequenceAndSamples("prior to any Intams Changes to Sequence");
 
         AcquisitionSample sample = (AcquisitionSample) m_samples[2].Clone();
         // The clone keeps the source row's Id, so it gets a new one and the inserted row is not
@@ -66,7 +66,7 @@ namespace BrimerelFisher.Foundation.IntamsExtensions
         sample.Comment = sample.Comment + ", this is the row that I DUPLICATED from Row 3 (index = 2) and inserted after Row 1 (index = 0)";
         m_IAcquisition.InsertSample(instrumentName, sequenceId, 1, sample);
 
-        DbgDumpReloadSeqAndSampleThenDumpAgain("1st insertion done");
+        ReloadSequenceAndSamples("1st insertion done");
 
         // remove row 4, it will shift subsequent rows to be row 3
         var oldCmt = m_samples[3].Comment;
@@ -75,7 +75,7 @@ namespace BrimerelFisher.Foundation.IntamsExtensions
         // Removal is by Id, so the row deleted is the one read at index 3 of the reloaded
         // collection.
         m_IAcquisition.RemoveSample(instrumentName, sequenceId, idOf4thSample);
-        DbgDumpReloadSeqAndSampleThenDumpAgain("Row# 4 (index 3) removed");
+        ReloadSequenceAndSamples("Row# 4 (index 3) removed");
 
         // now Insert the last row, the top 2 rows are prior valid rows 1, 2
         sample = (AcquisitionSample)m_samples[2].Clone();
@@ -83,7 +83,7 @@ namespace BrimerelFisher.Foundation.IntamsExtensions
         sample.Comment = sample.Comment +
           ", MODIFIED, cloned Row# 3 (index = 2) from collection, inserting after Row# 2, original Row was: " + sample.Comment;
         m_IAcquisition.InsertSample(instrumentName, sequenceId, 2, sample);
-        DbgDumpReloadSeqAndSampleThenDumpAgain("Inserted modified sample after Row# 2");
+        ReloadSequenceAndSamples("Inserted modified sample after Row# 2");
 
 
         // remove the former Row 3, now shifted to index 3
@@ -91,7 +91,7 @@ namespace BrimerelFisher.Foundation.IntamsExtensions
         m_samples[3].Comment = oldCmt + " - Idx 3, Row 4, this row is being DELETED";
         var sampleToDeleteFromSeqAt3 = m_samples[3];
         m_IAcquisition.RemoveSample(instrumentName, sequenceId, sampleToDeleteFromSeqAt3.Id);        
-        DbgDumpReloadSeqAndSampleThenDumpAgain("Row# 3 DELETED");
+        ReloadSequenceAndSamples("Row# 3 DELETED");
         } finally {
           if (null != impersonation) {
             impersonation.Undo();
@@ -105,7 +105,7 @@ namespace BrimerelFisher.Foundation.IntamsExtensions
     /// Replaces the cached sequence and sample collection with a fresh copy from the server, so
     /// every index used after a change refers to the server's current row order.
     /// </summary>
-    private void DbgDumpReloadSeqAndSampleThenDumpAgain(string msg) {
+    private void ReloadSequenceAndSamples(string msg) {
       m_sequence = m_IAcquisition.GetSequence(m_instrumentName, m_sequenceId);      
       m_samples = m_sequence.AcquisitionSamples;
     }
