@@ -13,7 +13,7 @@ namespace BrimerelFisher.Foundation.Enterprise.Client
         /// <summary>
         /// Interval in milliseconds: 300000 / 1000 / 60 = 5 minutes between keep-alive pings.
         /// </summary>
-        private readonly Timer _watchDog = new Timer(300000.0);
+        private readonly Timer _watchDog = new Timer(Watchdogtimer);
 
         private bool _isProcessingTick;
 
