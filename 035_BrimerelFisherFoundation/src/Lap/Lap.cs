@@ -670,12 +670,12 @@ namespace BrimerelFisher.Foundation.Lap
             {
                 // A null array throws here. Only the first min(length, 8) slots are written, so
                 // for a 3-element array slots 3 to 7 keep their old values.
-                Int32 num2 = value.Length;
+                Int32 length = value.Length;
                 Int32 count;
-                if (num2 > 8)
+                if (length > 8)
                     count = 8;
                 else
-                    count = num2;
+                    count = length;
                 Int32 index1 = 0;
                 if (0 < count)
                 {
@@ -707,12 +707,12 @@ namespace BrimerelFisher.Foundation.Lap
             set
             {
                 // At most four bytes are written and the rest are kept. A null array throws here.
-                Int32 num3 = value.Length;
+                Int32 length = value.Length;
                 Int32 count;
-                if (num3 > 4)
+                if (length > 4)
                     count = 4;
                 else
-                    count = num3;
+                    count = length;
                 Int32 index1 = 0;
                 if (0 < count)
                 {
@@ -851,14 +851,14 @@ namespace BrimerelFisher.Foundation.Lap
             {
                 // A null array throws here. Only min(length, 255) slots are written, starting at
                 // byte 12, and the rest keep their previous values.
-                Int32 num8 = value.Length;
-                Int32 index;
-                if (num8 > 255)
-                    index = 255;
+                Int32 length = value.Length;
+                Int32 count;
+                if (length > 255)
+                    count = 255;
                 else
-                    index = num8;
+                    count = length;
                 Int32 index1 = 0;
-                if (0 < index)
+                if (0 < count)
                 {
                     _LAPEntry* entry = this.entry;
                     Int32 index3 = 12;
@@ -867,7 +867,7 @@ namespace BrimerelFisher.Foundation.Lap
                         *(ushort*)((sbyte*)entry + index3) = ((ushort)(Convert.ToInt16(value[index1])));
                         index1 = index1 + 1;
                         index3 = index3 + 2;
-                    } while (index1 < index);
+                    } while (index1 < count);
                 }
             }
         }
@@ -914,14 +914,14 @@ namespace BrimerelFisher.Foundation.Lap
             {
                 // Same rule as Masses, starting at byte 522: at most 255 slots are written and the
                 // rest are kept.
-                Int32 num15 = value.Length;
-                Int32 index;
-                if (num15 > 255)
-                    index = 255;
+                Int32 length = value.Length;
+                Int32 count;
+                if (length > 255)
+                    count = 255;
                 else
-                    index = num15;
+                    count = length;
                 Int32 index1 = 0;
-                if (0 < index)
+                if (0 < count)
                 {
                     _LAPEntry* entry = this.entry;
                     Int32 index3 = 522;
@@ -930,7 +930,7 @@ namespace BrimerelFisher.Foundation.Lap
                         *(ushort*)((sbyte*)entry + index3) = ((ushort)(Convert.ToInt16(value[index1])));
                         index1 = index1 + 1;
                         index3 = index3 + 2;
-                    } while (index1 < index);
+                    } while (index1 < count);
                 }
             }
         }
@@ -1045,12 +1045,12 @@ namespace BrimerelFisher.Foundation.Lap
                 {
                     IntPtr val = Marshal.StringToHGlobalAnsi(value);
                     sbyte* iPtr = (sbyte*)val.ToPointer();
-                    Int32 index = value.Length;
+                    Int32 length = value.Length;
                     // Names of 255 characters or more keep 253 of them, the same value NameLength
                     // stores for oversize lengths.
                     if (value.Length >= 255)
-                        index = 253;
-                    Module1.strncpy_s((sbyte*)this.entry + 1291, ((uint)(index + 1)), iPtr, 0xFFFFFFFF);
+                        length = 253;
+                    Module1.strncpy_s((sbyte*)this.entry + 1291, ((uint)(length + 1)), iPtr, 0xFFFFFFFF);
                     IntPtr ptr1 = new IntPtr(iPtr);
                     Marshal.FreeHGlobal(ptr1);
                 }
