@@ -23,13 +23,11 @@ namespace BrimerelFisher.Foundation.IO
 		/// </summary>
 		public XcaliburSelectedLibrary Add(int index, XcaliburSelectedLibrary objXcaliburSelectedLibrary)
 		{
-			int num = index;
 			if (index < 0)
 			{
-				num = 0;
+				index = 0;
 			}
 
-			index = num;
 			m_SelectedLibrary.Insert(index, objXcaliburSelectedLibrary);
 			return m_SelectedLibrary[index];
 		}
