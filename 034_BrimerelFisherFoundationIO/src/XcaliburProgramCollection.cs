@@ -22,13 +22,11 @@ namespace BrimerelFisher.Foundation.IO
 		/// </summary>
 		public XcaliburProgram Add(int index, XcaliburProgram objPrograms)
 		{
-			int num = index;
 			if (index < 0)
 			{
-				num = 0;
+				index = 0;
 			}
 
-			index = num;
 			m_Program.Insert(index, objPrograms);
 			return m_Program[index];
 		}
