@@ -22,13 +22,11 @@ namespace BrimerelFisher.Foundation.IO
 		/// </summary>
 		public XcaliburSampleReport Add(int index, XcaliburSampleReport objXcaliburSampleReport)
 		{
-			int num = index;
 			if (index < 0)
 			{
-				num = 0;
+				index = 0;
 			}
 
-			index = num;
 			m_SampleReport.Insert(index, objXcaliburSampleReport);
 			return m_SampleReport[index];
 		}
