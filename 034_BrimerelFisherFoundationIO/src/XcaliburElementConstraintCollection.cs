@@ -23,13 +23,11 @@ namespace BrimerelFisher.Foundation.IO
 		/// </summary>
 		public XcaliburElementConstraint Add(int index, XcaliburElementConstraint objXcaliburElementConstraint)
 		{
-			int num = index;
 			if (index < 0)
 			{
-				num = 0;
+				index = 0;
 			}
 
-			index = num;
 			m_ElementConstraint.Insert(index, objXcaliburElementConstraint);
 			return m_ElementConstraint[index];
 		}
