@@ -24,13 +24,11 @@ namespace BrimerelFisher.Foundation.IO
 		/// </summary>
 		public XcaliburSpectralPeakConstraint Add(int index, XcaliburSpectralPeakConstraint objSpectralConstraint)
 		{
-			int num = index;
 			if (index < 0)
 			{
-				num = 0;
+				index = 0;
 			}
 
-			index = num;
 			m_SpectralPeakConstraints.Insert(index, objSpectralConstraint);
 			return m_SpectralPeakConstraints[index];
 		}
