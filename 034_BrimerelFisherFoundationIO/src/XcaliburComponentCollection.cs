@@ -59,13 +59,11 @@ namespace BrimerelFisher.Foundation.IO
 		/// </summary>
 		public XcaliburComponent Add(int index, XcaliburComponent component)
 		{
-			int num = index;
 			if (index < 0)
 			{
-				num = 0;
+				index = 0;
 			}
 
-			index = num;
 			m_Component.Insert(index, component);
 			return m_Component[index];
 		}
