@@ -63,13 +63,11 @@ namespace BrimerelFisher.Foundation.IO
 		/// </summary>
 		public XcaliburSummaryReport Add(int index, XcaliburSummaryReport objXcaliburSummaryReport)
 		{
-			int num = index;
 			if (index < 0)
 			{
-				num = 0;
+				index = 0;
 			}
 
-			index = num;
 			m_SummaryReport.Insert(index, objXcaliburSummaryReport);
 			return m_SummaryReport[index];
 		}
