@@ -13,10 +13,10 @@ namespace BrimerelFisher.Foundation.IO
     private XcaliburReportSaveAsType m_SaveAs;
     private bool m_Standard;
     /// <summary>
-    /// The field name is misspelled, but the public property is TemplateName. Nothing shown here
-    /// defaults it to an empty string.
+    /// The template name that TemplateName returns. Nothing shown here defaults it to an empty
+    /// string.
     /// </summary>
-    private string m_TemlateName;
+    private string m_TemplateName;
     private bool m_Unknown;
     #endregion
 
@@ -103,7 +103,7 @@ namespace BrimerelFisher.Foundation.IO
     /// </returns>
     public string TemplateName
     {
-      get { return m_TemlateName; }
+      get { return m_TemplateName; }
     }
 
     /// <summary>
