@@ -29,7 +29,7 @@ namespace BrimerelFisher.Foundation.IO
 				num = 1;
 			}
 
-			m_ManualRegionDetection = (byte)num != 0;
+			m_ManualRegionDetection = num != 0;
 			m_NoiseLoRange = Module1.ComponentGetNoiseLowRange(component);
 			m_NoiseHiRange = Module1.ComponentGetNoiseHighRange(component);
 			int num2 = 0;
@@ -38,7 +38,7 @@ namespace BrimerelFisher.Foundation.IO
 				num2 = 1;
 			}
 
-			m_RMSDetection = (byte)num2 != 0;
+			m_RMSDetection = num2 != 0;
 		}
 
 		public bool ManualRegionDetection
