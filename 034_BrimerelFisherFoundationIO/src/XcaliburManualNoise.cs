@@ -23,22 +23,22 @@ namespace BrimerelFisher.Foundation.IO
 		/// </summary>
 		private unsafe XcaliburManualNoise(CComponentIO* component)
 		{
-			int num = 0;
+			int manualRegionDetection = 0;
 			if (Module1.ComponentGetManualRegionDetection(component) == 1)
 			{
-				num = 1;
+				manualRegionDetection = 1;
 			}
 
-			m_ManualRegionDetection = num != 0;
+			m_ManualRegionDetection = manualRegionDetection != 0;
 			m_NoiseLoRange = Module1.ComponentGetNoiseLowRange(component);
 			m_NoiseHiRange = Module1.ComponentGetNoiseHighRange(component);
-			int num2 = 0;
+			int rmsDetection = 0;
 			if (Module1.ComponentGetRmsDetection(component) == 1)
 			{
-				num2 = 1;
+				rmsDetection = 1;
 			}
 
-			m_RMSDetection = num2 != 0;
+			m_RMSDetection = rmsDetection != 0;
 		}
 
 		public bool ManualRegionDetection
