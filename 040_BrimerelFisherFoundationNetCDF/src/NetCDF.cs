@@ -109,13 +109,13 @@ namespace BrimerelFisher.Foundation.NetCDF
         /// <param name="variableIdentifier"></param>
         /// <param name="name"></param>
         /// <param name="typeValue"></param>
-        /// <param name="dimensionPointerValue"></param>
-        /// <param name="dimensionValue"></param>
-        /// <param name="netValue"></param>
+        /// <param name="dimensionCount"></param>
+        /// <param name="dimensionIdentifiers"></param>
+        /// <param name="attributeCount"></param>
         /// <returns>netCDF error code. NC_NOERR if success.</returns>
-        public static int NcInqVar(int netCDFIdentifier, int variableIdentifier, ref string name, ref NcType typeValue, ref int dimensionPointerValue, ref int[] dimensionValue, ref int netValue)
+        public static int NcInqVar(int netCDFIdentifier, int variableIdentifier, ref string name, ref NcType typeValue, ref int dimensionCount, ref int[] dimensionIdentifiers, ref int attributeCount)
         {
-            return Module1.nc_inq_var(netCDFIdentifier, variableIdentifier, ref name, ref typeValue, ref dimensionPointerValue, ref dimensionValue, ref netValue);
+            return Module1.nc_inq_var(netCDFIdentifier, variableIdentifier, ref name, ref typeValue, ref dimensionCount, ref dimensionIdentifiers, ref attributeCount);
         }
 
         /// <summary>
@@ -124,13 +124,13 @@ namespace BrimerelFisher.Foundation.NetCDF
         /// <param name="netCDFIdentifier"></param>
         /// <param name="name"></param>
         /// <param name="type"></param>
-        /// <param name="dimensionNumber"></param>
-        /// <param name="dimensionValue"></param>
-        /// <param name="variableValue"></param>
+        /// <param name="dimensionCount"></param>
+        /// <param name="dimensionIdentifiers"></param>
+        /// <param name="variableIdentifier"></param>
         /// <returns>netCDF error code. NC_NOERR if success.</returns>
-        public static int NcDefVar(int netCDFIdentifier, string name, NcType type, int dimensionNumber, int[] dimensionValue, ref int variableValue)
+        public static int NcDefVar(int netCDFIdentifier, string name, NcType type, int dimensionCount, int[] dimensionIdentifiers, ref int variableIdentifier)
         {
-            return Module1.nc_def_var(netCDFIdentifier, name, type, dimensionNumber, dimensionValue, ref variableValue);
+            return Module1.nc_def_var(netCDFIdentifier, name, type, dimensionCount, dimensionIdentifiers, ref variableIdentifier);
         }
 
         /// <summary>
@@ -138,12 +138,12 @@ namespace BrimerelFisher.Foundation.NetCDF
         /// </summary>
         /// <param name="netCDFIdentifier"></param>
         /// <param name="variableIdentifier"></param>
-        /// <param name="indexPointer"></param>
+        /// <param name="index"></param>
         /// <param name="op"></param>
         /// <returns>netCDF error code. NC_NOERR if success.</returns>
-        public static int NcPutVar1Int(int netCDFIdentifier, int variableIdentifier, int indexPointer, int[] op)
+        public static int NcPutVar1Int(int netCDFIdentifier, int variableIdentifier, int index, int[] op)
         {
-            return Module1.nc_put_var1_int(netCDFIdentifier, variableIdentifier, indexPointer, op);
+            return Module1.nc_put_var1_int(netCDFIdentifier, variableIdentifier, index, op);
         }
 
         /// <summary>
@@ -151,12 +151,12 @@ namespace BrimerelFisher.Foundation.NetCDF
         /// </summary>
         /// <param name="netCDFIdentifier"></param>
         /// <param name="variableIdentifier"></param>
-        /// <param name="indexPointer"></param>
+        /// <param name="index"></param>
         /// <param name="ip"></param>
         /// <returns>netCDF error code. NC_NOERR if success.</returns>
-        public static int NcGetVar1Int(int netCDFIdentifier, int variableIdentifier, int indexPointer, int[] ip)
+        public static int NcGetVar1Int(int netCDFIdentifier, int variableIdentifier, int index, int[] ip)
         {
-            return Module1.nc_get_var1_int(netCDFIdentifier, variableIdentifier, indexPointer, ip);
+            return Module1.nc_get_var1_int(netCDFIdentifier, variableIdentifier, index, ip);
         }
 
         /// <summary>
@@ -164,12 +164,12 @@ namespace BrimerelFisher.Foundation.NetCDF
         /// </summary>
         /// <param name="netCDFIdentifier"></param>
         /// <param name="variableIdentifier"></param>
-        /// <param name="indexPointer"></param>
+        /// <param name="index"></param>
         /// <param name="ip"></param>
         /// <returns>netCDF error code. NC_NOERR if success.</returns>
-        public static int NcGetVar1Text(int netCDFIdentifier, int variableIdentifier, int[] indexPointer, ref string ip)
+        public static int NcGetVar1Text(int netCDFIdentifier, int variableIdentifier, int[] index, ref string ip)
         {
-            return Module1.nc_get_var1_text(netCDFIdentifier, variableIdentifier, indexPointer, ref ip);
+            return Module1.nc_get_var1_text(netCDFIdentifier, variableIdentifier, index, ref ip);
         }
 
         /// <summary>
@@ -177,12 +177,12 @@ namespace BrimerelFisher.Foundation.NetCDF
         /// </summary>
         /// <param name="netCDFIdentifier"></param>
         /// <param name="variableIdentifier"></param>
-        /// <param name="indexPointer"></param>
+        /// <param name="index"></param>
         /// <param name="op"></param>
         /// <returns>netCDF error code. NC_NOERR if success.</returns>
-        public static int NcPutVar1Short(int netCDFIdentifier, int variableIdentifier, int indexPointer, short[] op)
+        public static int NcPutVar1Short(int netCDFIdentifier, int variableIdentifier, int index, short[] op)
         {
-            return Module1.nc_put_var1_short(netCDFIdentifier, variableIdentifier, indexPointer, op);
+            return Module1.nc_put_var1_short(netCDFIdentifier, variableIdentifier, index, op);
         }
 
         /// <summary>
@@ -190,12 +190,12 @@ namespace BrimerelFisher.Foundation.NetCDF
         /// </summary>
         /// <param name="netCDFIdentifier"></param>
         /// <param name="variableIdentifier"></param>
-        /// <param name="indexPointer"></param>
+        /// <param name="index"></param>
         /// <param name="ip"></param>
         /// <returns>netCDF error code. NC_NOERR if success.</returns>
-        public static int NcGetVar1Short(int netCDFIdentifier, int variableIdentifier, int indexPointer, ref short[] ip)
+        public static int NcGetVar1Short(int netCDFIdentifier, int variableIdentifier, int index, ref short[] ip)
         {
-            return Module1.nc_get_var1_short(netCDFIdentifier, variableIdentifier, indexPointer, ref ip);
+            return Module1.nc_get_var1_short(netCDFIdentifier, variableIdentifier, index, ref ip);
         }
 
         /// <summary>
