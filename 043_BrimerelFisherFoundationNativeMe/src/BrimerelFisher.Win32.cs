@@ -317,7 +317,7 @@ namespace BrimerelFisher.Foundation.NativeMethods.Win32
                     // Level 3 returns NET_DISPLAY_GROUP records, up to 100 per call. nextIndex
                     // starts at 0 and later comes from the last record's grp_next_index, so each
                     // call resumes where the previous page ended.
-                    err = NetQueryDisplayInformation(serverName, 3, nextIndex, 100, 0xFFFFFFFF,
+                    err = NetQueryDisplayInformation(serverName, 3, nextIndex, 100, MAX_PREFERRED_LENGTH,
                                                         out returnedEntryCount, out entryBuffer);
 
                     // ERROR_MORE_DATA is not an error here. It means more pages remain, so only
