@@ -32,9 +32,7 @@ namespace BrimerelFisher.Foundation.Auditing.TrayAutoLogoffDaemon
 
       if (GetLastInputInfo(ref plii))
       {
-        int lastInputTick = plii.dwTime;
-
-        idleTime = envTickCount - lastInputTick;
+        idleTime = envTickCount - plii.dwTime;
       }
 
       return ((idleTime > 0) ? (idleTime/1000) : idleTime);
