@@ -45,8 +45,7 @@ namespace BrimerelFisher.Foundation.Auditing.TrayAutoLogoffDaemon
 
     private static IntPtr OpenServer(String name)
     {
-      IntPtr server = WTSOpenServer(name);
-      return server;
+      return WTSOpenServer(name);
     }
     
     private static String RetrieveServerName()
