@@ -75,9 +75,7 @@ namespace BrimerelFisher.Foundation.QueueManager
                 return null;
             }
 
-            object responds =  _pluginLoader.Invoke(parameters);
-
-            return responds;
+            return _pluginLoader.Invoke(parameters);
         }
 
         #region Dispose implementation
