@@ -175,7 +175,7 @@ namespace BrimerelFisher.Foundation.QueueManager
 			{
 				if (!string.IsNullOrEmpty(ex.Message.Trim()))
 				{
-					ClientMessage.Trace(TraceLevel.Error, 9267542, string.Format(null, "MessageListenerService.OnStart: {0}", new object[] { ex.Message }), true);
+					ClientMessage.Trace(TraceLevel.Error, Definitions.SystemLogChannel, string.Format(null, "MessageListenerService.OnStart: {0}", new object[] { ex.Message }), true);
 				}
 				return;
 			}
@@ -214,7 +214,7 @@ namespace BrimerelFisher.Foundation.QueueManager
 			_timerPopTempMsg.Enabled = true;
 			#endregion
 
-			ClientMessage.Trace(TraceLevel.Info, 9267542, "MessageListenerService: started", true);
+			ClientMessage.Trace(TraceLevel.Info, Definitions.SystemLogChannel, "MessageListenerService: started", true);
 		}
 
 		private void TransferClientTempMessages(object source, EventArgs e)
@@ -258,7 +258,7 @@ namespace BrimerelFisher.Foundation.QueueManager
 			{
 				if (!String.IsNullOrEmpty(ex.Message.Trim()))
 				{
-						ClientMessage.Trace(TraceLevel.Error, 9267542, string.Format(null, "MessageListenerService.NotifyClients: {0}", new object[] { ex.Message }), true);
+						ClientMessage.Trace(TraceLevel.Error, Definitions.SystemLogChannel, string.Format(null, "MessageListenerService.NotifyClients: {0}", new object[] { ex.Message }), true);
 				}
 			}
 		}
@@ -272,7 +272,7 @@ namespace BrimerelFisher.Foundation.QueueManager
 				_fileSystemWatcher.EnableRaisingEvents = false;
 			}
 
-			ClientMessage.Trace(TraceLevel.Info, 9267542, "MessageListenerService: stopped", true);
+			ClientMessage.Trace(TraceLevel.Info, Definitions.SystemLogChannel, "MessageListenerService: stopped", true);
 		}
 
 		protected override void OnShutdown()
@@ -286,7 +286,7 @@ namespace BrimerelFisher.Foundation.QueueManager
 				_fileSystemWatcher.EnableRaisingEvents = false;
 			}
 
-			ClientMessage.Trace(TraceLevel.Info, 9267542, "MessageListenerService: shut down", true);
+			ClientMessage.Trace(TraceLevel.Info, Definitions.SystemLogChannel, "MessageListenerService: shut down", true);
 		}
 
 		protected override void OnContinue()
@@ -307,7 +307,7 @@ namespace BrimerelFisher.Foundation.QueueManager
 			{
 				_fileSystemWatcher.EnableRaisingEvents = true;
 			}
-			ClientMessage.Trace(TraceLevel.Info, 9267542, "MessageListenerService: resumed", true);
+			ClientMessage.Trace(TraceLevel.Info, Definitions.SystemLogChannel, "MessageListenerService: resumed", true);
 		}
 
 		protected override void OnPause()
@@ -318,7 +318,7 @@ namespace BrimerelFisher.Foundation.QueueManager
 				_fileSystemWatcher.EnableRaisingEvents = false;
 			}
 
-			ClientMessage.Trace(TraceLevel.Info, 9267542, "MessageListenerService: paused", true);
+			ClientMessage.Trace(TraceLevel.Info, Definitions.SystemLogChannel, "MessageListenerService: paused", true);
 		}
 		#endregion
 
@@ -520,7 +520,7 @@ namespace BrimerelFisher.Foundation.QueueManager
 						{
 							#region logging and trace messages
 
-							if (System.Convert.ToInt32(clientMessagParser.Channel) == 9267542)
+							if (System.Convert.ToInt32(clientMessagParser.Channel) == Definitions.SystemLogChannel)
 							{
 								Push(Path.Combine(_installedListenerDirectory, TraceSubDir), TraceFileName, 10, clientMessagParser);
 							}
@@ -570,7 +570,7 @@ namespace BrimerelFisher.Foundation.QueueManager
 			{
 				if (!string.IsNullOrEmpty(ex.Message.Trim()))
 				{
-					ClientMessage.Trace(TraceLevel.Error, 9267542, string.Format(null, "MessageListenerService.OnMsgArrived: {0}", new object[] { ex.Message }), true);
+					ClientMessage.Trace(TraceLevel.Error, Definitions.SystemLogChannel, string.Format(null, "MessageListenerService.OnMsgArrived: {0}", new object[] { ex.Message }), true);
 				}
 			}
 			finally
@@ -651,7 +651,7 @@ namespace BrimerelFisher.Foundation.QueueManager
 			{
 				if (!string.IsNullOrEmpty(ex.Message.Trim()))
 				{
-					ClientMessage.Trace(TraceLevel.Error, 9267542, string.Format(null, "MessageListenerService.OnSerializationArrived: {0}", new object[] { ex.Message }), true);
+					ClientMessage.Trace(TraceLevel.Error, Definitions.SystemLogChannel, string.Format(null, "MessageListenerService.OnSerializationArrived: {0}", new object[] { ex.Message }), true);
 				}
 			}
 			finally
