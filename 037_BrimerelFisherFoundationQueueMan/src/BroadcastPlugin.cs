@@ -79,7 +79,7 @@ namespace BrimerelFisher.Foundation.QueueManager
                 returnValue = false;
                 if (!string.IsNullOrEmpty(e.Message.Trim()))
                 {
-                    ClientMessage.Trace(TraceLevel.Error, 9267542, string.Format(null, "BroadcastPlugin.ProcessMessage: {0}", e.Message), true);
+                    ClientMessage.Trace(TraceLevel.Error, Definitions.SystemLogChannel, string.Format(null, "BroadcastPlugin.ProcessMessage: {0}", e.Message), true);
                 }
             }
 
