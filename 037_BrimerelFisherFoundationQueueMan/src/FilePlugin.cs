@@ -72,7 +72,7 @@ namespace BrimerelFisher.Foundation.QueueManager
             {
                 if (!string.IsNullOrEmpty(e.Message.Trim()))
                 {
-                    ClientMessage.Trace(TraceLevel.Error, 9267542, string.Format(null, "FilePlugin.ProcessMessage: {0}", e.Message), true);
+                    ClientMessage.Trace(TraceLevel.Error, Definitions.SystemLogChannel, string.Format(null, "FilePlugin.ProcessMessage: {0}", e.Message), true);
                 }
             }
 
