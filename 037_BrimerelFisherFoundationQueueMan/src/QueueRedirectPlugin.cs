@@ -73,7 +73,7 @@ namespace BrimerelFisher.Foundation.QueueManager
                 {
                     // A blank exception message is not traced at all, so such failures end
                     // silently with false.
-                    ClientMessage.Trace(TraceLevel.Error, 9267542, string.Format(null, "QueueRedirectPlugin.ProcessMessage: {0}", e.Message), true);
+                    ClientMessage.Trace(TraceLevel.Error, Definitions.SystemLogChannel, string.Format(null, "QueueRedirectPlugin.ProcessMessage: {0}", e.Message), true);
                 }
             }
 
