@@ -514,22 +514,22 @@ namespace BrimerelFisher.Foundation.QueueManager
 
 					if (!string.IsNullOrEmpty(messageContent) && _configParser.IsValid())
 					{
-						ClientMessageParser clientMessagParser = new ClientMessageParser(message.Label, messageContent);
+						ClientMessageParser clientMessageParser = new ClientMessageParser(message.Label, messageContent);
 
-						if (clientMessagParser.IsValid())
+						if (clientMessageParser.IsValid())
 						{
 							#region logging and trace messages
 
-							if (System.Convert.ToInt32(clientMessagParser.Channel) == Definitions.SystemLogChannel)
+							if (System.Convert.ToInt32(clientMessageParser.Channel) == Definitions.SystemLogChannel)
 							{
-								Push(Path.Combine(_installedListenerDirectory, TraceSubDir), TraceFileName, 10, clientMessagParser);
+								Push(Path.Combine(_installedListenerDirectory, TraceSubDir), TraceFileName, 10, clientMessageParser);
 							}
 							else
 							{
 								#region plug-in
-								string assemblyFilter = _configParser.GetIOItems(clientMessagParser.HostName, clientMessagParser.Assembly, clientMessagParser.Channel) == null ? null : clientMessagParser.Assembly;
-								List<String> listPlugins = _configParser.GetIOItems(clientMessagParser.HostName, assemblyFilter, clientMessagParser.Channel);
-								List<String> listPlugins2 = _configParser.GetIOItems(clientMessagParser.Assembly);
+								string assemblyFilter = _configParser.GetIOItems(clientMessageParser.HostName, clientMessageParser.Assembly, clientMessageParser.Channel) == null ? null : clientMessageParser.Assembly;
+								List<String> listPlugins = _configParser.GetIOItems(clientMessageParser.HostName, assemblyFilter, clientMessageParser.Channel);
+								List<String> listPlugins2 = _configParser.GetIOItems(clientMessageParser.Assembly);
 
 								if (listPlugins != null)
 								{
@@ -554,7 +554,7 @@ namespace BrimerelFisher.Foundation.QueueManager
 
 										if (!string.IsNullOrEmpty(ioType))
 										{
-											InvokePlugin(ioType, plugin, _configParser.ConfigPath, clientMessagParser.ClientMessageInfo, false);
+											InvokePlugin(ioType, plugin, _configParser.ConfigPath, clientMessageParser.ClientMessageInfo, false);
 										}
 									}
 								}
@@ -608,13 +608,13 @@ namespace BrimerelFisher.Foundation.QueueManager
 
 				if ((message.Body != null) && (message.Body is Serialization) && _configParser.IsValid())
 				{
-					ClientMessageParser clientMessagParser = new ClientMessageParser(message.Label, message.Body);
+					ClientMessageParser clientMessageParser = new ClientMessageParser(message.Label, message.Body);
 
-					if (clientMessagParser.IsValid())
+					if (clientMessageParser.IsValid())
 					{
 						#region plug-in
-						List<String> listPlugins = _configParser.GetIOItems(clientMessagParser.HostName, clientMessagParser.Assembly, clientMessagParser.Channel);
-						List<String> listPlugins2 = _configParser.GetIOItems(clientMessagParser.Assembly);
+						List<String> listPlugins = _configParser.GetIOItems(clientMessageParser.HostName, clientMessageParser.Assembly, clientMessageParser.Channel);
+						List<String> listPlugins2 = _configParser.GetIOItems(clientMessageParser.Assembly);
 
 						if (listPlugins != null)
 						{
@@ -639,7 +639,7 @@ namespace BrimerelFisher.Foundation.QueueManager
 
 								if (!string.IsNullOrEmpty(ioType))
 								{
-									InvokePlugin(ioType, plugin, _configParser.ConfigPath, clientMessagParser.ClientMessageInfo, false);
+									InvokePlugin(ioType, plugin, _configParser.ConfigPath, clientMessageParser.ClientMessageInfo, false);
 								}
 							}
 						}
