@@ -24,7 +24,7 @@ namespace BrimerelFisher.Foundation.SyncLaunch
       {
          try
          {
-            if (_session != new Guid("713f290c-a31a-49c1-a37f-b10abaa87a98"))
+            if (_session != new Guid(QueueManager.Definitions.NullSession))
             {
                return;
             }
@@ -43,7 +43,7 @@ namespace BrimerelFisher.Foundation.SyncLaunch
       {
          try
          {
-            if (_session != new Guid("713f290c-a31a-49c1-a37f-b10abaa87a98"))
+            if (_session != new Guid(QueueManager.Definitions.NullSession))
             {
                ClientMessage.Unsubscribe(_session);
             }
@@ -53,7 +53,7 @@ namespace BrimerelFisher.Foundation.SyncLaunch
             Tracing.WriteLine(Tracing.Severity.Error, "ProcessLauncher.Unsubscribe", exception.Message);
          }
       }
-      protected Guid _session = new Guid("713f290c-a31a-49c1-a37f-b10abaa87a98");
+      protected Guid _session = new Guid(QueueManager.Definitions.NullSession);
    }
 
    //
