@@ -22,8 +22,8 @@ namespace BrimerelFisher.Foundation.VIExtension
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
     public class DeviceUserControlRequestService : NetMsmqBindingHelper, IDeviceUserControlRequest, IDisposable
     {
-        private readonly Thread _eventThread;
-        private readonly Thread _eventThread2;
+        private readonly Thread _msSimulatorUpdateThread;
+        private readonly Thread _autoSamplerUpdateThread;
         private bool _runEventLoop;
         /// <summary>
         /// Maps each container identifier to the queue address its events and forwarded messages
@@ -97,19 +97,19 @@ namespace BrimerelFisher.Foundation.VIExtension
         {
             // The update threads start here, so both constructors begin sending as soon as the
             // object exists.
-            _eventThread = new Thread(UpdateMsSimulatorDeviceUserControl)
+            _msSimulatorUpdateThread = new Thread(UpdateMsSimulatorDeviceUserControl)
             {
                 Name = "Update MS Simulator Device UserControl"
             };
 
-            _eventThread2 = new Thread(UpdateAutoSamplerDeviceUserControl)
+            _autoSamplerUpdateThread = new Thread(UpdateAutoSamplerDeviceUserControl)
             {
                 Name = "Update AutoSampler Device UserControl"
             };
 
             _runEventLoop = true;
-            _eventThread.Start();
-            _eventThread2.Start();
+            _msSimulatorUpdateThread.Start();
+            _autoSamplerUpdateThread.Start();
         }
 
         ~DeviceUserControlRequestService()
@@ -414,8 +414,8 @@ namespace BrimerelFisher.Foundation.VIExtension
             _runEventLoop = false;
             // Unless the shutdown event is set, each Join can block for up to 5 seconds plus one
             // full send round.
-            _eventThread.Join();
-            _eventThread2.Join();
+            _msSimulatorUpdateThread.Join();
+            _autoSamplerUpdateThread.Join();
         }
 
         private void OnContainerRequestsReceived(object sender, NotifyCollectionChangedEventArgs e)
