@@ -210,18 +210,18 @@ namespace BrimerelFisher.Foundation.Multiplexing
                 {
                     if (_xmlParser != null)
                     {
-                        var tempLi1 = _xmlParser.GetAttributes(QueryTemplate[1], QueryTemplate[5]);
-                        var tempLi2 = _xmlParser.GetAttributes(QueryTemplate[1], QueryTemplate[3]);
+                        var sampleIds = _xmlParser.GetAttributes(QueryTemplate[1], QueryTemplate[5]);
+                        var rawFilePaths = _xmlParser.GetAttributes(QueryTemplate[1], QueryTemplate[3]);
 
                         // When the counts differ, the pairing cannot be trusted, so the result is
                         // an empty dictionary.
-                        if (tempLi1.Count == tempLi2.Count)
+                        if (sampleIds.Count == rawFilePaths.Count)
                         {
-                            for (int ii = 0; ii < tempLi1.Count; ii++)
+                            for (int ii = 0; ii < sampleIds.Count; ii++)
                             {
                                 // A duplicate or malformed Id throws, and the catch below then
                                 // discards every sample already added.
-                                sampleInfos.Add(new Guid(tempLi1[ii]), tempLi2[ii]);
+                                sampleInfos.Add(new Guid(sampleIds[ii]), rawFilePaths[ii]);
                             }
                         }
                     }
