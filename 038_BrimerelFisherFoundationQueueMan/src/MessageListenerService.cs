@@ -529,20 +529,20 @@ namespace BrimerelFisher.Foundation.QueueManager
 								#region plug-in
 								string assemblyFilter = _configParser.GetIOItems(clientMessageParser.HostName, clientMessageParser.Assembly, clientMessageParser.Channel) == null ? null : clientMessageParser.Assembly;
 								List<String> listPlugins = _configParser.GetIOItems(clientMessageParser.HostName, assemblyFilter, clientMessageParser.Channel);
-								List<String> listPlugins2 = _configParser.GetIOItems(clientMessageParser.Assembly);
+								List<String> listPluginsOnAnyHostAndChannel = _configParser.GetIOItems(clientMessageParser.Assembly);
 
 								if (listPlugins != null)
 								{
-									if (listPlugins2 != null)
+									if (listPluginsOnAnyHostAndChannel != null)
 									{
-										listPlugins.AddRange(listPlugins2);
+										listPlugins.AddRange(listPluginsOnAnyHostAndChannel);
 									}
 								}
 								else
 								{
-									if (listPlugins2 != null)
+									if (listPluginsOnAnyHostAndChannel != null)
 									{
-										listPlugins = listPlugins2;
+										listPlugins = listPluginsOnAnyHostAndChannel;
 									}
 								}
 
@@ -614,20 +614,20 @@ namespace BrimerelFisher.Foundation.QueueManager
 					{
 						#region plug-in
 						List<String> listPlugins = _configParser.GetIOItems(clientMessageParser.HostName, clientMessageParser.Assembly, clientMessageParser.Channel);
-						List<String> listPlugins2 = _configParser.GetIOItems(clientMessageParser.Assembly);
+						List<String> listPluginsOnAnyHostAndChannel = _configParser.GetIOItems(clientMessageParser.Assembly);
 
 						if (listPlugins != null)
 						{
-							if (listPlugins2 != null)
+							if (listPluginsOnAnyHostAndChannel != null)
 							{
-								listPlugins.AddRange(listPlugins2);
+								listPlugins.AddRange(listPluginsOnAnyHostAndChannel);
 							}
 						}
 						else
 						{
-							if (listPlugins2 != null)
+							if (listPluginsOnAnyHostAndChannel != null)
 							{
-								listPlugins = listPlugins2;
+								listPlugins = listPluginsOnAnyHostAndChannel;
 							}
 						}
 
