@@ -72,18 +72,17 @@ namespace BrimerelFisher.Foundation.NetCDF
         public static unsafe int NcGetAttText(int netCDFIdentifier, int variableIdentifier, string name, ref string ip)
         {
             sbyte* _name;
-            IntPtr name_prt = Marshal.StringToHGlobalAnsi((string)name);
+            IntPtr name_prt = Marshal.StringToHGlobalAnsi(name);
             _name = (sbyte*)name_prt.ToPointer();
 
             sbyte* valueBuffer;
-            IntPtr valueBufferPtr = Marshal.StringToHGlobalAnsi((string)ip);
+            IntPtr valueBufferPtr = Marshal.StringToHGlobalAnsi(ip);
             valueBuffer = (sbyte *)valueBufferPtr.ToPointer();
             for (sbyte* p = valueBuffer; p != null && *p != 0; p++) *p = 0;
 
             int _ret = Module1.nc_get_att_text(netCDFIdentifier, variableIdentifier, _name, valueBuffer);
             ip = new string(valueBuffer);
-            IntPtr ptr1 = new IntPtr(_name);
-            Marshal.FreeHGlobal(ptr1);
+            Marshal.FreeHGlobal(name_prt);
             Marshal.FreeHGlobal(valueBufferPtr);
             return _ret;
         }
