@@ -138,7 +138,7 @@ namespace BrimerelFisher.Foundation.Auditing.CFRUtil
                 Object arrayLabels = listLabels[0];
                 // This overload skips the per-call service check that the four-argument overload
                 // makes. It relies only on the check done at construction.
-                result = (int)remoteObject.RegisterAppSession(
+                result = remoteObject.RegisterAppSession(
                     computerName,
                     userName,
                     fullName,
@@ -211,7 +211,7 @@ namespace BrimerelFisher.Foundation.Auditing.CFRUtil
                     Object arrHisRecords = historyRecords.ToArray();
                     // The length is passed through as supplied and is not compared with the
                     // collection's count here. A caller must keep the two consistent.
-                    result = remoteObject.AddHistoryRecords(ref arrHisRecords, (long)length);
+                    result = remoteObject.AddHistoryRecords(ref arrHisRecords, length);
                 }
 
             }
@@ -250,7 +250,7 @@ namespace BrimerelFisher.Foundation.Auditing.CFRUtil
                     Object arrEvtRecords = eventRecords.ToArray();
                     // Event records follow the same pattern as history records: an array copy
                     // boxed for the ref parameter, with the caller's length passed through.
-                    result = remoteObject.AddEventRecords(ref arrEvtRecords, (long)length);
+                    result = remoteObject.AddEventRecords(ref arrEvtRecords, length);
                 }
 
             }
@@ -327,7 +327,7 @@ namespace BrimerelFisher.Foundation.Auditing.CFRUtil
                     Object arrInstErrRecords = instrumentErrorRecords.ToArray();
                     // The local database file name travels with the records. Null is passed
                     // through unchecked.
-                    result = remoteObject.AddInstErrorRecords(ref arrInstErrRecords, (long)length, localDBFileName);
+                    result = remoteObject.AddInstErrorRecords(ref arrInstErrRecords, length, localDBFileName);
                 }
 
             }
@@ -2279,7 +2279,7 @@ namespace BrimerelFisher.Foundation.Auditing.CFRUtil
                     // The label container goes out from index 0. After the call it is the list's
                     // only element.
                     Object arrayLabels = listLabels[0];
-                    result = (int)remoteObject.RegisterWorkbookSession(computerName,
+                    result = remoteObject.RegisterWorkbookSession(computerName,
                         userName,
                         fullName,
                         appName,
