@@ -258,7 +258,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 
         public void AddToTaskIdArray(TaskId taskId)
         {
-            m_sTaskIdArray.Add((object)taskId);
+            m_sTaskIdArray.Add(taskId);
         }
 
         /// <summary>
@@ -302,12 +302,12 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
             // null-pointer code even on an unconfigured system.
             if (initializeValues.Length == 0)
             {
-                return (Int32)CFRDBDeclarations.DatabaseServiceNullPointer;
+                return CFRDBDeclarations.DatabaseServiceNullPointer;
             }
 
             if (m_bDatabaseConfigured == false)
             {
-                return (Int32)CFRDBDeclarations.DatabaseServiceNoConfiguration;
+                return CFRDBDeclarations.DatabaseServiceNoConfiguration;
             }
 
             this.RegisterSession(parameterComputerName, parameterUserName, parameterFullName, parameterAppName, ref labels);
@@ -320,7 +320,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
             {
                 string failedMsg = "Failed to connect to Daltelix database";
                 this.LastError(ref failedMsg);
-                return (Int32)CFRDBDeclarations.DatabaseServiceConfigOrConnectionError;
+                return CFRDBDeclarations.DatabaseServiceConfigOrConnectionError;
             }
 
             return 0; //S_OK;
@@ -332,7 +332,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
             this.ClearLastError();
             if (m_bDatabaseConfigured == false)
             {
-                return (Int32)CFRDBDeclarations.DatabaseServiceNoConfiguration;
+                return CFRDBDeclarations.DatabaseServiceNoConfiguration;
             }
 
             this.RegisterSession(parameterComputerName, parameterUserName, parameterFullName, parameterAppName);
@@ -341,7 +341,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
             {
                 string failedMsg = "Failed to connect to Daltelix database";
                 this.LastError(ref failedMsg);
-                return (Int32)CFRDBDeclarations.DatabaseServiceConfigOrConnectionError;
+                return CFRDBDeclarations.DatabaseServiceConfigOrConnectionError;
             }
 
             return 0; //S_OK;
@@ -542,12 +542,12 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                 else
                 {
                     failedMsg += verifyFieldSizeErrorMsg;
-                    dbServiceError = (int)CFRDBDeclarations.DatabaseServiceOverLengthRecord;
+                    dbServiceError = CFRDBDeclarations.DatabaseServiceOverLengthRecord;
                 }
             }
             catch (System.Exception exceptionInfo)
             {
-                dbServiceError = (int)CFRDBDeclarations.DatabaseServiceGeneralError;
+                dbServiceError = CFRDBDeclarations.DatabaseServiceGeneralError;
                 failedMsg += exceptionInfo.Message;
 
                 // if user is logging a history record, we now expect
@@ -698,12 +698,12 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                 else
                 {
                     failedMsg += verifyFieldSizeErrorMsg;
-                    dbServiceError = (int)CFRDBDeclarations.DatabaseServiceOverLengthRecord;
+                    dbServiceError = CFRDBDeclarations.DatabaseServiceOverLengthRecord;
                 }
             }
             catch (System.Exception exceptionInfo)
             {
-                dbServiceError = (int)CFRDBDeclarations.DatabaseServiceGeneralError;
+                dbServiceError = CFRDBDeclarations.DatabaseServiceGeneralError;
                 failedMsg += exceptionInfo.Message;
 
                 // if user is logging a history record, we now expect
@@ -915,7 +915,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
             object[] dbFileTrackingArray = (object[])objRecords;
             string failedMsg = "CCFRRecords: FAILED - adding File Tracking Record";
           // this variable is assigned by all code paths
-          int dbServiceError = (Int32)CFRDBDeclarations.DatabaseServiceGeneralError;
+          int dbServiceError = CFRDBDeclarations.DatabaseServiceGeneralError;
 
             this.ClearLastError();
 
@@ -987,14 +987,14 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                             string nullDataMsg = "the File Name was missing";
                             failedMsg += nullDataMsg;
                             LastError(ref failedMsg);
-                            dbServiceError = (int)CFRDBDeclarations.DatabaseServiceInvalidInput;
+                            dbServiceError = CFRDBDeclarations.DatabaseServiceInvalidInput;
                         }
                         else if (string.IsNullOrEmpty(record.FilePath))
                         {
                             string nullDataMsg = "the File Path was missing";
                             failedMsg += nullDataMsg;
                             LastError(ref failedMsg);
-                            dbServiceError = (int)CFRDBDeclarations.DatabaseServiceInvalidInput;
+                            dbServiceError = CFRDBDeclarations.DatabaseServiceInvalidInput;
                         }
                         else
                         {
@@ -1012,7 +1012,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                                 if (record.CRC == 0L)
                                 {
                                     string fileRef = record.FileRefNumber;
-                                    record.CRC = (long)CommonClass.CalculateCrcForFile(
+                                    record.CRC = CommonClass.CalculateCrcForFile(
                                         fileCrcAndReferenceNumber,
                                         ref fileRef, m_dwClientProcessID);
                                 }
@@ -1044,14 +1044,14 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                     else
                     {
                         failedMsg += verifyFieldSizeErrorMsg;
-                        dbServiceError = (int)CFRDBDeclarations.DatabaseServiceOverLengthRecord;
+                        dbServiceError = CFRDBDeclarations.DatabaseServiceOverLengthRecord;
                     }
                 }
 
             }
             catch (Exception exceptionInfo)
             {
-                dbServiceError = (int)CFRDBDeclarations.DatabaseServiceGeneralError;
+                dbServiceError = CFRDBDeclarations.DatabaseServiceGeneralError;
                 failedMsg += exceptionInfo.Message;
 
                 // if user is logging an archive record, we now expect
@@ -1098,7 +1098,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
             }
 
             string failedMsg = " FAILED - Adding InstrumentError Record";
-            Int32 dbServiceError = (int)CFRDBDeclarations.DatabaseServiceGeneralError;
+            Int32 dbServiceError = CFRDBDeclarations.DatabaseServiceGeneralError;
 
             try
             {
@@ -1158,7 +1158,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                         else
                         {
                             failedMsg += verifyFieldSizeErrorMsg;
-                            dbServiceError = (int)CFRDBDeclarations.DatabaseServiceOverLengthRecord;
+                            dbServiceError = CFRDBDeclarations.DatabaseServiceOverLengthRecord;
                         }
                     }
 
@@ -1215,7 +1215,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
             }
             catch (Exception exceptionInfo)
             {
-                dbServiceError = (int)CFRDBDeclarations.DatabaseServiceGeneralError;
+                dbServiceError = CFRDBDeclarations.DatabaseServiceGeneralError;
                 failedMsg += exceptionInfo.Message;
                 throw;
             }
