@@ -357,10 +357,9 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
         /// </summary>
         public int AddHistoryRecords(string objRecords, Int64 arraySize)
         {
-            object[] historyArray = CastToHistoryObject(objRecords);
+            Object historyArray = CastToHistoryObject(objRecords);
 
-            Object ikeregObject = historyArray;
-            return AddHistoryRecords(ref ikeregObject, arraySize);
+            return AddHistoryRecords(ref historyArray, arraySize);
         }
 
         /// <summary>
@@ -570,10 +569,9 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 
         public int AddEventRecords(string objRecords, Int64 arraySize)
         {
-            object[] dbEventArray = CastToEventArray(objRecords);
+            Object dbEventArray = CastToEventArray(objRecords);
 
-            Object ikeregObject = dbEventArray;
-            return AddEventRecords(ref ikeregObject, arraySize);
+            return AddEventRecords(ref dbEventArray, arraySize);
         }
 
         /// <summary>
@@ -1079,9 +1077,8 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
         {
             try
             {
-                object[] dbInstErrorArray = CastToInstErrorArray(objRecords);
-                object ikeregObject = dbInstErrorArray;
-                return AddInstErrorRecords ( ref ikeregObject, arraySize, _localDataSource );
+                object dbInstErrorArray = CastToInstErrorArray(objRecords);
+                return AddInstErrorRecords ( ref dbInstErrorArray, arraySize, _localDataSource );
             }
             catch
             {
