@@ -295,12 +295,11 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
         public int RegisterAppSession(string parameterComputerName, string parameterUserName, string parameterFullName, string parameterAppName, ref Object objLabels)
         {
             Object[] labels = (Object[])objLabels;
-            object[] initializeValues = (Object[])objLabels;
             this.ClearLastError();
 
             // An empty label array is rejected before the configuration check, so it reports a
             // null-pointer code even on an unconfigured system.
-            if (initializeValues.Length == 0)
+            if (labels.Length == 0)
             {
                 return CFRDBDeclarations.DatabaseServiceNullPointer;
             }
