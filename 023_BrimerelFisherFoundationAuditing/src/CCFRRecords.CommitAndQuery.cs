@@ -385,7 +385,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
             retErrorCode = Query(tmpConditions, DBServiceTableType.DB_HISTORY_SERVICE, ref tempResults, ref parameterNumberOfRecord, ref parameterSqlString);
 
             // objResults now holds a string rather than an object[].
-            objResults = (object)CastHistoryArrayToStringStream(tempResults);
+            objResults = CastHistoryArrayToStringStream(tempResults);
 
             return retErrorCode;
         }
@@ -511,7 +511,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
             object[] tempResults = new Object[parameterNumberOfRecord];
             QueryConditions tmpConditions = new QueryConditions(_alternateDbSource.GetDBProvider, false, parameterMaximumNumberOfRecords, objArrayCondition, objSortCondition, dateTimeConditions, tempResults);
             retErrorCode = Query(tmpConditions, DBServiceTableType.DB_CFR_SERVICE, ref tempResults, ref parameterNumberOfRecord, ref parameterSqlString);
-            objResults = (object)CastEventArrayToStringStream(tempResults);
+            objResults = CastEventArrayToStringStream(tempResults);
 
             return retErrorCode;
         }
@@ -651,7 +651,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
             object[] tempResults = new Object[parameterNumberOfRecord];
             QueryConditions tmpConditions = new QueryConditions(_alternateDbSource.GetDBProvider, false, maximumNumberOfRecords, objArrayCondition, objSortCondition, dateTimeConditions, tempResults);
             retErrorCode = Query(tmpConditions, DBServiceTableType.DB_RAW_FILE_TRACKING_SERVICE, ref tempResults, ref parameterNumberOfRecord, ref parameterSqlString);
-            parameterResults = (object)CastFileTrackingArrayToStringStreams(tempResults);
+            parameterResults = CastFileTrackingArrayToStringStreams(tempResults);
 
             return retErrorCode;
         }
@@ -774,7 +774,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                 retErrorCode = Query(tmpConditions, DBServiceTableType.DB_INST_ERROR_SERVICE, ref tempResults, ref parameterNumberOfRecord, ref parameterSqlString);
                 // Instrument error rows go out as text; CastToInstErrorArray does not read this
                 // format, because it looks for field names such as ERRORCODE instead.
-                objResults = (object)CastInstErrorArrayToStringStream(tempResults);
+                objResults = CastInstErrorArrayToStringStream(tempResults);
 
                 return retErrorCode;
             }
