@@ -106,7 +106,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 							dataReader = dataSet.CreateDataReader();
 							dataReader.Read();
 							// The loop stops early once a record exceeds a text field limit.
-							for (int i = 0; (long)i < recordCount && string.IsNullOrEmpty(verifyFieldSizeMsg); i++)
+							for (int i = 0; i < recordCount && string.IsNullOrEmpty(verifyFieldSizeMsg); i++)
 							{
 								historyRecord = new DBHistoryRecord();
 								historyRecord.ApplicationName = m_sApplicationName;
@@ -377,7 +377,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 
 							dataReader = dataset.CreateDataReader();
 							dataReader.Read();
-							for (int i = 0; (long)i < recordCount && string.IsNullOrEmpty(verifyFieldSizeMsg); i++)
+							for (int i = 0; i < recordCount && string.IsNullOrEmpty(verifyFieldSizeMsg); i++)
 							{
 								eventRecord = new DBEventRecord();
 								eventRecord.ApplicationName = m_sApplicationName;
@@ -518,7 +518,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 							int i;
 							dataReader = dataSet.CreateDataReader();
 							dataReader.Read();
-							for (i = 0; (long)i < recordCount && string.IsNullOrEmpty(verifyFieldSizeMsg); i++)
+							for (i = 0; i < recordCount && string.IsNullOrEmpty(verifyFieldSizeMsg); i++)
 							{
 								fileTrackingRecord = new DBFileTrackingRecord();
 								fileTrackingRecord.ApplicationName = m_sApplicationName;
@@ -536,7 +536,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 								string tempCrc = CommonClass.GetStringFromVariant(dataReader[objCrc.ToString()]);
 								// The CRC text is parsed as a 32-bit integer before widening to
 								// Int64, so values beyond Int32 range throw here.
-								fileTrackingRecord.CRC = (Int64)Convert.ToInt32(tempCrc, System.Threading.Thread.CurrentThread.CurrentCulture);
+								fileTrackingRecord.CRC = Convert.ToInt32(tempCrc, System.Threading.Thread.CurrentThread.CurrentCulture);
 
 								string tempModifiedFlag = CommonClass.GetStringFromVariant(dataReader[objModifiedFlag.ToString()]);
 								// Any non-empty modified flag marks the file as changed; an empty
@@ -629,7 +629,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 			}
 
 			RegisterSession(computerName, userName, fullName, appName, ref labels);
-			objLabels = (object)labels;
+			objLabels = labels;
 			return 0;
 		}
 		
