@@ -583,7 +583,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 				try
 				{
 					int numOfRecords = parameterRecordSet.Tables[0].Rows.Count;
-					parameterNumberOfRecords = (long)numOfRecords;
+					parameterNumberOfRecords = numOfRecords;
 					if (parameterRecordSet.Tables[0].Rows.Count == 0)
 					{
 						parameterRecordSet.Dispose();
@@ -685,7 +685,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 					int numOfRecords = parameterRecordSet.Tables[0].Rows.Count;
 					if (System.String.IsNullOrEmpty(result))
 					{
-						parameterNumberOfRecords = (long)numOfRecords;
+						parameterNumberOfRecords = numOfRecords;
 						if (parameterNumberOfRecords == 0L)
 						{
 							CloseRecordSet(parameterRecordSet);
@@ -693,7 +693,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 						}
 						parameterEventRecord = new DBEventCollection();
 						ArrayList alDeleteIds = new ArrayList();
-						for (int i = 0; (long)i < parameterNumberOfRecords; i++)
+						for (int i = 0; i < parameterNumberOfRecords; i++)
 						{
 							DBEventRecord newEventRecord = new DBEventRecord();
 							newEventRecord.DateTime = (DateTime)parameterRecordSet.Tables[0].Rows[i]["date_time"];
@@ -752,7 +752,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 				if (System.String.IsNullOrEmpty(result))
 				{
 					iNumberOfRecords = parameterRecordSet.Tables[0].Rows.Count;
-					parameterNumberOfRecords = (long)iNumberOfRecords;
+					parameterNumberOfRecords = iNumberOfRecords;
 					if (parameterNumberOfRecords == 0L)
 					{
 						CloseRecordSet(parameterRecordSet);
