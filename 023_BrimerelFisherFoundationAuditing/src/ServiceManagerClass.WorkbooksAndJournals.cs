@@ -1069,9 +1069,8 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                                 new OleDbConnectionStringBuilder();
                             oracleConStrBuilder.ConnectionString = "Provider=" + OracleProvider;
                             oracleConStrBuilder.DataSource = csds.DataSource;
-                            OleDbConnectionStringBuilder dictionaricon = oracleConStrBuilder;
-                            dictionaricon["UserName"] = csds.UserName;
-                            dictionaricon["Password"] = csds.Password;
+                            oracleConStrBuilder["UserName"] = csds.UserName;
+                            oracleConStrBuilder["Password"] = csds.Password;
                             connectionString = oracleConStrBuilder.ConnectionString;
                         }
                         break;
