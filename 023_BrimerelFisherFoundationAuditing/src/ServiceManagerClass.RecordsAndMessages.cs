@@ -458,7 +458,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
             return sResult;
         }
 
-        //TFS2166  : To fix Issue, there was no method which takes care of updating the file status from wrong to correct
+        // There was no method which takes care of updating the file status from wrong to correct
         // for this a new method is added, which will akt like a addrecord. if there is a mismtach in the status of same file.
         /// <summary>
         /// This method adds a FileTracking Record to temporary storage
