@@ -2887,7 +2887,7 @@ namespace BrimerelFisher.Foundation.AcquisitionService.XCaliburAcqServer
 		{
 			try
 			{
-                // RAWFILECLOCK-2814 Submit() interface no longer supports Buffer Mode
+                // Submit() interface no longer supports Buffer Mode
 				int submissionId = 1;
 
                 // The manager assigns the real submission id through the ref parameter, and 1 is
@@ -3577,7 +3577,7 @@ namespace BrimerelFisher.Foundation.AcquisitionService.XCaliburAcqServer
 		{
 			try
 			{
-                // RAWFILECLOCK-2814 Submit() interface no longer supports Buffer Mode
+                // Submit() interface no longer supports Buffer Mode
 				int submissionId = 1;
 
 				// The compliance audit data goes to the manager with the submission. It is not
@@ -3718,7 +3718,7 @@ namespace BrimerelFisher.Foundation.AcquisitionService.XCaliburAcqServer
 		{
 			try
 			{
-                // RAWFILECLOCK-2814 Submit() interface no longer supports Buffer Mode
+                // Submit() interface no longer supports Buffer Mode
 				int submissionId = 1;
 
 				var cfrInfo = new CfrAuditData(logonName,
@@ -3844,7 +3844,7 @@ namespace BrimerelFisher.Foundation.AcquisitionService.XCaliburAcqServer
 		{
 			try
 			{
-                // RAWFILECLOCK-2814 Submit() interface no longer supports Buffer Mode
+                // Submit() interface no longer supports Buffer Mode
 				int submissionId = 1;
 
                 var info = new SequenceInfo(
@@ -3985,7 +3985,7 @@ namespace BrimerelFisher.Foundation.AcquisitionService.XCaliburAcqServer
 		{
 			try
 			{
-                // RAWFILECLOCK-2814 Submit() interface no longer supports Buffer Mode
+                // Submit() interface no longer supports Buffer Mode
 				int submissionId = 1;
 
                 var info = new SequenceInfo(
