@@ -1721,13 +1721,13 @@ namespace BrimerelFisher.Foundation.Auditing.FinSSClientLibrary
         {
 			bool bUseDomain = true ;
 
-			char[] cles = NetApi32.GetDCNameAny(null).ToCharArray();
+			char[] domainControllerNameChars = NetApi32.GetDCNameAny(null).ToCharArray();
             try
 			{
-				if ((m_pExtra.DomainControllerName.Count == 0) && (cles != null))
+				if ((m_pExtra.DomainControllerName.Count == 0) && (domainControllerNameChars != null))
 				{
 					m_pExtra.DomainControllerName.Clear();
-					m_pExtra.DomainControllerName.AddRange(cles);
+					m_pExtra.DomainControllerName.AddRange(domainControllerNameChars);
 				}
 			}
 			catch (Exception ex)
