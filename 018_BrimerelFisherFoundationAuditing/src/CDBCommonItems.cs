@@ -336,19 +336,19 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBResources
             // overflow. Null fields are skipped.
             m_sError = string.Empty;
 
-            if (m_sComputerName != null && m_sComputerName.Length > 128)
+            if (m_sComputerName != null && m_sComputerName.Length > CFRDBDeclarations.MaxComputerName)
                 m_sError += "Computer Name\n";
-            if (m_sUserName != null && m_sUserName.Length > 128)
+            if (m_sUserName != null && m_sUserName.Length > CFRDBDeclarations.MaxUserName)
                 m_sError += "User Name\n";
-            if (m_sUserFullName != null && m_sUserFullName.Length > 128)
+            if (m_sUserFullName != null && m_sUserFullName.Length > CFRDBDeclarations.MaxFullUserName)
                 m_sError += "User Full Name\n";
-            if (m_sApplicationName != null && m_sApplicationName.Length > 128)
+            if (m_sApplicationName != null && m_sApplicationName.Length > CFRDBDeclarations.MaxAppName)
                 m_sError += "App Name\n";
-            if (m_sDatasetName != null && m_sDatasetName.Length > 255)
+            if (m_sDatasetName != null && m_sDatasetName.Length > CFRDBDeclarations.MaxDataSetName)
                 m_sError += "Dataset Name\n";
-            if (m_sInstanceName != null && m_sInstanceName.Length > 128)
+            if (m_sInstanceName != null && m_sInstanceName.Length > CFRDBDeclarations.MaxInstanceName)
                 m_sError += "Instance Name\n";
-            if (m_sOverflow != null && m_sOverflow.Length > 1024)
+            if (m_sOverflow != null && m_sOverflow.Length > CFRDBDeclarations.MaxOverflow)
                 m_sError += "Overflow\n";
 
             return m_sError;
@@ -374,25 +374,25 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBResources
 
             // A zero return from EnforceMaxStringLen is treated as the case to report, and the
             // value reported is the field as it stands after that call.
-            if (CFRDBDeclarations.EnforceMaxStringLen(ref this.m_sComputerName, 128) == 0)
+            if (CFRDBDeclarations.EnforceMaxStringLen(ref this.m_sComputerName, CFRDBDeclarations.MaxComputerName) == 0)
                 m_sError += "Computer Name: " + m_sComputerName + carriageReturn;
 
-            if (CFRDBDeclarations.EnforceMaxStringLen(ref this.m_sUserName, 128) == 0)
+            if (CFRDBDeclarations.EnforceMaxStringLen(ref this.m_sUserName, CFRDBDeclarations.MaxUserName) == 0)
                 m_sError += "User Name: " + m_sUserName + carriageReturn;
 
-            if (CFRDBDeclarations.EnforceMaxStringLen(ref this.m_sUserFullName, 128) == 0)
+            if (CFRDBDeclarations.EnforceMaxStringLen(ref this.m_sUserFullName, CFRDBDeclarations.MaxFullUserName) == 0)
                 m_sError += "User Full Name: " + m_sUserFullName + carriageReturn;
 
-            if (CFRDBDeclarations.EnforceMaxStringLen(ref this.m_sApplicationName, 128) == 0)
+            if (CFRDBDeclarations.EnforceMaxStringLen(ref this.m_sApplicationName, CFRDBDeclarations.MaxAppName) == 0)
                 m_sError += "App Name: " + m_sApplicationName + carriageReturn;
 
-            if (CFRDBDeclarations.EnforceMaxStringLen(ref this.m_sDatasetName, 255) == 0)
+            if (CFRDBDeclarations.EnforceMaxStringLen(ref this.m_sDatasetName, CFRDBDeclarations.MaxDataSetName) == 0)
                 m_sError += "Dataset Name: " + m_sDatasetName + carriageReturn;
 
-            if (CFRDBDeclarations.EnforceMaxStringLen(ref this.m_sInstanceName, 128) == 0)
+            if (CFRDBDeclarations.EnforceMaxStringLen(ref this.m_sInstanceName, CFRDBDeclarations.MaxInstanceName) == 0)
                 m_sError += "Instance Name: " + m_sInstanceName + carriageReturn;
 
-            if (CFRDBDeclarations.EnforceMaxStringLen(ref this.m_sOverflow, 1024) == 0)
+            if (CFRDBDeclarations.EnforceMaxStringLen(ref this.m_sOverflow, CFRDBDeclarations.MaxOverflow) == 0)
                 m_sError += "Overflow: " + m_sOverflow + carriageReturn;
 
             return m_sError;
