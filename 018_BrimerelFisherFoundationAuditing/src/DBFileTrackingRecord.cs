@@ -261,22 +261,22 @@ using System.Collections;
       Error = string.Empty;
 
       //' These are the maximum lengths of the text fields.
-      if (m_sFileName.Length > 255)
+      if (m_sFileName.Length > CFRDBDeclarations.MaxFileName)
       {
         Error += "File Name\n";
       }
       
-      if (m_sFilePath.Length > 255)
+      if (m_sFilePath.Length > CFRDBDeclarations.MaxPath)
       {
         Error += "Path\n";
       }
 
-      if (m_sComments.Length > 512)
+      if (m_sComments.Length > CFRDBDeclarations.MaxComment)
       {
         Error += "Comment\n";
       }
 
-      if (m_sFileRefNumber.Length > 20)
+      if (m_sFileRefNumber.Length > CFRDBDeclarations.MaxFileRefNumber)
       {
         Error += "File Ref Number\n";
       }
@@ -294,24 +294,24 @@ using System.Collections;
       base.EnforceMaxTextFieldLengths();
 
       // These are the maximum lengths of the text fields.
-      if (CFRDBDeclarations.EnforceMaxStringLen(ref this.m_sFileName, 255) == 0)// The maximum length expected for file names: 255.
+      if (CFRDBDeclarations.EnforceMaxStringLen(ref this.m_sFileName, CFRDBDeclarations.MaxFileName) == 0)// The maximum length expected for file names: 255.
       {
         // A zero result from EnforceMaxStringLen is taken as a sign that this field was handled;
         // the message shows the field value after the call.
         this.Error = Error + "File Name: " + m_sFileName + "\n";
       }
       
-      if (CFRDBDeclarations.EnforceMaxStringLen(ref this.m_sFilePath, 255) == 0)// The maximum length expected for file paths: 255.
+      if (CFRDBDeclarations.EnforceMaxStringLen(ref this.m_sFilePath, CFRDBDeclarations.MaxPath) == 0)// The maximum length expected for file paths: 255.
       {
         this.Error = Error + "Path: " + m_sFilePath + "\n";
       }
 
-      if (CFRDBDeclarations.EnforceMaxStringLen(ref this.m_sComments, 512) == 0)// The maximum length expected for comments: 512.
+      if (CFRDBDeclarations.EnforceMaxStringLen(ref this.m_sComments, CFRDBDeclarations.MaxComment) == 0)// The maximum length expected for comments: 512.
       {
         this.Error = Error + "Comment: " + m_sComments + "\n";
       }
 
-      if (CFRDBDeclarations.EnforceMaxStringLen(ref this.m_sFileRefNumber, 20) == 0)// The maximum length expected for file references. 
+      if (CFRDBDeclarations.EnforceMaxStringLen(ref this.m_sFileRefNumber, CFRDBDeclarations.MaxFileRefNumber) == 0)// The maximum length expected for file references. 
       {
         this.Error = Error + "File Ref Number: " + m_sFileRefNumber + "\n";
       }
