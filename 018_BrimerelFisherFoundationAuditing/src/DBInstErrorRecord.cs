@@ -220,27 +220,27 @@ using System.Collections;
         this.Error = "File Name\n";// The maximum length expected for.
       }
 
-      if (!string.IsNullOrEmpty(this.m_sFilePath) && (this.m_sFilePath.Length > 255))
+      if (!string.IsNullOrEmpty(this.m_sFilePath) && (this.m_sFilePath.Length > CFRDBDeclarations.MaxPath))
       {
         this.Error = this.Error + "Path\n";// The maximum length expected for.
       }
 
-      if (!string.IsNullOrEmpty(this.m_sInstName) && (this.m_sInstName.Length > 128))
+      if (!string.IsNullOrEmpty(this.m_sInstName) && (this.m_sInstName.Length > CFRDBDeclarations.MaxInstName))
       {
         this.Error = this.Error + "Inst Name\n";// The maximum length expected for.
       }
       
-      if (!string.IsNullOrEmpty(this.m_sErrorString) && (this.m_sErrorString.Length > 128))
+      if (!string.IsNullOrEmpty(this.m_sErrorString) && (this.m_sErrorString.Length > CFRDBDeclarations.MaxInstErrorString))
       {
         this.Error = this.Error + "Inst Error String\n";// The maximum length expected for.
       }
 
-      if (!string.IsNullOrEmpty(this.m_sUserResponse) && (this.m_sUserResponse.Length > 255))
+      if (!string.IsNullOrEmpty(this.m_sUserResponse) && (this.m_sUserResponse.Length > CFRDBDeclarations.MaxUserResponse))
       {
         this.Error = this.Error + "User Response\n";// The maximum length expected for.
       }
 
-      if (!string.IsNullOrEmpty(this.m_sComments) && (this.m_sComments.Length > 512))
+      if (!string.IsNullOrEmpty(this.m_sComments) && (this.m_sComments.Length > CFRDBDeclarations.MaxComment))
       {
         this.Error = this.Error + "Comment\n";// The maximum length expected for.
       }
@@ -253,32 +253,32 @@ using System.Collections;
       base.EnforceMaxTextFieldLengths();
 
       // These are the maximum lengths of the text fields.
-      if (CFRDBDeclarations.EnforceMaxStringLen(ref this.m_sFileName, 255) == 0)// The maximum length expected for file names.
+      if (CFRDBDeclarations.EnforceMaxStringLen(ref this.m_sFileName, CFRDBDeclarations.MaxFileName) == 0)// The maximum length expected for file names.
       {
         this.Error = Error + "File Name: " + FileName + "\n";
       }
 
-      if (CFRDBDeclarations.EnforceMaxStringLen(ref this.m_sFilePath, 255) == 0)// The maximum length expected for file paths.
+      if (CFRDBDeclarations.EnforceMaxStringLen(ref this.m_sFilePath, CFRDBDeclarations.MaxPath) == 0)// The maximum length expected for file paths.
       {
         this.Error = this.Error + "Path: " + FilePath + "\n";
       }
 
-      if (CFRDBDeclarations.EnforceMaxStringLen(ref this.m_sInstName, 128) == 0)// The maximum length expected for instrument name.
+      if (CFRDBDeclarations.EnforceMaxStringLen(ref this.m_sInstName, CFRDBDeclarations.MaxInstName) == 0)// The maximum length expected for instrument name.
       {
         this.Error = this.Error + "Inst Name: " + InstName + "\n";
       }
 
-      if (CFRDBDeclarations.EnforceMaxStringLen(ref this.m_sErrorString, 128) == 0)// The maximum length expected for instrument error strings.
+      if (CFRDBDeclarations.EnforceMaxStringLen(ref this.m_sErrorString, CFRDBDeclarations.MaxInstErrorString) == 0)// The maximum length expected for instrument error strings.
       {
         this.Error = this.Error + "Inst Error String: " + ErrorString + "\n";
       }
 
-      if (CFRDBDeclarations.EnforceMaxStringLen(ref this.m_sUserResponse, 255) == 0)// The maximum length expected for user responses to instrument errors.
+      if (CFRDBDeclarations.EnforceMaxStringLen(ref this.m_sUserResponse, CFRDBDeclarations.MaxUserResponse) == 0)// The maximum length expected for user responses to instrument errors.
       {
         this.Error = this.Error + "User Response: " + UserResponse + "\n";
       }
 
-      if (CFRDBDeclarations.EnforceMaxStringLen(ref this.m_sComments, 512) == 0)// The maximum length expected for comments.
+      if (CFRDBDeclarations.EnforceMaxStringLen(ref this.m_sComments, CFRDBDeclarations.MaxComment) == 0)// The maximum length expected for comments.
       {
           this.Error = this.Error + "Comment: " + Comments + "\n";
       }
