@@ -1213,15 +1213,15 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBResources
             // The limits are 255 characters for Event and User Response and 512 for Comments. A
             // string exactly at the limit passes. Names are appended to Error, so calling this
             // twice on a failing record lists the field twice.
-            if (m_sEvent != null && m_sEvent.Length > 255)
+            if (m_sEvent != null && m_sEvent.Length > CFRDBDeclarations.MaxEvent)
                 {
                 Error += "Event\n";
                 }
-            if (m_sUserResponse != null && m_sUserResponse.Length > 255)
+            if (m_sUserResponse != null && m_sUserResponse.Length > CFRDBDeclarations.MaxUserResponse)
                 {
                 Error += "User Response\n";
                 }
-            if (m_sComments != null && m_sComments.Length > 512)
+            if (m_sComments != null && m_sComments.Length > CFRDBDeclarations.MaxComment)
                 {
                 Error += "Comment\n";
                 }
@@ -1240,15 +1240,15 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBResources
 
             // A zero result from EnforceMaxStringLen adds the field name and its value to Error.
             // The value is read after the call, so it is the string as that call left it.
-            if (CFRDBDeclarations.EnforceMaxStringLen(ref m_sEvent, 255) == 0)
+            if (CFRDBDeclarations.EnforceMaxStringLen(ref m_sEvent, CFRDBDeclarations.MaxEvent) == 0)
                 {
                 Error = Error + "Event: " + m_sEvent + "\n";
                 }
-            if (CFRDBDeclarations.EnforceMaxStringLen(ref m_sUserResponse, 255) == 0)
+            if (CFRDBDeclarations.EnforceMaxStringLen(ref m_sUserResponse, CFRDBDeclarations.MaxUserResponse) == 0)
                 {
                 Error = Error + "User Response: " + m_sUserResponse + "\n";
                 }
-            if (CFRDBDeclarations.EnforceMaxStringLen(ref m_sComments, 512) == 0)
+            if (CFRDBDeclarations.EnforceMaxStringLen(ref m_sComments, CFRDBDeclarations.MaxComment) == 0)
                 {
                 Error = Error + "Comment: " + m_sComments + "\n";
                 }
