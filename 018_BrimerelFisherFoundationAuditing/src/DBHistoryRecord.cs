@@ -257,67 +257,67 @@ using System.Collections;
       base.VerifyTextFieldLengthLimits();
 
       //' These are the maximum lengths of the text fields.
-      if (m_sFileName.Length > 255)
+      if (m_sFileName.Length > CFRDBDeclarations.MaxFileName)
       {
         this.Error = Error + "File Name\n";
       }
       
-      if (m_sFilePath.Length > 255)
+      if (m_sFilePath.Length > CFRDBDeclarations.MaxPath)
       {
         this.Error = Error + "File Path\n";
       }
       
-      if (m_sOldRow.Length > 128)
+      if (m_sOldRow.Length > CFRDBDeclarations.MaxOldRow)
       {
         this.Error = Error + "Old Row\n";
       }
       
-      if (m_sNewRow.Length > 128)
+      if (m_sNewRow.Length > CFRDBDeclarations.MaxNewRow)
       {
         this.Error = Error + "New Row\n";
       }
       
-      if (m_sChangeType.Length > 128)
+      if (m_sChangeType.Length > CFRDBDeclarations.MaxChangeType)
       {
         this.Error = Error + "Change Type\n";
       }
       
-      if (m_sItemChanged.Length > 255)
+      if (m_sItemChanged.Length > CFRDBDeclarations.MaxItemChanged)
       {
         this.Error = Error + "Item Changed\n";
       }
       
-      if (m_sOldValue.Length > 255)
+      if (m_sOldValue.Length > CFRDBDeclarations.MaxOldValue)
       {
         this.Error = Error + "Old Value\n";
       }
       
-      if (m_sNewValue.Length > 255)
+      if (m_sNewValue.Length > CFRDBDeclarations.MaxNewValue)
       {
         this.Error = Error + "New Value\n";
       }
       
-      if (m_sDataID1.Length > 255)
+      if (m_sDataID1.Length > CFRDBDeclarations.MaxDataId)
       {
         this.Error = Error + "Data ID1\n";
       }
       
-      if (m_sDataID2.Length > 255)
+      if (m_sDataID2.Length > CFRDBDeclarations.MaxDataId)
       {
         this.Error = Error + "Data ID2\n";
       }
       
-      if (m_sDataID3.Length > 255)
+      if (m_sDataID3.Length > CFRDBDeclarations.MaxDataId)
       {
         this.Error = Error + "Data ID3\n";
       }
       
-      if (m_sDataID4.Length > 255)
+      if (m_sDataID4.Length > CFRDBDeclarations.MaxDataId)
       {
         this.Error = Error + "Data ID4\n";
       }
       
-      if (m_sDataID5.Length > 255)
+      if (m_sDataID5.Length > CFRDBDeclarations.MaxDataId)
       {
         this.Error = Error + "Data ID5\n";
       }
@@ -331,67 +331,67 @@ using System.Collections;
     public string EnforceMaxTextFieldLengths()
     {
       //' Fields are truncated to their maximum lengths.
-      if (CFRDBDeclarations.EnforceMaxStringLen(ref m_sFileName, 255) == 0)
+      if (CFRDBDeclarations.EnforceMaxStringLen(ref m_sFileName, CFRDBDeclarations.MaxFileName) == 0)
       {
         this.Error = Error + "File Name: " + this.m_sFileName + "\n";
       }
 
-      if (CFRDBDeclarations.EnforceMaxStringLen(ref m_sFilePath, 255) == 0)
+      if (CFRDBDeclarations.EnforceMaxStringLen(ref m_sFilePath, CFRDBDeclarations.MaxPath) == 0)
       {
         this.Error = Error + "File Path: " + this.m_sFilePath + "\n";
       }
 
-      if (CFRDBDeclarations.EnforceMaxStringLen(ref m_sOldRow, 128) == 0)
+      if (CFRDBDeclarations.EnforceMaxStringLen(ref m_sOldRow, CFRDBDeclarations.MaxOldRow) == 0)
       {
         this.Error = Error + "Old Row: " + this.m_sOldRow + "\n";
       }
 
-      if (CFRDBDeclarations.EnforceMaxStringLen(ref m_sNewRow, 128) == 0)
+      if (CFRDBDeclarations.EnforceMaxStringLen(ref m_sNewRow, CFRDBDeclarations.MaxNewRow) == 0)
       {
         this.Error = Error + "New Row: " + this.m_sNewRow + "\n";
       }
 
-      if (CFRDBDeclarations.EnforceMaxStringLen(ref m_sChangeType, 128) == 0)
+      if (CFRDBDeclarations.EnforceMaxStringLen(ref m_sChangeType, CFRDBDeclarations.MaxChangeType) == 0)
       {
         this.Error = Error + "Change Type: " + this.m_sChangeType + "\n";
       }
 
-      if (CFRDBDeclarations.EnforceMaxStringLen(ref m_sItemChanged, 255) == 0)
+      if (CFRDBDeclarations.EnforceMaxStringLen(ref m_sItemChanged, CFRDBDeclarations.MaxItemChanged) == 0)
       {
         this.Error = Error + "Item Changed: " + this.m_sItemChanged + "\n";
       }
 
-      if (CFRDBDeclarations.EnforceMaxStringLen(ref m_sOldValue, 255) == 0)
+      if (CFRDBDeclarations.EnforceMaxStringLen(ref m_sOldValue, CFRDBDeclarations.MaxOldValue) == 0)
       {
         this.Error = Error + "Old Value: " + this.m_sOldValue + "\n";
       }
 
-      if (CFRDBDeclarations.EnforceMaxStringLen(ref m_sNewValue, 255) == 0)
+      if (CFRDBDeclarations.EnforceMaxStringLen(ref m_sNewValue, CFRDBDeclarations.MaxNewValue) == 0)
       {
         this.Error = Error + "New Value: " + this.m_sNewValue + "\n";
       }
 
-      if (CFRDBDeclarations.EnforceMaxStringLen(ref m_sDataID1, 255) == 0)
+      if (CFRDBDeclarations.EnforceMaxStringLen(ref m_sDataID1, CFRDBDeclarations.MaxDataId) == 0)
       {
         this.Error = Error + "Data ID1: " + this.m_sDataID1 + "\n";
       }
 
-      if (CFRDBDeclarations.EnforceMaxStringLen(ref m_sDataID2, 255) == 0)
+      if (CFRDBDeclarations.EnforceMaxStringLen(ref m_sDataID2, CFRDBDeclarations.MaxDataId) == 0)
       {
         this.Error = Error + "Data ID2: " + this.m_sDataID2 + "\n";
       }
 
-      if (CFRDBDeclarations.EnforceMaxStringLen(ref m_sDataID3, 255) == 0)
+      if (CFRDBDeclarations.EnforceMaxStringLen(ref m_sDataID3, CFRDBDeclarations.MaxDataId) == 0)
       {
         this.Error = Error + "Data ID3: " + this.m_sDataID3 + "\n";
       }
 
-      if (CFRDBDeclarations.EnforceMaxStringLen(ref m_sDataID4, 255) == 0)
+      if (CFRDBDeclarations.EnforceMaxStringLen(ref m_sDataID4, CFRDBDeclarations.MaxDataId) == 0)
       {
         this.Error = Error + "Data ID4: " + this.m_sDataID4 + "\n";
       }
 
-      if (CFRDBDeclarations.EnforceMaxStringLen(ref m_sDataID5, 255) == 0)
+      if (CFRDBDeclarations.EnforceMaxStringLen(ref m_sDataID5, CFRDBDeclarations.MaxDataId) == 0)
       {
         this.Error = Error + "Data ID5: " + this.m_sDataID5 + "\n";
       }
