@@ -1528,7 +1528,7 @@ namespace BrimerelFisher.Foundation.AcquisitionService.XCaliburAcqServer
 		/// <param name="operatingMode">The operating mode.</param>
 		private void SetDeviceOperatingMode(DeviceOperatingMode operatingMode)
 		{
-			_manager.SetDeviceOperatingMode((string)null, operatingMode);
+			_manager.SetDeviceOperatingMode(null, operatingMode);
 		}
 
 		/// <summary>
@@ -1538,7 +1538,7 @@ namespace BrimerelFisher.Foundation.AcquisitionService.XCaliburAcqServer
 		/// <param name="operatingMode">The operating mode.</param>
 		private void SetDeviceOperatingMode(DeviceType deviceType, DeviceOperatingMode operatingMode)
 		{
-			_manager.SetDeviceOperatingMode((string)null, deviceType, operatingMode);
+			_manager.SetDeviceOperatingMode(null, deviceType, operatingMode);
 		}
 
 		/// <summary>
@@ -1548,7 +1548,7 @@ namespace BrimerelFisher.Foundation.AcquisitionService.XCaliburAcqServer
 		/// <param name="operatingMode">The operating mode.</param>
 		private void SetDeviceOperatingMode(string deviceName, DeviceOperatingMode operatingMode)
 		{
-			_manager.SetDeviceOperatingMode((string)null, deviceName, operatingMode);
+			_manager.SetDeviceOperatingMode(null, deviceName, operatingMode);
 		}
 
 		/// <summary>
