@@ -310,8 +310,7 @@ public int CopyEndDateTimeToSafeArray(ref object[] variantArray)
                 FromDateTime = p.FromDateTime;
                 ToDateTime = p.ToDateTime;
             }
-            int ret = GetNumberOfDateTimeVariantsPerFilter;
-            return ret;
+            return GetNumberOfDateTimeVariantsPerFilter;
         }
 		private string m_cstrFilterValue = string.Empty;
 		private string m_cstrComparisionOperator = string.Empty;
