@@ -122,8 +122,7 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBResources
       genericList.Remove(item);
       // The result is true only when another equal item is still present after the first match was
       // removed; removing the only match, or an absent item, gives false.
-      bool returningValue = genericList.Contains(item);
-      return returningValue;
+      return genericList.Contains(item);
     }
     #endregion
 
