@@ -1547,8 +1547,7 @@ namespace BrimerelFisher.Foundation.Auditing.FinSSClientLibrary
         /// <returns></returns>
 		public bool TestMemberOfGroup()
 		{
-			bool bMember = UserIsMemberOfGroup(System.Environment.UserName, m_OBVERELDomainUsers);
-			return bMember;
+			return UserIsMemberOfGroup(System.Environment.UserName, m_OBVERELDomainUsers);
 		}
 		
 		/// <summary>
