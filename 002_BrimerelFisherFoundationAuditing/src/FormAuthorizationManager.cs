@@ -36,7 +36,6 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
 					{
 						lstSecureGroups.Items.Add(csgroup);
 						lbAvailableSignGroups.Items.Add(csgroup);
-						//Bug7634: End
 						lstDomainUsers.Items.Remove(csgroup);
 						btnAddSecureGroup.Enabled = false;
 						index = lstSecureGroups.FindStringExact(csgroup);
@@ -62,10 +61,8 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
 								privateSecureGroups.Add(csgroup, tinfo);
 							}
 							lstSecureGroups.Items.Add(csgroup);
-							//Bug7634: Start
 							//Disallowed groups should be listed under Available for signing groups
 							lbAvailableSignGroups.Items.Add(csgroup);
-							//Bug7634: End
 						}
 						else
 						{
@@ -82,7 +79,7 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
 						btnAddSecureGroup.Enabled = false;
 					}
                     
-                    //Bug6774 - XCAL Business rule 045-97. Adding a record to have track of all changes for the selected secure group
+                    //XCAL Business rule 045-97. Adding a record to have track of all changes for the selected secure group
                     // of the operator across domain, workstation or private groups
                     m_dataBaseEventsLog.CurrentApp = m_csCurrentApp;
                     // Every promotion is written to the audit trail as "Non-secure" to "Secure",
@@ -146,9 +143,7 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
 			foreach (TreeNode node in IDC_TREE.Nodes)
 			{
 				string mlpName = node.Text;
-				//Start: Defect 241. Removed redundant code
 				mlpName = GetActualName(mlpName);
-				//END: Defect 241
 
 				StringBuilder keyAppValues = new StringBuilder();
 
@@ -254,7 +249,6 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
 				m_lstComments.Add(comments);
 				m_currentUserSign.Add(comments);
 			}
-			//Bug 6030: Start
 			//Setting colletion when Hidden
 			if (value.EndsWith("2"))
 			{
@@ -269,7 +263,6 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
 				m_lstComments.Add(comments);
 				m_lstGrayed.Add(comments);
 			}
-			//Bug 6030: End
 			//TS,AOC Feature Requirements.pdf -> If the user must sign is "Disallowed" the "Current User" is unchecked 
 			// and the check box grayed out.
 			if (value.EndsWith("4"))
@@ -328,7 +321,6 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
 						if (string.Compare(GetActualName(parentNode.Text), tinfo.appName[ind], true,
 							this.currentCulture) == 0)
 						{
-							//Start: Fix for Bug 227
 							strValue = tinfo.keyValues[ind];
 							// An empty stored value is replaced by defaults in which every key has
 							// "00" (Disallowed, no flags). The defaults are written back, so later
@@ -338,7 +330,6 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
 								strValue = GetDefaultNodeValues(parentNode);
 								tinfo.keyValues[ind] = strValue;
 							}
-							//End: Fix for Bug 227
 						}
 						List<string> nodeColl = m_dataBaseEventsLog.GetMembers(strValue);
 						foreach (TreeNode childNode in parentNode.Nodes)
@@ -458,7 +449,7 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
 
 				}
 				else
-				//Fix for bug 211, do not show anything if its not right button click
+				//Do not show anything if its not right button click
 				{
 					return;
 				}
@@ -531,10 +522,8 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
 					rdSignatureLst.Checked = true;
 					grpBoxDisallowed.Enabled = false;
 					grpAvailable.Enabled = true;
-					//Bug 6030: Start
 					grpBoxOthers.Enabled = true;
 					grpBoxSignatureLst.Enabled = true;
-					//Bug 6030: End
 					if (lbAvailGroups4Sig.Items.Count > 0)
 					{
 						chkCurrentUser.Enabled = true;
@@ -549,7 +538,6 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
 					break;
 				case (int)PermissionAuthorizationManager.SuperPass:
 					rdSupervisor.Checked = true;
-					//Bug 6030: Start
 					grpBoxOthers.Enabled = true;
 					grpBoxSignatureLst.Enabled = false;
 					grpBoxDisallowed.Enabled = false;
@@ -697,7 +685,6 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
 					rdbHidden.Checked = true;
 				}
 				m_nRadioVisibility = rdbGrayed.Checked ? 1 : 0;
-				//Start: Fix for Bug 239
 				if (m_currentUserSign.Contains(commet))
 				{
 					chkCurrentUser.Checked = true;
@@ -706,7 +693,6 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
 				{
 					chkCurrentUser.Checked = false;
 				}
-				//End: Fix for Bug 239
 
 				btnAddSignature.Enabled = false;
 				if (lbAvailGroups4Sig.Items.Count > 0)
@@ -750,7 +736,6 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
 				}
 				lbAvailGroups4Sig.Items.Clear();
 
-				//Start: Bug 237
 				foreach (string group in lstSecureGroups.Items)
 				{
 					if (!lbAvailableSignGroups.Items.Contains(group))
@@ -758,7 +743,6 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
 						lbAvailableSignGroups.Items.Add(group);
 					}
 				}
-				//End: Bug 237
 
 				if (!string.IsNullOrEmpty(sList.groupNames) && sList.strMembers != null && sList.strMembers.Count > 0)
 				{
@@ -799,9 +783,7 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
 						}
 						if (lbAvailGroups4Sig.Items.Count > 0)
 						{
-							//Bug 6153:Start
 							lbAvailGroups4Sig.SelectedIndex = lbAvailGroups4Sig.Items.Count - 1;
-							//Bug 6153:End
 						}
 					}
 				}
@@ -828,12 +810,10 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
 				}
 				foreach (string sGroup in items)
 				{
-					//Start : Bug 5511
 					if (lstSecureGroups.Items.Contains(sGroup))
 					{
 						lbAvailableSignGroups.Items.Add(sGroup);
 					}
-					//End : Bug 5511
 					lbAvailGroups4Sig.Items.Remove(sGroup);
 				}
 			}
@@ -841,15 +821,12 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
 
 		private void AddWorkBookItemsToSecureFolder(TreeNode node)
 		{
-			//Start: Fix for Bug 289
 			if (node != null && string.Compare(node.Text, "LCquan", true, this.currentCulture) == 0)
 			{
 				grpSecureFolders.Enabled = true;
 				grpSecureTemplateFolder.Enabled = true;
 
-				//Start: Bug 237
 				m_csCurrentApp = "LCquan";
-				//End: Bug 237
 
 				List<string> list = new List<string>();
 				if (WorkBookPathCollection.ContainsKey(m_csCurrentApp))
@@ -967,14 +944,12 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
 					grpBoxDisallowed.Enabled = false;
 					grpAvailable.Enabled = true;
 
-					//Bug 6030: Start
 					grpBoxOthers.Enabled = true;
 					grpBoxSignatureLst.Enabled = true;
 					chkCurrentUser.Enabled = false;
 					grpBoxMove.Enabled = true;
 					btnSignatureMoveUp.Enabled = false;
 					btnSignatureMoveDown.Enabled = false;
-					//Bug 6030: End
 
 					btnAddSignature.Enabled = false;
 					if (lbAvailGroups4Sig.SelectedIndex > -1)
@@ -1011,11 +986,9 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
 						LogEvents(IDC_TREE.SelectedNode, index, csgroup);
 					}
 					
-					//Bug 6030: Start
 					grpBoxDisallowed.Enabled = false;
 					grpBoxOthers.Enabled = true;
 					grpBoxSignatureLst.Enabled = false;
-					//Bug 6030: End
 
 					m_ePermission = index;
 					//TS,AOC Feature Requirements.pdf -> If the user must sign is "Disallowed" the "Current User" is unchecked 
@@ -1060,11 +1033,9 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
 					{
 						LogEvents(IDC_TREE.SelectedNode, index, csgroup);
 					}
-					//Bug 6030: Start
 					grpBoxOthers.Enabled = true;
 					grpBoxSignatureLst.Enabled = false;
 					grpBoxDisallowed.Enabled = false;
-					//Bug 6030: End
 					m_ePermission = index;
 					//TS,AOC Feature Requirements.pdf -> If the user must sign is "Disallowed" the "Current User" is unchecked 
 					// and the check box grayed out.
@@ -1095,11 +1066,9 @@ namespace BrimerelFisher.Foundation.Auditing.XcalUserManager
 						LogEvents(IDC_TREE.SelectedNode, index, csgroup);
 					}
 					
-					//Bug 6030: Start
 					grpBoxOthers.Enabled = true;
 					grpBoxSignatureLst.Enabled = false;
 					grpBoxDisallowed.Enabled = false;
-					//Bug 6030: End
 					m_ePermission = index;
 
 					UpdateTreePermission(m_ePermission, IDC_TREE.SelectedNode);
