@@ -20,36 +20,36 @@ internal partial class Module1
     }
 
     [DllImport("NativeRuntime")]
-    internal static extern void bfb();
+    internal static extern void ExitCleanupA();
     [DllImport("NativeRuntime")]
-    internal static extern void bic();
+    internal static extern void ExitCleanupB();
     [DllImport("NativeRuntime")]
-    internal static extern void boh();
+    internal static extern void ExitCleanupC();
     [DllImport("NativeRuntime")]
     internal static extern unsafe void AssignString(NativeBuffer* destination, NativeBuffer* source);
     [DllImport("NativeRuntime")]
     internal static extern unsafe void ResetStringState(NativeBuffer* buffer, [MarshalAs(UnmanagedType.U1)] bool release, int size);
     [DllImport("NativeRuntime")]
-    internal static extern unsafe FCMassLabExpInfo* bim(FCMassLabExpInfo* info, char* path);
+    internal static extern unsafe FCMassLabExpInfo* ConstructMassLabExpInfo(FCMassLabExpInfo* info, char* path);
     [DllImport("NativeRuntime")]
-    internal static extern unsafe void bio(FCMassLabScanIndexData* data);
+    internal static extern unsafe void DestroyMassLabScanIndexData(FCMassLabScanIndexData* data);
     [DllImport("NativeRuntime")]
-    internal static extern unsafe int bit(FCMassLabScanIndexData* data, FCMassLabScanIndexData.MassLabFuncIndexData* index, CVirtualMS* ms, uint peaks, int scan);
+    internal static extern unsafe int ReadScanIndexData(FCMassLabScanIndexData* data, FCMassLabScanIndexData.MassLabFuncIndexData* index, CVirtualMS* ms, uint peaks, int scan);
     [DllImport("NativeRuntime")]
-    internal static extern unsafe FCMassLabFuncInfo* bjd(FCMassLabFuncInfo* info, char* path);
+    internal static extern unsafe FCMassLabFuncInfo* ConstructMassLabFuncInfo(FCMassLabFuncInfo* info, char* path);
     [DllImport("NativeRuntime")]
-    internal static extern void bjr(int first, int second, int third);
+    internal static extern void FreeMassLabDataBuffers(int first, int second, int third);
     [DllImport("NativeRuntime")]
-    internal static extern unsafe int bka(FCMassLabData* data);
+    internal static extern unsafe int ParseMassLabDataRecords(FCMassLabData* data);
     [DllImport("NativeRuntime")]
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static extern unsafe bool bma(StdFileStream* stream);
+    internal static extern unsafe bool EndStreamWrite(StdFileStream* stream);
     [DllImport("NativeRuntime")]
-    internal static extern unsafe void bmf(StdString* s, uint count, sbyte ch);
+    internal static extern unsafe void AssignStringFill(StdString* s, uint count, sbyte ch);
     [DllImport("NativeRuntime")]
-    internal static extern unsafe StdCodecvtFacet* bmw(std.locale* loc);
+    internal static extern unsafe StdCodecvtFacet* GetCodecvtFacet(std.locale* loc);
     [DllImport("NativeRuntime")]
-    internal static extern void bti(int locale);
+    internal static extern void IncrementLocaleReference(int locale);
 }
 
 internal partial class Module1

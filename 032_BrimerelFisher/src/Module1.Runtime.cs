@@ -189,7 +189,7 @@ internal partial class Module1
 
     internal static unsafe void RegisterExitCleanupA()
     {
-        _atexit_m(&bfb);
+        _atexit_m(&ExitCleanupA);
     }
 
     internal static unsafe CRegKey* MoveRegKey(CRegKey* a, CRegKey* key)
@@ -261,7 +261,7 @@ internal partial class Module1
     {
         int tmp0 = *(int*)_Right;
         *(int*)a = tmp0;
-        bti(tmp0);
+        IncrementLocaleReference(tmp0);
         return a;
     }
 
@@ -342,7 +342,7 @@ internal partial class Module1
 
     internal static unsafe void RegisterExitCleanupB()
     {
-        _atexit_m(&bic);
+        _atexit_m(&ExitCleanupB);
     }
 
     internal static unsafe sbyte* MoveMemory(sbyte* _First1, sbyte* _First2, uint _Count)
@@ -377,7 +377,7 @@ internal partial class Module1
 
     internal static unsafe int ReadMassLabScanIndex(FCMassLabScanIndexData* a, FCMassLabScanIndexData.MassLabFuncIndexData* lpIndexData, CVirtualMS* pVirtualMS, uint nNumDataPeaks, int lScanNum)
     {
-        return bit(a, lpIndexData, pVirtualMS, nNumDataPeaks, lScanNum);
+        return ReadScanIndexData(a, lpIndexData, pVirtualMS, nNumDataPeaks, lScanNum);
     }
 
     internal static unsafe int GetPeakStorageCount(FCMassLabScanIndexData* a, int iDataType, int lNumPeaks)
@@ -726,7 +726,7 @@ internal partial class Module1
         FCMassLabExpInfo* ptr = (FCMassLabExpInfo*)@new(448U);
         FCMassLabExpInfo* lpExpInfo;
         bool constructed = false;
-        // A null from allocation stores null. The raw memory is freed only when bim throws.
+        // A null from allocation stores null. The raw memory is freed only when ConstructMassLabExpInfo throws.
         try
         {
             if (ptr == null)
@@ -736,7 +736,7 @@ internal partial class Module1
             }
             else
             {
-                lpExpInfo = bim(ptr, (char*)((byte*)a + 4028));
+                lpExpInfo = ConstructMassLabExpInfo(ptr, (char*)((byte*)a + 4028));
                 constructed = true;
             }
         }
@@ -751,7 +751,7 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// The block pointer is zeroed before allocating. If bjd throws, the field then reads null
+    /// The block pointer is zeroed before allocating. If ConstructMassLabFuncInfo throws, the field then reads null
     /// instead of an old block, and the finally frees the raw memory.
     /// </summary>
     internal static unsafe void InitFuncInfoBlock(FCMassLabData* a)
@@ -772,7 +772,7 @@ internal partial class Module1
             }
             else
             {
-                lpFuncInfo = bjd(ptr, (char*)((byte*)a + 4548));
+                lpFuncInfo = ConstructMassLabFuncInfo(ptr, (char*)((byte*)a + 4548));
                 constructed = true;
             }
         }
@@ -788,13 +788,13 @@ internal partial class Module1
 
     internal static unsafe int FreeDataBuffers(FCMassLabData* a)
     {
-        bjr(*(int*)((byte*)a + 3492), *(int*)((byte*)a + 3496), *(int*)((byte*)a + 3504));
+        FreeMassLabDataBuffers(*(int*)((byte*)a + 3492), *(int*)((byte*)a + 3496), *(int*)((byte*)a + 3504));
         return 1;
     }
 
     internal static unsafe int ParseDataRecords(FCMassLabData* a)
     {
-        return bka(a);
+        return ParseMassLabDataRecords(a);
     }
 
     internal static unsafe int ValidateFuncInfoCount(FCMassLabData* a)
@@ -811,7 +811,7 @@ internal partial class Module1
 
     internal static unsafe void* DeleteScanIndexData(FCMassLabScanIndexData* a, uint b)
     {
-        bio(a);
+        DestroyMassLabScanIndexData(a);
         if ((b & 1U) != 0U)
         {
             delete(a);
@@ -940,7 +940,7 @@ internal partial class Module1
 
     internal static unsafe void ImbueStream(StdFileStream* a, locale* _Loc)
     {
-        StdCodecvtFacet* ptr = bmw(_Loc);
+        StdCodecvtFacet* ptr = GetCodecvtFacet(_Loc);
         if (CodecvtAlwaysNoconv((codecvt_base*)ptr))
         {
             *(int*)((byte*)a + 68) = 0;
@@ -963,7 +963,7 @@ internal partial class Module1
         *(int*)((byte*)a + 20) = 15;
         *(int*)((byte*)a + 16) = 0;
         *(sbyte*)a = 0;
-        bmf(a, _Count, _Ch);
+        AssignStringFill(a, _Count, _Ch);
         return a;
     }
 
@@ -1006,9 +1006,9 @@ internal partial class Module1
         }
         else
         {
-            // bma and fclose both run even when the first one fails, so an open file is always
+            // EndStreamWrite and fclose both run even when the first one fails, so an open file is always
             // closed. Either failure returns null.
-            if (!bma(a))
+            if (!EndStreamWrite(a))
             {
                 result = null;
             }
@@ -1152,6 +1152,6 @@ internal partial class Module1
 
     internal static unsafe void RegisterExitCleanupC()
     {
-        _atexit_m(&boh);
+        _atexit_m(&ExitCleanupC);
     }
 }
