@@ -106,7 +106,6 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBService
             string subkey = null;
             StringBuilder sb = new StringBuilder();
             RegistryKey appID;
-            RegistryKey localService;
             RegistryKey localServer;
 
             appID = Registry.ClassesRoot.OpenSubKey("AppID", true);
@@ -119,10 +118,7 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBService
                                                     RegistryRights.SetValue | RegistryRights.QueryValues | RegistryRights.CreateSubKey);
 
 
-            localService = appID;
-
-
-            localService.SetValue("LocalService", "CFRDBService");
+            appID.SetValue("LocalService", "CFRDBService");
             sb.Append("Added value  'LocalService'  to HKEY_CLASSES_ROOT\\AppID\\{CDE271DF-06DA-451b-81CD-35EC876502E2}");
 
             sb.Append("\r\n");
