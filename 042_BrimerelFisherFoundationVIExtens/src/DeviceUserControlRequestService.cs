@@ -117,6 +117,37 @@ namespace BrimerelFisher.Foundation.VIExtension
             Dispose(false);
         }
 
+        /// <summary>
+        /// Waits out the 5-second send interval; true when the shutdown event is set meanwhile. Without a
+        /// shutdown event the interval is slept out.
+        /// </summary>
+        private bool WaitForShutdown()
+        {
+            if (_shutdownEvent == null)
+            {
+                Thread.Sleep((5) * 1000);
+                return false;
+            }
+            return _shutdownEvent.WaitOne((5) * 1000);
+        }
+
+        /// <summary>
+        /// Sends one update to a container. A send that fails aborts the factory, so the loop goes on with
+        /// the next container.
+        /// </summary>
+        private static void SendEvent(ChannelFactory<IDeviceUserControlResponse> channelFactory, DeviceUserControlEvent deviceUserControlEvent)
+        {
+            try
+            {
+                channelFactory.CreateChannel().OnEvent(deviceUserControlEvent.DeviceUserControlId, XmlDeviceUserControlEventHelper.CreateDeviceUserControlEvent(deviceUserControlEvent), null);
+                channelFactory.Close();
+            }
+            catch (Exception)
+            {
+                channelFactory.Abort();
+            }
+        }
+
         private void UpdateAutoSamplerDeviceUserControl()
         {
             System.Reflection.MethodBase.GetCurrentMethod().ToString();
@@ -124,10 +155,7 @@ namespace BrimerelFisher.Foundation.VIExtension
             do
             {
                 // Process Sleep Delay (5-Seconds)
-                var shutdownEvent = _shutdownEvent;
-                if (shutdownEvent == null)
-                    Thread.Sleep((5) * 1000);
-                else if (shutdownEvent.WaitOne((5) * 1000))
+                if (WaitForShutdown())
                     return;
 
                 // Send device events
@@ -150,15 +178,7 @@ namespace BrimerelFisher.Foundation.VIExtension
                         deviceUserControlEvent.Add("Channel3Value", now.ToString("HH:mm:ss.f"));
                         deviceUserControlEvent.Add("Channel4Value", now.ToString("HH:mm:ss.f"));
 
-                        try
-                        {
-                            channelFactory.CreateChannel().OnEvent(deviceUserControlEvent.DeviceUserControlId, XmlDeviceUserControlEventHelper.CreateDeviceUserControlEvent(deviceUserControlEvent), null);
-                            channelFactory.Close();
-                        }
-                        catch (Exception)
-                        {
-                            channelFactory.Abort();
-                        }
+                        SendEvent(channelFactory, deviceUserControlEvent);
                     }
                 }
             }
@@ -172,10 +192,7 @@ namespace BrimerelFisher.Foundation.VIExtension
             do
             {
                 // Process Sleep Delay (5-Seconds)
-                var shutdownEvent = _shutdownEvent;
-                if (shutdownEvent == null)
-                    Thread.Sleep((5) * 1000);
-                else if (shutdownEvent.WaitOne((5) * 1000))
+                if (WaitForShutdown())
                     return;
 
                 // Send device events
@@ -196,15 +213,7 @@ namespace BrimerelFisher.Foundation.VIExtension
                         deviceUserControlEvent.Add("RealtimeElapsedValue", now.ToString("HH:mm:ss.f"));
                         deviceUserControlEvent.Add("RepeatCountValue", now.ToString("HH:mm:ss.f"));
 
-                        try
-                        {
-                            channelFactory.CreateChannel().OnEvent(deviceUserControlEvent.DeviceUserControlId, XmlDeviceUserControlEventHelper.CreateDeviceUserControlEvent(deviceUserControlEvent), null);
-                            channelFactory.Close();
-                        }
-                        catch (Exception)
-                        {
-                            channelFactory.Abort();
-                        }
+                        SendEvent(channelFactory, deviceUserControlEvent);
                     }
                 }
             }
