@@ -1099,10 +1099,7 @@ namespace BrimerelFisher.Foundation.Devices
                     // BeginInvoke runs the subscriber on a thread-pool thread, so the controller's
                     // callback returns without waiting for the handler. BeginInvoke only accepts a
                     // delegate with a single target, so each subscriber is invoked separately.
-                    foreach (EventHandler<SendMessageArgs> handler in OnSendMessage.GetInvocationList())
-                    {
-                        handler.BeginInvoke(this, eventArgs, null, null);
-                    }
+                    BeginInvokeEach(OnSendMessage, eventArgs);
                 }
                 catch (Exception exception)
                 {
@@ -1112,6 +1109,18 @@ namespace BrimerelFisher.Foundation.Devices
         }
 
 
+
+        /// <summary>
+        /// Runs each subscriber on a thread-pool thread. BeginInvoke only accepts a delegate with a
+        /// single target, so each one is invoked separately.
+        /// </summary>
+        private void BeginInvokeEach<TArgs>(EventHandler<TArgs> handlers, TArgs eventArgs)
+        {
+            foreach (EventHandler<TArgs> handler in handlers.GetInvocationList())
+            {
+                handler.BeginInvoke(this, eventArgs, null, null);
+            }
+        }
 
         private void OnSinkAddErrorRecords(string xmlRecords)
         {
@@ -1124,13 +1133,10 @@ namespace BrimerelFisher.Foundation.Devices
                         try
                         {
                             AddErrorRecordsArgs eventArgs = new AddErrorRecordsArgs(xmlRecords);
-                            // This is asynchronous, and BeginInvoke only accepts a delegate with a
-                            // single target, so each subscriber is invoked separately. Records arriving after the controller has
+                            // This is asynchronous, each subscriber invoked separately as in
+                            // OnSinkSendMessage. Records arriving after the controller has
                             // been released are dropped, because _xControl is then null.
-                            foreach (EventHandler<AddErrorRecordsArgs> handler in OnAddErrorRecords.GetInvocationList())
-                            {
-                                handler.BeginInvoke(this, eventArgs, null, null);
-                            }
+                            BeginInvokeEach(OnAddErrorRecords, eventArgs);
                         }
                         catch (Exception exception)
                         {
@@ -1153,10 +1159,7 @@ namespace BrimerelFisher.Foundation.Devices
                     GiveBarcodeArgs eventArgs = new GiveBarcodeArgs(barcode, flags);
                     // This is asynchronous, so as in OnSinkSendMessage each subscriber is
                     // invoked separately.
-                    foreach (EventHandler<GiveBarcodeArgs> handler in OnGiveBarcode.GetInvocationList())
-                    {
-                        handler.BeginInvoke(this, eventArgs, null, null);
-                    }
+                    BeginInvokeEach(OnGiveBarcode, eventArgs);
                 }
                 catch (Exception exception)
                 {
