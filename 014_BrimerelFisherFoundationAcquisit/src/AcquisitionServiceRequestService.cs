@@ -256,24 +256,17 @@ namespace BrimerelFisher.Foundation.Acquisition
                 Tracing.WriteLine(Tracing.Severity.Info, "AcquisitionServiceRequestService.Request", "clientRequest");
 
 
-                try
+                // Other code that changes this collection must lock the same SyncRoot to be
+                // serialised with this Add.
+                lock (((ICollection)RequestsToAcquisitionService).SyncRoot)
                 {
-                    // Other code that changes this collection must lock the same SyncRoot to be
-                    // serialised with this Add.
-                    lock (((ICollection)RequestsToAcquisitionService).SyncRoot)
-                    {
-                        // Actually send the message forward
-                        RequestsToAcquisitionService.Add(clientRequest);
-                    }
-                }
-                catch (Exception)
-                {
-                    throw;
+                    // Actually send the message forward
+                    RequestsToAcquisitionService.Add(clientRequest);
                 }
 
-                // Exceptions from Add, including any thrown by CollectionChanged handlers, are
-                // rethrown above to the outer catch, which sends a failure confirmation. Only a
-                // successful Add reaches this point and the success confirmation.
+                // Exceptions from Add, including any thrown by CollectionChanged handlers, reach
+                // the outer catch, which sends a failure confirmation. Only a successful Add
+                // reaches this point and the success confirmation.
                 Tracing.WriteLine(Tracing.Severity.Info, "AcquisitionServiceRequestService.Request", "record added");
 
                 // The return should be inmediate to the caller by doing the error handling
