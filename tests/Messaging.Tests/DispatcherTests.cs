@@ -14,10 +14,7 @@ namespace Messaging.Tests
         {
             using (TestEnvironment.FreshQueues())
             {
-                // The dispatcher service, started and stopped as mono-service does it.
-                Type type = Type.GetType("PelmeDor.DispatcherService, PelmeDor", true);
-                ServiceBase service = (ServiceBase)Activator.CreateInstance(type, true);
-                type.GetMethod("OnStart", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(service, new object[] { new string[0] });
+                ServiceBase service = StartDispatcher();
                 Client a = new Client("TEST_CLIENT_A"), b = new Client("TEST_CLIENT_B"), c = new Client("TEST_CLIENT_C");
                 try
                 {
@@ -44,7 +41,7 @@ namespace Messaging.Tests
                 {
                     foreach (Client client in new[] { a, b, c })
                         client.Interface.Shutdown();
-                    type.GetMethod("OnStop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(service, null);
+                    StopDispatcher(service);
                 }
             }
         }
@@ -54,9 +51,7 @@ namespace Messaging.Tests
         {
             using (TestEnvironment.FreshQueues())
             {
-                Type type = Type.GetType("PelmeDor.DispatcherService, PelmeDor", true);
-                ServiceBase service = (ServiceBase)Activator.CreateInstance(type, true);
-                type.GetMethod("OnStart", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(service, new object[] { new string[0] });
+                ServiceBase service = StartDispatcher();
                 Client gone = new Client("TEST_CLIENT_GONE"), a = null, b = null;
                 try
                 {
@@ -75,9 +70,25 @@ namespace Messaging.Tests
                 {
                     a?.Interface.Shutdown();
                     b?.Interface.Shutdown();
-                    type.GetMethod("OnStop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(service, null);
+                    StopDispatcher(service);
                 }
             }
+        }
+
+        /// <summary>
+        /// The dispatcher service, started and stopped as mono-service does it.
+        /// </summary>
+        private static ServiceBase StartDispatcher()
+        {
+            Type type = Type.GetType("PelmeDor.DispatcherService, PelmeDor", true);
+            ServiceBase service = (ServiceBase)Activator.CreateInstance(type, true);
+            type.GetMethod("OnStart", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(service, new object[] { new string[0] });
+            return service;
+        }
+
+        private static void StopDispatcher(ServiceBase service)
+        {
+            service.GetType().GetMethod("OnStop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(service, null);
         }
 
         /// <summary>
