@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using ServiceProcessStandIn;
+using BrimerelFisher.Foundation.Auditing.CFRUtil;
 using System.Data;
 
 namespace BrimerelFisher.Foundation.Auditing.CFRDBService
@@ -1036,8 +1037,7 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBService
             {
                 ServiceController oServiceController = new ServiceController(strServiceName);
                 
-                // Status is read once. Any status other than Running leads to a Start request
-                // below, except StartPending; either way the call then waits for Running.
+                // Any status other than Running leads to CFRUtility's start and wait below.
                 if (oServiceController.Status == ServiceControllerStatus.Running)
                 {
                     bRetVal = true;
@@ -1047,19 +1047,9 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBService
                     // Start throws InvalidOperationException when the service cannot be started,
                     // for example when it is disabled or the caller lacks the right to start
                     // services.
-                    if (oServiceController.Status != ServiceControllerStatus.StartPending)
-                    {
-                        oServiceController.Start();
-                    }
-                    // The status is read afresh while the start is pending; a service that does
-                    // not come up leads to an exception, as a failed Start does.
-                    oServiceController.Refresh();
-                    while (oServiceController.Status == ServiceControllerStatus.StartPending)
-                    {
-                        System.Threading.Thread.Sleep(100);
-                        oServiceController.Refresh();
-                    }
-                    if (oServiceController.Status != ServiceControllerStatus.Running)
+                    // A stopped service is started and waited for while pending; a service that
+                    // does not come up leads to an exception, as a failed Start does.
+                    if (!CFRUtility.IsServiceRunning(strServiceName, true))
                     {
                         throw new InvalidOperationException("Service " + strServiceName + " did not start.");
                     }
