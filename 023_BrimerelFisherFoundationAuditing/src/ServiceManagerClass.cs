@@ -417,6 +417,19 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 			}
 			return result;
 		}
+		/// <summary>
+		/// A backup step that succeeded marks that items wait in the backup; one that failed gives the
+		/// task's message, so a later step's success does not hide an earlier failure.
+		/// </summary>
+		private string BackupStepResult(string stepMessage, string message)
+		{
+			if (System.String.IsNullOrEmpty(stepMessage))
+			{
+				this.m_bBackupItems = true;
+				return message;
+			}
+			return stepMessage;
+		}
 		protected string BackupTask(ref CFRRecordTask recordTask)
 		{
 			string message = System.String.Empty;
@@ -426,35 +439,15 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 			{
 				if (recordTask.GetHistoryRecordsSize > 0L)
 				{
-					message = this.BackupHistoryRecord(DBServiceTableType.DBHistoryTable, ref recordTask, ref recordSet, ref this.m_pBackupConnection);
-					if (System.String.IsNullOrEmpty(message))
-					{
-						this.m_bBackupItems = true;
-					}
+					message = this.BackupStepResult(this.BackupHistoryRecord(DBServiceTableType.DBHistoryTable, ref recordTask, ref recordSet, ref this.m_pBackupConnection), message);
 				}
 				if (recordTask.GetNumberOfEventRecords > 0L)
 				{
-					string sStepMessage = this.BackupEventRecord(DBServiceTableType.DBEventTable, ref recordTask, ref recordSet, ref this.m_pBackupConnection);
-					if (System.String.IsNullOrEmpty(sStepMessage))
-					{
-						this.m_bBackupItems = true;
-					}
-					else
-					{
-						message = sStepMessage;
-					}
+					message = this.BackupStepResult(this.BackupEventRecord(DBServiceTableType.DBEventTable, ref recordTask, ref recordSet, ref this.m_pBackupConnection), message);
 				}
 				if (recordTask.GetFileTrackingRecordsSize > 0L)
 				{
-					string sStepMessage = this.BackupFileTrackingRecord(DBServiceTableType.DBFileTrackingTable, ref recordTask, ref recordSet, ref this.m_pBackupConnection);
-					if (System.String.IsNullOrEmpty(sStepMessage))
-					{
-						this.m_bBackupItems = true;
-					}
-					else
-					{
-						message = sStepMessage;
-					}
+					message = this.BackupStepResult(this.BackupFileTrackingRecord(DBServiceTableType.DBFileTrackingTable, ref recordTask, ref recordSet, ref this.m_pBackupConnection), message);
 				}
 				if (recordTask.GetNumberOfInstErrorRecords > 0L)
 				{
@@ -463,14 +456,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 					{
 						sStepMessage = this.BackupInstErrorRecord(DBServiceTableType.DBInstErrorTable, ref recordTask, ref recordSet, ref this.m_pBackupConnection);
 					}
-					if (System.String.IsNullOrEmpty(sStepMessage))
-					{
-						this.m_bBackupItems = true;
-					}
-					else
-					{
-						message = sStepMessage;
-					}
+					message = this.BackupStepResult(sStepMessage, message);
 				}
 				CloseRecordSet(recordSet);
 				return message;
