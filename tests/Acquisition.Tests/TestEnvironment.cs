@@ -2,6 +2,10 @@ using System;
 using System.IO;
 using Microsoft.Win32;
 
+// Mono's configuration system is not safe for two first reads at once (seen as "Item has already been
+// added" from DataContractSerializer's section lookup), so the test classes run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace System.Runtime.CompilerServices
 {
     [AttributeUsage(AttributeTargets.Method)]
