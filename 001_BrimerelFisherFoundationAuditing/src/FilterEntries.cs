@@ -401,7 +401,14 @@ namespace BrimerelFisher.Foundation.Auditing.AuditViewer
         private void btnCancel_Click(object sender, EventArgs e)
         {
             // Pending additions and removals are dropped first, so BuildConditions rebuilds the
-            // conditions from the filters already committed in m_ArrFilters.
+            // conditions from the filters already committed in m_ArrFilters. The additions also
+            // leave the header and exposed lists that btnAddNonDate and btnAddDate filled.
+            foreach (string item in m_TempAddedFilters)
+            {
+                printFilters.Remove(item);
+                dateFilters.Remove(item.Remove(0, 9).Replace(" TO ", "#"));
+                stringFilters.Remove(item);
+            }
             m_TempAddedFilters.Clear();
             m_TempRemovedFilters.Clear();
             BuildConditions();

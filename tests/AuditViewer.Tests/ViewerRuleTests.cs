@@ -50,6 +50,25 @@ namespace AuditViewer.Tests
         }
 
         [Fact]
+        public void ADateFilterAddedAndThenCancelledLeavesTheHeaderAndTheDateFilters()
+        {
+            string entry = " AND item_changed EQUALS \"pump\"";
+            using (var filter = new FilterEntries())
+            {
+                filter.SetFiltersList(new ArrayList { entry });
+                Func<string, object> field = name => typeof(FilterEntries).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(filter);
+                ((DateTimePicker)field("dateFrom")).Value = DateTime.Now.AddDays(-2);
+                Action<string> click = name => typeof(FilterEntries).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(filter, new object[] { filter, EventArgs.Empty });
+                click("btnAddDate_Click");
+                Assert.Single(filter.ExposeDateFilters);
+                click("btnCancel_Click");
+                Assert.True(filter.ISCancelled);
+                Assert.Empty(filter.ExposeDateFilters);
+                Assert.Equal(entry, filter.PrintFilterConditions);
+            }
+        }
+
+        [Fact]
         public void PagingStaysWithinTheRecords()
         {
             int page = AuditViewerForm.RecordsPerPage;
