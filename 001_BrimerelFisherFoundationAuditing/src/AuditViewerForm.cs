@@ -532,7 +532,8 @@ namespace BrimerelFisher.Foundation.Auditing.AuditViewer
                         return;
                     }
                     cfrUtility.SetDBSource((long)selection.Provider, selection.DataSource, selection.UserName, selection.Password);
-                    if (cfrUtility.VerifyDatabaseIsValid(string.Empty) != 0)
+                    string error = string.Empty;
+                    if (cfrUtility.VerifyDatabaseIsValid(ref error) != 0)
                     {
                         cfrUtility.SetDBSource((long)activeProvider, activeSource, activeUser, activePassword);
                         MessageBox.Show(this, (selection.Provider == DBProvider.MicrosoftJetOleDbProvider ? Properties.Resources.errOpen

@@ -1889,7 +1889,7 @@ namespace BrimerelFisher.Foundation.Auditing.CFRUtil
         /// <param name="errorMessage"></param>
         /// <returns></returns>
 
-        public int VerifyDatabaseIsValid(string errorMessage)
+        public int VerifyDatabaseIsValid(ref string errorMessage)
         {
 
             result = (int)eCFRErrorCode.eUnexpectedError;
@@ -1898,9 +1898,7 @@ namespace BrimerelFisher.Foundation.Auditing.CFRUtil
 
                 if (this.IsDBServiceRunning())
                 {
-                    // errorMessage is passed by value. Any message the service produces does not
-                    // reach the caller through it.
-                    result = remoteObject.VerifyDatabaseIsValid(errorMessage);
+                    result = remoteObject.VerifyDatabaseIsValid(ref errorMessage);
                 }
 
             }

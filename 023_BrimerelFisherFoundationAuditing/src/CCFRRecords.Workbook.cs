@@ -204,7 +204,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
         }
 
         [SuppressMessage("Microsoft.Naming", "CA1720:IdentifiersShouldNotContainTypeNames", MessageId = "string")]
-        public int VerifyDatabaseIsValid(String errorMessage)
+        public int VerifyDatabaseIsValid(ref String errorMessage)
         {
             errorMessage= GetServiceManager().VerifyDatabaseIsValid(ref _alternateDbSource);
             if (!string.IsNullOrEmpty(errorMessage))

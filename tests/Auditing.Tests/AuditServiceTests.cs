@@ -162,6 +162,17 @@ namespace Auditing.Tests
         }
 
         [Fact]
+        public void AChosenDatabaseThatCannotBeReadIsRefusedWithItsErrorText()
+        {
+            Assert.NotNull(AuditService.Client);
+            var client = new CFRUtility();
+            client.SetDBSource((long)DBProvider.eProviderMicrosoftAccess, Path.Combine(AuditService.Folder, "gone", "chosen.mdb"), string.Empty, string.Empty);
+            string error = string.Empty;
+            Assert.Equal(1, client.VerifyDatabaseIsValid(ref error));
+            Assert.NotEmpty(error);
+        }
+
+        [Fact]
         public void JetSqlIsTranslatedOutsideQuotedText()
         {
             int markers;

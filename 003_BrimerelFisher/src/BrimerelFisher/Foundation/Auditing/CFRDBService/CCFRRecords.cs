@@ -755,12 +755,12 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBService
             return hr;
         }
 
-        public int VerifyDatabaseIsValid(string parameterErrorMsg)
+        public int VerifyDatabaseIsValid(ref string parameterErrorMsg)
         {
             int hr = 0;
             if (remObject != null && IsDBServiceRunning() == true)
             {
-                hr = remObject.VerifyDatabaseIsValid(parameterErrorMsg);
+                hr = remObject.VerifyDatabaseIsValid(ref parameterErrorMsg);
             }
             return hr;
         }

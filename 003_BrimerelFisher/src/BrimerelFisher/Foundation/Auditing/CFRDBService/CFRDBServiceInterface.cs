@@ -456,7 +456,7 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBService
         /// For a list of event ID's that are logged, refer to EventLogWriter.CS and entry.WIN32 in the INF file.
         /// </returns>
         [DispId(36)]
-        int VerifyDatabaseIsValid(String parameterErrorMsg);
+        int VerifyDatabaseIsValid(ref String parameterErrorMsg);
 
         /// <summary>
         /// Queries for paging ID's.
