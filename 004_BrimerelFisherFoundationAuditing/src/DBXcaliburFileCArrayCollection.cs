@@ -89,8 +89,8 @@ namespace BrimerelFisher.Foundation.Auditing.CRCValidation
 
 		public virtual bool Remove( Object item )
 		{
-			dbXcaliburFile.Remove(item);
 			bool containsItem = dbXcaliburFile.Contains(item);
+			dbXcaliburFile.Remove(item);
 			
 			return containsItem;
 		}

@@ -115,14 +115,13 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBResources
     /// Removes an item from the list.
     /// </summary>
     /// <param name="item">The item to remove from the list.</param>
-    /// <returns>A boolean value indicating whether item is contained in the list after it is removed.</returns>
+    /// <returns>A boolean value indicating whether item was in the list and has been removed.</returns>
     public virtual bool Remove(object item)
     {
+      bool contained = genericList.Contains(item);
       // ArrayList.Remove removes only the first equal item and does nothing when none is found.
       genericList.Remove(item);
-      // The result is true only when another equal item is still present after the first match was
-      // removed; removing the only match, or an absent item, gives false.
-      return genericList.Contains(item);
+      return contained;
     }
     #endregion
 

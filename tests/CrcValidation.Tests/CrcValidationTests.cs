@@ -168,6 +168,15 @@ namespace CrcValidation.Tests
         }
 
         [Fact]
+        public void RemovingAFileListedOnceReportsItRemoved()
+        {
+            var files = new DBXcaliburFileCArrayCollection();
+            files.Add("r.raw");
+            Assert.True(files.Remove("r.raw"));
+            Assert.False(files.Remove("r.raw"));
+        }
+
+        [Fact]
         public void TheLatestRecordOfAFileDecidesAndAFileIsFoundByItsExactName()
         {
             string folder = Hosts.DataFolder("r.raw=romeo", "s.raw=sierra");
