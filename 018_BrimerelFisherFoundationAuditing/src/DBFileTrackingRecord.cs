@@ -371,28 +371,25 @@ using System.Collections;
     {
       UInt32 lfileTrackNumEmptyRecords = this.CopyToSafeArray(ref fileTrackElement, ref fileTrackEnd);
 
-      // These replace whatever the base call wrote into both arrays. Any base fields placed there
-      // are discarded.
-      fileTrackElement = new object[6] {"", "", "", "", "", ""};
-      fileTrackEnd = new object[11] {1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11};
+      // This record's fields follow the common fields that the base call wrote: 13 fields in
+      // all, or 14 in relative-path mode.
+      int commonFields = fileTrackElement.Length;
+      Array.Resize(ref fileTrackElement, (int)(fileTrackRelative ? cnDBFileTrackingRecordSizeRelativePath : cnDBFileTrackingRecordSize));
 
 
-      // The check only passes when the gap is at least 5: with lengths 11 and 6 the gap is exactly
-      // 5.
-      UInt32 NumberLeft = (UInt32)(fileTrackEnd.Length - fileTrackElement.Length);
+      UInt32 NumberLeft = (UInt32)(fileTrackElement.Length - commonFields);
       if (NumberLeft >= cnNumFileTrackFields)
       {
-        fileTrackElement[0] = m_lCRC;
-        fileTrackElement[1] = m_lFileStatus;
-        fileTrackElement[2] = m_sFileName;
-        fileTrackElement[3] = m_sFilePath;
-        fileTrackElement[4] = m_sComments;
+        fileTrackElement[commonFields] = m_lCRC;
+        fileTrackElement[commonFields + 1] = m_lFileStatus;
+        fileTrackElement[commonFields + 2] = m_sFileName;
+        fileTrackElement[commonFields + 3] = m_sFilePath;
+        fileTrackElement[commonFields + 4] = m_sComments;
 
         if (fileTrackRelative)
         {
-          // Slot 5 is filled only in relative-path mode; otherwise it keeps its empty-string
-          // placeholder.
-          fileTrackElement[5] = m_sFileRefNumber;
+          // The file reference number is the last field, in relative-path mode only.
+          fileTrackElement[commonFields + 5] = m_sFileRefNumber;
         }
       }
 

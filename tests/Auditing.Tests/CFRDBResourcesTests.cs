@@ -52,5 +52,25 @@ namespace Auditing.Tests
             copy.CopyFromSafeArray(new object[] { source }, null);
             Assert.Equal(new object[] { when, "analyst", "LAB1", "oven" }, new object[] { copy.DateTime, copy.UserName, copy.ComputerName, copy.ItemChanged });
         }
+
+        [Fact]
+        public void AFileTrackingRecordCopiedToASafeArrayKeepsItsCommonFieldsBeforeItsOwn()
+        {
+            var record = new DBFileTrackingRecord { UserName = "analyst", CRC = 1234, FileName = "run1.raw", FilePath = "/data/", FileRefNumber = "7" };
+            object[] fields = null;
+            CFRDBServiceResources.CopyToSafeArrayRelativePath(ref fields, record);
+            Assert.Equal(14, fields.Length);
+            Assert.Equal("analyst", fields[4]);
+            Assert.Equal(new object[] { 1234L, "run1.raw", "/data/", "7" }, new[] { fields[8], fields[10], fields[11], fields[13] });
+        }
+
+        [Fact]
+        public void RemovingAnItemThatIsInTheListOnceReportsItRemoved()
+        {
+            var list = new BrimerelXcaliburList { "a", "b" };
+            Assert.True(list.Remove("a"));
+            Assert.False(list.Remove("a"));
+            Assert.Equal(new object[] { "b" }, list);
+        }
     }
 }
