@@ -66,9 +66,7 @@ namespace BrimerelFisher.Foundation.Acquisition
 			{
 				return null;
 			}
-			// Only the sample fields copied below survive the round trip; barcode, comment,
-			// calibration file, dilution factor and full raw file name are written by
-			// SerializedWcfDataContract but not read back here.
+			// The full raw file name is not read back; it follows from Path and RawFileName.
 			DataContractAcquisitionSample dcSample = DataContractSerializationHelper.FromXml<DataContractAcquisitionSample>( serializedWcfDataContract );
 
 			// Status is assigned through its property setter, so an undefined enum value in the
@@ -76,6 +74,11 @@ namespace BrimerelFisher.Foundation.Acquisition
 			AcquisitionSample sample = new AcquisitionSample
 			                           	{
 			                           		Id = dcSample.Id,
+			                           		Barcode = dcSample.Barcode,
+			                           		BarcodeStatus = dcSample.BarcodeStatus,
+			                           		CalibrationFileName = dcSample.CalibrationFileName,
+			                           		Comment = dcSample.Comment,
+			                           		DilutionFactor = dcSample.DilutionFactor,
 			                           		InjectionVolume = dcSample.InjectionVolume,
 			                           		InstrumentMethodFileName = dcSample.InstrumentMethodFileName,
 			                           		IsShutDownMethod = dcSample.IsShutDownMethod,

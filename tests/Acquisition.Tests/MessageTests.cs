@@ -69,7 +69,7 @@ namespace Acquisition.Tests
             var samples = new AcquisitionSampleCollection
             {
                 new AcquisitionSample("start.meth") { IsStartUpMethod = true },
-                new AcquisitionSample("method.meth", "1:A,1", 2.5) { SampleName = "S1", RawFileName = "raw1", Status = SampleStatus.Waiting }
+                new AcquisitionSample("method.meth", "1:A,1", 2.5) { SampleName = "S1", RawFileName = "raw1", Status = SampleStatus.Waiting, Comment = "diluted", DilutionFactor = 4 }
             };
             samples[1].UserText[3] = "note";
             var parameters = new AcquisitionParameters("operator", false, DeviceOperatingMode.Standby, new[] { "LC1", "MS1" }, 0, "tray",
@@ -87,6 +87,7 @@ namespace Acquisition.Tests
             Assert.Equal(2.5, sample.InjectionVolume);
             Assert.Equal(SampleStatus.Waiting, sample.Status);
             Assert.Equal("note", sample.UserText[0]);
+            Assert.Equal(("diluted", 4.0), (sample.Comment, sample.DilutionFactor));
             Assert.True(copy.AcquisitionSamples[0].IsStartUpMethod);
             Assert.Equal("LC1", copy.AcquisitionParameters.StartDeviceName);
             Assert.Equal("pre.exe", copy.AcquisitionParameters.PreAcquisitionProgram.CommandLine);
