@@ -74,6 +74,11 @@ namespace BrimerelFisher.Foundation.AcquisitionService
         private readonly AutoResetEvent WaitServicesReady = new AutoResetEvent(false);
 
         /// <summary>
+        /// How long Connect waits for an installed auditing service to be running.
+        /// </summary>
+        private static readonly TimeSpan AuditingServiceStartTimeout = TimeSpan.FromSeconds(30);
+
+        /// <summary>
         /// Initializes a new instance with empty session information.
         /// </summary>
         public AcquisitionCFRClient()
@@ -101,8 +106,9 @@ namespace BrimerelFisher.Foundation.AcquisitionService
                 var auditThread = new Thread(WaitOnAuditingService);
                 auditThread.Start();
                 // Blocks the calling thread until WaitOnAuditingService signals, which happens
-                // only after the service reports Running and a further 2 s have passed.
+                // 2 s after the service reports Running or the wait for it times out.
                 WaitServicesReady.WaitOne();  //blocking call
+                if (!IsServiceInThisState(AuditingServiceName, ServiceControllerStatus.Running)) return;
 
                 //Everything should be in place for communication. Generate the session ID.
                 SessionInfo.Connect(MyAddress, computerName, userFullName, appName);
@@ -134,9 +140,10 @@ namespace BrimerelFisher.Foundation.AcquisitionService
         {
             Tracing.WriteLine(Tracing.Severity.Normal, "AcquisitionCFRClient.WaitOnAuditingService", "enter");
             //wait for service to start running
+            var start = DateTime.Now;
             do
             { Thread.Sleep(100); }
-            while (!IsServiceInThisState(AuditingServiceName, ServiceControllerStatus.Running));
+            while (!IsServiceInThisState(AuditingServiceName, ServiceControllerStatus.Running) && DateTime.Now - start < AuditingServiceStartTimeout);
 
             //have the accquistionCFRClient thread wait for 2 more seconds for things to stabilize (like the socket queue to be setup) 
             Thread.Sleep(2000);
