@@ -812,11 +812,11 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
         public bool SetServiceWorkEvent(Enums.WorkEvent parameterWorkEvent)
         {
             var bSuccess = true;
-            var workEvent = new AutoResetEvent(true);
+            var workEvent = m_WorkEvent;
             switch (parameterWorkEvent)
             {
                 case Enums.WorkEvent.signalled:
-                    bSuccess = workEvent.Reset();
+                    bSuccess = workEvent.Set();
                     break;
                 case Enums.WorkEvent.reset:
                     bSuccess = workEvent.Reset();
