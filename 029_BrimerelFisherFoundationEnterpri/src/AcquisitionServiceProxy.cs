@@ -453,20 +453,20 @@ namespace BrimerelFisher.Foundation.Enterprise.Client
                 switch (e.RunEvent.RunEvent)
                 {
                     case RunEvent.RequestsFinished:
-                        // The sample id is cached when its requests have finished, and cleared
-                        // again at the next Start.
-                        _activeRunInfo.ActiveSampleId = dataAcquisitionSystemEvent.ActiveSampleId;
-                        break;
-                    case RunEvent.Start:
+                        // The sample id is cached at its Start, and cleared again when its
+                        // requests have finished.
                         _activeRunInfo.ActiveSampleId = Guid.Empty;
                         break;
+                    case RunEvent.Start:
+                        _activeRunInfo.ActiveSampleId = dataAcquisitionSystemEvent.ActiveSampleId;
+                        break;
                     case RunEvent.Starting:
-                        // The sequence id is cached at Starting and cleared at Started. Events
-                        // raised in between report the sequence as active.
-                        _activeRunInfo.ActiveSequenceId = dataAcquisitionSystemEvent.ActiveSequenceId;
+                        // The sequence id is cleared at Starting and cached at Started. Events
+                        // raised after Started report the sequence as active.
+                        _activeRunInfo.ActiveSequenceId = Guid.Empty;
                         break;
                     case RunEvent.Started:
-                        _activeRunInfo.ActiveSequenceId = Guid.Empty;
+                        _activeRunInfo.ActiveSequenceId = dataAcquisitionSystemEvent.ActiveSequenceId;
                         break;
                 }
 
