@@ -562,9 +562,9 @@ namespace BrimerelFisher.Foundation.Enterprise.Client
         }
 
         /// <summary>
-        /// Drops the service reference and reports the acquisition service as unavailable. It
-        /// returns true unless the availability handler throws, and callers store the negation of
-        /// that result in IsConnected.
+        /// Disconnects from the service, drops its reference and reports the acquisition service as
+        /// unavailable. It returns true unless the availability handler throws, and callers store the
+        /// negation of that result in IsConnected.
         /// </summary>
         private bool TearDownAcquisition(AcquisitionTearDownReason reason)
         {
@@ -574,8 +574,9 @@ namespace BrimerelFisher.Foundation.Enterprise.Client
             {
                 if (IsAcquisitionServiceConnected())
                 {
-                    // Only the reference is cleared here. The monitor and the remote connection
-                    // are not disconnected on this path.
+                    // The monitor and the remote connection are disconnected before the
+                    // reference is cleared.
+                    DisconnectFromAcquisitionService();
                     _acqService = null;
                 }
 
@@ -1143,9 +1144,8 @@ namespace BrimerelFisher.Foundation.Enterprise.Client
         }
 
         /// <summary>
-        /// Does nothing unless IsConnected is true. Because callers clear IsConnected during
-        /// teardown, this only takes effect when a connection is replaced while still marked
-        /// connected.
+        /// Does nothing unless IsConnected is true: it takes effect at teardown, and when a
+        /// connection is replaced while still marked connected.
         /// </summary>
         private void DisconnectFromAcquisitionService()
         {

@@ -164,6 +164,24 @@ namespace Enterprise.Tests
     
 
         [Fact]
+        public void TheAcquisitionMonitorLeavesWhenTheServiceStopsAndOneComesBackWhenItRunsAgain()
+        {
+            string lockFile = Path.Combine(Path.GetTempPath(), "BrimerelFisher.Foundation.AcquisitionService.lock");
+            Func<int> monitors = () => { lock (_services.Acquisition.Monitors) return _services.Acquisition.Monitors.Count; };
+            Assert.True(SpinWait.SpinUntil(() => monitors() == 1, 20000));
+            File.Delete(lockFile);
+            try
+            {
+                Assert.True(SpinWait.SpinUntil(() => monitors() == 0, 20000));
+            }
+            finally
+            {
+                File.WriteAllText(lockFile, Process.GetCurrentProcess().Id.ToString());
+            }
+            Assert.True(SpinWait.SpinUntil(() => monitors() == 1, 20000));
+        }
+
+        [Fact]
         public void AnEventToAnEntityReachesTheApplicationRegisteredAsItAndNoOtherAddresseeDoes()
         {
             IVIExtension channel = Open(new VIExtensionCallbackImp());
