@@ -252,7 +252,7 @@ namespace BrimerelFisher.Foundation.FConvert
             }
             else if ((byte) (ionizationFlags & 2) != 0)
             {
-                Module1.ScanEventIonizationMode(rScanEvent, SFIonizationMode.ElectronImpact);
+                Module1.ScanEventIonizationMode(rScanEvent, SFIonizationMode.SFCIM_CI);
             }
             else if ((byte) (ionizationFlags & 32) != 0)
             {
