@@ -577,9 +577,10 @@ namespace BrimerelFisher.Foundation.Multiplexing
             }
             catch (Exception e)
             {
-                // Any failure, including a throwing handler, is rethrown as a MuxFault. It is
-                // raised on this worker thread, not to the service, so no caller catches it.
-                throw new FaultException<MuxFault>(MuxFault.Construct(MuxErrorCategory.MuxViClientOnNotifiedAcquisitionServiceEvent, e));
+                // Any failure, including a throwing handler, is traced as a MuxFault. It happens on
+                // this worker thread, not in the service, so no caller could catch it.
+                MuxFault fault = MuxFault.Construct(MuxErrorCategory.MuxViClientOnNotifiedAcquisitionServiceEvent, e);
+                Tracing.WriteLine(Tracing.Severity.Error, "MuxViClient.AcquisitionServiceEventThreadProc", fault.Message + ", " + fault.Details);
             }
         }
     }
