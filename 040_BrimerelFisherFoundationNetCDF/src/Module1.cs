@@ -44,6 +44,9 @@ internal static unsafe class Module1
     [DllImport(NetCdf)]
     internal static extern int nc_get_att_text(int ncid, int varid, sbyte* name, sbyte* ip);
 
+    [DllImport(NetCdf)]
+    internal static extern int nc_inq_attlen(int ncid, int varid, sbyte* name, out nuint lenp);
+
     [DllImport(NetCdf, EntryPoint = "nc_put_att_text")]
     private static extern int put_att_text(int ncid, int varid, string name, nuint len, string op);
 

@@ -75,10 +75,13 @@ namespace BrimerelFisher.Foundation.NetCDF
             IntPtr name_prt = Marshal.StringToHGlobalAnsi(name);
             _name = (sbyte*)name_prt.ToPointer();
 
+            // The buffer holds the attribute's text and its terminator, whatever the length of ip.
+            nuint length;
+            Module1.nc_inq_attlen(netCDFIdentifier, variableIdentifier, _name, out length);
             sbyte* valueBuffer;
-            IntPtr valueBufferPtr = Marshal.StringToHGlobalAnsi(ip);
+            IntPtr valueBufferPtr = Marshal.AllocHGlobal((int)length + 1);
             valueBuffer = (sbyte *)valueBufferPtr.ToPointer();
-            for (sbyte* p = valueBuffer; p != null && *p != 0; p++) *p = 0;
+            for (sbyte* p = valueBuffer; p <= valueBuffer + (int)length; p++) *p = 0;
 
             int _ret = Module1.nc_get_att_text(netCDFIdentifier, variableIdentifier, _name, valueBuffer);
             ip = new string(valueBuffer);

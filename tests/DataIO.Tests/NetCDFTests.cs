@@ -36,6 +36,9 @@ namespace DataIO.Tests
             Assert.Equal(new[] { dim }, dims);
             Assert.Equal(0, NetCDF.NcGetAttText(nc, scans, "units", ref units));
             Assert.Equal("counts", units);
+            string unsized = null;
+            Assert.Equal(0, NetCDF.NcGetAttText(nc, scans, "units", ref unsized));
+            Assert.Equal("counts", unsized);
             Assert.Equal(0, NetCDF.NcGetVaraInt(nc, scans, 0, 3, ref values));
             Assert.Equal(new[] { 10, 20, 31 }, values);
             Assert.Equal(0, NetCDF.NcGetVar1Short(nc, levels, 1, ref level));
