@@ -63,6 +63,21 @@ namespace DataIO.Tests
         }
 
         [Fact]
+        public void DisposingAFileRecordReleasesItsTextAndAPointerRecordItself()
+        {
+            _LAPFile* record = Record<_LAPFile>(2110);
+            LAPFileStruct file = new LAPFileStruct { lapfile = record };
+            file.PFileDesc = "mainlib";
+            file.Dispose();
+            Assert.True(file.pfPointer == null);
+            Module1.delete(record);
+
+            LAPPointerStruct pointer = new LAPPointerStruct { lapPointer = Record<_LAPPointer>(16) };
+            pointer.Dispose();
+            Assert.True(pointer.lapPointer == null);
+        }
+
+        [Fact]
         public void UserFlagsReadBackCanBeWrittenAgain()
         {
             using (LibEntryStruct lib = new LibEntryStruct { entry = Record<_LibEntry>(622) })

@@ -82,10 +82,8 @@ namespace BrimerelFisher.Foundation.Lap
         [HandleProcessCorruptedStateExceptions]
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (!disposing)
-            {
-                __DeleteCore();
-            }
+            // Dispose and the finalizer both release the native record.
+            __DeleteCore();
         }
 
         public void Dispose()
@@ -466,10 +464,8 @@ namespace BrimerelFisher.Foundation.Lap
         [HandleProcessCorruptedStateExceptions]
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (!disposing)
-            {
-                __DeleteCore();
-            }
+            // Dispose and the finalizer both release the native record.
+            __DeleteCore();
         }
 
         public void Dispose()
@@ -586,10 +582,8 @@ namespace BrimerelFisher.Foundation.Lap
         [HandleProcessCorruptedStateExceptions]
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (!disposing)
-            {
-                __DeleteCore();
-            }
+            // Dispose and the finalizer both release the native record.
+            __DeleteCore();
         }
 
         public void Dispose()
@@ -731,10 +725,8 @@ namespace BrimerelFisher.Foundation.Lap
         [HandleProcessCorruptedStateExceptions]
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (!disposing)
-            {
-                __DeleteCore();
-            }
+            // Dispose and the finalizer both release the native record.
+            __DeleteCore();
         }
 
         public void Dispose()
@@ -1121,10 +1113,8 @@ namespace BrimerelFisher.Foundation.Lap
         [HandleProcessCorruptedStateExceptions]
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (!disposing)
-            {
-                __DeleteCore();
-            }
+            // Dispose and the finalizer both release the native record.
+            __DeleteCore();
         }
 
         public void Dispose()
