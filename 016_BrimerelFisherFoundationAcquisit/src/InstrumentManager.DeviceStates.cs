@@ -509,7 +509,7 @@ namespace BrimerelFisher.Foundation.AcquisitionService {
                 var status = BarcodeStatus.Error;
                 // The instrument-supplied barcode is taken and cleared under the lock, so each
                 // supplied barcode is processed only once.
-                lock (_instrumentSuppliedBarcode) {
+                lock (_instrumentSuppliedBarcodeLock) {
                     if (_instrumentSuppliedBarcode != null) {
                         processBarCode = true;
                         barcode = _instrumentSuppliedBarcode.Barcode;

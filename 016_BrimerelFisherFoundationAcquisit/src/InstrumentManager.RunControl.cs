@@ -310,10 +310,8 @@ namespace BrimerelFisher.Foundation.AcquisitionService
         {
             try
             {
-                // Locking on a field that is then reassigned means two callers can hold locks on
-                // different objects. Readers must read the reference once to see a consistent
-                // barcode.
-                lock (_instrumentSuppliedBarcode)
+                // The barcode is replaced under the same lock that DoWaitBarCode takes it with.
+                lock (_instrumentSuppliedBarcodeLock)
                 {
                     // The flags integer is cast straight to BarcodeStatus; unknown bit values pass
                     // through unchanged.

@@ -66,6 +66,7 @@ namespace BrimerelFisher.Foundation.AcquisitionService
         private bool[] _isDeviceRunning;
         private IRawFileWriter _rawFileWriter;
         private InstrumentBarcode _instrumentSuppliedBarcode;
+        private readonly object _instrumentSuppliedBarcodeLock = new object();
         private DateTime _lastInitializeTime = DateTime.MinValue;
         private DateTime _lastDeviceErrorNotificationTime = DateTime.MinValue;
         private RunState _stateBeforeAbort = RunState.Ready;
