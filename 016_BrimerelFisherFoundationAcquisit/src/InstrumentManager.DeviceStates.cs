@@ -641,14 +641,13 @@ namespace BrimerelFisher.Foundation.AcquisitionService {
         private bool IsRunningFirstSample() {
 
             var isRunningFirstMuxSample = false;
-            // With an empty acquisition queue this reports false, but the trace line below still
-            // reads element 0.
+            // With an empty acquisition queue this reports false.
             if (0 < _acquisitionQueue.Count) {
                 var activeSubmission = _acquisitionQueue.GetSubmission(_acquisitionQueue[0]);
                 isRunningFirstMuxSample = activeSubmission.IsFirstSample(_acquisitionQueue[0]);
+                Tracing.WriteLine(Tracing.Severity.Verbose, "InstrumentManager.IsRunningFirstSample",
+                    String.Format(CultureInfo.InvariantCulture, "Is {0} the first sample? {1}", _acquisitionQueue[0], isRunningFirstMuxSample));
             }
-            Tracing.WriteLine(Tracing.Severity.Verbose, "InstrumentManager.IsRunningFirstSample",
-                String.Format(CultureInfo.InvariantCulture, "Is {0} the first sample? {1}", _acquisitionQueue[0], isRunningFirstMuxSample));
             return isRunningFirstMuxSample;
         }
     }
