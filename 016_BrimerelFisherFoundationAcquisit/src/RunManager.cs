@@ -982,7 +982,7 @@ namespace BrimerelFisher.Foundation.AcquisitionService {
             _lockInstruments.AcquireReaderLock(-1);
             try {
                 InstrumentManager manager = _instrumentManagers[instrumentName];
-                return manager.GetSubmissionId(sequenceId);
+                return null != manager ? manager.GetSubmissionId(sequenceId) : -1;
             } finally {
                 _lockInstruments.ReleaseReaderLock();
             }
@@ -995,7 +995,7 @@ namespace BrimerelFisher.Foundation.AcquisitionService {
             _lockInstruments.AcquireReaderLock(-1);
             try {
                 InstrumentManager manager = _instrumentManagers[instrumentName];
-                return manager.SequenceHasPriority(sequenceId);
+                return null != manager && manager.SequenceHasPriority(sequenceId);
             } finally {
                 _lockInstruments.ReleaseReaderLock();
             }
