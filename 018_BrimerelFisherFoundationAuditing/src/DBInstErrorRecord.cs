@@ -368,17 +368,17 @@ using System.Collections;
 
           if (NumberLeft >= cnNumInstErrorFields)
           {
-            elemList[0] = ErrorCode;
-            elemList[1] = ErrorSeverity;
-            elemList[2] = AcquireMode;
-            elemList[3] = TimeOffset;
+            // The ten fields of this record follow the eight common fields that the base call
+            // wrote: 18 in all.
+            elemList.Add(ErrorCode);
+            elemList.Add(ErrorSeverity);
+            elemList.Add(AcquireMode);
+            elemList.Add(TimeOffset);
         
-            elemList[4] = InstName;
-            elemList[5] = ErrorString;
-            elemList[6] = FileName;
-            elemList[7] = FilePath;
-            // UserResponse and Comments are added after the existing slots, so the array is two
-            // entries longer than before this step.
+            elemList.Add(InstName);
+            elemList.Add(ErrorString);
+            elemList.Add(FileName);
+            elemList.Add(FilePath);
             elemList.Add(UserResponse);
             elemList.Add(Comments);        
           }

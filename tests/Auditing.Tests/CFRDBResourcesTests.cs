@@ -54,7 +54,7 @@ namespace Auditing.Tests
         }
 
         [Fact]
-        public void AFileTrackingRecordCopiedToASafeArrayKeepsItsCommonFieldsBeforeItsOwn()
+        public void RecordsCopiedToASafeArrayKeepTheirCommonFieldsBeforeTheirOwn()
         {
             var record = new DBFileTrackingRecord { UserName = "analyst", CRC = 1234, FileName = "run1.raw", FilePath = "/data/", FileRefNumber = "7" };
             object[] fields = null;
@@ -62,6 +62,12 @@ namespace Auditing.Tests
             Assert.Equal(14, fields.Length);
             Assert.Equal("analyst", fields[4]);
             Assert.Equal(new object[] { 1234L, "run1.raw", "/data/", "7" }, new[] { fields[8], fields[10], fields[11], fields[13] });
+
+            var error = new DBInstErrorRecord { UserName = "analyst", ErrorCode = 5, Comments = "checked" };
+            object[] end = null;
+            error.CopyToSafeArray(ref fields, ref end);
+            Assert.Equal(18, fields.Length);
+            Assert.Equal(new object[] { "analyst", 5L, "checked" }, new[] { fields[4], fields[8], fields[17] });
         }
 
         [Fact]
