@@ -973,6 +973,7 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBResources
             if (filterList != null)
                 {
                 int arraySize = filterList.Count;
+                ArrayList dateArrayList = new ArrayList();
 
                 for (int y = 0; y < arraySize; y++)
                     {
@@ -984,7 +985,6 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBResources
                     // ReSharper disable once NotAccessedVariable
                     int endDateIndex = filter.CopyEndDateTimeToSafeArray(ref endDate);
 
-                    ArrayList dateArrayList = new ArrayList();
                     // Both date copies are expected to have produced arrays. A null beginDate or
                     // endDate throws NullReferenceException here.
                     for (int x = 0; x < beginDate.Length; x++)
@@ -996,8 +996,8 @@ namespace BrimerelFisher.Foundation.Auditing.CFRDBResources
                         {
                         dateArrayList.Add(endDate[x]);
                         }
-                    // returnVariant is replaced on every pass, so it ends up holding the begin
-                    // values followed by the end values of the last filter in the list only.
+                    // returnVariant holds the begin values followed by the end values of each
+                    // filter so far, in list order.
                     returnVariant = dateArrayList.ToArray();
 
                     }

@@ -25,6 +25,11 @@ namespace Auditing.Tests
             string text = null;
             Assert.Equal(" OR  computer_name EQUALS \"lab1\"", received[1].ComposeFilterString(ref text));
 
+            var from = new DateTime(2024, 5, 6);
+            object[] dates = null;
+            CFRDBServiceResources.CopyDateTimeFiltersToSafeArray(new DBFilterCollection { new DatabaseFilter("date_time", from, from.AddDays(1)), new DatabaseFilter("date_time", from.AddDays(7), from.AddDays(8)) }, ref dates);
+            Assert.Equal(new object[] { from, from.AddDays(1), from.AddDays(7), from.AddDays(8) }, new[] { dates[2], dates[5], dates[8], dates[11] });
+
             var sort = new SortCriteriaCollection { new SortCriteria("Date", false), new SortCriteria("User", true) };
             sort[0].SetDBSortField("date_time");
             sort[1].SetDBSortField("user_name");
