@@ -340,9 +340,11 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
 
                 for (var i = 0; i < nFilters; i++)
                 {
+                    // A later range opens an OR group here; a later one-sided filter opens its own
+                    // group below, joined by its AND or OR.
                     if (i == 0)
                         sb.Append(" AND  (");
-                    else
+                    else if (string.Compare(((DatabaseFilter)FilterList[i]).LogicalOperator.Trim(), " BETWEEN ".Trim()) == 0)
                         sb.Append(" OR  (");
                     var dbFilter = (DatabaseFilter)FilterList[i];
 
@@ -414,7 +416,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                         }
                         else
                         {
-                            if (i == 1)
+                            if (i >= 1)
                             {
                                 if (dbFilter.LogicalOperator.Contains("OR"))
                                 {
@@ -424,9 +426,9 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                                     var len_two = len_one - subtery_two;
                                     syn = dbFilter.LogicalOperator.Substring(len_two);
                                     if (eProvide == DBProvider.SqlServer)
-                                        sb.Append(" OR " + dbFilter.DBColumn + " " + syn + " " + fromDateTime);
+                                        sb.Append(" OR (" + dbFilter.DBColumn + " " + syn + " " + fromDateTime);
                                     else
-                                        sb.Append(" OR " + dbFilter.DBColumn + " " + syn + " " + datetimecolumn);
+                                        sb.Append(" OR (" + dbFilter.DBColumn + " " + syn + " " + datetimecolumn);
                                 }
                                 else if (dbFilter.LogicalOperator.Contains("AND"))
                                 {
@@ -436,9 +438,9 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                                     var len_two = len_one - subtery_two;
                                     syn = dbFilter.LogicalOperator.Substring(len_two);
                                     if (eProvide == DBProvider.SqlServer)
-                                        sb.Append(" AND " + dbFilter.DBColumn + " " + syn + " " + fromDateTime);
+                                        sb.Append(" AND (" + dbFilter.DBColumn + " " + syn + " " + fromDateTime);
                                     else
-                                        sb.Append(" AND " + dbFilter.DBColumn + " " + syn + " " + datetimecolumn);
+                                        sb.Append(" AND (" + dbFilter.DBColumn + " " + syn + " " + datetimecolumn);
                                 }
                             }
                         }

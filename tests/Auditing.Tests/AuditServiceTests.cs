@@ -95,14 +95,22 @@ namespace Auditing.Tests
             return records;
         }
 
-        private static int Query(CFRUtility client, string item, out object[] rows)
+        private static DatabaseFilter Dates(string logicalOperator, int fromHours, int toHours = 0)
+        {
+            return new DatabaseFilter(logicalOperator, "date_time", string.Empty, string.Empty) { FromDateTime = DateTime.Now.AddHours(fromHours), ToDateTime = DateTime.Now.AddHours(toHours) };
+        }
+
+        private static int Query(CFRUtility client, string item, out object[] rows, params DatabaseFilter[] ranges)
         {
             var filters = new DBFilterCollection { new DatabaseFilter(" AND ", "item_changed", item, " = ") };
             var sort = new SortCriteriaCollection { new SortCriteria("Item", true) };
             sort[0].SetDBSortField("item_changed");
-            var range = new DatabaseFilter(" BETWEEN ", "date_time", string.Empty, string.Empty) { FromDateTime = DateTime.Now.AddHours(-1), ToDateTime = DateTime.Now.AddHours(1) };
-            var dates = new DBFilterCollection { new DatabaseFilter() };
-            dates[0].CopyDateTimeFromSafeArray(new object[] { range });
+            var dates = new DBFilterCollection();
+            foreach (DatabaseFilter range in ranges.Length > 0 ? ranges : new[] { Dates(" BETWEEN ", -1, 1) })
+            {
+                dates.Add(new DatabaseFilter());
+                dates[dates.Count - 1].CopyDateTimeFromSafeArray(new object[] { range });
+            }
             var list = new BrimerelXcaliburList { null };
             long count = 0;
             string sql = string.Empty;
@@ -133,6 +141,9 @@ namespace Auditing.Tests
             }
             Assert.Equal(new[] { "pump flow A", "pump flow B" }, rows.Select(r => ((object[])r)[12].ToString()));
             Assert.Equal("run1.raw", ((object[])rows[0])[7]);
+            // One-sided date filters: after an hour ago and before in an hour, or after in a year.
+            Assert.Equal(0, Query(client, "PUMP FLOW", out rows, Dates(" >= ", -1), Dates("AND <= ", 1), Dates("OR >= ", 9000)));
+            Assert.Equal(2, rows.Length);
             Assert.Equal(0, Query(client, "no such change", out rows));
             Assert.Empty(rows);
 
