@@ -48,6 +48,14 @@ namespace BrimerelFisher.Foundation.Auditing.IPCRemotableObjects
             Timestamp = DateTime.Now;
         }
 
+        /// <summary>
+        /// A new task with this one's settings, sharing its record collections.
+        /// </summary>
+        public CFRRecordTask Copy()
+        {
+            return (CFRRecordTask)MemberwiseClone();
+        }
+
         public DBHistoryCollection HistoryCollection { get { return m_History; } set { m_History = value; } }
         public DBHistoryCollection GetHistoryRecords { get { return m_History; } }
         public DBHistoryCollection GetHistoryCollection { get { return m_History; } }

@@ -724,8 +724,9 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                     else if (string.Compare(taskLocal.DBSource, parameterOldDatabaseSource,
                         true, CultureInfo.CurrentCulture) == 0)
                     {
-                        // store old record and switch-up its db source and inst name, then re-add
-                        CFRRecordTask task = taskLocal;
+                        // copy the old record and switch-up the copy's db source and inst name,
+                        // then add it beside the old one
+                        CFRRecordTask task = taskLocal.Copy();
                         task.DBSource = parameterNewDatabaseSource;
                         task.InstanceName = parameterInstanceName;
                         task.TimestampTask();

@@ -9,6 +9,8 @@ using System.Runtime.Serialization.Formatters;
 using System.Threading;
 using BrimerelFisher.Foundation.Auditing.CFRDBResources;
 using BrimerelFisher.Foundation.Auditing.CFRUtil;
+using BrimerelFisher.Foundation.Auditing.IPCRemotableObjects;
+using BrimerelFisher.Foundation.Auditing.IPCRemotableObjects.Enums;
 using BrimerelFisher.Foundation.Auditing.IPCRemotableObjects.Classes;
 using BrimerelFisher.Foundation.Auditing.RemoteObjectLayer;
 using Microsoft.Win32;
@@ -170,6 +172,17 @@ namespace Auditing.Tests
             Assert.Single(rows);
             Assert.Equal("O'Neil's set", ((object[])rows[0])[2]);
             Assert.Equal("o'neil.raw", ((object[])rows[0])[7]);
+        }
+
+        [Fact]
+        public void UncommittedTasksCopiedForANewWorkbookStayQueuedForTheOldOne()
+        {
+            Assert.NotNull(AuditService.Client);
+            IServiceManager manager = CCFRRecords.GetServiceManager();
+            string instance = "workbook", oldSource = Path.Combine(AuditService.Folder, "old.mdb"), newSource = Path.Combine(AuditService.Folder, "new.mdb");
+            manager.AddToTaskQueue(new CFRRecordTask(DBServiceTableType.HistoryTable, 0, ref instance, oldSource));
+            manager.DuplicateUncommittedTasksForNewWorkbook(ref instance, ref oldSource, ref newSource);
+            Assert.Contains(manager.AuditTaskQueue.Cast<CFRRecordTask>(), task => task.DBSource == oldSource && !task.HasCommitted);
         }
 
         [Fact]
