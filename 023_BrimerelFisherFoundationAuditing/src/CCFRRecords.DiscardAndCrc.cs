@@ -150,7 +150,8 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                         string dbDateTimeCondition = String.Empty;
 
                         // Construct dateTime Filter
-                        CFRDBServiceResources.CopyToDateTimeArrayFreeSafeArray(resultDateTime, dbFilter);
+                        DBFilterCollection dbDateTimeFilter = new QueryConditions(dbStoreType, false, maximumNumberOfRecords, null, null, resultDateTime, null).DateTime();
+                        ConstructDateTimeSQL(dbStoreType, ref dbDateTimeCondition, dbDateTimeFilter);
 
                         // Construct Sort Filter
                         string conditionForSort = String.Empty;
