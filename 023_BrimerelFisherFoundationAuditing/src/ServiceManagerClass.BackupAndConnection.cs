@@ -162,8 +162,9 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                         AddHistoryRecord(ref m_pRecordSet1, parameterHistoryRecord[index], ref m_pConnection);
                     }
                     // All rows go to the database in one adapter update. UpdateDatabase logs OleDb
-                    // failures and returns them rather than throwing.
-                    UpdateDatabaseBatch(ref m_pRecordSet1, sql, m_pConnection);//Added For batch updates.
+                    // failures and returns them rather than throwing, and they become this
+                    // method's result.
+                    message = UpdateDatabaseBatch(ref m_pRecordSet1, sql, m_pConnection);//Added For batch updates.
                     if (message.Length == 0)
                     {
                         m_sMessage = "Recalled History Records written successfully to the database";
@@ -233,7 +234,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                             AddEventRecord(ref m_pRecordSet1, parameterEventRecord[index], ref m_pConnection);
                         }
                     }
-                    UpdateDatabaseBatch(ref m_pRecordSet1, sql, m_pConnection);//Added For batch updates.
+                    message = UpdateDatabaseBatch(ref m_pRecordSet1, sql, m_pConnection);//Added For batch updates.
 					
 					if (message.Length == 0)
                     {
@@ -303,7 +304,7 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                             AddFileTrackingRecord(ref m_pRecordSet1, parameterFileTrackingRecord[index], ref m_pConnection);
                         }
                     }
-                    UpdateDatabaseBatch(ref m_pRecordSet1, sql, m_pConnection);//Added For batch updates.
+                    message = UpdateDatabaseBatch(ref m_pRecordSet1, sql, m_pConnection);//Added For batch updates.
                     if (message.Length == 0)
                     {
                         m_sMessage = "Recalled File Tracking Records written successfully to the database";
