@@ -378,10 +378,14 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
                         }
                     }
                     // When that result is not empty, none of the added rows reach the database,
-                    // and the method still takes the success branch of the log message below.
+                    // and that result is the failure this method logs and returns.
                     if (string.IsNullOrEmpty(userErrorString))
                     {
-                        UpdateDatabaseBatch(ref m_pRecordSet1, sql, m_pConnection);
+                        message = UpdateDatabaseBatch(ref m_pRecordSet1, sql, m_pConnection);
+                    }
+                    else
+                    {
+                        message = userErrorString;
                     }
 
                     if (message.Length == 0)
