@@ -660,12 +660,13 @@ namespace BrimerelFisher.Foundation.Auditing.RemoteObjectLayer
         protected string OpenXcalLocalDatabase(ref string sql, ref DataSet parameterRecordSet, ref OleDbConnection parameterConnection)
         {
             // Runs a query against a local database under the same lock, with no liveness test.
-            // The returned string is m_sLatestError, which this method does not reset first, so an
-            // error left by an earlier call can still be returned.
+            // The returned string is m_sLatestError, reset first as OpenDatabase does, so it holds
+            // only this query's error.
             Monitor.Enter(lockObj);
             var oleAdapter = new OleDbDataAdapter(sql, parameterConnection);
             try
             {
+                m_sLatestError = string.Empty;
                 parameterRecordSet = new DataSet();
                 parameterRecordSet.Locale = Thread.CurrentThread.CurrentCulture;
 
