@@ -222,7 +222,7 @@ namespace BrimerelFisher.Foundation.Enterprise.Client
                 {
                     // Registering as an entity participant is what lets Request route messages
                     // addressed to this id into the application inbox.
-                    this.mapEntityToServiceRegion.Add(applicationId, ServiceRegion.IDataAcquisitionRequest);
+                    this.mapEntityToServiceRegion[applicationId] = ServiceRegion.IDataAcquisitionRequest;
                 }
 
                 callbackParameters = new CallbackParameters(applicationId, responseContext.ResponseAddress, null);

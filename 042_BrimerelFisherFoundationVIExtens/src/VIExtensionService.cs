@@ -419,9 +419,9 @@ namespace BrimerelFisher.Foundation.VIExtension
                     }
                     if (isEntityModeParticipant)
                     {
-                        // Add throws on a duplicate key, so registering the same entity id twice
-                        // surfaces as a register fault.
-                        _mapEntityIdToServiceRegion.Add(peerType, ServiceRegion.Entity);
+                        // Registering the same entity id again, as a client does after it
+                        // reconnects, keeps its one entry.
+                        _mapEntityIdToServiceRegion[peerType] = ServiceRegion.Entity;
                     }
                 }
                 finally

@@ -131,6 +131,16 @@ namespace Enterprise.Tests
                     Assert.StartsWith(id + " ", answer);
                     Assert.Contains(unknown.ToString(), answer);
                 }
+
+                // An entity-mode extension that reconnects registers again on its new channel.
+                string entity = Guid.NewGuid().ToString();
+                IVIExtension first = Open(new VIExtensionCallbackImp());
+                Assert.True(first.Register(entity, true));
+                ((ICommunicationObject)first).Abort();
+                IVIExtension again = Open(new VIExtensionCallbackImp());
+                Assert.True(again.Register(entity, true));
+                Assert.Contains(entity, again.GetEntityModeExtensionList());
+                ((ICommunicationObject)again).Abort();
             }
             finally
             {
