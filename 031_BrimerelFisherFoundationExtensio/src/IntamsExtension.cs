@@ -349,200 +349,212 @@ namespace BrimerelFisher.Foundation.Extensions
         )
         {
             // Sequence edits run under the identity handed to Initialize. Every exit from this
-            // method must call Undo, which is why the early returns below repeat it.
+            // method must call Undo, which is why the early returns below repeat it and the catch
+            // at the end undoes it for an exception.
             if (m_WindowsIdentity != null)
             {
                 m_WindowsImpersonationContext = m_WindowsIdentity.Impersonate();
             }
 
-
-            // RowIndex (template 20) is 1-based, and Convert.ToInt32 turns a missing element into
-            // 0. For DUPROW the InsertAfter value (template 23) goes to InsertSample unchanged as
-            // a 0-based position. For every other operation it is -1 and unused.
-            int nSampleIndex_1Based = Convert.ToInt32(objXMLParser.GetElement(string.Format(null, opQueryTemplate[20], nOpIndex)));
-            int nToSampleBeforIndex_0Based = eIntamsOp.DUPROW == eIntamsOpIs
-                ? Convert.ToInt32(objXMLParser.GetElement(string.Format(null, opQueryTemplate[23], nOpIndex)))
-                : -1;
-
-            AcquisitionSequence acquisitionSequence = m_IAcquisition.GetSequence(instrumentName, sequenceId);
-            // Snapshot lines list each sample as "[n]Id" with n 1-based, matching RowIndex, e.g.
-            // "[1]<guid> ,[2]<guid>".
-            if (eGLobalTraceLevelIs > eTraceLevel.NONE)
+            try
             {
-                Log(eTraceLevel.INFO, string.Format(null, "Sequence Snap Shot Before Performing INTAMS Operation Command To Sequence  :: [Imtans Operation = {0}, Operation Index = {1}, Sequence Id = {2}]", eIntamsOp.DUPROW == eIntamsOpIs ? string.Format(null, "{0}({1}, {2})", eIntamsOpIs.ToString(), nSampleIndex_1Based, nToSampleBeforIndex_0Based) : string.Format(null, "{0}({1})", eIntamsOpIs.ToString(), nSampleIndex_1Based), nOpIndex, acquisitionSequence.Id.ToString()));
+                // RowIndex (template 20) is 1-based, and Convert.ToInt32 turns a missing element into
+                // 0. For DUPROW the InsertAfter value (template 23) goes to InsertSample unchanged as
+                // a 0-based position. For every other operation it is -1 and unused.
+                int nSampleIndex_1Based = Convert.ToInt32(objXMLParser.GetElement(string.Format(null, opQueryTemplate[20], nOpIndex)));
+                int nToSampleBeforIndex_0Based = eIntamsOp.DUPROW == eIntamsOpIs
+                    ? Convert.ToInt32(objXMLParser.GetElement(string.Format(null, opQueryTemplate[23], nOpIndex)))
+                    : -1;
 
-                int iSample = 1;
-                string strMsg = null;
-                foreach (AcquisitionSample objSampl in acquisitionSequence.AcquisitionSamples)
+                AcquisitionSequence acquisitionSequence = m_IAcquisition.GetSequence(instrumentName, sequenceId);
+                // Snapshot lines list each sample as "[n]Id" with n 1-based, matching RowIndex, e.g.
+                // "[1]<guid> ,[2]<guid>".
+                if (eGLobalTraceLevelIs > eTraceLevel.NONE)
                 {
-                    strMsg = strMsg + string.Format(null, "[{0}]{1}", iSample, objSampl.Id.ToString());
-                    strMsg += iSample < acquisitionSequence.AcquisitionSamples.Count ? " ," : "";
-                    iSample++;
+                    Log(eTraceLevel.INFO, string.Format(null, "Sequence Snap Shot Before Performing INTAMS Operation Command To Sequence  :: [Imtans Operation = {0}, Operation Index = {1}, Sequence Id = {2}]", eIntamsOp.DUPROW == eIntamsOpIs ? string.Format(null, "{0}({1}, {2})", eIntamsOpIs.ToString(), nSampleIndex_1Based, nToSampleBeforIndex_0Based) : string.Format(null, "{0}({1})", eIntamsOpIs.ToString(), nSampleIndex_1Based), nOpIndex, acquisitionSequence.Id.ToString()));
+
+                    int iSample = 1;
+                    string strMsg = null;
+                    foreach (AcquisitionSample objSampl in acquisitionSequence.AcquisitionSamples)
+                    {
+                        strMsg = strMsg + string.Format(null, "[{0}]{1}", iSample, objSampl.Id.ToString());
+                        strMsg += iSample < acquisitionSequence.AcquisitionSamples.Count ? " ," : "";
+                        iSample++;
+                    }
+                    Log(eTraceLevel.INFO, string.Format(null, "Samples in Sequence Id {0} :: {1}", acquisitionSequence.Id.ToString(), string.IsNullOrEmpty(strMsg) ? string.Empty : strMsg));
                 }
-                Log(eTraceLevel.INFO, string.Format(null, "Samples in Sequence Id {0} :: {1}", acquisitionSequence.Id.ToString(), string.IsNullOrEmpty(strMsg) ? string.Empty : strMsg));
-            }
-            switch (eIntamsOpIs)
-            {
-                case eIntamsOp.DELETE:
-                    if (nSampleIndex_1Based <= acquisitionSequence.AcquisitionSamples.Count)
-                    {
-                        m_IAcquisition.RemoveSample(instrumentName, sequenceId, acquisitionSequence.AcquisitionSamples[nSampleIndex_1Based - 1].Id);
-                    }
-                    break;
-                case eIntamsOp.INSERT:
-                case eIntamsOp.MODIFY:
-                    AcquisitionSample acquisitionSample;
-                    // MODIFY needs an existing row (RowIndex <= Count), while INSERT accepts up to
-                    // Count + 1. With 5 samples, insert at 6 passes the check and 7 is rejected,
-                    // and modify at 6 is rejected. The logged indexes are 0-based, so insert at 7
-                    // logs Index = 6, Max = 4.
-                    if (eIntamsOp.MODIFY == eIntamsOpIs && acquisitionSequence.AcquisitionSamples.Count < nSampleIndex_1Based)
-                    {
-                        Log(eTraceLevel.ERROR, string.Format(null, "Error When Trying To Modify Sample in Sequence Id {0} :: Index = {1}, Max. Sample Index = {2}", acquisitionSequence.Id.ToString(), nSampleIndex_1Based - 1, acquisitionSequence.AcquisitionSamples.Count - 1));
-                        if (m_WindowsImpersonationContext != null)
+                switch (eIntamsOpIs)
+                {
+                    case eIntamsOp.DELETE:
+                        if (nSampleIndex_1Based <= acquisitionSequence.AcquisitionSamples.Count)
                         {
-                            m_WindowsImpersonationContext.Undo();
+                            m_IAcquisition.RemoveSample(instrumentName, sequenceId, acquisitionSequence.AcquisitionSamples[nSampleIndex_1Based - 1].Id);
                         }
-                        return;
-                    }
-                    if (eIntamsOp.INSERT == eIntamsOpIs && acquisitionSequence.AcquisitionSamples.Count + 1 < nSampleIndex_1Based)
-                    {
-                        Log(eTraceLevel.ERROR, string.Format(null, "Error When Trying To Insert Sample in Sequence Id {0} :: Index = {1}, Max. Sample Index = {2}", acquisitionSequence.Id.ToString(), nSampleIndex_1Based - 1, acquisitionSequence.AcquisitionSamples.Count - 1));
-                        if (m_WindowsImpersonationContext != null)
+                        break;
+                    case eIntamsOp.INSERT:
+                    case eIntamsOp.MODIFY:
+                        AcquisitionSample acquisitionSample;
+                        // MODIFY needs an existing row (RowIndex <= Count), while INSERT accepts up to
+                        // Count + 1. With 5 samples, insert at 6 passes the check and 7 is rejected,
+                        // and modify at 6 is rejected. The logged indexes are 0-based, so insert at 7
+                        // logs Index = 6, Max = 4.
+                        if (eIntamsOp.MODIFY == eIntamsOpIs && acquisitionSequence.AcquisitionSamples.Count < nSampleIndex_1Based)
                         {
-                            m_WindowsImpersonationContext.Undo();
+                            Log(eTraceLevel.ERROR, string.Format(null, "Error When Trying To Modify Sample in Sequence Id {0} :: Index = {1}, Max. Sample Index = {2}", acquisitionSequence.Id.ToString(), nSampleIndex_1Based - 1, acquisitionSequence.AcquisitionSamples.Count - 1));
+                            if (m_WindowsImpersonationContext != null)
+                            {
+                                m_WindowsImpersonationContext.Undo();
+                            }
+                            return;
                         }
-                        return;
-                    }
+                        if (eIntamsOp.INSERT == eIntamsOpIs && acquisitionSequence.AcquisitionSamples.Count + 1 < nSampleIndex_1Based)
+                        {
+                            Log(eTraceLevel.ERROR, string.Format(null, "Error When Trying To Insert Sample in Sequence Id {0} :: Index = {1}, Max. Sample Index = {2}", acquisitionSequence.Id.ToString(), nSampleIndex_1Based - 1, acquisitionSequence.AcquisitionSamples.Count - 1));
+                            if (m_WindowsImpersonationContext != null)
+                            {
+                                m_WindowsImpersonationContext.Undo();
+                            }
+                            return;
+                        }
 
-                    // Text fields and numeric or enum fields follow different rules. For a text
-                    // field, a missing element (null) leaves the value unchanged and an empty
-                    // element clears it. Numeric and enum fields change only when the element
-                    // holds a value. For example, <Comment/> sets Comment to "" while <InjVol/>
-                    // leaves InjectionVolume as it was. Non-numeric text in a numeric field makes
-                    // Convert throw.
-                    acquisitionSample = eIntamsOp.INSERT == eIntamsOpIs ? new AcquisitionSample() : acquisitionSequence.AcquisitionSamples[nSampleIndex_1Based - 1];
-                    string strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[11], nOpIndex));
-                    if (strValue != null)
-                        acquisitionSample.Barcode = strValue;
-
-                    strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[12], nOpIndex));
-                    if (!string.IsNullOrEmpty(strValue))
-                        acquisitionSample.BarcodeStatus = (BarcodeStatus)Convert.ToInt32(strValue);
-
-                    strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[16], nOpIndex));
-                    if (strValue != null)
-                        acquisitionSample.CalibrationFileName = strValue;
-
-                    strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[19], nOpIndex));
-                    if (strValue != null)
-                        acquisitionSample.Comment = strValue;
-
-                    strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[10], nOpIndex));
-                    if (!string.IsNullOrEmpty(strValue))
-                        acquisitionSample.DilutionFactor = Convert.ToDouble(strValue);
-
-                    strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[15], nOpIndex));
-                    if (strValue != null)
-                        acquisitionSample.RawFileName = strValue;
-
-                    strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[6], nOpIndex));
-                    if (!string.IsNullOrEmpty(strValue))
-                        acquisitionSample.InjectionVolume = Convert.ToDouble(strValue);
-
-                    strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[17], nOpIndex));
-                    if (strValue != null)
-                        acquisitionSample.InstrumentMethodFileName = strValue;
-
-                    strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[9], nOpIndex));
-                    if (!string.IsNullOrEmpty(strValue))
-                        acquisitionSample.IstdAmount = Convert.ToDouble(strValue);
-
-                    strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[4], nOpIndex));
-                    if (strValue != null)
-                        acquisitionSample.Level = strValue;
-
-                    strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[13], nOpIndex));
-                    if (strValue != null)
-                        acquisitionSample.Path = strValue;
-
-                    strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[5], nOpIndex));
-                    if (strValue != null)
-                        acquisitionSample.Vial = strValue;
-
-                    strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[14], nOpIndex));
-                    if (strValue != null)
-                        acquisitionSample.ProcessingMethodFileName = strValue;
-
-                    strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[3], nOpIndex));
-                    if (strValue != null)
-                        acquisitionSample.SampleId = strValue;
-
-                    strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[2], nOpIndex));
-                    if (strValue != null)
-                        acquisitionSample.SampleName = strValue;
-
-                    strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[1], nOpIndex));
-                    if (!string.IsNullOrEmpty(strValue))
-                        acquisitionSample.SampleType = (SampleType)Convert.ToInt32(strValue);
-
-                    strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[8], nOpIndex));
-                    if (!string.IsNullOrEmpty(strValue))
-                        acquisitionSample.SampleVolume = Convert.ToDouble(strValue);
-
-                    strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[7], nOpIndex));
-                    if (!string.IsNullOrEmpty(strValue))
-                        acquisitionSample.SampleWeight = Convert.ToDouble(strValue);
-
-                    // UText1 to UText20 map to UserText[0] to UserText[19]. Template 18 takes the
-                    // user field number as its second placeholder.
-                    for (int i = 0 ; i < 20 ; i++)
-                    {
-                        strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[18], nOpIndex, i + 1));
+                        // Text fields and numeric or enum fields follow different rules. For a text
+                        // field, a missing element (null) leaves the value unchanged and an empty
+                        // element clears it. Numeric and enum fields change only when the element
+                        // holds a value. For example, <Comment/> sets Comment to "" while <InjVol/>
+                        // leaves InjectionVolume as it was. Non-numeric text in a numeric field makes
+                        // Convert throw.
+                        acquisitionSample = eIntamsOp.INSERT == eIntamsOpIs ? new AcquisitionSample() : acquisitionSequence.AcquisitionSamples[nSampleIndex_1Based - 1];
+                        string strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[11], nOpIndex));
                         if (strValue != null)
-                            acquisitionSample.UserText[i] = strValue;
-                    }
+                            acquisitionSample.Barcode = strValue;
 
-                    // A modify is applied as a remove followed by an insert of the same object, so
-                    // the sample keeps its Id.
-                    if (eIntamsOp.MODIFY == eIntamsOpIs)
-                    {
-                        m_IAcquisition.RemoveSample(instrumentName, sequenceId, acquisitionSample.Id);
-                    }
-                    // The position is the 0-based form of the 1-based RowIndex, e.g. RowIndex 3
-                    // goes in at position 2, and RowIndex Count + 1 at the end.
-                    m_IAcquisition.InsertSample(instrumentName, sequenceId, nSampleIndex_1Based - 1, acquisitionSample);
-                    break;
-                case eIntamsOp.DUPROW:
-                    // The copy gets a fresh Id because RemoveSample and IndexOf locate samples by
-                    // Id, so it needs its own.
-                    acquisitionSample = (AcquisitionSample)acquisitionSequence.AcquisitionSamples[nSampleIndex_1Based - 1].Clone();
-                    if (acquisitionSample != null)
-                    {
-                        acquisitionSample.Id = Guid.NewGuid();
-                        m_IAcquisition.InsertSample(instrumentName, sequenceId, nToSampleBeforIndex_0Based, acquisitionSample);
-                    }
-                    break;
-            }
+                        strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[12], nOpIndex));
+                        if (!string.IsNullOrEmpty(strValue))
+                            acquisitionSample.BarcodeStatus = (BarcodeStatus)Convert.ToInt32(strValue);
 
-            // The sequence is fetched again so the log shows it after the change.
-            acquisitionSequence = m_IAcquisition.GetSequence(instrumentName, sequenceId);
-            if (eGLobalTraceLevelIs > eTraceLevel.NONE)
-            {
-                int iSamplSeq = 1;
-                string strMsgSeq = null;
-                foreach (AcquisitionSample objSamplSeq in acquisitionSequence.AcquisitionSamples)
-                {
-                    strMsgSeq = strMsgSeq + string.Format(null, "[{0}]{1}", iSamplSeq, objSamplSeq.Id.ToString());
-                    strMsgSeq += iSamplSeq < acquisitionSequence.AcquisitionSamples.Count ? " ," : "";
-                    iSamplSeq++;
+                        strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[16], nOpIndex));
+                        if (strValue != null)
+                            acquisitionSample.CalibrationFileName = strValue;
+
+                        strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[19], nOpIndex));
+                        if (strValue != null)
+                            acquisitionSample.Comment = strValue;
+
+                        strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[10], nOpIndex));
+                        if (!string.IsNullOrEmpty(strValue))
+                            acquisitionSample.DilutionFactor = Convert.ToDouble(strValue);
+
+                        strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[15], nOpIndex));
+                        if (strValue != null)
+                            acquisitionSample.RawFileName = strValue;
+
+                        strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[6], nOpIndex));
+                        if (!string.IsNullOrEmpty(strValue))
+                            acquisitionSample.InjectionVolume = Convert.ToDouble(strValue);
+
+                        strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[17], nOpIndex));
+                        if (strValue != null)
+                            acquisitionSample.InstrumentMethodFileName = strValue;
+
+                        strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[9], nOpIndex));
+                        if (!string.IsNullOrEmpty(strValue))
+                            acquisitionSample.IstdAmount = Convert.ToDouble(strValue);
+
+                        strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[4], nOpIndex));
+                        if (strValue != null)
+                            acquisitionSample.Level = strValue;
+
+                        strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[13], nOpIndex));
+                        if (strValue != null)
+                            acquisitionSample.Path = strValue;
+
+                        strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[5], nOpIndex));
+                        if (strValue != null)
+                            acquisitionSample.Vial = strValue;
+
+                        strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[14], nOpIndex));
+                        if (strValue != null)
+                            acquisitionSample.ProcessingMethodFileName = strValue;
+
+                        strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[3], nOpIndex));
+                        if (strValue != null)
+                            acquisitionSample.SampleId = strValue;
+
+                        strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[2], nOpIndex));
+                        if (strValue != null)
+                            acquisitionSample.SampleName = strValue;
+
+                        strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[1], nOpIndex));
+                        if (!string.IsNullOrEmpty(strValue))
+                            acquisitionSample.SampleType = (SampleType)Convert.ToInt32(strValue);
+
+                        strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[8], nOpIndex));
+                        if (!string.IsNullOrEmpty(strValue))
+                            acquisitionSample.SampleVolume = Convert.ToDouble(strValue);
+
+                        strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[7], nOpIndex));
+                        if (!string.IsNullOrEmpty(strValue))
+                            acquisitionSample.SampleWeight = Convert.ToDouble(strValue);
+
+                        // UText1 to UText20 map to UserText[0] to UserText[19]. Template 18 takes the
+                        // user field number as its second placeholder.
+                        for (int i = 0 ; i < 20 ; i++)
+                        {
+                            strValue = objXMLParser.GetElement(string.Format(null, opQueryTemplate[18], nOpIndex, i + 1));
+                            if (strValue != null)
+                                acquisitionSample.UserText[i] = strValue;
+                        }
+
+                        // A modify is applied as a remove followed by an insert of the same object, so
+                        // the sample keeps its Id.
+                        if (eIntamsOp.MODIFY == eIntamsOpIs)
+                        {
+                            m_IAcquisition.RemoveSample(instrumentName, sequenceId, acquisitionSample.Id);
+                        }
+                        // The position is the 0-based form of the 1-based RowIndex, e.g. RowIndex 3
+                        // goes in at position 2, and RowIndex Count + 1 at the end.
+                        m_IAcquisition.InsertSample(instrumentName, sequenceId, nSampleIndex_1Based - 1, acquisitionSample);
+                        break;
+                    case eIntamsOp.DUPROW:
+                        // The copy gets a fresh Id because RemoveSample and IndexOf locate samples by
+                        // Id, so it needs its own.
+                        acquisitionSample = (AcquisitionSample)acquisitionSequence.AcquisitionSamples[nSampleIndex_1Based - 1].Clone();
+                        if (acquisitionSample != null)
+                        {
+                            acquisitionSample.Id = Guid.NewGuid();
+                            m_IAcquisition.InsertSample(instrumentName, sequenceId, nToSampleBeforIndex_0Based, acquisitionSample);
+                        }
+                        break;
                 }
-                Log(eTraceLevel.INFO, string.Format(null, "Sequence Snap Shot Afterwards, Samples in Sequence Id {0} :: {1}", acquisitionSequence.Id.ToString(), string.IsNullOrEmpty(strMsgSeq) ? string.Empty : strMsgSeq));
-            }
 
-            if (m_WindowsImpersonationContext != null)
+                // The sequence is fetched again so the log shows it after the change.
+                acquisitionSequence = m_IAcquisition.GetSequence(instrumentName, sequenceId);
+                if (eGLobalTraceLevelIs > eTraceLevel.NONE)
+                {
+                    int iSamplSeq = 1;
+                    string strMsgSeq = null;
+                    foreach (AcquisitionSample objSamplSeq in acquisitionSequence.AcquisitionSamples)
+                    {
+                        strMsgSeq = strMsgSeq + string.Format(null, "[{0}]{1}", iSamplSeq, objSamplSeq.Id.ToString());
+                        strMsgSeq += iSamplSeq < acquisitionSequence.AcquisitionSamples.Count ? " ," : "";
+                        iSamplSeq++;
+                    }
+                    Log(eTraceLevel.INFO, string.Format(null, "Sequence Snap Shot Afterwards, Samples in Sequence Id {0} :: {1}", acquisitionSequence.Id.ToString(), string.IsNullOrEmpty(strMsgSeq) ? string.Empty : strMsgSeq));
+                }
+
+                if (m_WindowsImpersonationContext != null)
+                {
+                    m_WindowsImpersonationContext.Undo();
+                }
+            }
+            catch
             {
-                m_WindowsImpersonationContext.Undo();
+                // An exception leaves through here and undoes the impersonation as well.
+                if (m_WindowsImpersonationContext != null)
+                {
+                    m_WindowsImpersonationContext.Undo();
+                }
+                throw;
             }
         }
 
