@@ -450,8 +450,8 @@ namespace BrimerelFisher.Foundation.AcquisitionService
             try
             {
               var tryValidateCount = 0;
-              // A name missing from either dictionary throws here. The catch below logs it and the
-              // loop moves on, so that device adds no failure.
+              // A name missing from either dictionary throws here. The catch below logs it and
+              // reports that device as failed, with the exception's text as the reason.
               var sequenceFileName = sequenceFileNames[name];
               var methodFileName = methodFileNames[name];
               while (true)
@@ -493,6 +493,10 @@ namespace BrimerelFisher.Foundation.AcquisitionService
             catch (Exception e)
             {
               Tracing.WriteLine(Tracing.Severity.Error, "Instrument.ValidateMethod2", e.Message);
+              failedDeviceName = name;
+              refusalReason = e.Message;
+
+              return false;
             }
           }
         }
@@ -660,7 +664,11 @@ namespace BrimerelFisher.Foundation.AcquisitionService
       }
       catch (Exception e)
       {
+        // A device whose validation throws fails it, with the exception's text as the reason.
         Tracing.WriteLine(Tracing.Severity.Error, "Instrument.ValidateMethod2", e.Message);
+        refusalReason = e.Message;
+
+        return false;
       }
 
       return true;
