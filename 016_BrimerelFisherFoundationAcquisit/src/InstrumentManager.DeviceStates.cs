@@ -303,7 +303,9 @@ namespace BrimerelFisher.Foundation.AcquisitionService {
                 if (TimeUtilities.TimeHasPassed(_lastInitializeTime, 30000)) {
                     List<string> initDevicesWithError;
                     if (!_instrument.Initialize(out initDevicesWithError)) {
-                        if (!IsMuxDeviceConnected) {
+                        // With no current submission the failure is told as without a mux
+                        // device, as the device notifications are.
+                        if (!IsMuxDeviceConnected || _currentSubmission == null) {
                             OnRunEventNotify(_currentSubmission, RunEvent.InitializeFailure, true, initDevicesWithError);
                         } else if (0 < _currentSubmission.Sequence.AcquisitionSamples.Count &&
                             _acquisitionQueue.Contains(_currentSubmission.Sequence.AcquisitionSamples[0].Id)) {
