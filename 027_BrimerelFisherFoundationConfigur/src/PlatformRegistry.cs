@@ -530,8 +530,7 @@ namespace BrimerelFisher.Foundation.Configuration
 		}
 
 		/// <summary>
-		/// Assumes the parent key exists: the opened parent is used without a null check. A missing
-		/// child gives null, which callers test for.
+		/// A missing parent or child gives null, which callers test for.
 		/// </summary>
 		private static RegistryKey OpenRegistryKey(AuditingLocalMachineRegistryKey rootkey,
 					AuditingLocalMachineRegistryKey childKey)
@@ -540,7 +539,7 @@ namespace BrimerelFisher.Foundation.Configuration
 
 			using (RegistryKey openedkey = GetLocalMachineRegistryKey(rootkey))
 			{
-				returnKey = openedkey.OpenSubKey(
+				returnKey = openedkey == null ? null : openedkey.OpenSubKey(
 					System.Enum.GetName(typeof(AuditingLocalMachineRegistryKey),
 					childKey));
 			}
@@ -558,7 +557,7 @@ namespace BrimerelFisher.Foundation.Configuration
 
 			using (RegistryKey openedkey = GetLocalMachineRegistryKey(rootkey))
 			{
-				returnKey = openedkey.OpenSubKey(
+				returnKey = openedkey == null ? null : openedkey.OpenSubKey(
 					System.Enum.GetName(typeof(AuditingLocalMachineRegistryKey),
 					childKey), permission);
 			}
@@ -573,7 +572,7 @@ namespace BrimerelFisher.Foundation.Configuration
 
 			using (RegistryKey openedkey = GetLocalMachineRegistryKey(rootkey))
 			{
-				returnKey = openedkey.OpenSubKey(
+				returnKey = openedkey == null ? null : openedkey.OpenSubKey(
 					System.Enum.GetName(typeof(AuditingLocalMachineRegistryKey),
 					childKey), permission, access);
 			}

@@ -3,9 +3,12 @@ using System.Collections;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Security.AccessControl;
 using System.Windows.Forms;
 using BrimerelFisher.Foundation.Auditing.CFRDBResources;
 using BrimerelFisher.Foundation.Auditing.CRCValidation;
+using BrimerelFisher.Foundation.Configuration;
+using Microsoft.Win32;
 using Xunit;
 
 namespace CrcValidation.Tests
@@ -239,6 +242,16 @@ namespace CrcValidation.Tests
 
                 crc.Form.SetFilterArray(new DBFilterCollection { FilterEntries.ColumnFilter("AND", "file_name", "t.dat"), FilterEntries.DateFilter(new DateTime(2001, 1, 1), new DateTime(2001, 12, 31)) });
                 Assert.Equal(new[] { "No files found using current filter" }, crc.Check().Select(row => row[0]));
+            }
+        }
+
+        [Fact]
+        public void AMachineKeyWhoseParentIsMissingIsMadeWithItsParent()
+        {
+            Registry.LocalMachine.DeleteSubKeyTree(@"Software\Brimerel Scientific\Foundation\Auditing\DataSetList", false);
+            using (RegistryKey key = PlatformRegistry.GetLocalMachineRegistryKey(AuditingLocalMachineRegistryKey.DataSetVals, RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.QueryValues | RegistryRights.SetValue))
+            {
+                Assert.NotNull(key);
             }
         }
     }
