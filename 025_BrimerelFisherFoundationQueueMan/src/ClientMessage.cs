@@ -755,7 +755,7 @@ namespace BrimerelFisher.Foundation.QueueManager
             if (String.IsNullOrEmpty(queueName))
                 return id;
 
-            id = Subscribe(false, queueName, callback);
+            id = Subscribe(true, queueName, callback);
             return id;
         }
 
@@ -894,7 +894,7 @@ namespace BrimerelFisher.Foundation.QueueManager
             finally
             {
                 if (_subscribed)
-                    queue.Peek();
+                    queue.BeginPeek();
             }
         }
 

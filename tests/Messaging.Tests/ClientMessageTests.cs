@@ -80,6 +80,37 @@ namespace Messaging.Tests
         }
 
         [Fact]
+        public void MonitorsHearEachMessageAndLeaveItOnTheQueue()
+        {
+            using (TestEnvironment.FreshQueues())
+            {
+                string queue = MsmqWrapper.GetPrivatePath("TEST_MONITOR");
+                List<string> texts = new List<string>();
+                // The monitor takes each message it hears by its lookup id, so that the next one comes up.
+                Guid textSession = ClientMessage.Monitor("TEST_MONITOR", (ClientMessage.MessageEventHandler)((source, e) =>
+                {
+                    lock (texts) texts.Add(e.MessageBody);
+                    ClientMessage.Receive(MsgType.Ascii, queue, e.MSMQLookupId);
+                }));
+                ClientMessage.Send(MsgType.Ascii, "TEST_MONITOR", null, "first");
+                ClientMessage.Send(MsgType.Ascii, "TEST_MONITOR", null, "second");
+                Assert.NotNull(TestEnvironment.Poll(() => texts.Count == 2 ? "" : null));
+                ClientMessage.UnMonitor(textSession);
+
+                long heardId = 0;
+                Guid objectSession = Guid.Empty;
+                objectSession = ClientMessage.Monitor("TEST_MONITOR_OBJECTS", (ClientMessage.SerializationEventHandler)((source, e) =>
+                {
+                    ClientMessage.UnMonitor(objectSession);
+                    heardId = e.MSMQLookupId;
+                }));
+                ClientMessage.Send(MsgType.Binary, "TEST_MONITOR_OBJECTS", null, 42);
+                Assert.NotNull(TestEnvironment.Poll(() => heardId != 0 ? "" : null));
+                Assert.Equal(42, ClientMessage.Peek(MsgType.Binary, MsmqWrapper.GetPrivatePath("TEST_MONITOR_OBJECTS"), heardId));
+            }
+        }
+
+        [Fact]
         public void SecuredBodiesAreEncryptedOnTheQueue()
         {
             using (TestEnvironment.FreshQueues())
